@@ -1,0 +1,7 @@
+public enum RouteWizardState
+{
+	disabled,
+	transitionIn,
+	enabled,
+	transitionOut
+}

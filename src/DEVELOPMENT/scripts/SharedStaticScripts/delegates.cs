@@ -1,0 +1,2 @@
+public delegate void SaveGameManagerEvent(bool isResumedGame);
+public delegate void StoreKitEvent(MarketItemSettings marketItem);

@@ -1,0 +1,18 @@
+using System;
+using System.Xml.Serialization;
+
+namespace JalteVex.Garvavik
+{
+	//////////////////////////////////////////////////////////////////////
+	// PersistDataType
+	//////////////////////////////////////////////////////////////////////
+
+	[Serializable, XmlRoot ("pdType") ]
+	public enum PersistDataType
+	{
+		unknown = 0,
+		prim,
+		obj,
+		coll
+	}
+}

@@ -1,0 +1,14 @@
+namespace JalteVex.Garvavik
+{
+    ///////////////////////////////////////////////////////////////////////////
+    // slimColor
+    ///////////////////////////////////////////////////////////////////////////
+
+    public struct slimColor
+    {
+        public float r;
+        public float g;
+        public float b;
+        public float a;
+    }
+}

@@ -1,0 +1,14 @@
+namespace JalteVex.Garvavik
+{
+    //////////////////////////////////////////////////////////////////////
+    // slimColor32
+    //////////////////////////////////////////////////////////////////////
+
+    public struct slimColor32
+    {
+        public byte r;
+        public byte g;
+        public byte b;
+        public byte a;
+    }
+}

@@ -1,0 +1,14 @@
+namespace JalteVex.Garvavik
+{
+    ///////////////////////////////////////////////////////////////////////////
+    // slimQuaternion
+    ///////////////////////////////////////////////////////////////////////////
+
+    public struct slimQuaternion
+    {
+        public float x;
+        public float y;
+        public float z;
+        public float w;
+    }
+}

@@ -1,0 +1,4 @@
+namespace JalteVex.Collections
+{
+	public delegate void CollectionEvent(object sender);
+}

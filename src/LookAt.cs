@@ -1,0 +1,13 @@
+using UnityEngine;
+
+[ExecuteInEditMode]
+public class LookAt : MonoBehaviour {
+
+    public Transform target;
+
+    void OnRenderObject() {
+        if (target != null) {
+            transform.LookAt( target );
+        }
+    }
+}

@@ -1,0 +1,17 @@
+using UnityEngine;
+
+[System.Serializable]
+public class AEMiscellaneousItem : AEStoreItem
+{
+	public PackageType PackageType;
+	public int Money_Amount;
+	public EntityTemplateWrapper[] BuildingPack_List;
+}
+
+[System.Serializable]
+public enum PackageType
+{
+	Boost,
+	Money,
+	Template
+};

@@ -1,0 +1,10 @@
+using System;
+
+[AttributeUsage(AttributeTargets.Field)]
+public class MaskField : Attribute
+{
+    public MaskField()
+    {
+
+    }
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+ 
+public class CaptureScreenShot : MonoBehaviour
+{
+    public string fileName = "ScreenShot.PNG";
+
+    private void Start ()
+    {
+        Application.CaptureScreenshot(Application.persistentDataPath + "/" + fileName);
+    }
+}

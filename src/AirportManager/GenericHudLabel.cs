@@ -55,7 +55,7 @@ public class GenericHudLabel : Element2D
 
 	private void handleRefresh()
 	{
-		if (AMCore.Instance.gameLayerManager.currentGameLayer == GameLayerType.airport && AMCore.Instance.gameLayerManager.transitionState == AMCore.LayerTransitionState.none)
+		if (AMCore.Instance.gameLayerManager.currentGameLayer == GameLayerType.airport && AMCore.Instance.gameLayerManager.transitionState == GameLayerTransitionState.idle)
 		{
 			this.elapsedRefreshTime += Time.deltaTime;
 			if (this.elapsedRefreshTime > this.refreshTimeInterval)
@@ -72,7 +72,7 @@ public class GenericHudLabel : Element2D
 		{
 			int width;
 			int height;
-			Texture2D texture = SELLENORCore.Instance.textureUtility.TextToTexture2D(str, out width, out height, Color.white, LCFontSize._24, LCFont.Noa, -1, true, true, false);
+			Texture2D texture = GRPCore.Instance.textureUtility.TextToTexture2D(str, out width, out height, Color.white, LCFontSize._24, LCFont.Noa, -1, true, true, false);
 			this.labelTextTexture.InitElement2D(new Vector2(this.labelBackgroundTexture.x + (float)(this.labelBackgroundTexture.texture.width / 2) - (float)(width / 2), this.labelPosition.y + 4f), texture);
 			this.labelTextTexture.updateSize(false);
 		}
@@ -84,7 +84,7 @@ public class GenericHudLabel : Element2D
 		if (elementName == "prevAirport")
 		{
 			handled = true;
-			if (AMCore.Instance.gameLayerManager.currentGameLayer == GameLayerType.airport && AMCore.Instance.gameLayerManager.transitionState == AMCore.LayerTransitionState.none && AMCore.Instance.gameLayerManager.currentAirportWorldObject != null)
+			if (AMCore.Instance.gameLayerManager.currentGameLayer == GameLayerType.airport && AMCore.Instance.gameLayerManager.transitionState == GameLayerTransitionState.idle && AMCore.Instance.gameLayerManager.currentAirportWorldObject != null)
 			{
 				List<AirportWO> ownedAirports = AMCore.Instance.worldData.airports.FindAll((AirportWO awo) => awo.Owned);
 				ownedAirports.Sort((AirportWO x, AirportWO y) => string.Compare(x.FullName.ToString(), y.FullName.ToString()));
@@ -104,7 +104,7 @@ public class GenericHudLabel : Element2D
 		else if (elementName == "nextAirport")
 		{
 			handled = true;
-			if (AMCore.Instance.gameLayerManager.currentGameLayer == GameLayerType.airport && AMCore.Instance.gameLayerManager.transitionState == AMCore.LayerTransitionState.none && AMCore.Instance.gameLayerManager.currentAirportWorldObject != null)
+			if (AMCore.Instance.gameLayerManager.currentGameLayer == GameLayerType.airport && AMCore.Instance.gameLayerManager.transitionState == GameLayerTransitionState.idle && AMCore.Instance.gameLayerManager.currentAirportWorldObject != null)
 			{
 				List<AirportWO> ownedAirports2 = AMCore.Instance.worldData.airports.FindAll((AirportWO awo) => awo.Owned);
 				ownedAirports2.Sort((AirportWO x, AirportWO y) => string.Compare(x.FullName.ToString(), y.FullName.ToString()));
@@ -161,7 +161,7 @@ public class GenericHudLabel : Element2D
 		}
 	}
 
-	public void Show(bool val)
+	public void Show(bool val = true)
 	{
 		if (AMCore.Instance.gameLayerManager.currentGameLayer == GameLayerType.world || AMCore.Instance.hudManager.storePopup.isCreated)
 		{

@@ -232,7 +232,7 @@ public class HelpScreen : Element2D
 		if (!this.isBusy && elementName.Contains("HP_close"))
 		{
 			GameTime.Resume();
-			SELLENORCore.Instance.simpleAudioManager.Play(4, "PlayButton", 0.3f, false, 0f, 1f, false);
+			GRPCore.Instance.simpleAudioManager.Play(4, "PlayButton", 0.3f, false, 0f, 1f, false);
 			this.Show(false);
 			handled = true;
 		}

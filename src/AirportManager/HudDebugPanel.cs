@@ -47,7 +47,7 @@ public class HudDebugPanel : MonoBehaviour
 
 	private void OnGUI()
 	{
-		if (SELLENORCore.Instance.debugMaster.HudmananagerDebugPanel)
+		if (GRPCore.Instance.debugMaster.HudmananagerDebugPanel)
 		{
 			if (this.CheckDebugGesture())
 			{
@@ -146,7 +146,7 @@ public class HudDebugPanel : MonoBehaviour
 		top += height;
 		if (GUI.Button(new Rect(left, top, width, height), "TOGGLE WORLD-EVENT-MANAGER DEBUG"))
 		{
-			SELLENORCore.Instance.debugMaster.WorldEvents_DrawDebugGUI = !SELLENORCore.Instance.debugMaster.WorldEvents_DrawDebugGUI;
+			GRPCore.Instance.debugMaster.WorldEvents_DrawDebugGUI = !GRPCore.Instance.debugMaster.WorldEvents_DrawDebugGUI;
 		}
 	}
 }

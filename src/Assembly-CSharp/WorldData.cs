@@ -617,7 +617,7 @@ public class WorldData : MonoBehaviour
                     airport.Entities[i].myData.airportEntityType = AirportEntityType.runwaySand;
                     resetCount++;
                 }
-                else if ((int)airport.Entities[i].mySharedInfo.EraClass > (int)Era.presentDay)
+                else if ((int)airport.Entities[i].mySharedInfo.EraClass > (int)Era.Jet)
                 {
                     airport.Entities.RemoveAt(i);
                     removeCount++;
@@ -631,7 +631,7 @@ public class WorldData : MonoBehaviour
 
                 for (int j = terminal.Gates.Count; --j > -1; )
                 {
-                    if ((int)terminal.Gates[j].mySharedInfo.EraClass > (int)Era.presentDay)
+                    if ((int)terminal.Gates[j].mySharedInfo.EraClass > (int)Era.Jet)
                     {
                         terminal.Gates.RemoveAt(j);
                         removeCount++;
@@ -639,7 +639,7 @@ public class WorldData : MonoBehaviour
                 }
 
                 // terminal
-                if ((int)airport.Terminals[i].mySharedInfo.EraClass > (int)Era.presentDay)
+                if ((int)airport.Terminals[i].mySharedInfo.EraClass > (int)Era.Jet)
                 {
                     airport.Terminals.RemoveAt(i);
                     removeCount++;

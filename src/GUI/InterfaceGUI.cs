@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using GRP.Core;
-using LC.Enums;
 using System.Linq;
 
 /// <summary>

@@ -2,7 +2,6 @@ using System;
 using System.Xml.Serialization;
 using UnityEngine;
 using JalteVex.Garvavik;
-using Physicals;
 
 [Serializable]
 [Editable]

@@ -4,6 +4,14 @@ public class DebugMaster : UniqueMonoBehaviour
 {
 	public static int LOGS_LEVEL = 1; 
 
+	// The levels LOGS_LEVEL is compared with: a message is logged when LOGS_LEVEL >= its level
+	public static class LogsLevel
+	{
+		public const int Errors = 1;
+		public const int Warnings = 2;
+		public const int DebugInfos = 3;
+	}
+
 	[Header("Hidden settings")]
 	public bool SendGiftingEncrypted = false;
 	[Header("IMPORTANT! REMOVE FOR RELEASE FULLY")]

@@ -380,7 +380,7 @@ public class FlightChart : Element2D
 	{
 		
 		
-		if(state==AirplaneState.onGround || state==AirplaneState.taxiToDropOff)
+		if(state==AirplaneState.idle || state==AirplaneState.taxiToDropOff)
 		{
 			
 			for(int i=0; i<cityItems.Count; i++)
@@ -632,7 +632,7 @@ public class FlightChart : Element2D
 								
 				if(i==cityItems.Count-1-currentItem)
 				{					
-					if(selectedAirplane.State!=AirplaneState.onGround && 
+					if(selectedAirplane.State!=AirplaneState.idle && 
 						selectedAirplane.State!=AirplaneState.taxiToGate &&
 						selectedAirplane.State!=AirplaneState.atGate &&
 						selectedAirplane.State!=AirplaneState.taxiToRunway &&
@@ -684,7 +684,7 @@ public class FlightChart : Element2D
 				if(i==currentItem)
 				{					
 					
-					if(selectedAirplane.State!=AirplaneState.onGround && 
+					if(selectedAirplane.State!=AirplaneState.idle && 
 						selectedAirplane.State!=AirplaneState.taxiToGate &&
 						selectedAirplane.State!=AirplaneState.atGate &&
 						selectedAirplane.State!=AirplaneState.taxiToRunway &&

@@ -379,7 +379,7 @@ public class Objective
             }
             else 
             {
-				if(!forceCompleted && (int)_subObjectives[i].objective == (int)ObjectiveInterpreter.Objective.enoughCreditsEarned)
+				if(!forceCompleted && (int)_subObjectives[i].objective == (int)PlayerObjectiveType.hasCreditsEarned)
 				{
 					if(!toCheck)
 					{

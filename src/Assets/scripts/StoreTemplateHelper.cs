@@ -1,4 +1,3 @@
-using AirportManagement.WorldManagement;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -48,7 +47,7 @@ public class StoreTemplateHelper : MonoBehaviour
         AMCore.Instance.worldData.CheckWorldObjectIntegrity(true);
         PlaceTemplateEnities(template, airport);
         
-        SELLENORCore.Instance.saveGameManager.SaveGameToStorage(SaveGameManager.SavePackageKey_Resume, "Auto");
+        GRPCore.Instance.saveGameManager.SaveGameToStorage(SaveGameManager.SavePackageKey_Resume, "Auto");
 
         StartCoroutine("DoUpgradeAirportByTemplate");
     }

@@ -556,15 +556,15 @@ public class TimelineScreen:Element2D
 			
 			if(reward == RewardType.airplane || reward == RewardType.airport)
 			{
-				GRPCore.Instance.simpleAudioManager.Play((int)AUDIO_CHANNEL.UI,"TimelineRewardUnlocked",0.3f);
+				GRPCore.Instance.simpleAudioManager.Play(AEAudioChannel.sharedLayers,"TimelineRewardUnlocked",0.3f);
 			}
 			else if(reward == RewardType.era)
 			{
-				GRPCore.Instance.simpleAudioManager.Play((int)AUDIO_CHANNEL.UI,"TimelineEraUnlocked",0.3f);
+				GRPCore.Instance.simpleAudioManager.Play(AEAudioChannel.sharedLayers,"TimelineEraUnlocked",0.3f);
 			}
 			else
 			{
-				GRPCore.Instance.simpleAudioManager.Play((int)AUDIO_CHANNEL.UI,"TimelineNormalUnlocked",0.3f);
+				GRPCore.Instance.simpleAudioManager.Play(AEAudioChannel.sharedLayers,"TimelineNormalUnlocked",0.3f);
 			}
 		}
 	}
@@ -672,7 +672,7 @@ public class TimelineScreen:Element2D
 	{
 		if(direct == false)
 		{
-			GRPCore.Instance.simpleAudioManager.Play((int)AUDIO_CHANNEL.UI,"FillingUpBar",0.7f);
+			GRPCore.Instance.simpleAudioManager.Play(AEAudioChannel.sharedLayers,"FillingUpBar",0.7f);
 			
 			if(lastDoneItem != j)
 			{
@@ -681,8 +681,8 @@ public class TimelineScreen:Element2D
 		}
 		else
 		{
-			GRPCore.Instance.simpleAudioManager.Play((int)AUDIO_CHANNEL.UI,"FillingUpBar");
-			GRPCore.Instance.simpleAudioManager.Play((int)AUDIO_CHANNEL.UI,"FilledBarInstantly",0.7f);
+			GRPCore.Instance.simpleAudioManager.Play(AEAudioChannel.sharedLayers,"FillingUpBar");
+			GRPCore.Instance.simpleAudioManager.Play(AEAudioChannel.sharedLayers,"FilledBarInstantly",0.7f);
 			newProgress = false;
 			animatingProgress = 0;
 		}
@@ -984,8 +984,8 @@ public class TimelineScreen:Element2D
 		velocityX = 0;
 		
 		
-		GRPCore.Instance.simpleAudioManager.SetAudioChannelVolume((int)AUDIO_CHANNEL.MUSIC,0f,0.5f);
-		GRPCore.Instance.simpleAudioManager.SetAudioChannelVolume((int)AUDIO_CHANNEL.SFX,0f,0.5f);
+		GRPCore.Instance.simpleAudioManager.SetAudioChannelVolume(AEAudioChannel.worldLayer,0f,0.5f);
+		GRPCore.Instance.simpleAudioManager.SetAudioChannelVolume(AEAudioChannel.airportLayer,0f,0.5f);
 		
 		hideElementsExceptThisBackground();
 		visible = true;
@@ -1087,8 +1087,8 @@ public class TimelineScreen:Element2D
 				bgItem.isInView = false;
 			}
 		}
-		GRPCore.Instance.simpleAudioManager.SetAudioChannelVolume((int)AUDIO_CHANNEL.MUSIC,1f,0.5f);
-		GRPCore.Instance.simpleAudioManager.SetAudioChannelVolume((int)AUDIO_CHANNEL.SFX,1f,0.5f);
+		GRPCore.Instance.simpleAudioManager.SetAudioChannelVolume(AEAudioChannel.worldLayer,1f,0.5f);
+		GRPCore.Instance.simpleAudioManager.SetAudioChannelVolume(AEAudioChannel.airportLayer,1f,0.5f);
 		
 		allowClick = false;
 		if(globe != null && AMCore.Instance.gameLayerManager.currentGameLayer == GameLayerType.world)
@@ -1215,7 +1215,7 @@ public class TimelineScreen:Element2D
 				}
 				if(isDragging == false || elementName == string.Empty)
 				{
-					GRPCore.Instance.simpleAudioManager.Play((int)AUDIO_CHANNEL.UI,"GenericButton");
+					GRPCore.Instance.simpleAudioManager.Play(AEAudioChannel.sharedLayers,"GenericButton");
 				}
 				
 				

@@ -143,7 +143,7 @@ public class SceneTransitionManager : UniqueMonoBehaviour
 		loadingLabel.visible = true;
 	}
 	
-	public void GotoMainMenu(bool saveGameOnExit)
+	public void GotoMainMenu(bool saveGameOnExit = true)
 	{
 		if (isBusy)
 			return;
@@ -491,15 +491,15 @@ public class SceneTransitionManager : UniqueMonoBehaviour
 	private void StopGameAudio()
 	{
 		//background music
-		GRPCore.Instance.simpleAudioManager.KillSoundChannel((int)AudioManager.SoundChannel.AmbientSounds, 1f);
+		GRPCore.Instance.simpleAudioManager.KillSoundChannel(AEAudioChannel.worldLayer, 1f);
 		//---UI sounds
-		GRPCore.Instance.simpleAudioManager.KillSoundChannel((int)AudioManager.SoundChannel.GameEvents, 1f);
-		GRPCore.Instance.simpleAudioManager.KillSoundChannel((int)AudioManager.SoundChannel.UISounds, 1f);
+		GRPCore.Instance.simpleAudioManager.KillSoundChannel(AEAudioChannel.airportLayer, 1f);
+		GRPCore.Instance.simpleAudioManager.KillSoundChannel(AEAudioChannel.sharedLayers, 1f);
 	}
 
 	private void StopMainMenuAudio()
 	{
-		GRPCore.Instance.simpleAudioManager.KillSoundChannel((int)AudioManager.SoundChannel.MainMenu, 1f);
+		GRPCore.Instance.simpleAudioManager.KillSoundChannel(AEAudioChannel.mainMenu, 1f);
 	}
 
 	[ContextMenu("LANGUAGE >> Print did you know text")]

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using LitJson;
 
 public class L2Vehicle : MonoBehaviour {
 	

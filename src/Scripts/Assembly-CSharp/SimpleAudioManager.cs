@@ -92,7 +92,7 @@ public class SimpleAudioManager : JITResourceLoader {
 
 		}else {
 
-			if(DebugMaster.LOGS_LEVEL >= LOGS_LEVEL.Warnings) Debug.LogWarning("SimpleAudioManager.Play: Clip not found: " + key);
+			if(DebugMaster.LOGS_LEVEL >= DebugMaster.LogsLevel.Warnings) Debug.LogWarning("SimpleAudioManager.Play: Clip not found: " + key);
 		}
 		
 		return null;

@@ -131,7 +131,7 @@ public class WorldAudioController : MonoBehaviour {
 				return;
 			}
 
-			if(airportWO.weatherCondition != WeatherCondition.none) {
+			if(airportWO.weatherCondition != WeatherCondition.good) {
 				
 				GRPCore.Instance.simpleAudioManager.Play(AEAudioChannel.worldLayer, "ATC_" + airportWO.weatherCondition.ToString() + UnityEngine.Random.Range(1, 4), 0.5f);
 				

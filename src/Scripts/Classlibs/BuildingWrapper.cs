@@ -7,7 +7,7 @@ public class BuildingWrapper
     private bool _islocked;
     public string reasonWhyLocked;
 
-    public BuildingWrapper(AirportEntityType type, bool islocked)
+    public BuildingWrapper(AirportEntityType type, bool islocked = false)
     {
         _islocked = islocked;
         _type = type;

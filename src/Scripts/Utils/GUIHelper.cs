@@ -23,7 +23,7 @@ public class GUIHelper
 		var fields = skin.GetType().GetFields(bindings);
 		foreach(var field in fields) {
 			if (field.FieldType == skinType) {
-				if(DebugMaster.LOGS_LEVEL >= (int)LogLevel.DEBUG)
+				if(DebugMaster.LOGS_LEVEL >= DebugMaster.LogsLevel.DebugInfos)
 					Debug.Log("Field " + field.Name);
 			}
 		}

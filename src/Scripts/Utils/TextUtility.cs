@@ -108,7 +108,7 @@ public class TextUtility : UniqueMonoBehaviour {
 		go.layer = 31; // unused layer
 		
 		if(myRenderCam == null){
-			if(DebugMaster.LOGS_LEVEL >= (int)LogLevel.MILD_WARNING)
+			if(DebugMaster.LOGS_LEVEL >= DebugMaster.LogsLevel.Warnings)
 				Debug.LogWarning("Camara is null!!");
 			myRenderCam = GetComponent<Camera>();
 			myRenderCam.enabled = false;

@@ -147,13 +147,6 @@ public enum CounterMeasureType
     SuperManager
 }
 
-public struct CharPixelBuffer
-{
-    public int x, y, w, h;
-    public Color[] buff;
-    public Color32[] buff32;
-}
-
 public struct CharInfo
 {
     public int id, x, y, w, h, xoffset, yoffset, xadvance;
@@ -185,7 +178,8 @@ public enum GameLayerType
 {
     transition = 0,
     world,
-    airport
+    airport,
+    twoD
 }
 
 public delegate void GameLayerEvent(GameLayerType currentGameLayer);
@@ -236,7 +230,8 @@ public enum ChangeCreditsType
     fuel,
     maintenance,
     fuelPenalty,
-    happinessPenalty
+    happinessPenalty,
+    query
 }
 
 public delegate void InventoryChangedEvent(AEStoreItemType type, string Key, int amount);
@@ -261,7 +256,8 @@ public enum CurrentCardType
     _ConnectionData_WITH_PARENT = 12,
     _Only_Parent = 13,
     _GateWO = 14,
-    _Flightchart = 15
+    _Flightchart = 15,
+    oneWayCard = 16
 }
 
 public enum CurrentSelectionType
@@ -314,7 +310,9 @@ public enum AEStoreItemType
     Airports = 2,
     Buildings = 3,
     Template = 4,
-    Gift = 5
+    Gift = 5,
+    Credits = 6,
+    AgePack = 7
 }
 
 [System.Serializable]

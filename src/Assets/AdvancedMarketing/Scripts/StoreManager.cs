@@ -7,6 +7,7 @@ public class StoreManager : MonoBehaviour
 	[SerializeField]
 	public List<StoreItem> StoreItems;
 	public List<string> BoughtItems;
+	public bool shopReady;
 	
 	private IAPManager iapManager;
 	private List<IAPObject> inAppPurchases;
@@ -153,6 +154,7 @@ public class StoreManager : MonoBehaviour
 	void OnReady()
 	{
 		iapManager.OnReady -= OnReady;
+		shopReady = true;
 		RequestIaps();
 	}
 

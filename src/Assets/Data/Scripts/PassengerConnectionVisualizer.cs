@@ -260,7 +260,7 @@ public class PassengerConnectionVisualizer : MonoBehaviour
 								exitInfo.isLeaving = false;
 							}
 							HappinessClassification currentHappiness = GameStatsHelper.CalcHappinessClassification(sender.Happiness);
-							if(currentHappiness == HappinessClassification.unhappy || currentHappiness == HappinessClassification.enraged) {
+							if(currentHappiness == HappinessClassification.unhappy || currentHappiness == HappinessClassification.angry) {
 								exitInfo.isHappy = false;
 							}
 							enterExitPassengers.Add(exitInfo);
@@ -362,7 +362,7 @@ public class PassengerConnectionVisualizer : MonoBehaviour
 		if(instant || diff > UpdateGateInfoThreshold) {
 			dState.updateTimeStamp = rTime;
 			dState.activity = GameStatsHelper.GetCurrent_GateActivity(gate);
-			if(dState.activity != DoodleActivityType.inactive) {
+			if(dState.activity != GateActivityClassification.empty) {
 				// Only determine happiness when some activity is there; otherwise we have nothing to show anyway.
 				dState.happiness = GameStatsHelper.GetCurrent_GateHappiness(gate);
 			}
@@ -538,7 +538,7 @@ public class PassengerConnectionVisualizer : MonoBehaviour
 
 		if(cameraController!=null) {
 			float overlapSqrRadius = AirplaneOverlapRadius * AirplaneOverlapRadius;
-			if(state.activity != DoodleActivityType.inactive && cameraController.zoomDistanceLerp<CameraZoomLerpDist) {
+			if(state.activity != GateActivityClassification.empty && cameraController.zoomDistanceLerp<CameraZoomLerpDist) {
 				bool stateIsoverlapped = false;
 				int airplanePosIterator = airplanePositions.Count;
 				while(--airplanePosIterator>-1) {

@@ -131,7 +131,7 @@ public class SuckAirportVisualizer : MonoBehaviour, IGameTimeListener
 		string signalAudioClipKey = "HousesGetsHitExplosion" + Random.Range(0, 5);
 
 		// play explosion sound
-		SELLENORCore.Instance.simpleAudioManager.Play((int)GameLayerType.airport, signalAudioClipKey, Random.Range(0.5f, 0.75f), false, 0.0f, Random.Range(0.85f, 1.15f), false);
+		GRPCore.Instance.simpleAudioManager.Play((int)GameLayerType.airport, signalAudioClipKey, Random.Range(0.5f, 0.75f), false, 0.0f, Random.Range(0.85f, 1.15f), false);
 	}
 
 	private void AddEntityGO(int woID, GameObject go, Vector3 pos, float targetScale)
@@ -237,7 +237,7 @@ public class SuckAirportVisualizer : MonoBehaviour, IGameTimeListener
 	{
 		if(audioClip == null)
 		{
-			audioClip = SELLENORCore.Instance.simpleAudioManager.Play((int)GameLayerType.airport, "HousesCrumblesCrashesLoop", 0.0f, true, 1.0f, 1.0f, false);
+			audioClip = GRPCore.Instance.simpleAudioManager.Play((int)GameLayerType.airport, "HousesCrumblesCrashesLoop", 0.0f, true, 1.0f, 1.0f, false);
 		}
 	}
 
@@ -245,7 +245,7 @@ public class SuckAirportVisualizer : MonoBehaviour, IGameTimeListener
 	{
 		if(audioClip != null)
 		{
-			SELLENORCore.Instance.simpleAudioManager.Stop(audioClip);
+			GRPCore.Instance.simpleAudioManager.Stop(audioClip);
 		}
 	}
 

@@ -213,7 +213,7 @@ public class RankingWindow : Element2D
 					{
 						lastAirportPP[airportWO.Key] = current_AirportCumulativePopularityPoints;
 					}
-					list.Add(AMCore.Instance.libraries.airportGUI.popularityIcons[(!best) ? PopularityClassification.Low : PopularityClassification.High]);
+					list.Add(AMCore.Instance.libraries.airportGUI.popularityIcons[(!best) ? PopularityClassification.unwanted : PopularityClassification.popular]);
 					list.Add(AMCore.Instance.libraries.airportGUI.happinessIcons[GameStatsHelper.CalcHappinessClassification(current_AirportHappinessPercentage)]);
 					List<string> list2 = new List<string>();
 					string text = DictionaryDeserializer.GetText("AirportFullName_" + airportWO.Key);
@@ -307,7 +307,7 @@ public class RankingWindow : Element2D
 					{
 						lastConnectionMoney[connectionData] = num6;
 					}
-					list4.Add(AMCore.Instance.libraries.airportGUI.moneyMakerIcons[(!best) ? MoneyMakingClassification.Low : MoneyMakingClassification.High]);
+					list4.Add(AMCore.Instance.libraries.airportGUI.moneyMakerIcons[(!best) ? MoneyMakingClassification.ruinous : MoneyMakingClassification.goldMine]);
 					float num8 = Mathf.Round(num6);
 					list5.Add(" = " + num8);
 				}

@@ -124,7 +124,7 @@ public class WorldInputManager : MonoBehaviour {
 
 		// ignore input if either RW is enabled
 		if(AMCore.Instance.routeWizard == null || !AMCore.Instance.routeWizard.isEnabled) {
-			if(!cameraController.transitionBusy && cameraController.camState == WorldCameraController.CameraState.idle && boosterVisualizer != null) {
+			if(!cameraController.transitionBusy && cameraController.camState == WorldCameraController.CameraState.navigator && boosterVisualizer != null) {
 				boosterVisualizer.OnMouseDownUpdate(fingerPos);
 			}
 		}
@@ -145,7 +145,7 @@ public class WorldInputManager : MonoBehaviour {
 			boosterVisualizer.OnTapUpdate(fingerPos);
 		} else if(SelectConnectionAllowed && connectionVisualizer.hasConnectionSelected) {
 			connectionVisualizer.OnTapUpdate(fingerPos);
-		} else if( cameraController.transitionBusy || cameraController.camState != WorldCameraController.CameraState.idle ) {
+		} else if( cameraController.transitionBusy || cameraController.camState != WorldCameraController.CameraState.navigator ) {
 			DeselectAirplane();
 			DeselectAirport();
 			connectionVisualizer.DeselectBridge();
@@ -419,7 +419,7 @@ public class WorldInputManager : MonoBehaviour {
 		} else {	
 			AnalyticsBinding.doEvent(AnalyticsEventTypes.PlayerAction,"Zoom in airport (not allowed)",origin);
 			if(originIsButton) { AnalyticsBinding.doEvent(AnalyticsEventTypes.ButtonTap,"Zoom in on airport - "+origin+" (not allowed)",airport.Key); }
-			GRPCore.Instance.simpleAudioManager.Play((int)GRPCore.AudioCategory.MiscSound,"DenyOrErrorSound",0.75f);
+			GRPCore.Instance.simpleAudioManager.Play(AEAudioChannel.sharedLayers,"DenyOrErrorSound",0.75f);
 			cameraController.MoveTo(airport.WorldPosition);
 		}
 	}
@@ -468,7 +468,7 @@ public class WorldInputManager : MonoBehaviour {
 			SelectAirplane(airplane, showCard);
 			StartCoroutine( NavigateToAirplane(airplane, followAirplane) );
 		} else {
-			GRPCore.Instance.simpleAudioManager.Play((int)GRPCore.AudioCategory.MiscSound,"DenyOrErrorSound",0.75f);
+			GRPCore.Instance.simpleAudioManager.Play(AEAudioChannel.sharedLayers,"DenyOrErrorSound",0.75f);
 			MoveToAirplanesAirport(airplane);
 		}
 	}

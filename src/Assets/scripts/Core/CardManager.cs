@@ -79,14 +79,14 @@ public class CardManager : MonoBehaviour
 		movingCardDuration = removeCardsCoroutineDuration;
 
 		airplanePrioritySlider = new DefaultSlider();
-		airplanePrioritySlider.createSlider(SELLENORCore.Instance.textureLoader["RALTAVEL_slider_border"], SELLENORCore.Instance.textureLoader["RALTAVEL_slider_base"], SELLENORCore.Instance.textureLoader["RALTAVEL_slider"], false, 2, SELLENORCore.Instance.textureLoader["RALTAVEL_slider_big_button_up"], SELLENORCore.Instance.textureLoader["RALTAVEL_slider_big_button_down"], false);
+		airplanePrioritySlider.createSlider(GRPCore.Instance.textureLoader["RALTAVEL_slider_border"], GRPCore.Instance.textureLoader["RALTAVEL_slider_base"], GRPCore.Instance.textureLoader["RALTAVEL_slider"], false, 2, GRPCore.Instance.textureLoader["RALTAVEL_slider_big_button_up"], GRPCore.Instance.textureLoader["RALTAVEL_slider_big_button_down"], false);
 		airplanePrioritySlider.backgroundSliderOffset(new Vector2(0, 30));
 		airplanePrioritySlider.setToggleText(string.Empty, new string[] { DictionaryDeserializer.GetText("SpeedyTakeoff"), DictionaryDeserializer.GetText("ContinueBoarding") } );
 		airplanePrioritySlider.OnValueChanged += slider_OnValueChanged;
 		airplanePrioritySlider.hideElementsForDubbleButton();
 
 		gateTicketPrice = new DefaultSlider();
-		gateTicketPrice.createSlider(SELLENORCore.Instance.textureLoader["RALTAVEL_slider_border"], SELLENORCore.Instance.textureLoader["RALTAVEL_slider_base"], SELLENORCore.Instance.textureLoader["RALTAVEL_slider"], false, 5, SELLENORCore.Instance.textureLoader["RALTAVEL_slider_button_up"], SELLENORCore.Instance.textureLoader["RALTAVEL_slider_button_down"], true);
+		gateTicketPrice.createSlider(GRPCore.Instance.textureLoader["RALTAVEL_slider_border"], GRPCore.Instance.textureLoader["RALTAVEL_slider_base"], GRPCore.Instance.textureLoader["RALTAVEL_slider"], false, 5, GRPCore.Instance.textureLoader["RALTAVEL_slider_button_up"], GRPCore.Instance.textureLoader["RALTAVEL_slider_button_down"], true);
 		gateTicketPrice.backgroundSliderOffset(new Vector2(0, 30));
 		gateTicketPrice.setToggleText(DictionaryDeserializer.GetText("Price"), new string[] { DictionaryDeserializer.GetText("Cheap"), DictionaryDeserializer.GetText("Discount"), DictionaryDeserializer.GetText("NormalPrice"), DictionaryDeserializer.GetText("Expensive"), DictionaryDeserializer.GetText("VIP") } );
 		gateTicketPrice.OnValueChanged += ticketPrice_OnValueChanged;
@@ -931,7 +931,7 @@ public class CardManager : MonoBehaviour
 						Card card = getCardFromCardChild(elementName);
 						if (card != null)
 						{
-							if (card.cardMode == CardMode.normal) {
+							if (card.cardMode == CardMode.collapsed) {
 								
 								if (card.sourceDataObject is AirplaneWO)
 								{
@@ -1065,7 +1065,7 @@ public class CardManager : MonoBehaviour
 		#endregion
 		#region Populate procedure
 
-		public void PopulateCards<T>(List<T> sourceDataObjects, object parentCardSourceDataObject, Vector2 parentCardPosition, bool moveToLastCard = false, bool collapseAllCards = true)
+		public void PopulateCards<T>(List<T> sourceDataObjects, object parentCardSourceDataObject = null, Vector2 parentCardPosition = default(Vector2), bool moveToLastCard = false, bool collapseAllCards = true)
 	    {
 			StartCoroutine(PopulateCardsDelayed<T>(sourceDataObjects, parentCardSourceDataObject, parentCardPosition, moveToLastCard, collapseAllCards));
 	    }

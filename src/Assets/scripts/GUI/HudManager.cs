@@ -1078,7 +1078,7 @@ public class HudManager : MonoBehaviour
 
     internal void createSwitchPopup()
     {
-        if (AMCore.Instance.gameLayerManager.currentEra != GameEraType.beginner)
+        if (AMCore.Instance.gameLayerManager.currentEra != Era.Pioneers)
         {
 			choiceWindow.createChoice(DictionaryDeserializer.GetText("SwitchAdvancedBody", true), DictionaryDeserializer.GetText("SwitchAdvancedChoiceAdvanced", true), DictionaryDeserializer.GetText("SwitchAdvancedChoiceStory", true));
             ChoiceWindow.OnChoiceMade += OnSwitchChoice;

@@ -106,7 +106,7 @@ public static class ObjectiveHelper
                 foreach (ConnectionData conn in connections)
                 {
                     MoneyMakingClassification classification = GameStatsHelper.GetOverTime_ConnnectionMoneyMaking(conn);
-                    if (classification == MoneyMakingClassification.costly || classification == MoneyMakingClassification.bankrupt)
+                    if (classification == MoneyMakingClassification.costly || classification == MoneyMakingClassification.ruinous)
                     {
                         tempList.Add(conn);
                     }
@@ -130,7 +130,7 @@ public static class ObjectiveHelper
                 foreach (ConnectionData conn in connections)
                 {
                     PopularityClassification classification = GameStatsHelper.GetOverTime_ConnectionPopularity(conn);
-                    if (classification == PopularityClassification.unpopular || classification == PopularityClassification.leastPopular)
+                    if (classification == PopularityClassification.unpopular || classification == PopularityClassification.unwanted)
                     {
                         tempList.Add(conn);
                     }

@@ -54,16 +54,16 @@ public class StoreVisualHelper
 		{
 			AirportEntitySharedInfo theBuilding = AMCore.Instance.libraries.sharedInfo.AirportEntitySharedInfo.Find((AirportEntitySharedInfo item) => item.EntityType.ToString() == AEitem.Storeid);
 			UpgradeClassification buildingPopBuff = GameStatsHelper.GetBuff_PopularitySlots(theBuilding.EntityType);
-			Texture2D tempPopularityTex = (buildingPopBuff == UpgradeClassification.None) ? null : AMCore.Instance.libraries.airportGUI.popularityIcons_buff[buildingPopBuff];
+			Texture2D tempPopularityTex = (buildingPopBuff == UpgradeClassification.none) ? null : AMCore.Instance.libraries.airportGUI.popularityIcons_buff[buildingPopBuff];
 
 			UpgradeClassification buildingMaintenance = GameStatsHelper.GetBuff_MaintenanceIncrement(theBuilding.EntityType);
-			Texture2D tempMaintenanceTex = (buildingMaintenance == UpgradeClassification.None) ? null : AMCore.Instance.libraries.airportGUI.repairIcons_buff[buildingMaintenance];
+			Texture2D tempMaintenanceTex = (buildingMaintenance == UpgradeClassification.none) ? null : AMCore.Instance.libraries.airportGUI.repairIcons_buff[buildingMaintenance];
 
 			UpgradeClassification buildingLandingslots = GameStatsHelper.GetBuff_LandingSlots(theBuilding.EntityType);
-			Texture2D tempLandingslotTex = (buildingLandingslots == UpgradeClassification.None) ? null : AMCore.Instance.libraries.airportGUI.landingIcons_buff[buildingLandingslots];
+			Texture2D tempLandingslotTex = (buildingLandingslots == UpgradeClassification.none) ? null : AMCore.Instance.libraries.airportGUI.landingIcons_buff[buildingLandingslots];
 
 			UpgradeClassification buildingLuxury = GameStatsHelper.GetBuff_HappinessIncrement(theBuilding.EntityType);
-			Texture2D tempLuxuryTex = (buildingLuxury == UpgradeClassification.None) ? null : AMCore.Instance.libraries.airportGUI.luxuryIcons_buff[buildingLuxury];
+			Texture2D tempLuxuryTex = (buildingLuxury == UpgradeClassification.none) ? null : AMCore.Instance.libraries.airportGUI.luxuryIcons_buff[buildingLuxury];
 
             //element 1 = yearIcon (small)
 			CreateNumberedStat(ref AllStatsIcons, AEitem.YearUnlocked, tempTex);
@@ -227,7 +227,7 @@ public class StoreVisualHelper
 		if (!int.TryParse(splits[3], out index)) { return; }
 
 		AEStoreItem sII = AMCore.Instance.store.library.Buildings.Find((AEStoreItem item) => item.Storeid == wrappers[index].type.ToString());
-		InventoryItemCard item_card = new InventoryItemCard(sII);
+		InventoryItemCard item_card = new InventoryItemCard(sII, identifier);
 		item_card.CreateContent();
 		Vector2 mousePos = new Vector2(Input.mousePosition.x, Screen.height - Input.mousePosition.y);
 

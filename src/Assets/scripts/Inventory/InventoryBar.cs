@@ -504,7 +504,7 @@ public class InventoryBar : Element2D {
     }
 
     private void HandleCardBGClicked(InventoryItemCard card) {
-        if (currentContentType == InventoryContentType.Airports && AMCore.Instance.gameLayerManager.currentGameLayer == GameLayerType.world && AMCore.Instance.controllers.worldCamera.camState == WorldCameraControllScript.CameraState.Animating) {
+        if (currentContentType == InventoryContentType.Airports && AMCore.Instance.gameLayerManager.currentGameLayer == GameLayerType.world && AMCore.Instance.controllers.worldCamera.camState == WorldCameraController.CameraState.navigator) {
             AirportWO targetAirport = AMCore.Instance.worldData.airports.Find(item => item.Key == card.dataObject.Storeid);
             if (targetAirport != null) {
                 AMCore.Instance.controllers.worldCamera.MoveTo(targetAirport.WorldPosition);
@@ -705,7 +705,7 @@ public class InventoryBar : Element2D {
             this.UpdateHighlightedCard();
             this.UpdateNotificationCards();
             this.inventorySlider.dragBlocked = this.blockedByAnimations;
-            if (this.isCreated && !this.isDisposed && (this.animationState == InventoryAnimationState.open || this.animationState == InventoryAnimationState.animateSlider || this.inventorySlider.dragState != DragTouchState.noTouch)) {//can't make them sequential, since the scrolling animation overrides this.
+            if (this.isCreated && !this.isDisposed && (this.animationState == InventoryAnimationState.open || this.animationState == InventoryAnimationState.animateSlider || this.inventorySlider.dragState != DraggableElement2DContainer.DragState.idle)) {//can't make them sequential, since the scrolling animation overrides this.
                 this.UpdateInScreenContent();
             }
             if (this.animationStateLerp == 1f) {

@@ -8,7 +8,7 @@ public class ScoreManagerHelper : UniqueMonoBehaviour
     /// <summary>
     /// sender is ScoreManagerHelper
     /// </summary>
-    public SELLENOREvent OnAppQuit;
+    public GRPEvent OnAppQuit;
 
     void Update()
     {
@@ -24,7 +24,7 @@ public class ScoreManagerHelper : UniqueMonoBehaviour
         }
     }
 
-    public void SendGigyaActions(string[] actions, SELLENOREvent callback, float maxTotalTime = 5)
+    public void SendGigyaActions(string[] actions, GRPEvent callback, float maxTotalTime = 5)
     {
         string info = "";
         foreach (string a in actions)
@@ -32,7 +32,7 @@ public class ScoreManagerHelper : UniqueMonoBehaviour
         StartCoroutine(SendActionsOverTime(actions, callback, maxTotalTime));
     }
 
-    IEnumerator SendActionsOverTime(string[] actions, SELLENOREvent callback, float maxTotalTime = 5)
+    IEnumerator SendActionsOverTime(string[] actions, GRPEvent callback, float maxTotalTime = 5)
     {
         float interval = Mathf.Max(0.05f, maxTotalTime / actions.Length);
         for (int i = actions.Length - 1; i > -1; i--)

@@ -1,5 +1,4 @@
 using System;
-using ATOM2D;
 using UnityEngine;
 
 // this one is saved in the xml

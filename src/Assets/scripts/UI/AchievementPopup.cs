@@ -85,7 +85,7 @@ public class AchievementPopup : Element2D
         {
             ChoiceWindow.OnChoiceMade -= onChoiceMade;
             AMCore.Instance.hudManager.choiceWindow.close();
-            SELLENORCore.Instance.sceneTransitionManager.StartCoroutine(WaitForMainMenuAndShowBadge(lastCompletedBadge));
+            GRPCore.Instance.sceneTransitionManager.StartCoroutine(WaitForMainMenuAndShowBadge(lastCompletedBadge));
         }
         if (choice!=0)
         {
@@ -146,10 +146,10 @@ public class AchievementPopup : Element2D
         }
 
         string key = AC.achievementVisuals.Find(item => item.id == badgeID).completedPictures[0];
-        Texture2D achievementTex = SELLENORCore.Instance.textureLoader[key];
+        Texture2D achievementTex = GRPCore.Instance.textureLoader[key];
         if (achievementTex == null)
         {
-            achievementTex = SELLENORCore.Instance.textureLoader["Badge_AE_Locked_Default"];
+            achievementTex = GRPCore.Instance.textureLoader["Badge_AE_Locked_Default"];
         }
         Vector2 customPos = new Vector2(cx - 64f + stewardessWidth, (float)Screen.height - (bgHeight * 0.8f) - 64f);
         achievementElement.InitElement2D(customPos, achievementTex);
@@ -163,12 +163,12 @@ public class AchievementPopup : Element2D
         int textHeight = 0;
 
         float cy = startYOpen;
-        if (CardManager.currentCardType != CardManager.CardType.oneWayCard)
+        if (CardManager.currentCardType != CurrentCardType.oneWayCard)
         {
             cy=startYOpen;
         }
 
-        Texture2D unlockTitle = SELLENORCore.Instance.textureUtility.TextToTexture2D(DictionaryDeserializer.GetText("UnlockedBadgeTitle"), out textWidth, out textHeight, ColorHelper.HexToColor("#ffffff"), LCFontSize._24, LCFont.Noa, -1, true, true, false);
+        Texture2D unlockTitle = GRPCore.Instance.textureUtility.TextToTexture2D(DictionaryDeserializer.GetText("UnlockedBadgeTitle"), out textWidth, out textHeight, ColorHelper.HexToColor("#ffffff"), LCFontSize._24, LCFont.Noa, -1, true, true, false);
 
         //// BG
         cornerElement = NineSliceHelper.nineSliceWindow(new Vector2(Screen.width - textWidth - 40, cy), textWidth + 20, textHeight + 14, 1, ColorHelper.HexToColor("#ffffff"));
@@ -308,12 +308,12 @@ public class AchievementPopup : Element2D
     }
     IEnumerator WaitForMainMenuAndShowBadge(string lastCompletedBadge)
     {
-        SELLENORCore.Instance.sceneTransitionManager.GotoMainMenu();
-        while (SELLENORCore.Instance.sceneTransitionManager.currentScene != SceneTransitionManager.GameScene.mainMenu)
+        GRPCore.Instance.sceneTransitionManager.GotoMainMenu();
+        while (GRPCore.Instance.sceneTransitionManager.currentScene != SceneTransitionManager.GameScene.mainMenu)
         {
             yield return new WaitForEndOfFrame();
         }
-        SELLENORCore.Instance.mainMenu.switchToScreen(typeof(BadgeScreen), lastCompletedBadge);        
+        GRPCore.Instance.mainMenu.switchToScreen(typeof(BadgeScreen), lastCompletedBadge);        
     }
     IEnumerator BounceCornerElement()
     {
@@ -359,7 +359,7 @@ public class AchievementPopup : Element2D
         if (cornerElement == null)
         {
             cornerElement = new Element2D();
-            cornerElement.InitElement2D(new Vector2(endX, endY), SELLENORCore.Instance.textureLoader["Badge_City_Locked"]);
+            cornerElement.InitElement2D(new Vector2(endX, endY), GRPCore.Instance.textureLoader["Badge_City_Locked"]);
             cornerElement.nameID = "Achievement_Popup";
             addChild(cornerElement);
         }

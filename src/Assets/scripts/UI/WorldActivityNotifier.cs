@@ -294,7 +294,7 @@ public class WorldActivityNotifier : MonoBehaviour {
 			return false;
 		}
 
-		if(AMCore.Instance.controllers.worldCamera.camState != WorldCameraState.none) {
+		if(AMCore.Instance.controllers.worldCamera.camState != WorldCameraController.CameraState.navigator) {
 			return false;
 		}
 
@@ -710,13 +710,13 @@ public class WorldActivityNotifier : MonoBehaviour {
 						}
 						break;
 					case AirportMood.negative_NeedLandingSlots:
-						if(GameStatsHelper.GetCurrent_AirportLandingCapacity(airport) == AirportLandingCapacity.none) {
+						if(GameStatsHelper.GetCurrent_AirportLandingCapacity(airport) == LandingCapacityClassification.shortage) {
 							foundMood = true;
 							foundMoodType = shuffeldMoods[i];
 						}
 						break;
 					case AirportMood.positive_Flow:
-						if(GameStatsHelper.GetCurrent_AirportHappinessClass(airport, 100) > AirportHappinessClassification.unstable) {
+						if(GameStatsHelper.GetCurrent_AirportHappinessClass(airport, 100) > HappinessClassification.normal) {
 							foundMood = true;
 							foundMoodType = shuffeldMoods[i];
 						}
@@ -755,7 +755,7 @@ public class WorldActivityNotifier : MonoBehaviour {
 						}
 						break;
 					case AirportMood.positive_WeatherGood:
-						if(airport.weatherCondition == WeatherCondition.none) {
+						if(airport.weatherCondition == WeatherCondition.good) {
 							foundMood = true;
 							foundMoodType = shuffeldMoods[i];
 						}

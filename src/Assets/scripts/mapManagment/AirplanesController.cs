@@ -119,7 +119,7 @@ public class AirplanesController : BaseController, IGameTimeListener
         if (DebugMaster.LOGS_LEVEL >= 2) Debug.LogWarning("SendAirplaneToInventory: " + airplane.Key + ", disposed? " + airplane.isDisposed);
 
         AnalyticsBinding.doEvent(AnalyticsEventTypes.PlayerAction, "Remove plane from connection", airplane.Key);
-        InventoryController inventoryController = AMCore.Instance.inventoryData;
+        InventoryData inventoryController = AMCore.Instance.inventoryData;
         int penaltyCredits = airplane.CurrentTripIncome;
         inventoryController.AddAirplane(airplane.Key);
 
@@ -554,7 +554,7 @@ public class AirplanesController : BaseController, IGameTimeListener
                 if (airplane.CurrentInAirQueueCycles % 3 == 0)
                 {
                     // warning every 3 cycles
-                    GRPCore.Instance.simpleAudioManager.Play(AudioCategory.SFX, "inAirQueueWarning", .65f);
+                    GRPCore.Instance.simpleAudioManager.Play(AEAudioChannel.worldLayer, "inAirQueueWarning", .65f);
                 }
 
                 airplane.CurrentInAirQueuePanalty += inAirQueuePenalty;
@@ -959,7 +959,7 @@ public class AirplanesController : BaseController, IGameTimeListener
             connection.incomeHistory.AddValue(tickets);
         }
 
-        InventoryController inventoryController = AMCore.Instance.inventoryData;
+        InventoryData inventoryController = AMCore.Instance.inventoryData;
         inventoryController.changeCredits(tickets, true, ChangeCreditsType.tickets);
 
         if (OnAirplaneMoneyTransfer != null) OnAirplaneMoneyTransfer(airplane, tickets);
@@ -978,7 +978,7 @@ public class AirplanesController : BaseController, IGameTimeListener
             connection.expenseHistory.AddValue(fuelCost);
         }
 
-        InventoryController inventoryController = AMCore.Instance.inventoryData;
+        InventoryData inventoryController = AMCore.Instance.inventoryData;
         inventoryController.changeCredits(-fuelCost, true, ChangeCreditsType.fuel);
         airplane.CurrentTripExpense = 0;
 
@@ -998,7 +998,7 @@ public class AirplanesController : BaseController, IGameTimeListener
             connection.expenseHistory.AddValue(maintenanceCost);
         }
 
-        InventoryController inventoryController = AMCore.Instance.inventoryData;
+        InventoryData inventoryController = AMCore.Instance.inventoryData;
         inventoryController.changeCredits(-maintenanceCost, true, ChangeCreditsType.maintenance);
         airplane.CurrentMaintenanceCost = 0;
 

@@ -314,13 +314,13 @@ public class Card : Element2D
 						}
 						this.specialIcon.texture = null;
 						UpgradeClassification buff_PopularitySlots = GameStatsHelper.GetBuff_PopularitySlots(airportEntityWO.myData.airportEntityType);
-						this.icon1.texture = ((buff_PopularitySlots == UpgradeClassification.undefined) ? null : AMCore.Instance.libraries.airportGUI.popularityIcons_buff[buff_PopularitySlots]);
+						this.icon1.texture = ((buff_PopularitySlots == UpgradeClassification.none) ? null : AMCore.Instance.libraries.airportGUI.popularityIcons_buff[buff_PopularitySlots]);
 						UpgradeClassification buff_MaintenanceIncrement = GameStatsHelper.GetBuff_MaintenanceIncrement(airportEntityWO.myData.airportEntityType);
-						this.icon2.texture = ((buff_MaintenanceIncrement == UpgradeClassification.undefined) ? null : AMCore.Instance.libraries.airportGUI.repairIcons_buff[buff_MaintenanceIncrement]);
+						this.icon2.texture = ((buff_MaintenanceIncrement == UpgradeClassification.none) ? null : AMCore.Instance.libraries.airportGUI.repairIcons_buff[buff_MaintenanceIncrement]);
 						UpgradeClassification buff_LandingSlots = GameStatsHelper.GetBuff_LandingSlots(airportEntityWO.myData.airportEntityType);
-						this.icon3.texture = ((buff_LandingSlots == UpgradeClassification.undefined) ? null : AMCore.Instance.libraries.airportGUI.landingIcons_buff[buff_LandingSlots]);
+						this.icon3.texture = ((buff_LandingSlots == UpgradeClassification.none) ? null : AMCore.Instance.libraries.airportGUI.landingIcons_buff[buff_LandingSlots]);
 						UpgradeClassification buff_HappinessIncrement = GameStatsHelper.GetBuff_HappinessIncrement(airportEntityWO.myData.airportEntityType);
-						this.icon4.texture = ((buff_HappinessIncrement == UpgradeClassification.undefined) ? null : AMCore.Instance.libraries.airportGUI.luxuryIcons_buff[buff_HappinessIncrement]);
+						this.icon4.texture = ((buff_HappinessIncrement == UpgradeClassification.none) ? null : AMCore.Instance.libraries.airportGUI.luxuryIcons_buff[buff_HappinessIncrement]);
 					}
 				}
 			}
@@ -438,7 +438,7 @@ public class Card : Element2D
 			return;
 		}
 		AMCore.Instance.hudManager.cardManager.CollapseAnyExpandedCard();
-		GRPCore.Instance.simpleAudioManager.Play(AudioDimension.Sound2D, "UitklapSchermForwardSound", 0.25f, false, 0f, 1f, false);
+		GRPCore.Instance.simpleAudioManager.Play(AEAudioChannel.sharedLayers, "UitklapSchermForwardSound", 0.25f, false, 0f, 1f, false);
 		this.SetMode(cardMode);
 	}
 
@@ -448,7 +448,7 @@ public class Card : Element2D
 		{
 			return;
 		}
-		GRPCore.Instance.simpleAudioManager.Play(AudioDimension.Sound2D, "UitklapSchermBackwardSound", 0.25f, false, 0f, 1f, false);
+		GRPCore.Instance.simpleAudioManager.Play(AEAudioChannel.sharedLayers, "UitklapSchermBackwardSound", 0.25f, false, 0f, 1f, false);
 		this.SetMode(CardMode.collapsed);
 	}
 
@@ -555,7 +555,7 @@ public class Card : Element2D
 
 	private void expandCardAndAskForConfirmation()
 	{
-		GRPCore.Instance.simpleAudioManager.Play(AudioDimension.Sound2D, "ConfirmNotificationSound", 1f, false, 0f, 1f, false);
+		GRPCore.Instance.simpleAudioManager.Play(AEAudioChannel.sharedLayers, "ConfirmNotificationSound", 1f, false, 0f, 1f, false);
 		float num = (float)AMCore.Instance.libraries.airportGUI.cardBackgrounds["normal_collapsed_child"].width;
 		float num2 = (float)AMCore.Instance.libraries.airportGUI.cardBackgrounds["normal_expanded_confirm_child"].height;
 		float num3 = 40f;
@@ -662,7 +662,7 @@ public class Card : Element2D
 									path += "_Full";
 								}
 								HappinessClassification happinessClassification = GameStatsHelper.CalcHappinessClassification(airplaneWO.airplanePassengers.GetAverageHappiness(true));
-								if (happinessClassification == HappinessClassification.unhappy || happinessClassification == HappinessClassification.undefined)
+								if (happinessClassification == HappinessClassification.unhappy || happinessClassification == HappinessClassification.angry)
 								{
 									path += "_Sad";
 								}

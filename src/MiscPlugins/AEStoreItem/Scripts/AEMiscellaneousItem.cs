@@ -8,10 +8,3 @@ public class AEMiscellaneousItem : AEStoreItem
 	public EntityTemplateWrapper[] BuildingPack_List;
 }
 
-[System.Serializable]
-public enum PackageType
-{
-	Boost,
-	Money,
-	Template
-};

@@ -3,16 +3,6 @@ using System.Collections.Generic;
 using System.Collections;
 using UnityEngine;
 
-#region Score enums, helpers, defines
-// Tells the ScoreManager what a ScoreData object means and should be treated as
-public enum ScoreDataType
-{
-    none,
-    checkin,
-    badge,
-    action
-}
-#endregion
 
 public class ScoreManager
 {
@@ -92,8 +82,8 @@ public class ScoreManager
 
     public void Start()
     {
-        SELLENORCore.Instance.socialNetworkingManager.gigya.generalResponse += handleGigyaResponse;
-        SELLENORCore.Instance.blueSquareManager.OnCheckinComplete += onCheckinCompleet;
+        GRPCore.Instance.socialNetworkingManager.gigya.generalResponse += handleGigyaResponse;
+        GRPCore.Instance.blueSquareManager.OnCheckinComplete += onCheckinCompleet;
 
         AC = new AchievementContent();
 
@@ -147,12 +137,12 @@ public class ScoreManager
         // MANAGE PASSENGER COUNT
         AMCore.Instance.controllers.passengers.OnPassengerStateChanged += OnPassengerStateChanged;
 
-        SELLENORCore.Instance.sceneTransitionManager.OnWorldDestroyedBubble += OnWorldDestroyed;
+        GRPCore.Instance.sceneTransitionManager.OnWorldDestroyedBubble += OnWorldDestroyed;
     }
 
     private void OnWorldDestroyed(object sender)
     {
-        SELLENORCore.Instance.sceneTransitionManager.OnWorldDestroyedBubble -= OnWorldDestroyed;
+        GRPCore.Instance.sceneTransitionManager.OnWorldDestroyedBubble -= OnWorldDestroyed;
         AMCore.Instance.controllers.passengers.OnPassengerStateChanged -= OnPassengerStateChanged;
 
         WorldPopulator.OnWorldPopulatedBubble += OnWorldPopulated;
@@ -357,7 +347,7 @@ public class ScoreManager
     void CompareWithFriends(int lastHighScore)
     {
         int newHighScore = getTotalHighScore();
-        Gigya gigya = SELLENORCore.Instance.socialNetworkingManager.gigya;
+        Gigya gigya = GRPCore.Instance.socialNetworkingManager.gigya;
         if (!gigya.isLoggedIn) return;
 
         List<Hashtable> friends = gigya.friends;
@@ -370,7 +360,7 @@ public class ScoreManager
                 if (lastHighScore < score && newHighScore > score)
                 {
                     string msg = "I just beated " + friend["nickname"] + " score.";
-                    SELLENORCore.Instance.socialSharingManager.CreateSharingPopup(DictionaryDeserializer.GetText("AviationEmpire", true), "Score beated", DictionaryDeserializer.GetText("DefaultSharingDescr", true), msg, "Share_receive", "4DC075F0-DBBD-42AD-95FE-659BED43D97E", AMCore.Instance.hudManager.popupsLayer, false);
+                    GRPCore.Instance.socialSharingManager.CreateSharingPopup(DictionaryDeserializer.GetText("AviationEmpire", true), "Score beated", DictionaryDeserializer.GetText("DefaultSharingDescr", true), msg, "Share_receive", "4DC075F0-DBBD-42AD-95FE-659BED43D97E", AMCore.Instance.hudManager.popupsLayer, false);
                 }
             }
         }
@@ -393,7 +383,7 @@ public class ScoreManager
             if (statusText == Gigya.SUCCES_STATUS)
             {
                 // logged in
-                SELLENORCore.Instance.socialNetworkingManager.gigya.sendGigyaEvent(GigyaEventTypes.GetActions);
+                GRPCore.Instance.socialNetworkingManager.gigya.sendGigyaEvent(GigyaEventTypes.GetActions);
             }
         }
         else if (type == GigyaEventTypes.GetFriends)
@@ -441,7 +431,7 @@ public class ScoreManager
         foreach (GigyaEventTypes type in types)
         {
             yield return new WaitForSeconds(0.5f);
-            SELLENORCore.Instance.socialNetworkingManager.gigya.sendGigyaEvent(type, false, 60);    
+            GRPCore.Instance.socialNetworkingManager.gigya.sendGigyaEvent(type, false, 60);    
         }
     }
 
@@ -490,9 +480,9 @@ public class ScoreManager
         }
 
         // Add checkin points localy
-        if (SELLENORCore.Instance.blueSquareManager != null)
+        if (GRPCore.Instance.blueSquareManager != null)
         {
-            var checkins = SELLENORCore.Instance.blueSquareManager.GetCheckins();
+            var checkins = GRPCore.Instance.blueSquareManager.GetCheckins();
             if (checkins != null && checkins.Length > 0)
             {
                 foreach (var checkIn in checkins)
@@ -626,7 +616,7 @@ public class ScoreManager
         }
 
         scoreChangedSinceLastSync = false;
-        SELLENORCore.Instance.socialNetworkingManager.gigya.finishMergingActions();
+        GRPCore.Instance.socialNetworkingManager.gigya.finishMergingActions();
     }
 
     /// <summary>
@@ -687,7 +677,7 @@ public class ScoreManager
             return;
 
         if (type == ScoreDataType.checkin)
-            SELLENORCore.Instance.blueSquareManager.MergeNamesIntoList(id);
+            GRPCore.Instance.blueSquareManager.MergeNamesIntoList(id);
 
         ScoreData dataObj = scoreSaveData.scores.Find(item => item.type == type && item.identifier == id);
         if (dataObj != null)
@@ -747,7 +737,7 @@ public class ScoreManager
         string dataToEncode = SerializeAndEncryptHelper.EncryptData(xml, SerializeAndEncryptHelper.EncryptionKEY);
 
         PersistenceHelper.SaveToPersistentDataPath(SavePackageKey_Score, dataToEncode);
-        SELLENORCore.Instance.socialNetworkingManager.gigya.sendGigyaEvent(GigyaEventTypes.SaveScoreData, dataToEncode);
+        GRPCore.Instance.socialNetworkingManager.gigya.sendGigyaEvent(GigyaEventTypes.SaveScoreData, dataToEncode);
     }
 
     /// <summary>
@@ -771,9 +761,9 @@ public class ScoreManager
                 ScoreSaveData obj = SerializeAndEncryptHelper.DeserializeXML<ScoreSaveData>(xml, includedTypes);
 
                 string uid = string.Empty;
-                if (SELLENORCore.Instance.socialNetworkingManager.gigya.user != null && SELLENORCore.Instance.socialNetworkingManager.gigya.user.Contains("UID"))
+                if (GRPCore.Instance.socialNetworkingManager.gigya.user != null && GRPCore.Instance.socialNetworkingManager.gigya.user.Contains("UID"))
                 {
-                    uid = SELLENORCore.Instance.socialNetworkingManager.gigya.user["UID"].ToString();
+                    uid = GRPCore.Instance.socialNetworkingManager.gigya.user["UID"].ToString();
                 }
 
                 scoreSaveData = obj;
@@ -791,7 +781,7 @@ public class ScoreManager
     #region SIMULATOR RESPONSE
     private void simulateResponse()
     {
-        SELLENORCore.Instance.socialNetworkingManager.gigya.sendGigyaEvent(GigyaEventTypes.GetActions);
+        GRPCore.Instance.socialNetworkingManager.gigya.sendGigyaEvent(GigyaEventTypes.GetActions);
 
         SocialNetworkingManager smm =
                 (SocialNetworkingManager)UnityEngine.Object.FindObjectOfType(typeof(SocialNetworkingManager));

@@ -1,6 +1,6 @@
 using System;
 
-[AttributeUsage(AttributeTargets.Field)]
+[AttributeUsage(AttributeTargets.Field | AttributeTargets.Enum)]
 public class MaskField : Attribute
 {
     public MaskField()

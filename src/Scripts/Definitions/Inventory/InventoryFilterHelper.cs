@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using System;
-using VOTing;
 
 public class InventoryFilterHelper
 {
@@ -234,7 +233,7 @@ public class InventoryFilterHelper
 
             //Check if we have show buildings of same entity function 
             bool addCard = true;
-            if (!addDoubleEntityFunction && info.EntityFunction != AirportEntityFunction.NONE)
+            if (!addDoubleEntityFunction && info.EntityFunction != AirportEntityFunction.none)
             {
                 foreach (InventoryItemCard addedCards in sortedList)
                 {
@@ -372,7 +371,7 @@ public class InventoryFilterHelper
                     sortedList.Add(card);
                 }
             }
-            if (filterOption == 1 && info.PackageType == PackageType.item)
+            if (filterOption == 1 && info.PackageType == PackageType.BuildingPack)
             {
                 //StandardItems package item is default value in enumerators, can be used for filter of different things so it does not need changing
                 sortedList.Add(card);

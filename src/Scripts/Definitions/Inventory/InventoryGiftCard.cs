@@ -1,5 +1,4 @@
 using UnityEngine;
-using VOTing;
 
 public class InventoryGiftCard : InventoryItemCard
 {

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections ;
 using System.Collections.Generic ;
-using Holoville.HOTween;
 
 [System.Serializable]
 public enum AirportClassification

@@ -28,7 +28,7 @@ public class IAPManager
     {
         Provider = StoreProvider.Google;
         playStoreManager = new PlayStoreIAPManager(this);
-        playStoreManager.Init(SELLENORCore.Instance.debugMaster.GetActiveStoreKey());
+        playStoreManager.Init(GRPCore.Instance.debugMaster.GetActiveStoreKey());
     }
 
     public void GetIaps(string[] iapNames)

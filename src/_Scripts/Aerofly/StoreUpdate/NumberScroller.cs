@@ -395,7 +395,7 @@ public class NumberScroller : Element2D
         }
         else
         {
-            texture = SELLENORCore.Instance.textureUtility.TextToTexture2D(string.Empty + i, out width, out height, ColorHelper.HexToColor("0xffffff"), LCFontSize._32, LCFont.Noa);
+            texture = GRPCore.Instance.textureUtility.TextToTexture2D(string.Empty + i, out width, out height, ColorHelper.HexToColor("0xffffff"), LCFontSize._32, LCFont.Noa);
             intTexturemap.Add(i, texture);
         }
     
@@ -413,7 +413,7 @@ public class NumberScroller : Element2D
         foreach(KeyValuePair<int, Texture2D> pair in intTexturemap)
         {
             Texture2D tex = pair.Value;
-            SELLENORCore.Instance.textureUtility.TryDestroySafely(ref tex);
+            GRPCore.Instance.textureUtility.TryDestroySafely(ref tex);
         }
 
         intTexturemap = null;

@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Xml;
 using System.Diagnostics;
+using Debug = UnityEngine.Debug;
 
 /**
  * Utility class to handle Textures
@@ -445,7 +446,7 @@ public class TextureUtility : UniqueMonoBehaviour
 
 					curChar++;
 				}
-				else if ( DebugMaster.LOGS_LEVEL >= DebugMaster.Logs.ERRORS_ONLY )
+				else if ( DebugMaster.LOGS_LEVEL >= DebugMaster.LogsLevel.Errors )
 				{
 					Debug.LogError( "Missing Key: " + fontSize + ", " + font.ToString() + ", char: " + c );
 				}
@@ -573,7 +574,7 @@ public class TextureUtility : UniqueMonoBehaviour
 			}
 			catch ( Exception e )
 			{
-				if ( DebugMaster.LOGS_LEVEL >= DebugMaster.Logs.ERRORS_ONLY )
+				if ( DebugMaster.LOGS_LEVEL >= DebugMaster.LogsLevel.Errors )
 					Debug.LogError( srcTexture.name + "\n" + e.Message );
 			}
 		}
@@ -626,7 +627,7 @@ public class TextureUtility : UniqueMonoBehaviour
 	{
 		if ( flattenInfo.canvas.format != TextureFormat )
 		{
-			if ( DebugMaster.LOGS_LEVEL >= DebugMaster.Logs.ERRORS_ONLY )
+			if ( DebugMaster.LOGS_LEVEL >= DebugMaster.LogsLevel.Errors )
 				Debug.LogError( "FlattenTexture - Wrong Format! : " + flattenInfo.canvas.format + ", name: " + flattenInfo.canvas.name );
 
 			return;
@@ -858,7 +859,7 @@ public class TextureUtility : UniqueMonoBehaviour
 	{
 		if ( source == null )
 		{
-			if ( DebugMaster.LOGS_LEVEL >= DebugMaster.Logs.WITH_WARNINGS )
+			if ( DebugMaster.LOGS_LEVEL >= DebugMaster.LogsLevel.Warnings )
 				Debug.LogWarning( "Source is null" );
 			return null;
 		}
@@ -908,7 +909,7 @@ public class TextureUtility : UniqueMonoBehaviour
 		}
 		else if ( unloadAllResources )
 		{
-			if ( DebugMaster.LOGS_LEVEL >= DebugMaster.Logs.WITH_WARNINGS )
+			if ( DebugMaster.LOGS_LEVEL >= DebugMaster.LogsLevel.Warnings )
 				Debug.LogWarning( "About to unload: " + texture.name, texture );
 
 			Resources.UnloadAsset( texture );
@@ -925,7 +926,7 @@ public class TextureUtility : UniqueMonoBehaviour
 			Destroy( texture );
 		}
 
-		if ( DebugMaster.LOGS_LEVEL >= DebugMaster.Logs.WITH_WARNINGS )
+		if ( DebugMaster.LOGS_LEVEL >= DebugMaster.LogsLevel.Warnings )
 			Debug.LogWarning( "Destroyed " + ( newCanvasTracking.Count ) + " flattend textures! Please pay attention to NULL-ref errors!" );
 
 		newCanvasTracking.Clear();
@@ -962,7 +963,7 @@ public class TextureUtility : UniqueMonoBehaviour
 
 		debugMessage += "--- End tracking Flattend Textures ---\n";
 
-		if ( DebugMaster.LOGS_LEVEL >= DebugMaster.Logs.WITH_WARNINGS )
+		if ( DebugMaster.LOGS_LEVEL >= DebugMaster.LogsLevel.Warnings )
 			Debug.LogWarning( debugMessage );
 	}
 	#endregion

@@ -461,14 +461,14 @@ public class Topbar : Element2D
             AnalyticsBinding.doEvent(AnalyticsEventTypes.PlayerAction, "Change game speed", "Fast forward");
             GameTime.SetFastForward();
             _gameSpeedButton.texture = GRPCore.Instance.textureLoader[ "btn_toggle_fastforward" ];
-            GRPCore.Instance.simpleAudioManager.Play(AudioSetName.SFX, "FastForwardButton", 0.3f);
+            GRPCore.Instance.simpleAudioManager.Play(AEAudioChannel.sharedLayers, "FastForwardButton", 0.3f);
         }
         else if ( GameTime.CurrentTimeStatus == GameTimeStatus.speedFast )
         {
             AnalyticsBinding.doEvent(AnalyticsEventTypes.PlayerAction, "Change game speed", "Normal");
             GameTime.SetNormal();
             _gameSpeedButton.texture = GRPCore.Instance.textureLoader[ "btn_toggle_play" ];
-            GRPCore.Instance.simpleAudioManager.Play(AudioSetName.SFX, "PlayButton", 0.3f);
+            GRPCore.Instance.simpleAudioManager.Play(AEAudioChannel.sharedLayers, "PlayButton", 0.3f);
         }
     }
 
@@ -508,15 +508,15 @@ public class Topbar : Element2D
             {
                 if ( stack.value > 0 )
                 {
-                    GRPCore.Instance.simpleAudioManager.Play(AudioSetName.SFX, "MoneyAdded", 0.4f);
+                    GRPCore.Instance.simpleAudioManager.Play(AEAudioChannel.sharedLayers, "MoneyAdded", 0.4f);
                 }
                 else if ( AMCore.Instance.inventoryData.Credits <= 0 )
                 {
-                    GRPCore.Instance.simpleAudioManager.Play(AudioSetName.SFX, "NoMoney", 0.4f);
+                    GRPCore.Instance.simpleAudioManager.Play(AEAudioChannel.sharedLayers, "NoMoney", 0.4f);
                 }
                 else
                 {
-                    GRPCore.Instance.simpleAudioManager.Play(AudioSetName.SFX, "MoneyRemoved", 0.4f);
+                    GRPCore.Instance.simpleAudioManager.Play(AEAudioChannel.sharedLayers, "MoneyRemoved", 0.4f);
                 }
             }
 

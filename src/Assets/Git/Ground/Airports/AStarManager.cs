@@ -179,7 +179,7 @@ public class AStarManager : MonoBehaviour
 			{
 				if (a.CurrentDestinationKey == ap.Key)
 				{
-					if (a.State == AirplaneState.taxiToHangar)
+					if (a.State == AirplaneState.taxiToMaintenance)
 					{
 						assignDestinationEntityToPlane(addAirplane(a, true), AirportEntityFunction.maintenance, true);
 					}
@@ -202,7 +202,7 @@ public class AStarManager : MonoBehaviour
 				}
 				else if (a.CurrentAirportKey == ap.Key)
 				{
-					if (a.State == AirplaneState.taxiToHangar)
+					if (a.State == AirplaneState.taxiToMaintenance)
 					{
 						assignDestinationEntityToPlane(addAirplane(a, true, true), AirportEntityFunction.maintenance, true);
 					}
@@ -273,7 +273,7 @@ public class AStarManager : MonoBehaviour
 				{
 					// activate ground traffic only when near
 					
-					if (targetState == AirplaneState.taxiToHangar)
+					if (targetState == AirplaneState.taxiToMaintenance)
 					{
 						assignDestinationEntityToPlane(airplaneToChange, AirportEntityFunction.maintenance, false);
 						airplaneToChange.SetVisible(true);
@@ -577,7 +577,7 @@ public class AStarManager : MonoBehaviour
 					plane.myTransform.rotation = Quaternion.Slerp(plane.myTransform.rotation, plane.destinationEntity.rotation, dt * 5);
 				}
 			}
-			else if (plane.myAirplaneWO.State == AirplaneState.taxiToHangar
+			else if (plane.myAirplaneWO.State == AirplaneState.taxiToMaintenance
 				|| plane.myAirplaneWO.State == AirplaneState.taxiToGate
 				|| plane.myAirplaneWO.State == AirplaneState.taxiToMaintenance
 				|| plane.myAirplaneWO.State == AirplaneState.taxiToDeicing

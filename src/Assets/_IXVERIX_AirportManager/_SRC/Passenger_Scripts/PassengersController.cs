@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using Garvavik.Threading;
-using Assets.IXVERIX.Api.MultiThreading;
 
 [System.Serializable]
 public class PassengersController : BaseController, IGameTimeListener
@@ -157,7 +156,7 @@ public class PassengersController : BaseController, IGameTimeListener
             }
             else
             {
-                if (DebugMaster.LOGS_LEVEL >= DebugMessageLevel.error)
+                if (DebugMaster.LOGS_LEVEL >= DebugMaster.LogsLevel.Errors)
                     Debug.LogError("Passenger removal failed! Trying bruteforce approach! " + passenger.ID + ", disposed: " + passenger.isDisposed);
                 //random passenger removal attempt
                 IPassengersQueueWO[] queueObjects = worldData.GetAllPassengersQueueWorldObjects();
@@ -170,12 +169,12 @@ public class PassengersController : BaseController, IGameTimeListener
                     {
                         if (passengersQueue != null && passengersQueue.Remove(passenger))
                         {
-                            if (DebugMaster.LOGS_LEVEL >= DebugMessageLevel.debug)
+                            if (DebugMaster.LOGS_LEVEL >= DebugMaster.LogsLevel.DebugInfos)
                                 Debug.Log("Parent found: " + queueObject.GetType().ToString() + ", " + passenger.State + ", " + passenger.StatePosition);
                             if (queueObject is AirplaneWO)
                             {
                                 AirplaneWO airplane = (AirplaneWO)queueObject;
-                                if (DebugMaster.LOGS_LEVEL >= DebugMessageLevel.debug)
+                                if (DebugMaster.LOGS_LEVEL >= DebugMaster.LogsLevel.DebugInfos)
                                     Debug.Log("     Parent == Airplane! : " + airplane.Key + ", state: " + airplane.State + ", statePos: " + airplane.StatePosition + ", needsDropoff: " + airplane.AirplanesNeedsDropoff);
                             }
                             break;
@@ -227,13 +226,13 @@ public class PassengersController : BaseController, IGameTimeListener
             }
             else
             {
-                if (DebugMaster.LOGS_LEVEL >= DebugMessageLevel.debug)
+                if (DebugMaster.LOGS_LEVEL >= DebugMaster.LogsLevel.DebugInfos)
                     Debug.Log("CLONE - Passenger Orphaned! Queue NULL!");
             }
         }
         else
         {
-            if (DebugMaster.LOGS_LEVEL >= DebugMessageLevel.debug)
+            if (DebugMaster.LOGS_LEVEL >= DebugMaster.LogsLevel.DebugInfos)
                 Debug.Log("CLONE - Passenger Orphaned! Parent NULL!");
         }
 
@@ -599,7 +598,7 @@ public class PassengersController : BaseController, IGameTimeListener
                         {
                             this.airportID_gateID_AtGate_Airplanes[currentAirportID].Add(airplane.CurrentGateID, airplane);
                         }
-                        else if (DebugMaster.LOGS_LEVEL >= DebugMessageLevel.warning)
+                        else if (DebugMaster.LOGS_LEVEL >= DebugMaster.LogsLevel.Warnings)
                             Debug.LogWarning("WARNING: There are multiple planes");
                     }
                 }
@@ -720,7 +719,7 @@ public class PassengersController : BaseController, IGameTimeListener
             }
         }
 
-        if ((critical + expired) > 0 && DebugMaster.LOGS_LEVEL >= DebugMessageLevel.debug)
+        if ((critical + expired) > 0 && DebugMaster.LOGS_LEVEL >= DebugMaster.LogsLevel.DebugInfos)
         {
             Debug.Log("PreValidatePassenger: critical: " + critical + ", expired: " + expired);
         }
@@ -932,7 +931,7 @@ public class PassengersController : BaseController, IGameTimeListener
                 }
                 else
                 {
-                    if (DebugMaster.LOGS_LEVEL >= DebugMessageLevel.warning)
+                    if (DebugMaster.LOGS_LEVEL >= DebugMaster.LogsLevel.Warnings)
                         Debug.LogWarning("Parent has no PassengersQueue: Is it disposed? " + passenger.Parent.isDisposed);
                     if (passenger.Parent.isDisposed == false)
                     {
@@ -959,7 +958,7 @@ public class PassengersController : BaseController, IGameTimeListener
                     {
                         if (passengersContainer3.Add(passenger) == false)
                         {
-                            if (DebugMaster.LOGS_LEVEL >= DebugMessageLevel.error)
+                            if (DebugMaster.LOGS_LEVEL >= DebugMaster.LogsLevel.Errors)
                                 Debug.LogError("CHANGE STATE ERROR: passenger " + passenger.ID + " parent: " + targetParent.GetType().Name + "has no list for " + passenger.State.ToString());
                         }
                     }

@@ -1,4 +1,3 @@
-using JalteVex.RALTAVEL.Controls;
 using System;
 
 #pragma warning disable CS0618 //Disable warning Obsolete in this file

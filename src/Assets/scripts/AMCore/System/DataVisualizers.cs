@@ -1,5 +1,3 @@
-using JalteVex.RALTAVEL.UI;
-using JalteVex.RALTAVEL.Visualizers;
 using System;
 using UnityEngine;
 

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using ATOM2D;
 using UnityEngine;
 
 public class Reward

@@ -1,6 +1,4 @@
-using ATOM2D;
 using UnityEngine;
-using Com.JalteVex.FontizerLib;
 
 public class RewardData
 {

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using ATOM2D;
 
 public class RewardManager
 {

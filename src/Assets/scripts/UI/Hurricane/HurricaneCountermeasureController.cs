@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
-using Utils;
+using static Utils;
 using System.Linq;
 using JalteVex.Garvavik;
 

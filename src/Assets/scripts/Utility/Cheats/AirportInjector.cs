@@ -84,7 +84,7 @@ public class AirportInjector : MonoBehaviour {
     AirportEntityType getBuildingByEra(AirportEntityFunction f)
     {
         AirportEntityType entityType = AirportEntityType.terminalOld;
-        if (era == Era.Prop)
+        if (era == Era.Pioneers)
         {
             if (f == AirportEntityFunction.terminal)
             {
@@ -258,7 +258,7 @@ public class AirportInjector : MonoBehaviour {
             entityData.slotName = "slot_main";
             AMCore.Instance.controllers.airportEntities.CreateWOFromEntityData(entityData, airport);
         }
-        if (era != Era.Prop)
+        if (era != Era.Pioneers)
         {
             for (int i = 0; i < numberOFATCUpgrades; i++)
             {

@@ -187,7 +187,7 @@ public class SocialSharingManager: UniqueMonoBehaviour
 
                     choiceWindow.createChoice(DictionaryDeserializer.GetText("MustLogoutGPlusSharing"),
                         DictionaryDeserializer.GetText("CancelButton"), DictionaryDeserializer.GetText("LogoutButton"),
-                        null, null, true, cancelable: false, timer: false);
+                        null, null, true);
                     ChoiceWindow.OnChoiceMade += choiceLogOut;
                 }
             }
@@ -212,7 +212,7 @@ public class SocialSharingManager: UniqueMonoBehaviour
 
             choiceWindow.createChoice(DictionaryDeserializer.GetText("NoInternetButton"),
                                                                     DictionaryDeserializer.GetText("Ok"), null, null, null,
-                                                                    true, cancelable: false, timer:false);
+                                                                    true);
 
             resumeGameState();
             resetEveryThing(); 
@@ -679,7 +679,7 @@ public class SocialSharingManager: UniqueMonoBehaviour
                 }
                     choiceWindow.createChoice(DictionaryDeserializer.GetText("ErrorMsgShareNotLogged"),
                                                 DictionaryDeserializer.GetText("Ok"), null, null, null,
-                                        true, cancelable: false, timer:false);
+                                        true);
                     Close();
                 }
 
@@ -691,7 +691,7 @@ public class SocialSharingManager: UniqueMonoBehaviour
                 }
                     choiceWindow.createChoice(DictionaryDeserializer.GetText("NoInternetButton"),
                                                 DictionaryDeserializer.GetText("Ok"), null, null, null,
-                                        true, cancelable: false, timer:false);
+                                        true);
                     Close();
                 }
 
@@ -702,7 +702,7 @@ public class SocialSharingManager: UniqueMonoBehaviour
                 {
                     choiceWindow.createChoice("Max characters reached. Make your message shorter.",
                                                 DictionaryDeserializer.GetText("Ok"), null, null, null,
-                                        true, cancelable: false, timer:false);
+                                        true);
                     return false;
                 }
 
@@ -884,7 +884,7 @@ public class SocialSharingManager: UniqueMonoBehaviour
         if (succesfull)
         {
             choiceWindow.createChoice(DictionaryDeserializer.GetText("SharingSuccesfull"), 
-                DictionaryDeserializer.GetText("Ok"), null, null, null, true, cancelable: false, timer: false);
+                DictionaryDeserializer.GetText("Ok"), null, null, null, true);
         }
         else
         {
@@ -908,7 +908,7 @@ public class SocialSharingManager: UniqueMonoBehaviour
                 };
                 choiceWindow.createChoice(errorHeader + "\n" +  DictionaryDeserializer.GetDynamicText("SharingErrorPermision", replacements), 
                                                                     DictionaryDeserializer.GetText("Ok"), null, null, null,
-                                                                    true, cancelable: false, timer:false);
+                                                                    true);
             }
 
             else
@@ -927,7 +927,7 @@ public class SocialSharingManager: UniqueMonoBehaviour
                     
                     choiceWindow.createChoice(errorHeader  + "\n" + DictionaryDeserializer.GetDynamicText("SharingErrorProvider", replacements), 
                                                                         DictionaryDeserializer.GetText("Ok"), null, null, null,
-                                                                        true, cancelable: false, timer: false);
+                                                                        true);
                 }
 
             else
@@ -936,7 +936,7 @@ public class SocialSharingManager: UniqueMonoBehaviour
                         // Network error trying to register post
                     choiceWindow.createChoice(errorHeader + "\n" + DictionaryDeserializer.GetText("SharingErrorNetwork"),
                                                                         DictionaryDeserializer.GetText("Ok"), null, null, null,
-                                                                        true, cancelable: false, timer: false);
+                                                                        true);
                     }
 
                 else
@@ -946,7 +946,7 @@ public class SocialSharingManager: UniqueMonoBehaviour
                         // Timeout.
                     choiceWindow.createChoice(errorHeader + "\n" + DictionaryDeserializer.GetText("SharingErrorTimeout"),
                                                                         DictionaryDeserializer.GetText("Ok"), null, null, null,
-                                                                        true, cancelable: false, timer: false); 
+                                                                        true); 
                     }
 
                 else
@@ -955,14 +955,14 @@ public class SocialSharingManager: UniqueMonoBehaviour
                                 // Status update is a duplicate.
                     choiceWindow.createChoice(errorHeader + "\n" + DictionaryDeserializer.GetText("SharingErrorDuplicated"),
                                                                     DictionaryDeserializer.GetText("Ok"), null, null, null,
-                                                                    true, cancelable: false, timer: false);
+                                                                    true);
                             }
 
                             else
                                 {
                     choiceWindow.createChoice(DictionaryDeserializer.GetText("SharingErrorDefaultMsg"),
                                         DictionaryDeserializer.GetText("Ok"), null, null, null,
-                                        true, cancelable: false, timer: false);
+                                        true);
                 }
             }
     }
@@ -981,7 +981,7 @@ public class SocialSharingManager: UniqueMonoBehaviour
             choiceWindow = GRPCore.Instance.mainMenu.choiceWindow;
         }
 
-        choiceWindow.createChoice(text, null, null, null, null, true, cancelable: false, timer: false);
+        choiceWindow.createChoice(text, null, null, null, null, true);
 
         Vector2 postion = new Vector2(choiceWindow.dimensions.x - 50, choiceWindow.dimensions.y / 2 - 20);
         Texture2D tex2d = GRPCore.Instance.textureLoader["raltavel_loader_circle"];
@@ -1064,7 +1064,7 @@ public class SocialSharingManager: UniqueMonoBehaviour
     /// <summary>
     /// Fades the picture.
     /// </summary>
-    public void fadePicture(bool show, Element2D pictureToFade, SimpleHandler CallbackAfterFade)
+    public void fadePicture(bool show, Element2D pictureToFade, SimpleHandler CallbackAfterFade = null)
     {
         StartCoroutine(showPopupAnimated(show, pictureToFade, CallbackAfterFade));
     }

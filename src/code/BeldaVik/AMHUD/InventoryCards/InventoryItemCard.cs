@@ -39,7 +39,7 @@ public class InventoryItemCard : InventoryBaseCard
         else if ( dataObject.Itemtype == AEStoreItemType.Airplanes )
         {
             headerString = DictionaryDeserializer.GetText("AirplaneName_"    + dataObject.Storeid   , true );
-        }else if(dataObject.Itemtype == AEStoreItemType.Guide)
+        }else if(dataObject.Itemtype == AEStoreItemType.AgePack)
         {
             int age = -1;
             switch(dataObject.Storeid)
@@ -221,7 +221,7 @@ public class InventoryItemCard : InventoryBaseCard
         {
             miniature = GRPCore.Instance.textureLoader["inventory_airports_" + dataObject.Storeid];
         }
-        else if (dataObject.Itemtype == AEStoreItemType.Guide)
+        else if (dataObject.Itemtype == AEStoreItemType.AgePack)
         {
             miniature = GRPCore.Instance.textureLoader[dataObject.VisualIdentifier];
         }

@@ -128,7 +128,7 @@ public class LayerControlPanel : Element2D
 			{
 				panelMode = PanelMode.BUILD;
 			}
-			else if (CardManager.currentCardType == CurrentCardType.Null)
+			else if (CardManager.currentCardType == CurrentCardType.none)
 			{
 				panelMode = PanelMode.CITY;
 			}

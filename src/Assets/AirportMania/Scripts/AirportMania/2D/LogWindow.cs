@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 
-public enum LogWindowItemSpawnPosition { DEFAULT, TOP }
 
 class LogWindowItem 
 {

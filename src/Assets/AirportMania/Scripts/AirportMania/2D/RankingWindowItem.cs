@@ -4,7 +4,7 @@ using System.Collections.Generic;
 public class RankingWindowItem: Element2D
 {
     public static float totalHeight = 35.720932f;
-    public RankingWindowItem(Vector2 position, List<Texture2D> icons, List<string> texts, List<string> layout, LCFontSize fontSize )
+    public RankingWindowItem(Vector2 position, List<Texture2D> icons, List<string> texts, List<string> layout, LCFontSize fontSize = LCFontSize._24 )
     {
         InitElement2D(position,null);
         int nr = 0;

@@ -203,7 +203,7 @@ public class PassengerBoosterVisualizer : MonoBehaviour
                 }
                 ExecuteBooster_FastForward();
             } else {
-                GRPCore.Instance.simpleAudioManager.Play(SimpleAudioBanks.Passengers, "NotEnoughMoney", 1f);
+                GRPCore.Instance.simpleAudioManager.Play(AEAudioChannel.worldLayer, "NotEnoughMoney", 1f);
             }
             return true;
 
@@ -216,7 +216,7 @@ public class PassengerBoosterVisualizer : MonoBehaviour
                 }
                 ExecuteBooster_GivePresents();
             } else {
-                GRPCore.Instance.simpleAudioManager.Play(SimpleAudioBanks.Passengers, "NotEnoughMoney", 1f);
+                GRPCore.Instance.simpleAudioManager.Play(AEAudioChannel.worldLayer, "NotEnoughMoney", 1f);
             }
             return true;
 
@@ -229,7 +229,7 @@ public class PassengerBoosterVisualizer : MonoBehaviour
                 }
                 ExecuteBooster_GotoSleep();
             } else {
-                GRPCore.Instance.simpleAudioManager.Play(SimpleAudioBanks.Passengers, "NotEnoughMoney", 1f);
+                GRPCore.Instance.simpleAudioManager.Play(AEAudioChannel.worldLayer, "NotEnoughMoney", 1f);
             }
             return true;
         } else {
@@ -678,7 +678,7 @@ public class PassengerBoosterVisualizer : MonoBehaviour
         // Remove money..
         AMCore.Instance.inventoryData.changeCredits(-currentSleepPrice, true, ChangeCreditsType.generic, 2014);
 
-        GRPCore.Instance.simpleAudioManager.Play(SimpleAudioBanks.Passengers, "LessPeople", 0.5f);
+        GRPCore.Instance.simpleAudioManager.Play(AEAudioChannel.worldLayer, "LessPeople", 0.5f);
     }
     /// <summary>
     /// Make passengers leave slowly
@@ -714,7 +714,7 @@ public class PassengerBoosterVisualizer : MonoBehaviour
         // Remove money..
         AMCore.Instance.inventoryData.changeCredits(-currentPresentPrice, true, ChangeCreditsType.generic, 2014);
 
-        GRPCore.Instance.simpleAudioManager.Play(SimpleAudioBanks.Passengers, "HappyPeople", 0.85f);
+        GRPCore.Instance.simpleAudioManager.Play(AEAudioChannel.worldLayer, "HappyPeople", 0.85f);
     }
 
     private void ExecuteBooster_FastForward() {
@@ -753,7 +753,7 @@ public class PassengerBoosterVisualizer : MonoBehaviour
         // Remove money..
         AMCore.Instance.inventoryData.changeCredits(-currentFastForwardPrice, true, ChangeCreditsType.generic, 2014);
 
-        GRPCore.Instance.simpleAudioManager.Play(SimpleAudioBanks.Passengers, "MorePeople", 0.5f);
+        GRPCore.Instance.simpleAudioManager.Play(AEAudioChannel.worldLayer, "MorePeople", 0.5f);
     }
     /// <summary>
     /// Calc extra spawns for passenger fast forward

@@ -115,7 +115,7 @@ public class BaseWorldEvent
             AMCore.Instance.controllers.worldCamera.MoveTo(this.marker.transform.position);
         }
 
-        GRPCore.Instance.simpleAudioManager.Play((int)SimpleAudioStorage.World, "Notification", 0.6f, false, 0.0f, 1, false);
+        GRPCore.Instance.simpleAudioManager.Play(AEAudioChannel.worldLayer, "Notification", 0.6f, false, 0.0f, 1, false);
   
     }
 
@@ -141,7 +141,7 @@ public class BaseWorldEvent
             this.marker.SetPinVisibility(false, 1.5f, 0.5f);
         }
 
-        GRPCore.Instance.simpleAudioManager.Play((int)SimpleAudioStorage.World, "Notification", 0.6f, false, 0.0f, 1, false);
+        GRPCore.Instance.simpleAudioManager.Play(AEAudioChannel.worldLayer, "Notification", 0.6f, false, 0.0f, 1, false);
     }
 
     public virtual void StartTurn_Result()
@@ -157,7 +157,7 @@ public class BaseWorldEvent
         if (this.globeHandler != null)
             this.globeHandler.FadeOut();
 
-        GRPCore.Instance.simpleAudioManager.Play((int)SimpleAudioStorage.World, "TornadoAlarm", 1.0f, false, 0.0f, 1, false);
+        GRPCore.Instance.simpleAudioManager.Play(AEAudioChannel.worldLayer, "TornadoAlarm", 1.0f, false, 0.0f, 1, false);
     }
 
     public virtual void StartFase_Completion()
@@ -168,7 +168,7 @@ public class BaseWorldEvent
         if (this.globeHandler != null)
             this.globeHandler.FadeOut();
 
-        GRPCore.Instance.simpleAudioManager.Play((int)SimpleAudioStorage.World, "Notification", 0.6f, false, 0.0f, 1.0f, false);
+        GRPCore.Instance.simpleAudioManager.Play(AEAudioChannel.worldLayer, "Notification", 0.6f, false, 0.0f, 1.0f, false);
     }
 
 
@@ -197,7 +197,7 @@ public class BaseWorldEvent
                 this.marker.SetZoneVisibility(true, 1.5f, 0.5f);
                 this.marker.SetZonePulse(new Color(1.0f, 0.5f, 0.0f), 1.0f, 4.0f);
 
-                GRPCore.Instance.simpleAudioManager.Play((int)SimpleAudioStorage.World, "Notification", 0.6f, false, 0.0f, 1.0f, false);
+                GRPCore.Instance.simpleAudioManager.Play(AEAudioChannel.worldLayer, "Notification", 0.6f, false, 0.0f, 1.0f, false);
             }
 
             if (state == WorldEventState.prepareCM)
@@ -206,7 +206,7 @@ public class BaseWorldEvent
                 this.marker.SetZoneVisibility(true, 1.5f, 0.5f);
                 this.marker.SetPinVisibility(true, 1.5f, 0.5f);
 
-                GRPCore.Instance.simpleAudioManager.Play((int)SimpleAudioStorage.World, "Notification", 0.6f, false, 0.0f, 1.0f, false);
+                GRPCore.Instance.simpleAudioManager.Play(AEAudioChannel.worldLayer, "Notification", 0.6f, false, 0.0f, 1.0f, false);
             }
             else if (state == WorldEventState.turn_applyCM)
             {
@@ -214,7 +214,7 @@ public class BaseWorldEvent
                 this.marker.SetZoneVisibility(true, 1.5f, 0.5f);
                 this.marker.SetPinVisibility(false, 1.5f, 0.5f);
 
-                GRPCore.Instance.simpleAudioManager.Play((int)SimpleAudioStorage.World, "Notification", 0.6f, false, 0.0f, 1.0f, false);
+                GRPCore.Instance.simpleAudioManager.Play(AEAudioChannel.worldLayer, "Notification", 0.6f, false, 0.0f, 1.0f, false);
             }
 
             if (state == WorldEventState.turn_result)
@@ -223,7 +223,7 @@ public class BaseWorldEvent
                 this.marker.SetZoneVisibility(true, 1.5f, 0.5f);
                 this.marker.SetPinVisibility(false, 1.5f, 0.5f);
 
-                GRPCore.Instance.simpleAudioManager.Play((int)SimpleAudioStorage.World, "TornadoAlarm", 1.0f, false, 0.0f, 1.0f, false);
+                GRPCore.Instance.simpleAudioManager.Play(AEAudioChannel.worldLayer, "TornadoAlarm", 1.0f, false, 0.0f, 1.0f, false);
             }
             else if (this.state == WorldEventState.completed)
             {
@@ -231,7 +231,7 @@ public class BaseWorldEvent
                 this.marker.SetZoneVisibility(true, 1.5f, 0.5f);
                 this.marker.SetZonePulse(Color.cyan, 0.25f, 4.0f);
 
-                GRPCore.Instance.simpleAudioManager.Play((int)SimpleAudioStorage.World, "Notification", 0.6f, false, 0.0f, 1.0f, false);
+                GRPCore.Instance.simpleAudioManager.Play(AEAudioChannel.worldLayer, "Notification", 0.6f, false, 0.0f, 1.0f, false);
             }
 
             AMCore.Instance.controllers.worldCamera.MoveTo(this.marker.transform.position);

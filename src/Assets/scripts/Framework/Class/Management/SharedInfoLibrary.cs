@@ -1,4 +1,3 @@
-using Game.Utilities;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -41,7 +40,7 @@ public class SharedInfoLibrary : MonoBehaviour
     private void AutoCalculateAirportEntityPrices()
     {
 
-        if (DebugMaster.LOGS_LEVEL>=DebugMaster.LOGS_LEVEL_VERBOSE) Debug.Log("Start Calculating prices for: " + this.AirportEntitySharedInfo.Count + " items");
+        if (DebugMaster.LOGS_LEVEL>=DebugMaster.LogsLevel.DebugInfos) Debug.Log("Start Calculating prices for: " + this.AirportEntitySharedInfo.Count + " items");
 
         float[] mainBuildingValues = new float[] { 200, 600, 1100, 1500 };
         float[] simpleBuildingValues = new float[] { 50, 200, 300, 400 };
@@ -68,7 +67,7 @@ public class SharedInfoLibrary : MonoBehaviour
             newprice += entity.isMainBuilding ? mainBuildingValues[eraindex] : simpleBuildingValues[eraindex];
 
             // Add functional addition
-            if (entity.EntityFunction != FunctionClassification.none)
+            if (entity.EntityFunction != AirportEntityFunction.none)
             {
                 newprice += functionBuildingValues[eraindex];
             }
@@ -86,12 +85,12 @@ public class SharedInfoLibrary : MonoBehaviour
             {
                 newprice += antiWeatherBuildingValue;
             }
-            if (DebugMaster.LOGS_LEVEL >= DebugMaster.LOGS_LEVEL_VERBOSE) Debug.Log("     " + entity.FullName + ": old price: " + oldprice + ",new price: " + newprice);
+            if (DebugMaster.LOGS_LEVEL >= DebugMaster.LogsLevel.DebugInfos) Debug.Log("     " + entity.FullName + ": old price: " + oldprice + ",new price: " + newprice);
             entity.Price = newprice;
             newtotalprice += newprice;
         }
 
-        if (DebugMaster.LOGS_LEVEL >= DebugMaster.LOGS_LEVEL_VERBOSE) Debug.Log("End Calculating prices! Old combined prices: " + oldtotalprice + ", total new prices: " + newtotalprice + ", match: " + (newtotalprice / oldtotalprice) * 100 + "%");
+        if (DebugMaster.LOGS_LEVEL >= DebugMaster.LogsLevel.DebugInfos) Debug.Log("End Calculating prices! Old combined prices: " + oldtotalprice + ", total new prices: " + newtotalprice + ", match: " + (newtotalprice / oldtotalprice) * 100 + "%");
 
     }
 
@@ -124,7 +123,7 @@ public class SharedInfoLibrary : MonoBehaviour
 
             }
         }
-        if (DebugMaster.LOGS_LEVEL >= DebugMaster.LOGS_LEVEL_VERBOSE) Debug.Log(dependenciesStr);
+        if (DebugMaster.LOGS_LEVEL >= DebugMaster.LogsLevel.DebugInfos) Debug.Log(dependenciesStr);
     }
 
     [ContextMenu("Auto calc health")]
@@ -134,7 +133,7 @@ public class SharedInfoLibrary : MonoBehaviour
         {
             item.MaxHealth = Mathf.Max(200, ((int)item.SpeedClassification+1) * ((int)item.RangeClass+1) * 20) + item.Capacity/2;
 
-            if (DebugMaster.LOGS_LEVEL >= DebugMaster.LOGS_LEVEL_VERBOSE) Debug.Log(item.Key + ": " + item.MaxHealth);
+            if (DebugMaster.LOGS_LEVEL >= DebugMaster.LogsLevel.DebugInfos) Debug.Log(item.Key + ": " + item.MaxHealth);
         }
     }
     [ContextMenu("Auto calc repair costs")]
@@ -144,7 +143,7 @@ public class SharedInfoLibrary : MonoBehaviour
         {
             item.MaxRepairCosts = Mathf.Max(25f, item.Capacity * 8f);
 
-            if (DebugMaster.LOGS_LEVEL >= DebugMaster.LOGS_LEVEL_VERBOSE) Debug.Log(item.Key + ": " + item.MaxRepairCosts);
+            if (DebugMaster.LOGS_LEVEL >= DebugMaster.LogsLevel.DebugInfos) Debug.Log(item.Key + ": " + item.MaxRepairCosts);
         }
     }
 
@@ -153,7 +152,7 @@ public class SharedInfoLibrary : MonoBehaviour
     {
         foreach (var item in AirportEntitySharedInfo)
         {
-            if (DebugMaster.LOGS_LEVEL >= DebugMaster.LOGS_LEVEL_VERBOSE) Debug.Log(item.EntityType.ToString() + ": " + item.PopularitySlotsInc); 
+            if (DebugMaster.LOGS_LEVEL >= DebugMaster.LogsLevel.DebugInfos) Debug.Log(item.EntityType.ToString() + ": " + item.PopularitySlotsInc); 
         }
         
     }
@@ -163,7 +162,7 @@ public class SharedInfoLibrary : MonoBehaviour
     {
         foreach (var item in AirplanesSharedInfo)
         {
-            if (DebugMaster.LOGS_LEVEL >= DebugMaster.LOGS_LEVEL_VERBOSE) Debug.Log(item.Key + ": " + item.MaxHealth);
+            if (DebugMaster.LOGS_LEVEL >= DebugMaster.LogsLevel.DebugInfos) Debug.Log(item.Key + ": " + item.MaxHealth);
         }
     }
 
@@ -186,7 +185,7 @@ public class SharedInfoLibrary : MonoBehaviour
             output += "\tAnti storm:\t\t\t\t\t" + entity.isAntiStorm + "\n";
             output += "\n";
         }
-        if (DebugMaster.LOGS_LEVEL >= DebugMaster.LOGS_LEVEL_VERBOSE) Debug.Log(output);
+        if (DebugMaster.LOGS_LEVEL >= DebugMaster.LogsLevel.DebugInfos) Debug.Log(output);
     }
 
     [ContextMenu("FIX: Normalize Happyness buffs")]
@@ -267,7 +266,7 @@ public class SharedInfoLibrary : MonoBehaviour
                 entity.HappinessPercentageInc == 0 &&
                 entity.MaintenancePercentageInc == 0)
             {
-                if (DebugMaster.LOGS_LEVEL >= DebugMaster.LOGS_LEVEL_VERBOSE) Debug.Log("Useless entity found: " + entity.EntityType.ToString());
+                if (DebugMaster.LOGS_LEVEL >= DebugMaster.LogsLevel.DebugInfos) Debug.Log("Useless entity found: " + entity.EntityType.ToString());
             }
         }
     }
@@ -280,7 +279,7 @@ public class SharedInfoLibrary : MonoBehaviour
         {
             output += "AirplaneName_" + plane.Key + ";" + plane.FullName.Replace('\n'.ToString(),@"\n")+"\n";
         }
-        if (DebugMaster.LOGS_LEVEL >= DebugMaster.LOGS_LEVEL_VERBOSE) Debug.Log(output);
+        if (DebugMaster.LOGS_LEVEL >= DebugMaster.LogsLevel.DebugInfos) Debug.Log(output);
     }
 
 

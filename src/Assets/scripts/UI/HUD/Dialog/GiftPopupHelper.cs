@@ -22,7 +22,7 @@ public class GiftPopupHelper
 
     public GiftPopupHelper()
     {
-        SocialNetworkingManager socialManager = SELLENORCore.Instance.socialNetworkingManager;
+        SocialNetworkingManager socialManager = GRPCore.Instance.socialNetworkingManager;
         socialManager.gigya.generalResponse += new GigyaGeneralEventHandler(OnGigyaResponse);
         tradingMananager = socialManager.socialTradingManager;
         popups = new List<Element2D>();
@@ -35,7 +35,7 @@ public class GiftPopupHelper
 
     public void DoRequest()
     {
-        if (SELLENORCore.Instance.socialNetworkingManager.gigya.isLoggedIn == false && SELLENORCore.Instance.debugMaster.LocalGiftTesting == false)
+        if (GRPCore.Instance.socialNetworkingManager.gigya.isLoggedIn == false && GRPCore.Instance.debugMaster.LocalGiftTesting == false)
         {
             return;
         }
@@ -86,7 +86,7 @@ public class GiftPopupHelper
 
     private void CreatePopup(string buttonName, int YPosition, string pictureName, int number)
     {
-        Texture2D texture = SELLENORCore.Instance.textureLoader[pictureName];
+        Texture2D texture = GRPCore.Instance.textureLoader[pictureName];
         Element2D popup = new Element2D();
         popup.InitElement2D(new Vector2((float) (Screen.width - texture.width - 10), (float) YPosition), texture);
         popup.nameID = buttonName;
@@ -96,7 +96,7 @@ public class GiftPopupHelper
         int widthFont;
         int heightFont;
 
-        texture = SELLENORCore.Instance.textureUtility.TextToTexture2D(number.ToString()+string.Empty,
+        texture = GRPCore.Instance.textureUtility.TextToTexture2D(number.ToString()+string.Empty,
                                                                         out widthFont, 
                                                                         out heightFont,
                                                                         ColorHelper.HexToColor("0x00a1de"),
@@ -174,8 +174,8 @@ public class GiftPopupHelper
         {
             AddOrRemoveGiftFromInventory(false, lastGift);
             CreateWaitingPopup(DictionaryDeserializer.GetText("GiftSendOneMoment"));
-            SELLENORCore.Instance.socialNetworkingManager.socialTradingManager.AcceptRequest(giftItem.transaction);
-            SELLENORCore.Instance.socialNetworkingManager.socialTradingManager.OnRequestAccepted += OnRequestAccepted;
+            GRPCore.Instance.socialNetworkingManager.socialTradingManager.AcceptRequest(giftItem.transaction);
+            GRPCore.Instance.socialNetworkingManager.socialTradingManager.OnRequestAccepted += OnRequestAccepted;
         }
         else
         {
@@ -234,8 +234,8 @@ public class GiftPopupHelper
             AMCore.Instance.hudManager.choiceWindow.close();
             ChoiceWindow.OnChoiceMade -= OnAcceptingRequestChoice;
             CreateWaitingPopup(DictionaryDeserializer.GetText("RequestIsSend"));
-            SELLENORCore.Instance.socialNetworkingManager.socialTradingManager.OnRequestAccepted += OnRequestAccepted;
-            SELLENORCore.Instance.socialNetworkingManager.socialTradingManager.AcceptRequest((lastGift as StoreGiftInfoPlus).transaction);
+            GRPCore.Instance.socialNetworkingManager.socialTradingManager.OnRequestAccepted += OnRequestAccepted;
+            GRPCore.Instance.socialNetworkingManager.socialTradingManager.AcceptRequest((lastGift as StoreGiftInfoPlus).transaction);
         }
         else if(choice == 2)
         {
@@ -287,7 +287,7 @@ public class GiftPopupHelper
         ChoiceWindow choiceWindow = AMCore.Instance.hudManager.choiceWindow;
         choiceWindow.createChoice(text);
 
-        Texture2D texture = SELLENORCore.Instance.textureLoader["raltavel_loader_circle"];
+        Texture2D texture = GRPCore.Instance.textureLoader["raltavel_loader_circle"];
 
         loadingIndicator = new Element2D();
         loadingIndicator.InitElement2D(new Vector2(350, choiceWindow.margin + 5), texture);
@@ -333,7 +333,7 @@ public class GiftPopupHelper
             }
         }
 
-        if (succesfull == true && SELLENORCore.Instance.socialNetworkingManager.gigya.isLoggedIn == true && SELLENORCore.Instance.socialNetworkingManager.gigya.loginProvider != loginPlatform.GooglePlus)
+        if (succesfull == true && GRPCore.Instance.socialNetworkingManager.gigya.isLoggedIn == true && GRPCore.Instance.socialNetworkingManager.gigya.loginProvider != loginPlatform.GooglePlus)
         {
             AMCore.Instance.hudManager.choiceWindow.createChoice(text, DictionaryDeserializer.GetText("Ok"), DictionaryDeserializer.GetText("ShareButton"));
         }
@@ -376,7 +376,7 @@ public class GiftPopupHelper
                                                                           new DictionaryTextVariable("item",itemName)};
             string description = DictionaryDeserializer.GetDynamicText("GiftSentShare", vars);
 
-			SELLENORCore.Instance.socialSharingManager.CreateSharingPopup(DictionaryDeserializer.GetText("AviationEmpire"),
+			GRPCore.Instance.socialSharingManager.CreateSharingPopup(DictionaryDeserializer.GetText("AviationEmpire"),
 			                                                          DictionaryDeserializer.GetText("GiftSent"),
 			                                                         DictionaryDeserializer.GetText("DefaultSharingDescr"),
 			                                                         description, "Share_receive", 
@@ -411,7 +411,7 @@ public class GiftPopupHelper
                 text = DictionaryDeserializer.GetText("UnableRequestGift");
             }
         }
-        if (succesfull && SELLENORCore.Instance.socialNetworkingManager.gigya.isLoggedIn && SELLENORCore.Instance.socialNetworkingManager.gigya.loginProvider != loginPlatform.GooglePlus)
+        if (succesfull && GRPCore.Instance.socialNetworkingManager.gigya.isLoggedIn && GRPCore.Instance.socialNetworkingManager.gigya.loginProvider != loginPlatform.GooglePlus)
         {
             AMCore.Instance.hudManager.choiceWindow.createChoice(text, DictionaryDeserializer.GetText("Ok"), DictionaryDeserializer.GetText("ShareButton"));
         }
@@ -453,7 +453,7 @@ public class GiftPopupHelper
                                                                           new DictionaryTextVariable("item",itemName)};
             string description = DictionaryDeserializer.GetDynamicText("RequestShare", vars);
 
-			SELLENORCore.Instance.socialSharingManager.CreateSharingPopup(DictionaryDeserializer.GetText("AviationEmpire"),
+			GRPCore.Instance.socialSharingManager.CreateSharingPopup(DictionaryDeserializer.GetText("AviationEmpire"),
 			                                                         DictionaryDeserializer.GetText("RequestSent"),
 			                                                         DictionaryDeserializer.GetText("DefaultSharingDescr"),
 			                                                         description, "Share_request", 
@@ -480,7 +480,7 @@ public class GiftPopupHelper
         }
         if (tradingMananager.receivedGifts.Count > 0)
         {
-            if (DebugMaster.LOGS_LEVEL >= DebugMaster.LogLevel.Info)
+            if (DebugMaster.LOGS_LEVEL >= DebugMaster.LogsLevel.DebugInfos)
             {
                 Debug.Log("Gift accepted > Change gift popup number to " + tradingMananager.receivedGifts.Count);
             }
@@ -488,7 +488,7 @@ public class GiftPopupHelper
         }
         else
         {
-            if (DebugMaster.LOGS_LEVEL >= DebugMaster.LogLevel.Info)
+            if (DebugMaster.LOGS_LEVEL >= DebugMaster.LogsLevel.DebugInfos)
             {
                 Debug.Log("Gift accepted > Remove gift popup");
             }
@@ -500,9 +500,9 @@ public class GiftPopupHelper
         tradingMananager.OnGiftAccepted -= OnGiftAcknowledDeclined;
         AMCore.Instance.hudManager.choiceWindow.close();
         AMCore.Instance.worldInputManager.LockInput(true);
-        if (SELLENORCore.Instance.socialNetworkingManager.socialTradingManager.receivedGifts.Count > 0)
+        if (GRPCore.Instance.socialNetworkingManager.socialTradingManager.receivedGifts.Count > 0)
         {
-            if (DebugMaster.LOGS_LEVEL >= DebugMaster.LogLevel.Info)
+            if (DebugMaster.LOGS_LEVEL >= DebugMaster.LogsLevel.DebugInfos)
             {
                 Debug.Log("Gift declined > Change gift popup number to " + tradingMananager.receivedGifts.Count);
             }
@@ -516,7 +516,7 @@ public class GiftPopupHelper
         }
         else
         {
-            if(DebugMaster.LOGS_LEVEL >= DebugMaster.LogLevel.Info)
+            if(DebugMaster.LOGS_LEVEL >= DebugMaster.LogsLevel.DebugInfos)
             {
                 Debug.Log("Gift declined > Remove gift popup");
             }
@@ -614,9 +614,9 @@ public class GiftPopupHelper
 
     private void RefreshInventory()
     {
-        if (SELLENORCore.Instance.socialNetworkingManager.socialTradingManager.receivedRequests.Count > 0)
+        if (GRPCore.Instance.socialNetworkingManager.socialTradingManager.receivedRequests.Count > 0)
         {
-            if (DebugMaster.LOGS_LEVEL >= DebugMaster.LogLevel.Info)
+            if (DebugMaster.LOGS_LEVEL >= DebugMaster.LogsLevel.DebugInfos)
             {
                 Debug.Log("Refresh inventory > Change request popup number to " + tradingMananager.receivedRequests.Count);
             }
@@ -631,7 +631,7 @@ public class GiftPopupHelper
         }
         else
         {
-            if (DebugMaster.LOGS_LEVEL >= DebugMaster.LogLevel.Info)
+            if (DebugMaster.LOGS_LEVEL >= DebugMaster.LogsLevel.DebugInfos)
             {
                 Debug.Log("Refresh inventory > Remove request popup");
             }
@@ -643,16 +643,16 @@ public class GiftPopupHelper
     void ChangePendingNumber(string buttonName)
     {
         Element2D foundPopup = popups.Find(item => item.nameID == buttonName);
-        List<TradeTransaction> transactions = SELLENORCore.Instance.socialNetworkingManager.socialTradingManager.receivedGifts;
+        List<TradeTransaction> transactions = GRPCore.Instance.socialNetworkingManager.socialTradingManager.receivedGifts;
         if (buttonName == "Request_Popup")
         {
-            transactions = SELLENORCore.Instance.socialNetworkingManager.socialTradingManager.receivedRequests;
+            transactions = GRPCore.Instance.socialNetworkingManager.socialTradingManager.receivedRequests;
         }
 
         int widthFont;
         int heightFont;
 
-        Texture2D texture = SELLENORCore.Instance.textureUtility.TextToTexture2D(transactions.Count.ToString() + string.Empty,
+        Texture2D texture = GRPCore.Instance.textureUtility.TextToTexture2D(transactions.Count.ToString() + string.Empty,
                                                                         out widthFont, 
                                                                         out heightFont,
                                                                         ColorHelper.HexToColor("0x00a1de"),
@@ -730,7 +730,7 @@ public class GiftPopupHelper
         if (tappedElementName == "Gift_Popup")
         {
             AnalyticsBinding.doEvent(AnalyticsEventTypes.ButtonTap, "Gift alert");
-            if (SELLENORCore.Instance.socialNetworkingManager.socialTradingManager.receivedGifts.Count <= 0)
+            if (GRPCore.Instance.socialNetworkingManager.socialTradingManager.receivedGifts.Count <= 0)
             {
                 RemovePopup("Gift_Popup");
                 return true;
@@ -739,7 +739,7 @@ public class GiftPopupHelper
         else if (tappedElementName == "Request_Popup")
         {
             AnalyticsBinding.doEvent(AnalyticsEventTypes.ButtonTap, "Request alert");
-            if (SELLENORCore.Instance.socialNetworkingManager.socialTradingManager.receivedRequests.Count <= 0)
+            if (GRPCore.Instance.socialNetworkingManager.socialTradingManager.receivedRequests.Count <= 0)
             {
                 RemovePopup("Request_Popup");
                 return true;
@@ -766,7 +766,7 @@ public class GiftPopupHelper
 
     public void RemoveListeners()
     {
-        SELLENORCore.Instance.socialNetworkingManager.gigya.generalResponse -= new GigyaGeneralEventHandler(OnGigyaResponse);
+        GRPCore.Instance.socialNetworkingManager.gigya.generalResponse -= new GigyaGeneralEventHandler(OnGigyaResponse);
     }
 
     private class StoreGiftInfoPlus : StoreGiftInfo

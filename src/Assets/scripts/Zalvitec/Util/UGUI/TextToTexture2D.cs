@@ -15,44 +15,6 @@ public struct CharPixelBuffer
 }
 
 
-public enum AMFont
-{
-    Noa // Hopefully English and extended characters fonts only needed for now. For font variation simply add new fontmaps
-}
-
-
-/// <summary>
-/// Font classification and sizes only used internally by the code
-/// (See xml-file on how the sizes are derived)
-/// </summary>
-public enum AMFontSize
-{
-    _24,
-    _30,
-    _33
-}  
-
-
-/// <summary>
-/// Font map data holder class wich Converts a String to an array of CharPixelBuffers
-/// Information about the individual characters can be found in a pixel buffer
-/// </summary>
-[System.Serializable]
-public class FontMapData
-{
-    public AMFontSize fontSize = AMFontSize._24; // The default way we call it with current code structure
-	public AMFont font = AMFont.Noa; // Currently we only plan to use an English and Extended char font
-	public int charMaxHeight = 0; // Keep track to avoid the risk that we have to re-arange line
-	public Texture2D fontTexture;
-	public Dictionary< int, CharInfo > charInfo;
-	
-	public string fontMapName = "not_available"; // Name of the dataholder. If several languages are used -> more fontmaps needed
-	
-	public Dictionary< int, Color[] > pixelBuffers       = new Dictionary<int, Color[]>();
-	public Dictionary< int, Color32[] > pixelBuffers32   = new Dictionary<int, Color32[]>();
-}
-
-
 /// <summary>
 /// Convert a normal string into uber fast string ready to be used as a texture
 /// </summary>
@@ -170,7 +132,7 @@ public class TextToTexture2D : MonoBehaviour
     /// Converts a text in color and font size/type to a texture, whithout the possibility of
     /// retriving data about which size the texture was
     /// </summary>
-	public Texture2D MakeTexture (string text, Color color, AMFontSize fontSize = AMFontSize._24, AMFont font = AMFont.Noa, int wordWrapWidth = -1)
+	public Texture2D MakeTexture (string text, Color color, LCFontSize fontSize = LCFontSize._24, LCFont font = LCFont.Noa, int wordWrapWidth = -1)
 	{
 		int finalWidth, finalHeight;
 		return MakeTexture (text, out finalWidth, out finalHeight, color, fontSize, font, wordWrapWidth);
@@ -181,7 +143,7 @@ public class TextToTexture2D : MonoBehaviour
     /// Converts a text in color and font size/type to a texture and
     /// the method provides the user with information about the texture size
     /// </summary>
-	public Texture2D MakeTexture (string text, out int finalWidth, out int finalHeight, Color color, AMFontSize fontSize = AMFontSize._24, AMFont font = AMFont.Noa, int wordWrapWidth = -1)
+	public Texture2D MakeTexture (string text, out int finalWidth, out int finalHeight, Color color, LCFontSize fontSize = LCFontSize._24, LCFont font = LCFont.Noa, int wordWrapWidth = -1)
 	{
 		finalWidth = 0; finalHeight = 0;
 		
@@ -226,7 +188,7 @@ public class TextToTexture2D : MonoBehaviour
     /// <summary>
     /// Converts a textstring to pixelbuffers
     /// </summary>
-	public CharPixelBuffer[] TextToPixelBuffers (string text, out int finalWidth, out int finalHeight, AMFontSize fontSize = AMFontSize._24, AMFont font = AMFont.Noa, int wordWrapWidth = -1)
+	public CharPixelBuffer[] TextToPixelBuffers (string text, out int finalWidth, out int finalHeight, LCFontSize fontSize = LCFontSize._24, LCFont font = LCFont.Noa, int wordWrapWidth = -1)
 	{
 		CharPixelBuffer[] pbs = new CharPixelBuffer[text.Length];
 		finalWidth = 0;

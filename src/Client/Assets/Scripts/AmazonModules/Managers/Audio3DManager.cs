@@ -926,13 +926,13 @@ public class Audio3DManager : JITResourceLoader
             Play3D(l2Plane.myAirplaneWO.Key, l2Plane.transform, 0.2f, true, 200);
         }
 
-        if (oldState == AirplaneState.atMaintenance || oldState == AirplaneState.atDropOff || oldState == AirplaneState.atMaintenance || oldState == AirplaneState.atGate || oldState == AirplaneState.isNone)
+        if (oldState == AirplaneState.atMaintenance || oldState == AirplaneState.atDropOff || oldState == AirplaneState.atMaintenance || oldState == AirplaneState.atGate || oldState == AirplaneState.idle)
         {
             {
                 Fade(l2Plane.transform, 0.2f, planeVolumeL2 * L2volume);
             }
         }
-        else if (targetState == AirplaneState.atMaintenance || targetState == AirplaneState.atDropOff || targetState == AirplaneState.atMaintenance || targetState == AirplaneState.atGate || targetState == AirplaneState.isNone)
+        else if (targetState == AirplaneState.atMaintenance || targetState == AirplaneState.atDropOff || targetState == AirplaneState.atMaintenance || targetState == AirplaneState.atGate || targetState == AirplaneState.idle)
         {
             {
                 Fade(l2Plane.transform, 0.2f, 0);
@@ -981,7 +981,7 @@ public class Audio3DManager : JITResourceLoader
         if (airport.Owned)
         {
             Fade("AirTrafficControlAmbience", 1.0f, 0.25f);
-            if (airport.weatherCondition != WeatherCondition.ok)
+            if (airport.weatherCondition != WeatherCondition.good)
             {
                 PlayVoiceOverIfNonePlaying("ATC_" + airport.weatherCondition.ToString() +
                                         UnityEngine.Random.Range(1, 4), 0.25f);
@@ -1210,7 +1210,7 @@ public class Audio3DManager : JITResourceLoader
 
         if (!zoomedIn)
         {
-            if (!AMCore.Instance.storeManager.shopReady)
+            if (!AMCore.Instance.store.manager.shopReady)
             {
                 float camRange = 60.0f;
                 float targetVolumeSpace = Mathf.Clamp((worldCamera.zoomDistance - (worldCamera.zoomDistanceMin+spaceAmbienceStart)) / ((worldCamera.zoomDistanceMax - (worldCamera.zoomDistanceMin + spaceAmbienceStart))), 0.0f, 1.0f);
@@ -1268,7 +1268,7 @@ public class Audio3DManager : JITResourceLoader
 
             }
         }
-        else if (zoomedIn && !AMCore.Instance.storeManager.shopReady && EnableAmbientBuildingSounds)
+        else if (zoomedIn && !AMCore.Instance.store.manager.shopReady && EnableAmbientBuildingSounds)
         {
             if (Time.frameCount % 10 == 0)
             {

@@ -174,7 +174,7 @@ public class BlueSquareAEManager : UniqueMonoBehaviour
     public void CheckRewardsOnEnterWorld(SceneTransitionManager.GameStartMode startMode)
     {
         //If this is a new game...
-        if (startMode == SceneTransitionManager.GameStartMode.New)
+        if (startMode == SceneTransitionManager.GameStartMode.newGame)
         {
             RestoreRewardData();
         }

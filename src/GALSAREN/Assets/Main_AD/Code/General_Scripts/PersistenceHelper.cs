@@ -153,7 +153,7 @@ public static class PersistenceHelper
     /// 
     /// The Bool "isBinary" specifies if the loaded data should be written as a string or a binary data array.
     /// </summary>
-    public static bool LoadFromPersistentDataPath(string fileName, out object loadedData, bool isBinary)
+    public static bool LoadFromPersistentDataPath(string fileName, out object loadedData, bool isBinary = false)
     {
         try
         {

@@ -13,7 +13,7 @@ public class PassengerStressTester : MonoBehaviour
         {
             foreach (var conn in airportWO.Connections)
             {
-                AMCore.Instance.controllers.passengers.SpawnPassengersAtAirport(AmountOfPassengersPerConnection, conn.DestinationKey, airportWO);
+                AMCore.Instance.controllers.passengers.SpawnPassengersAtAirport(AmountOfPassengersPerConnection, conn.DestinationKey, airportWO, 0f, false, AMCore.Instance.settings.waveGenerator.UnitSizePioneers);
             }
         }
     }

@@ -70,7 +70,7 @@ public class Element2D
 		InitElement2D(Vector2.zero,null);
 	}
 
-	public void InitElement2D(Vector2 position, Texture2D bkgTexure)
+	public void InitElement2D(Vector2 position, Texture2D bkgTexure = null)
 	{
 		
 		//ASSUME TEXTURE IS POT

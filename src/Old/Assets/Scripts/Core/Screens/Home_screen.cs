@@ -609,7 +609,7 @@ public class HomeScreen : BaseScreen
 		showGameStartBtns(false);
 	}
 	
-	public void showGameStartBtns(bool show)
+	public void showGameStartBtns(bool show = true)
 	{
 		if(startBtn!=null)startBtn.visible=show;
 		if(continueBtn!=null&&!GRPCore.Instance.saveGameManager.isFirstTime)continueBtn.visible=show;

@@ -59,7 +59,7 @@ public class CheckinScreen : BaseScreen
 		checkinStatus = BlueSquareLocationStatus.idle;
 
 		// stop listening for checkin location updates
-		SELLENORCore.Instance.blueSquareManager.Stop();
+		GRPCore.Instance.blueSquareManager.Stop();
 
 		base.disposeScreen ();
 	}
@@ -67,7 +67,7 @@ public class CheckinScreen : BaseScreen
 	void createToppart()
 	{
 		Element2D checkinElement = new Element2D();
-		checkinElement.InitElement2D(Vector2.zero, SELLENORCore.Instance.textureLoader["checkin_small"]);
+		checkinElement.InitElement2D(Vector2.zero, GRPCore.Instance.textureLoader["checkin_small"]);
 
 		findClosestLandmarkBtn = new Button(DictionaryDeserializer.GetText("ScanLocationButton"), false, Vector2.zero, "find_landmark", -1, 0);
 
@@ -89,7 +89,7 @@ public class CheckinScreen : BaseScreen
 		this.addChild (titleElement);
 
 		titleTextBG = new Element2D ();
-		titleTextBG.InitElement2D (new Vector2(0,0), SELLENORCore.Instance.textureLoader["checkin_titletext_bg"]);
+		titleTextBG.InitElement2D (new Vector2(0,0), GRPCore.Instance.textureLoader["checkin_titletext_bg"]);
 		titleTextBG.alpha = 0f;
 		titleElement.addChild (titleTextBG);
 		titleTextLabel = new Element2D ();
@@ -100,7 +100,7 @@ public class CheckinScreen : BaseScreen
 
 	void createBottomMenu()
 	{
-		worldMapTex = SELLENORCore.Instance.textureLoader["checkin_world"];
+		worldMapTex = GRPCore.Instance.textureLoader["checkin_world"];
 
 		int mapOuterWindowWidth = Screen.width-(mainMenu.borderSpacingSide*2);
 		int mapOuterWindowHeight = (Screen.height/2)-50;
@@ -121,14 +121,14 @@ public class CheckinScreen : BaseScreen
 
 		// init map marker
 		mapMarker = new Element2D ();
-		mapMarker.InitElement2D (Vector2.zero, SELLENORCore.Instance.textureLoader ["checkin_locationpoint"]);
+		mapMarker.InitElement2D (Vector2.zero, GRPCore.Instance.textureLoader ["checkin_locationpoint"]);
 		mapMarker.visible = false;
-		updateMapMarker (SELLENORCore.Instance.blueSquareManager.GetLastKnownLocation ());
+		updateMapMarker (GRPCore.Instance.blueSquareManager.GetLastKnownLocation ());
 		mapHolder.addChild (mapMarker);
 
 		// loading indicator
 		loadingIndicatorLevelLoad = new Element2D();
-		Texture2D loaderTex = SELLENORCore.Instance.textureLoader["raltavel_loader_circle"];
+		Texture2D loaderTex = GRPCore.Instance.textureLoader["raltavel_loader_circle"];
         loadingIndicatorLevelLoad.InitElement2D(new Vector2(mapOuterWindowWidth-60,15), loaderTex);
 		loadingIndicatorLevelLoad.visible = false;
 		earthMapOuterWindow.addChild(loadingIndicatorLevelLoad);
@@ -160,23 +160,23 @@ public class CheckinScreen : BaseScreen
 		else if(tappedElementName.Contains("find_landmark"))
 		{
 			AnalyticsBinding.doEvent(AnalyticsEventTypes.ButtonTap,"Scan location");
-			SELLENORCore.Instance.blueSquareManager.FindLandmarks(OnLandmarksFound);
+			GRPCore.Instance.blueSquareManager.FindLandmarks(OnLandmarksFound);
 
 			findClosestLandmarkBtn.visible = true;
 			findClosestLandmarkBtn.alpha = 0.5f;
 			findClosestLandmarkBtn.isTappable = false;
 
-			SELLENORCore.Instance.mainMenu.StartCoroutine(showLoader());
-			SELLENORCore.Instance.simpleAudioManager.Play(AudioTypes.SoundFX, "GenericButton", 1, false, 0, 1);
+			GRPCore.Instance.mainMenu.StartCoroutine(showLoader());
+			GRPCore.Instance.simpleAudioManager.Play(AEAudioChannel.mainMenu, "GenericButton", 1, false, 0, 1);
 		}
 		else if (tappedElementName.Contains("checkin_landmark"))
 		{
 			AnalyticsBinding.doEvent(AnalyticsEventTypes.ButtonTap,"Check in now!");
 			disposeLandmarkFoundBtn();
-			SELLENORCore.Instance.blueSquareManager.Checkin (currentClosestLandmark, currentLocation);
-			SELLENORCore.Instance.socialNetworkingManager.gigya.sendGigyaEvent (GigyaEventTypes.SaveBluesquareData, new string[]{ SELLENORCore.Instance.blueSquareManager.ReceiveCheckinsDataString () });
+			GRPCore.Instance.blueSquareManager.Checkin (currentClosestLandmark, currentLocation);
+			GRPCore.Instance.socialNetworkingManager.gigya.sendGigyaEvent (GigyaEventTypes.SaveBluesquareData, new string[]{ GRPCore.Instance.blueSquareManager.ReceiveCheckinsDataString () });
 			showPopup (true);
-			SELLENORCore.Instance.simpleAudioManager.Play(AudioTypes.SoundFX, "GenericButton", 1, false, 0, 1);
+			GRPCore.Instance.simpleAudioManager.Play(AEAudioChannel.mainMenu, "GenericButton", 1, false, 0, 1);
 		}
 		else if (tappedElementName.Contains(popupWindowID))
 		{
@@ -204,8 +204,8 @@ public class CheckinScreen : BaseScreen
 			int randomVariation = Random.Range(0, randomTextOptions.Length);
 			string descriptionRawText = DictionaryDeserializer.GetText("DefaultSharingDescr");
 			string badgeID = "Badge_City_"+currentClosestLandmark.landmarkKey;
-			SELLENORCore.Instance.socialSharingManager.CreateSharingPopup(DictionaryDeserializer.GetText("AviationEmpire"),checkinLocationText,descriptionRawText,randomTextOptions[randomVariation],badgeID,imageLink,this);
-			SELLENORCore.Instance.simpleAudioManager.Play(AudioTypes.SoundFX, "GenericButton", 1, false, 0, 1);
+			GRPCore.Instance.socialSharingManager.CreateSharingPopup(DictionaryDeserializer.GetText("AviationEmpire"),checkinLocationText,descriptionRawText,randomTextOptions[randomVariation],badgeID,imageLink,this);
+			GRPCore.Instance.simpleAudioManager.Play(AEAudioChannel.mainMenu, "GenericButton", 1, false, 0, 1);
 		}
 	}
 
@@ -280,7 +280,7 @@ public class CheckinScreen : BaseScreen
 
 	void initTitleText(string text)
 	{
-		titleTextLabel.InitElement2D (new Vector2 (10, 10), SELLENORCore.Instance.textureUtility.TextToTexture2D(text, ColorHelper.HexToColor ("#ffffff"), LCFontSize._20, LCFont.Noa, (int)titleTextBG.maxWidth - 20));
+		titleTextLabel.InitElement2D (new Vector2 (10, 10), GRPCore.Instance.textureUtility.TextToTexture2D(text, ColorHelper.HexToColor ("#ffffff"), LCFontSize._20, LCFont.Noa, (int)titleTextBG.maxWidth - 20));
 	}
 
 	void initLandmarkFoundBtn()
@@ -317,7 +317,7 @@ public class CheckinScreen : BaseScreen
 	void updateMapMarker(GpsLocation location)
 	{
 		if (location != GpsLocation.zero && worldMapTex != null) {
-			SELLENORCore.Instance.mainMenu.StartCoroutine (startMapMarkerAnimation(location));
+			GRPCore.Instance.mainMenu.StartCoroutine (startMapMarkerAnimation(location));
 		}
 	}
 
@@ -348,7 +348,7 @@ public class CheckinScreen : BaseScreen
 	void pulseTitleTextBG()
 	{
 		if (titleTextBG != null) {
-			SELLENORCore.Instance.mainMenu.StartCoroutine (startTitleBGAnimation());
+			GRPCore.Instance.mainMenu.StartCoroutine (startTitleBGAnimation());
 		}
 	}
 
@@ -383,7 +383,7 @@ public class CheckinScreen : BaseScreen
 
 		// show / hide
 		if (popupWindow != null) {
-			SELLENORCore.Instance.mainMenu.StartCoroutine (showPopupAnimated(show));
+			GRPCore.Instance.mainMenu.StartCoroutine (showPopupAnimated(show));
 		}
 	}
 
@@ -418,7 +418,7 @@ public class CheckinScreen : BaseScreen
 
 		// add dark background
 		Element2D blackSqr = new Element2D ();
-        blackSqr.InitElement2D(Vector2.zero, SELLENORCore.Instance.textureLoader["Black_2X2"]);
+        blackSqr.InitElement2D(Vector2.zero, GRPCore.Instance.textureLoader["Black_2X2"]);
 		blackSqr.nameID = popupWindowID;
 		blackSqr.width = blackSqr.clickableArea.width = Screen.width;
 		blackSqr.height = blackSqr.clickableArea.height = Screen.height;
@@ -428,8 +428,8 @@ public class CheckinScreen : BaseScreen
 
 		// check in city badge
 		Element2D badgeBadgeCheckInImage = new Element2D ();
-        Texture2D badgeBadgeCheckInTex = SELLENORCore.Instance.textureLoader["Badge_City_"+landmark.landmarkKey];
-        if (badgeBadgeCheckInTex == null) { badgeBadgeCheckInTex = SELLENORCore.Instance.textureLoader["Badge_City_Locked"]; }
+        Texture2D badgeBadgeCheckInTex = GRPCore.Instance.textureLoader["Badge_City_"+landmark.landmarkKey];
+        if (badgeBadgeCheckInTex == null) { badgeBadgeCheckInTex = GRPCore.Instance.textureLoader["Badge_City_Locked"]; }
         badgeBadgeCheckInImage.InitElement2D(new Vector2(40, (defaultWindowHeight / 2f) - (badgeBadgeCheckInTex.height / 2f)), badgeBadgeCheckInTex);
 		badgeBadgeCheckInImage.width = badgeBadgeCheckInImage.height = 128;
 
@@ -446,18 +446,18 @@ public class CheckinScreen : BaseScreen
 		string badgeNameText = DictionaryDeserializer.GetText("AirportCityName_"+landmark.landmarkKey);
 		DictionaryTextVariable[] variables = new DictionaryTextVariable[]{new DictionaryTextVariable("Landmark",badgeNameText)};
 		int titleTextWidth, titleTextHeight;
-		Texture2D titleTex = SELLENORCore.Instance.textureUtility.TextToTexture2D(DictionaryDeserializer.GetDynamicText("ShowCheckinLocTitle",variables),out titleTextWidth, out titleTextHeight,ColorHelper.HexToColor("x003145"),LCFontSize._32,LCFont.Noa,(int)displayNWindow.maxWidth - (int)badgeBadgeCheckInImage.maxWidth);
+		Texture2D titleTex = GRPCore.Instance.textureUtility.TextToTexture2D(DictionaryDeserializer.GetDynamicText("ShowCheckinLocTitle",variables),out titleTextWidth, out titleTextHeight,ColorHelper.HexToColor("x003145"),LCFontSize._32,LCFont.Noa,(int)displayNWindow.maxWidth - (int)badgeBadgeCheckInImage.maxWidth);
 		trainTotalTitle.InitElement2D(new Vector2(badgeBadgeCheckInImage.x + badgeBadgeCheckInImage.maxWidth + 20,20),titleTex);
 		displayNWindow.addChild (trainTotalTitle);
 
 		// add congrats
 		Element2D congratsDescription = new Element2D();
-		Texture2D descriptionTexture = SELLENORCore.Instance.textureUtility.TextToTexture2D(popupText_Congratulations.Replace ("[CITYNAME]", badgeNameText),ColorHelper.HexToColor("x003145"),LCFontSize._24,LCFont.Noa,(int)displayNWindow.maxWidth - (int)trainTotalTitle.x - 50);
+		Texture2D descriptionTexture = GRPCore.Instance.textureUtility.TextToTexture2D(popupText_Congratulations.Replace ("[CITYNAME]", badgeNameText),ColorHelper.HexToColor("x003145"),LCFontSize._24,LCFont.Noa,(int)displayNWindow.maxWidth - (int)trainTotalTitle.x - 50);
         congratsDescription.InitElement2D(new Vector2(trainTotalTitle.x,trainTotalTitle.y + titleTextHeight + 10),descriptionTexture);
 		displayNWindow.addChild (congratsDescription);
 
 		// add rewards
-		CheckinReward[] rewards = SELLENORCore.Instance.blueSquareRewardManager.GetRewardsByKey(landmark.landmarkKey);
+		CheckinReward[] rewards = GRPCore.Instance.blueSquareRewardManager.GetRewardsByKey(landmark.landmarkKey);
 		float heightOffset = 0f;
 
 		// got rewards at all?
@@ -465,7 +465,7 @@ public class CheckinScreen : BaseScreen
 		{
 			foreach(CheckinReward reward in rewards)
 			{
-				Texture2D rewardTitle = SELLENORCore.Instance.textureUtility.TextToTexture2D(DictionaryDeserializer.GetText("RewardTitle"),ColorHelper.HexToColor("x003145"),LCFontSize._24,LCFont.Noa);
+				Texture2D rewardTitle = GRPCore.Instance.textureUtility.TextToTexture2D(DictionaryDeserializer.GetText("RewardTitle"),ColorHelper.HexToColor("x003145"),LCFontSize._24,LCFont.Noa);
 				Element2D reardTitleElem = new Element2D();
 				reardTitleElem.InitElement2D(new Vector2(trainTotalTitle.x,congratsDescription.y + congratsDescription.maxHeight + heightOffset + 10), rewardTitle);
 				displayNWindow.addChild(reardTitleElem);
@@ -479,7 +479,7 @@ public class CheckinScreen : BaseScreen
 					case CheckinRewardType.credits: fullRewardString = DictionaryDeserializer.GetDynamicText("RewardText2", titleVariables); break;
 					case CheckinRewardType.city: fullRewardString = DictionaryDeserializer.GetDynamicText("RewardText3", titleVariables); break;
 				}
-				Texture2D rewardText = SELLENORCore.Instance.textureUtility.TextToTexture2D(fullRewardString,ColorHelper.HexToColor("#003145"),LCFontSize._22,LCFont.Noa);
+				Texture2D rewardText = GRPCore.Instance.textureUtility.TextToTexture2D(fullRewardString,ColorHelper.HexToColor("#003145"),LCFontSize._22,LCFont.Noa);
 				Element2D reardElem = new Element2D();
 				reardElem.InitElement2D(new Vector2(reardTitleElem.x + 100,reardTitleElem.y), rewardText);
 				displayNWindow.addChild(reardElem);
@@ -488,15 +488,15 @@ public class CheckinScreen : BaseScreen
 			}
 
 			// add score
-			Texture2D bicoinIcon = SELLENORCore.Instance.textureLoader["xp_icon"];
+			Texture2D bicoinIcon = GRPCore.Instance.textureLoader["xp_icon"];
 			ScoreContentData landmarkScoreData = ScoreContent.GetScoreContentDataByBoundAction(ScoreContent.SCORES_BADGE);
 			if (landmarkScoreData != null && bicoinIcon != null) {
-				Texture2D rewardTitle = SELLENORCore.Instance.textureUtility.TextToTexture2D(DictionaryDeserializer.GetText("RewardTitle"),ColorHelper.HexToColor("#003145"),LCFontSize._24,LCFont.Noa);
+				Texture2D rewardTitle = GRPCore.Instance.textureUtility.TextToTexture2D(DictionaryDeserializer.GetText("RewardTitle"),ColorHelper.HexToColor("#003145"),LCFontSize._24,LCFont.Noa);
 				Element2D reardTitleElem = new Element2D();
 				reardTitleElem.InitElement2D(new Vector2(trainTotalTitle.x,congratsDescription.y + congratsDescription.maxHeight + heightOffset + 10), rewardTitle);
 				displayNWindow.addChild(reardTitleElem);
 
-				Texture2D badgeBicoinTex = SELLENORCore.Instance.textureUtility.TextToTexture2D(landmarkScoreData.scoreOnServer.ToString(),ColorHelper.HexToColor("#003145"),LCFontSize._22,LCFont.Noa);
+				Texture2D badgeBicoinTex = GRPCore.Instance.textureUtility.TextToTexture2D(landmarkScoreData.scoreOnServer.ToString(),ColorHelper.HexToColor("#003145"),LCFontSize._22,LCFont.Noa);
 				Element2D badgeBicoinElem = new Element2D();
 				badgeBicoinElem.InitElement2D(new Vector2(reardTitleElem.x + 100,reardTitleElem.y), badgeBicoinTex);
 				displayNWindow.addChild(badgeBicoinElem);

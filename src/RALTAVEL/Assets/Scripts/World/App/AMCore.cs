@@ -25,6 +25,7 @@ public class AMCore
     public ObjectiveManager objectiveManager;
     public HistoryManager historyManager;
     public Autoplay autoPlay;
+    public Audio3DManager audio3dManager;
 
     public AMCore()
     {
@@ -83,6 +84,7 @@ public class AMCore
         objectiveManager = GameObjectHelper.FindHiddenObjectOfType<ObjectiveManager>();
         historyManager = GameObjectHelper.FindHiddenObjectOfType<HistoryManager>();
         autoPlay = GameObjectHelper.FindHiddenObjectOfType<Autoplay>();
+        audio3dManager = GameObjectHelper.FindHiddenObjectOfType<Audio3DManager>();
 
         store = new StoreGroup();
 

@@ -401,7 +401,7 @@ public class InventoryData : MonoBehaviour
         }
     }
 
-    public void RemoveAirport(string key, bool sell)
+    public void RemoveAirport(string key, bool sell = false)
     {
 		RemoveAirport(AMCore.Instance.worldData.airports.Find((item) => item.Key == key), sell);
     }
@@ -441,7 +441,7 @@ public class InventoryData : MonoBehaviour
         }
     }
 
-    public void RemoveBuilding(String Key,bool sell,int amount = 1)
+    public void RemoveBuilding(String Key,bool sell = false,int amount = 1)
     {
         RemoveBuilding(AMCore.Instance.store.library.Buildings.Find((item) => item.Storeid == Key),sell, amount);
     }
@@ -495,7 +495,7 @@ public class InventoryData : MonoBehaviour
         }
     }
 
-    public void RemoveAirplane(String Key, bool sell, int amount = 1)
+    public void RemoveAirplane(String Key, bool sell = false, int amount = 1)
     {
         RemoveAirplane(AMCore.Instance.store.library.Airplanes.Find((item) => item.Storeid == Key), sell, amount);
     }

@@ -5,7 +5,6 @@ using UnityEngine;
 
 using JalteVex.Garvavik;
 
-public enum ZoneQuadrant { all, top, right, bottom, left, topLeft, topRight, bottomLeft, bottomRight }
 
 [Serializable]
 [Savable]

@@ -1,4 +1,3 @@
-using Assets.AirportMadness.Scripts.Game.App.Analytics;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using BitStrap;
 using JalteVex.Garvavik;
 using UnityEngine;
 using Object = UnityEngine.Object;

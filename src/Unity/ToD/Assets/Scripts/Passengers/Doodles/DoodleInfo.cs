@@ -25,7 +25,7 @@ public class DoodleStateInfo {
     public GateHappinessClassification happiness = GateHappinessClassification.normal;
     public int currentFrame = 0;
     public float localAlpha = 0;
-    public GateActivityClassification activity = GateActivityClassification.none;
+    public GateActivityClassification activity = GateActivityClassification.empty;
     public GateWO gate;
     public Vector3 screenPos = Vector3.zero;
     public Vector3 platformPos = Vector3.zero;

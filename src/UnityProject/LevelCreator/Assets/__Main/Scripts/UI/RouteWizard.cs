@@ -225,7 +225,7 @@ public class RouteWizard : MonoBehaviour {
         AMCore.Instance.visualizers.worldActivityNotifier.ShowExclamations();
         AMCore.Instance.worldEvents.manager.ChangeEventVisibility(true);
         ShowInventory();
-        GRPCore.Instance.simpleAudioManager.Play((int)AudioLayer.UI, "ConfirmAddConnection");
+        GRPCore.Instance.simpleAudioManager.Play(AEAudioChannel.sharedLayers, "ConfirmAddConnection");
         selectedAirplaneInfo = null;
         routeAirports.Clear();
         AnalyticsBinding.doEvent(AnalyticsEventTypes.PlayerAction, "Appoint plane to route", newAirplane.Key);
@@ -299,7 +299,7 @@ public class RouteWizard : MonoBehaviour {
           AnalyticsBinding.doEvent(AnalyticsEventTypes.PlayerAction, "Routewizard - Added airport", airport.Key);
         }
         else   {
-            GRPCore.Instance.simpleAudioManager.Play((int)AudioLayer.UI, "DenyOrErrorSound");
+            GRPCore.Instance.simpleAudioManager.Play(AEAudioChannel.sharedLayers, "DenyOrErrorSound");
             if (legitAirport.negativeFeedback.Contains(ErrorType.noFreeGatesLastAdded))
             {
                 arrowPos = routeAirports[routeAirports.Count - 1].WorldPosition;
@@ -522,7 +522,7 @@ public class RouteWizard : MonoBehaviour {
     public bool AddAirportToRoute(AirportWO airport) {
 
         if (routeAirports.Contains(airport)) {
-            GRPCore.Instance.simpleAudioManager.Play((int)AudioLayer.UI, "DenyOrErrorSound");
+            GRPCore.Instance.simpleAudioManager.Play(AEAudioChannel.sharedLayers, "DenyOrErrorSound");
             return false;
         }
 
@@ -552,7 +552,7 @@ public class RouteWizard : MonoBehaviour {
 			bridge.Show();
 			visualizers.Add(bridge);
         }
-        GRPCore.Instance.simpleAudioManager.Play((int)AudioLayer.UI, "ClickAddDestination");
+        GRPCore.Instance.simpleAudioManager.Play(AEAudioChannel.sharedLayers, "ClickAddDestination");
         return true;
     }
 
@@ -560,12 +560,12 @@ public class RouteWizard : MonoBehaviour {
 
         if (routeAirports.Count == 0) {
             AnalyticsBinding.doEvent(AnalyticsEventTypes.ButtonTap, "Route manager - Remove airport", "Denied");
-            GRPCore.Instance.simpleAudioManager.Play((int)AudioLayer.UI, "DenyOrErrorSound");
+            GRPCore.Instance.simpleAudioManager.Play(AEAudioChannel.sharedLayers, "DenyOrErrorSound");
             return false;
         }
 
         AnalyticsBinding.doEvent(AnalyticsEventTypes.ButtonTap, "Route manager - Remove airport", "Ok");
-        GRPCore.Instance.simpleAudioManager.Play((int)AudioLayer.UI, "ClickRemoveDestination");
+        GRPCore.Instance.simpleAudioManager.Play(AEAudioChannel.sharedLayers, "ClickRemoveDestination");
         stackBalloonLerp = 1;
         stackBalloonState = StackBalloonState.removeLast;
 

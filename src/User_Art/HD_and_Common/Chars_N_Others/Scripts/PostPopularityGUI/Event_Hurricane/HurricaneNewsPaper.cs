@@ -79,7 +79,7 @@ public class HurricaneNewsPaper : Element2D
 		}
 		else
 		{
-			GRPCore.Instance.simpleAudioManager.Play(SoundType.MUSIC, "TornadoCelebration", 1f, false, 0f, 1f, false);
+			GRPCore.Instance.simpleAudioManager.Play(AEAudioChannel.worldLayer, "TornadoCelebration", 1f, false, 0f, 1f, false);
 		}
 		FlattenTextureData[] array = new FlattenTextureData[]
 		{

@@ -27,7 +27,7 @@ public class GameStatsSettings : MonoBehaviour
 
         }
 
-        if (DebugMaster.LOGS_LEVEL >= DebugMaster.LOGS_LEVEL_VERBOSE) Debug.Log("MaxUpgrade_LandingSlots: " + MaxUpgrade_LandingSlots
+        if (DebugMaster.LOGS_LEVEL >= DebugMaster.LogsLevel.DebugInfos) Debug.Log("MaxUpgrade_LandingSlots: " + MaxUpgrade_LandingSlots
             + "\nMaxUpgrade_PopularitySlots: " + MaxUpgrade_PopularitySlots
             + "\nMaxUpgrade_HappinessPercentage: " + MaxUpgrade_HappinessPercentage
             + "\nMaxUpgrade_MaintenancePercentage: " + MaxUpgrade_MaintenancePercentage);

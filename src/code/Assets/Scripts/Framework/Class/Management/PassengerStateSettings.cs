@@ -1,4 +1,3 @@
-using Game.Utilities;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

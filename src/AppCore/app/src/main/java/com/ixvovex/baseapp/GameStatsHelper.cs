@@ -1,8 +1,6 @@
     using System;
     using System.Collections.Generic;
     using UnityEngine;
-    using Utility;
-    using Libraries.Language;
 
     public static class GameStatsHelper
     {

@@ -1,5 +1,4 @@
 using UnityEngine;
-using JalteVex.DataLoading;
 using System.Collections;
 
 public class BaseWorldEventScreen : Element2D {

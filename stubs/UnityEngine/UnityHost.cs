@@ -1,0 +1,158 @@
+// Unity engine stand-in: the host side (frame loop, scene hook, reset, messages from native plug-ins, editor context menus), used by the player and the tests; nothing in src/ calls it.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+
+namespace UnityEngine
+{
+	public static partial class UnityHost
+	{
+		// the scenes of the build, in build order
+		public static readonly string[] SceneNames = { "ResolutionChanger", "MainMenu", "LoadScene", "GameScene" };
+		// given a scene name, creates that scene's objects (the game's start)
+		public static Action<string> SceneHook;
+		public static float FrameDeltaTime = 1f / 30f;
+		public static bool QuitRequested { get; private set; }
+		public static bool EchoLog = true;
+		public static readonly List<string> Log = new List<string>();
+		public static readonly List<Exception> Exceptions = new List<Exception>();
+		public static event Action<LogType, string> LogWritten;
+
+		static string projectRoot;
+		public static string ProjectRoot
+		{
+			get
+			{
+				if (projectRoot == null)
+				{
+					string dir = AppContext.BaseDirectory;
+					while (dir != null && !File.Exists(Path.Combine(dir, "src", "Assembly-CSharp.csproj"))) dir = Path.GetDirectoryName(dir);
+					projectRoot = dir ?? Directory.GetCurrentDirectory();
+				}
+				return projectRoot;
+			}
+			set { projectRoot = value; Resources.Reset(); }
+		}
+
+		// back to a fresh engine: no objects, time zero, no input; persistent data in the given folder
+		public static void Reset(string persistentDataPath = null)
+		{
+			Scene.Clear();
+			Time.Reset();
+			Application.Reset();
+			Resources.Reset();
+			ResetInput();
+			if (persistentDataPath != null) Application.persistentDataPath = persistentDataPath;
+			PlayerPrefs.Reload();
+			Log.Clear();
+			Exceptions.Clear();
+			QuitRequested = false;
+		}
+
+		// loads a scene at once, as the engine does at launch
+		public static void LoadScene(string name)
+		{
+			Application.LoadLevel(name);
+			Application.FinishLevelLoad();
+		}
+
+		public static void Frame()
+		{
+			Time.Advance(FrameDeltaTime);
+			InputBeginFrame();
+			Lifecycle.StartPending();
+			Lifecycle.Call("FixedUpdate");
+			Lifecycle.Call("Update");
+			Lifecycle.RunInvokes();
+			Lifecycle.RunCoroutines(false);
+			Lifecycle.StartPending();
+			Lifecycle.Call("LateUpdate");
+			Lifecycle.RunOnGUI();
+			Lifecycle.RunCoroutines(true);
+			Scene.ProcessDestroys();
+			Application.FinishLevelLoad();
+			InputEndFrame();
+		}
+		public static void Frames(int count) { for (int i = 0; i < count && !QuitRequested; i++) Frame(); }
+		public static void Seconds(float seconds) { Frames(Mathf.Max(1, Mathf.RoundToInt(seconds / FrameDeltaTime))); }
+		// plays frames until the queued input has been played, and one more
+		public static void PlayInput() { do Frame(); while (InputPending && !QuitRequested); Frame(); }
+
+		public static IEnumerable<GameObject> RootObjects() { return Scene.Roots(); }
+		public static IEnumerable<GameObject> AllObjects(bool includeInactive = true) { return Scene.Roots().SelectMany(r => r.Descendants(includeInactive)); }
+		public static T Find<T>() where T : Object { return Scene.Find(typeof(T), true).OfType<T>().FirstOrDefault(); }
+
+		public static string DescribeScene()
+		{
+			StringBuilder sb = new StringBuilder("scene " + Application.loadedLevelName + "\n");
+			foreach (GameObject root in Scene.Roots()) Describe(root, 0, sb);
+			return sb.ToString();
+		}
+		static void Describe(GameObject go, int depth, StringBuilder sb)
+		{
+			sb.Append(new string(' ', depth * 2)).Append(go.name).Append(go.activeSelf ? "" : " (inactive)").Append(": ");
+			sb.Append(string.Join(", ", go.Live.Where(c => !(c is Transform)).Select(c => c.GetType().Name))).Append('\n');
+			foreach (Transform child in go.transform.ChildList) Describe(child.gameObject, depth + 1, sb);
+		}
+
+		// what a native plug-in's UnitySendMessage does: a message to every component of the named object
+		public static bool SendMessage(string objectName, string method, string arg)
+		{
+			GameObject go = GameObject.Find(objectName);
+			if (go == null) { Debug.LogError("[UnityHost] SendMessage: no object " + objectName); return false; }
+			bool received = false;
+			foreach (MonoBehaviour mb in go.Live.OfType<MonoBehaviour>().ToArray()) received |= Messages.Send(mb, method, arg ?? "");
+			return received;
+		}
+
+		// runs a [ContextMenu] command on the live component of that type, as the editor does
+		public static bool RunContextMenu(string typeName, string command)
+		{
+			foreach (Component c in Scene.Find(typeof(Component), true).Cast<Component>().Where(c => c.GetType().Name == typeName))
+			{
+				for (Type t = c.GetType(); t != null; t = t.BaseType)
+					foreach (MethodInfo m in t.GetMethods(BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+					{
+						foreach (CustomAttributeData a in m.CustomAttributes)
+						{
+							if (a.AttributeType.Name != "ContextMenu" && a.AttributeType.Name != "ContextMenuAttribute") continue;
+							string item = a.ConstructorArguments.Count > 0 ? a.ConstructorArguments[0].Value as string : null;
+							if (item != command && m.Name != command) continue;
+							Messages.Call(m.IsStatic ? null : c, m, null);
+							return true;
+						}
+					}
+			}
+			Debug.LogError("[UnityHost] No context menu " + command + " on a " + typeName + " in the scene");
+			return false;
+		}
+
+		public static void ApplicationPause(bool paused) { Lifecycle.Broadcast("OnApplicationPause", paused); Lifecycle.Broadcast("OnApplicationFocus", !paused); }
+		public static void Quit()
+		{
+			if (QuitRequested) return;
+			Lifecycle.Broadcast("OnApplicationQuit");
+			QuitRequested = true;
+		}
+
+		internal static void ReportException(Exception e)
+		{
+			Exceptions.Add(e);
+			WriteLog(LogType.Exception, e);
+		}
+
+		internal static void WriteLog(LogType type, object message)
+		{
+			string text = message == null ? "Null" : message.ToString();
+			if (type == LogType.Warning) text = "Warning: " + text;
+			else if (type == LogType.Error) text = "Error: " + text;
+			else if (type == LogType.Exception) text = "Exception: " + text;
+			lock (Log) Log.Add(text);
+			if (EchoLog) Console.WriteLine(text);
+			LogWritten?.Invoke(type, text);
+		}
+	}
+}

@@ -1,0 +1,73 @@
+// The host's part of the Unity stand-in: a console player that starts the game headless and plays frames, driven by commands from a script file or standard input.
+using System;
+using System.Globalization;
+using System.IO;
+using System.Reflection;
+using UnityEngine;
+
+namespace UnityPlayer
+{
+	public static class Program
+	{
+		const string Usage = "commands: frames N | seconds S | click X Y | drag X1 Y1 X2 Y2 | pinch D | key NAME | tilt X Y Z | location LAT LON | send OBJECT METHOD [ARG] | menu TYPE COMMAND | screen | scene | quit";
+
+		public static int Main(string[] args)
+		{
+			string script = null;
+			for (int i = 0; i < args.Length; i++)
+			{
+				if (args[i] == "--size" && i + 1 < args.Length)
+				{
+					string[] wh = args[++i].Split('x');
+					Screen.SetResolution(int.Parse(wh[0]), int.Parse(wh[1]), true);
+				}
+				else script = args[i];
+			}
+			// the game's start: builds the objects of the scene the engine loads
+			MethodInfo start = Type.GetType("GameStart, Assembly-CSharp")?.GetMethod("BuildScene", BindingFlags.Public | BindingFlags.Static);
+			if (start != null) UnityHost.SceneHook = name => start.Invoke(null, new object[] { name });
+			else Console.WriteLine("[player] the game has no start yet: scenes are empty");
+			UnityHost.LoadScene(UnityHost.SceneNames[0]);
+			UnityHost.Frame();
+
+			TextReader input = script != null ? new StreamReader(script) : Console.In;
+			string line;
+			while (!UnityHost.QuitRequested && (line = input.ReadLine()) != null)
+			{
+				line = line.Trim();
+				if (line.Length == 0 || line.StartsWith("#")) continue;
+				Console.WriteLine("> " + line);
+				try { Run(line.Split((char[])null, StringSplitOptions.RemoveEmptyEntries)); }
+				catch (Exception e) when (e is FormatException || e is IndexOutOfRangeException || e is ArgumentException)
+				{
+					Console.WriteLine("[player] bad command: " + e.Message + "\n" + Usage);
+				}
+			}
+			UnityHost.Quit();
+			return 0;
+		}
+
+		static float F(string s) { return float.Parse(s, CultureInfo.InvariantCulture); }
+
+		static void Run(string[] a)
+		{
+			switch (a[0])
+			{
+				case "frames": UnityHost.Frames(int.Parse(a[1])); break;
+				case "seconds": UnityHost.Seconds(F(a[1])); break;
+				case "click": UnityHost.Click(F(a[1]), F(a[2])); UnityHost.PlayInput(); break;
+				case "drag": UnityHost.Drag(F(a[1]), F(a[2]), F(a[3]), F(a[4])); UnityHost.PlayInput(); break;
+				case "pinch": UnityHost.Pinch(F(a[1])); UnityHost.PlayInput(); break;
+				case "key": UnityHost.Key((KeyCode)Enum.Parse(typeof(KeyCode), a[1], true)); UnityHost.PlayInput(); break;
+				case "tilt": UnityHost.Tilt(F(a[1]), F(a[2]), F(a[3])); UnityHost.Frame(); break;
+				case "location": UnityHost.Location(F(a[1]), F(a[2])); UnityHost.Frame(); break;
+				case "send": UnityHost.SendMessage(a[1], a[2], a.Length > 3 ? string.Join(" ", a, 3, a.Length - 3) : ""); UnityHost.Frame(); break;
+				case "menu": UnityHost.RunContextMenu(a[1], string.Join(" ", a, 2, a.Length - 2)); UnityHost.Frame(); break;
+				case "screen": Console.Write(UnityHost.DescribeScreen()); break;
+				case "scene": Console.Write(UnityHost.DescribeScene()); break;
+				case "quit": UnityHost.Quit(); break;
+				default: Console.WriteLine("[player] unknown command " + a[0] + "\n" + Usage); break;
+			}
+		}
+	}
+}

@@ -119,7 +119,7 @@ public class SocialTradingManager
 		StartUrlRequest("requestItem('" + gigya.GetUserId() + "','" + gigya.GetIdFromName(storeInfo.friendName) + "','" + storeInfo.itemKey + "','" + storeInfo.amount + "')", OnRequestSend);
 	}
 
-	public void AcceptRequest(TradeTransaction transaction, bool accepted)
+	public void AcceptRequest(TradeTransaction transaction, bool accepted = true)
 	{
 		this.lastTradeTransaction = transaction;
 		

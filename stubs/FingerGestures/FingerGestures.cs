@@ -18,7 +18,7 @@ public static class FingerGestures
 		public Vector2 Position;
 		public Vector2 PreviousPosition;
 		public Vector2 StartPosition;
-		public float StarTime;
+		public float StartTime;
 
 		internal Finger(int key, Vector2 position)
 		{
@@ -28,7 +28,7 @@ public static class FingerGestures
 			Position = position;
 			PreviousPosition = position;
 			StartPosition = position;
-			StarTime = Time.time;
+			StartTime = Time.time;
 		}
 
 		public Vector2 DeltaPosition

@@ -68,7 +68,7 @@ public class TapRecognizer : GestureRecognizer<TapGesture>
 
 		if (input.Down.Count + input.Released.Count > 1) failed = true;
 		if (Vector2.Distance(candidate.Position, candidate.StartPosition) > MoveTolerance) failed = true;
-		if (MaxDuration > 0f && Time.time - candidate.StarTime > MaxDuration) failed = true;
+		if (MaxDuration > 0f && Time.time - candidate.StartTime > MaxDuration) failed = true;
 
 		if (input.Down.Count == 0)
 		{
@@ -116,7 +116,7 @@ public class LongPressRecognizer : GestureRecognizer<LongPressGesture>
 		if (input.Down.Count + input.Released.Count > 1) done = true;
 		if (Vector2.Distance(candidate.Position, candidate.StartPosition) > MoveTolerance) done = true;
 
-		if (!done && Contains(input.Down, candidate) && Time.time - candidate.StarTime >= Duration)
+		if (!done && Contains(input.Down, candidate) && Time.time - candidate.StartTime >= Duration)
 		{
 			done = true;
 			LongPressGesture gesture = new LongPressGesture();

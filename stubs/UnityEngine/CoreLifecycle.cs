@@ -207,15 +207,32 @@ namespace UnityEngine
 			internal PendingInvoke(string method, float at, float repeat) { this.method = method; this.at = at; this.repeat = repeat; }
 		}
 
+		// while a scene loads, its objects are all made first and woken after, as Unity loads a scene
+		static List<MonoBehaviour> loading;
+		internal static void LoadScene(Action build)
+		{
+			loading = new List<MonoBehaviour>();
+			try { build(); }
+			finally
+			{
+				List<MonoBehaviour> made = loading;
+				loading = null;
+				foreach (MonoBehaviour mb in made)
+					if (!mb.destroyed && mb.gameObject.activeInHierarchy) Activate(mb);
+			}
+		}
+
 		internal static void ComponentAdded(Component c)
 		{
 			if (!(c is MonoBehaviour mb)) return;
 			Scene.behaviours.Add(mb);
-			if (mb.gameObject.activeInHierarchy) Activate(mb);
+			if (loading != null) loading.Add(mb);
+			else if (mb.gameObject.activeInHierarchy) Activate(mb);
 		}
 
 		static void Activate(MonoBehaviour mb)
 		{
+			if (loading != null) return;
 			if (!mb.awoken)
 			{
 				mb.awoken = true;
@@ -290,7 +307,7 @@ namespace UnityEngine
 		internal static void Broadcast(string message, object arg = null)
 		{
 			foreach (MonoBehaviour mb in Scene.behaviours.ToArray())
-				if (Running(mb) && mb.started) Messages.Send(mb, message, arg);
+				if (Running(mb) && mb.awoken) Messages.Send(mb, message, arg);
 		}
 
 		internal static void Call(string message)

@@ -148,6 +148,9 @@ namespace UnityEngine
 
 		public Component AddComponent(Type type)
 		{
+			foreach (RequireComponent r in type.GetCustomAttributes(typeof(RequireComponent), true))
+				foreach (Type required in new[] { r.m_Type0, r.m_Type1, r.m_Type2 })
+					if (required != null && GetComponent(required) == null) AddComponent(required);
 			Component c = (Component)Activator.CreateInstance(type, true);
 			c.owner = this;
 			components.Add(c);
@@ -251,6 +254,7 @@ namespace UnityEngine
 			else if (type == PrimitiveType.Capsule || type == PrimitiveType.Cylinder) go.AddComponent<CapsuleCollider>();
 			else if (type == PrimitiveType.Cube) go.AddComponent<BoxCollider>();
 			else go.AddComponent<MeshCollider>();
+			RenderUtil.SetUpPrimitive(go, type);
 			return go;
 		}
 

@@ -106,7 +106,7 @@ namespace UnityEngine
 			loadedLevelName = name;
 			Time.levelLoadTime = Time.time;
 			Debug.Log("[UnityHost] Loading scene " + name);
-			if (UnityHost.SceneHook != null) UnityHost.SceneHook(name);
+			if (UnityHost.SceneHook != null) Lifecycle.LoadScene(() => UnityHost.SceneHook(name));
 			else Debug.LogWarning("[UnityHost] No scene hook: scene " + name + " is empty");
 			Lifecycle.Broadcast("OnLevelWasLoaded", Array.IndexOf(UnityHost.SceneNames, name));
 			if (op != null) op.isDone = true;
@@ -264,11 +264,14 @@ namespace UnityEngine
 		{
 			if (type == null || type == typeof(Object))
 			{
+				// by the folder it is in, as the project keeps them
 				string p = path.ToLowerInvariant();
-				if (p.Contains("prefab")) type = typeof(GameObject);
-				else if (p.StartsWith("materials/")) type = typeof(Material);
-				else if (p.Contains("clip") || p.Contains("sound") || p.Contains("audio") || p.Contains("music")) type = typeof(AudioClip);
-				else if (p.StartsWith("data/")) return null;
+				string folder = p.Contains("/") ? p.Substring(0, p.IndexOf('/')) : "";
+				if (folder == "data") return null;
+				if (folder == "textures") type = typeof(Texture2D);
+				else if (p.Contains("prefab")) type = typeof(GameObject);
+				else if (folder == "materials") type = typeof(Material);
+				else if (folder == "sounds" || p.Contains("clip") || p.Contains("sound") || p.Contains("audio") || p.Contains("music")) type = typeof(AudioClip);
 				else type = typeof(Texture2D);
 			}
 			if (type == typeof(TextAsset)) return null;

@@ -45,6 +45,7 @@ namespace UnityEngine
 			Application.Reset();
 			Resources.Reset();
 			ResetInput();
+			ResetRender();
 			if (persistentDataPath != null) Application.persistentDataPath = persistentDataPath;
 			PlayerPrefs.Reload();
 			Log.Clear();

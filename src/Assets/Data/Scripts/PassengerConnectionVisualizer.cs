@@ -928,7 +928,7 @@ public class PassengerConnectionVisualizer : MonoBehaviour
 				datas.Add(new FlattenTextureData(50, 165, "" + right.PopularityPoints + "/" + right.DestinationAirport.GetPopularitySlots(), infoTextStripColor, LCFont.Verdana, LCFontSize._24, TextAnchor.LowerLeft));
 				datas.Add(new FlattenTextureData(160, 135, "" + right.Gate.gatePassengers.GetPassengerUnits(), infoTextStripColor, LCFont.Verdana, LCFontSize._24, TextAnchor.LowerLeft));
 				datas.Add(new FlattenTextureData(160, 165, "" + left.PopularityPoints + "/" + left.DestinationAirport.GetPopularitySlots(), infoTextStripColor, LCFont.Verdana, LCFontSize._24, TextAnchor.LowerLeft));
-				selectedBridgeBalloon = GRPCore.Instance.textureUtility.FlattenTexture(SelectedBridgeBG.width, SelectedBridgeBG.height, datas.ToArray(), cleanUpSourceElements: true);
+				selectedBridgeBalloon = GRPCore.Instance.textureUtility.FlattenTexture(SelectedBridgeBG.width, SelectedBridgeBG.height, datas.ToArray());
 				selectedBridgeBalloon.filterMode = FilterMode.Trilinear;
 				selectedBridgeBalloon.anisoLevel = 5;
 			}
@@ -943,7 +943,7 @@ public class PassengerConnectionVisualizer : MonoBehaviour
 				datas.Add(new FlattenTextureData(55, 125, "" + left.StartKey, Color.white, LCFont.Verdana, LCFontSize._24, TextAnchor.LowerCenter));
 				datas.Add(new FlattenTextureData(185, 125, "" + right.StartKey, Color.white, LCFont.Verdana, LCFontSize._24, TextAnchor.LowerCenter));
 				datas.Add(new FlattenTextureData(120, 132, DictionaryDeserializer.GetText("DeleteConnections"), Color.white, LCFont.Noa, LCFontSize._20, TextAnchor.UpperCenter, -1, true));
-				deletionBridgeBalloon = GRPCore.Instance.textureUtility.FlattenTexture(DeletionBridgeBG.width, DeletionBridgeBG.height, datas.ToArray(), cleanUpSourceElements: true);
+				deletionBridgeBalloon = GRPCore.Instance.textureUtility.FlattenTexture(DeletionBridgeBG.width, DeletionBridgeBG.height, datas.ToArray());
 				deletionBridgeBalloon.filterMode = FilterMode.Trilinear;
 				deletionBridgeBalloon.anisoLevel = 5;
 			}

@@ -24,11 +24,12 @@ namespace JalteVex.Garvavik
         public static readonly Type genericListType = typeof(List<>);
         public static readonly string genericListTypeName = typeof(List<>).FullName;
 
-        // separates the values of a concatenated string (see PersistenceHelper.ConcatenateValues)
-        public const string valueSeparator = "\u00A6";
+        // separates the values of a concatenated string (see PersistenceHelper.ConcatenateValues); a private use
+        // character, valid in XML, that no text of the game holds (a string value holding it would be split)
+        public const string valueSeparator = "\uE000";
 
         // a primitive field whose value was null
-        public const string nullPrimitive = "\u00A4null\u00A4";
+        public const string nullPrimitive = "\uE001null\uE001";
 
         /// <summary>
         /// An object field whose value was null: IDS of an object that was never encoded, decoded as null.

@@ -13,17 +13,34 @@ public class JITResourceLoader : MonoBehaviour
 	/// </summary>
 	public List<string> resourcePaths = new List<string>();
 
-	/// <summary>
-	/// 	Key (lower case file name) to Resources path of every asset this loader knows.
-	/// </summary>
-	[HideInInspector]
-	public Dictionary<string, string> jitKeyPathRelations = new Dictionary<string, string>();
-
+	private Dictionary<string, string> keyPathRelations = new Dictionary<string, string>();
+	private int mappedPathCount = -1;
 	private Dictionary<string, Object> loadedAssets = new Dictionary<string, Object>();
+
+	/// <summary>
+	/// 	Key (lower case file name) to Resources path of every asset this loader knows, built from resourcePaths
+	/// 	(again when paths were added).
+	/// </summary>
+	public Dictionary<string, string> jitKeyPathRelations
+	{
+		get
+		{
+			if (mappedPathCount != resourcePaths.Count)
+			{
+				MapKeysToPaths();
+			}
+			return keyPathRelations;
+		}
+	}
 
 	protected virtual void Awake()
 	{
-		jitKeyPathRelations.Clear();
+		MapKeysToPaths();
+	}
+
+	private void MapKeysToPaths()
+	{
+		keyPathRelations.Clear();
 
 		for (int i = 0; i < resourcePaths.Count; i++)
 		{
@@ -34,15 +51,17 @@ public class JITResourceLoader : MonoBehaviour
 			}
 
 			string key = ToKey(path.Substring(path.LastIndexOf('/') + 1));
-			if (jitKeyPathRelations.ContainsKey(key))
+			if (keyPathRelations.ContainsKey(key))
 			{
-				if (DebugMaster.LOGS_LEVEL >= 2) Debug.LogWarning(GetType().Name + ": key '" + key + "' is used by " + jitKeyPathRelations[key] + " and " + path + ", keeping the first");
+				if (DebugMaster.LOGS_LEVEL >= 2) Debug.LogWarning(GetType().Name + ": key '" + key + "' is used by " + keyPathRelations[key] + " and " + path + ", keeping the first");
 				continue;
 			}
-			jitKeyPathRelations.Add(key, path);
+			keyPathRelations.Add(key, path);
 		}
 
-		if (DebugMaster.LOGS_LEVEL >= 3) Debug.Log(GetType().Name + ": " + jitKeyPathRelations.Count + " assets available just in time");
+		mappedPathCount = resourcePaths.Count;
+
+		if (DebugMaster.LOGS_LEVEL >= 3) Debug.Log(GetType().Name + ": " + keyPathRelations.Count + " assets available just in time");
 	}
 
 	public Object this[string Key]

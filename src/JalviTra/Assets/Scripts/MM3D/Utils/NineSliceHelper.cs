@@ -3,7 +3,7 @@ using UnityEngine;
 
 public class NineSliceHelper
 {
-    public static ColoredElement2D nineSliceWindow(Vector2 position, int windowWidth, int windowHeight, float windowAlpha, string nameid = "", NineSliceCornerSize cornersize = NineSliceCornerSize.Automatic, bool hasBorderLine = false)
+    public static ColoredElement2D nineSliceWindow(Vector2 position, int windowWidth, int windowHeight, float windowAlpha = 1f, string nameid = "", NineSliceCornerSize cornersize = NineSliceCornerSize.Automatic, bool hasBorderLine = false)
     {
         return nineSliceWindow(position, windowWidth, windowHeight, windowAlpha, Color.white, nameid, cornersize, hasBorderLine);
     }

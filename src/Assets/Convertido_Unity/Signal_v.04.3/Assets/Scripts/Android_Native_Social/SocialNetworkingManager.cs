@@ -43,6 +43,8 @@ public class SocialNetworkingManager : UniqueMonoBehaviour
 		gigya = GetComponent<Gigya>();
 		if (gigya == null)
 		{
+			// Gigya registers itself with this manager through GRPCore, which must know this manager by then
+			GRPCore.SetDirty();
 			gigya = gameObject.AddComponent<Gigya>();
 		}
 	}

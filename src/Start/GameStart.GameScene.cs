@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public static partial class GameStart
+{
+	static void BuildGameScene()
+	{
+	}
+}

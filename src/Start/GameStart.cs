@@ -1,0 +1,89 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Xml.Serialization;
+using UnityEngine;
+
+/**
+ * The game's start: Unity builds each scene from scene files that this project doesn't have, so
+ * this class creates the GameObjects each scene holds, with their components and the inspector
+ * fields the code reads. The engine calls BuildScene with the name of the scene it loads.
+**/
+public static partial class GameStart
+{
+	public static void BuildScene(string sceneName)
+	{
+		if (sceneName == SceneTransitionManager.SceneName_ResolutionChanger)
+			BuildResolutionChanger();
+		else if (sceneName == SceneTransitionManager.SceneName_MainMenu)
+			BuildMainMenu();
+		else if (sceneName == SceneTransitionManager.SceneName_GameScene)
+			BuildGameScene();
+		// LoadScene is an empty buffer scene
+	}
+
+	// the boot scene: the persistent services (each a singleton on its own object, kept by DontDestroyOnLoad)
+	static void BuildResolutionChanger()
+	{
+		Add<ResolutionChanger>("ResolutionChanger");
+		Add<SplashScreen>("SplashScreen");
+		Add<TextureResourceLoader>("TextureResourceLoader").resourcePaths = Lines("Data/TexturePaths");
+		Add<TextureUtility>("TextureUtility");
+		Add<TextUtility>("TextUtility");
+		Add<SaveGameManager>("SaveGameManager");
+		SceneTransitionManager transitions = Add<SceneTransitionManager>("SceneTransitionManager");
+		transitions.loadingScreens = Data<List<TransitionScreen>>("Data/LoadingScreens");
+		Add<BlueSquareManager>("BlueSquareManager");
+		Add<BlueSquareAEManager>("BlueSquareAEManager");
+		Add<PlatformPerformanceWatchdog>("PlatformPerformanceWatchdog");
+		Add<DebugMaster>("DebugMaster");
+		Add<MemoryManager>("MemoryManager");
+		Add<SimpleAudioManager>("SimpleAudioManager").resourcePaths = Lines("Data/SoundPaths");
+		Add<SocialNetworkingManager>("SocialNetworkingManager");
+		Add<SocialSharingManager>("SocialSharingManager");
+		Add<AndroidInputManager>("AndroidInputManager");
+		Add<StoreManager>("StoreManager");
+		Add<GameTimer>("GameTimer");
+		Add<RateThisApp>("RateThisApp");
+		GameObject gestures = new GameObject("Mouse Gestures");
+		gestures.AddComponent<DragRecognizer>();
+		gestures.AddComponent<PinchRecognizer>();
+		gestures.AddComponent<TwistRecognizer>();
+		gestures.AddComponent<TapRecognizer>();
+		gestures.AddComponent<LongPressRecognizer>();
+		gestures.AddComponent<FingerGestureManager>();
+	}
+
+	static void BuildMainMenu()
+	{
+		Add<MainMenu>("MainMenu");
+	}
+
+	// a new object with one component
+	static T Add<T>(string name, Transform parent = null) where T : Component
+	{
+		GameObject go = new GameObject(name);
+		if (parent != null)
+			go.transform.parent = parent;
+		return go.AddComponent<T>();
+	}
+
+	// a list the inspector held, shipped as a text file in Resources, one entry a line
+	static List<string> Lines(string resourcePath)
+	{
+		TextAsset asset = Resources.Load(resourcePath, typeof(TextAsset)) as TextAsset;
+		return new List<string>(asset.text.Split(new[] { '\n', '\r' }, System.StringSplitOptions.RemoveEmptyEntries));
+	}
+
+	// game data the inspector held, shipped as XML in Resources
+	static T Data<T>(string resourcePath)
+	{
+		TextAsset asset = Resources.Load(resourcePath, typeof(TextAsset)) as TextAsset;
+		if (asset == null)
+		{
+			Debug.LogError("GameStart: missing data " + resourcePath);
+			return default(T);
+		}
+		using (StringReader reader = new StringReader(asset.text))
+			return (T)new XmlSerializer(typeof(T)).Deserialize(reader);
+	}
+}

@@ -27,12 +27,19 @@ public static partial class GameStart
 		Add<ResolutionChanger>("ResolutionChanger");
 		Add<SplashScreen>("SplashScreen");
 		Add<TextureResourceLoader>("TextureResourceLoader").resourcePaths = Lines("Data/TexturePaths");
-		Add<TextureUtility>("TextureUtility");
-		Add<TextUtility>("TextUtility");
+		Font noa = new Font("Noa"), verdana = new Font("Verdana");
+		TextureUtility textures = Add<TextureUtility>("TextureUtility");
+		Set(textures, "NoaFont", noa);
+		Set(textures, "VerdanaFont", verdana);
+		TextUtility text = Add<Camera>("TextUtility").gameObject.AddComponent<TextUtility>();
+		Set(text, "NoaFont", noa);
+		Set(text, "VerdanaFont", verdana);
 		Add<SaveGameManager>("SaveGameManager");
 		SceneTransitionManager transitions = Add<SceneTransitionManager>("SceneTransitionManager");
 		transitions.loadingScreens = Data<List<TransitionScreen>>("Data/LoadingScreens");
-		Add<BlueSquareManager>("BlueSquareManager");
+		BlueSquareManager blueSquare = Add<BlueSquareManager>("BlueSquareManager");
+		blueSquare.BlueSquareLandmarks = Data<RALTAVEL.BlueSquare.BlueSquareLandmarkData>("Data/Landmarks");
+		blueSquare.BlueSquareAppBlackList = Data<RALTAVEL.BlueSquare.BlackListData>("Data/AppBlackList");
 		Add<BlueSquareAEManager>("BlueSquareAEManager");
 		Add<PlatformPerformanceWatchdog>("PlatformPerformanceWatchdog");
 		Add<DebugMaster>("DebugMaster");
@@ -65,6 +72,12 @@ public static partial class GameStart
 		if (parent != null)
 			go.transform.parent = parent;
 		return go.AddComponent<T>();
+	}
+
+	// an inspector field the class keeps private ([SerializeField])
+	static void Set(object target, string field, object value)
+	{
+		target.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public).SetValue(target, value);
 	}
 
 	// a list the inspector held, shipped as a text file in Resources, one entry a line

@@ -355,10 +355,7 @@ namespace UnityEngine
 				foreach (MonoBehaviour mb in guis)
 				{
 					if (!Running(mb)) continue;
-					GUI.depth = 0;
-					GUI.matrix = Matrix4x4.identity;
-					GUI.color = Color.white;
-					GUI.enabled = true;
+					GUI.BeginOnGUI();
 					Messages.Invoke(mb, "OnGUI");
 				}
 			}

@@ -78,7 +78,19 @@ namespace UnityEngine
 		public static int allCamerasCount { get { return Enabled().Count(); } }
 
 		// nothing is drawn by the stand-in
-		public void Render() { }
+		// draws nothing; a target texture learns which texts of the culled layers were in view
+		public void Render()
+		{
+			if (targetTexture == null) return;
+			System.Collections.Generic.List<string> texts = new System.Collections.Generic.List<string>();
+			foreach (TextMesh text in Object.FindObjectsOfType<TextMesh>())
+			{
+				Vector3 local = ToCameraSpace(text.transform.position);
+				if ((cullingMask & (1 << text.gameObject.layer)) != 0 && local.z >= nearClipPlane && local.z <= farClipPlane && !string.IsNullOrEmpty(text.text))
+					texts.Add(text.text);
+			}
+			targetTexture.drawnText = texts.Count > 0 ? string.Join(" ", texts) : null;
+		}
 
 		// --- projection: camera space is the transform's right/up/forward from its position
 		Vector3 ToCameraSpace(Vector3 world)

@@ -9,6 +9,8 @@ namespace UnityEngine
 
 	public class RenderTexture : Texture
 	{
+		// the texts of the text meshes a camera rendered into it: the stand-in draws no glyphs, so this is what a texture read from it shows
+		internal string drawnText;
 		static readonly List<RenderTexture> freeTemporaries = new List<RenderTexture>();
 		Color32[] pixels;   // null until something is blitted in: reads as clear
 		bool created;
@@ -87,6 +89,7 @@ namespace UnityEngine
 		public static void Blit(Texture source, RenderTexture dest)
 		{
 			if (dest == null || source == null) return;
+			dest.drawnText = (source as RenderTexture)?.drawnText;
 			Color32[] from = source.ReadablePixels();
 			Color32[] to = dest.WritablePixels();
 			if (from == null) { Array.Clear(to, 0, to.Length); return; }

@@ -352,6 +352,7 @@ namespace UnityEngine
 		{
 			CheckReadable();
 			Texture target = RenderTexture.active;
+			if (RenderTexture.active != null && RenderTexture.active.drawnText != null) name = RenderTexture.active.drawnText;
 			Color32[] from = target != null ? target.ReadablePixels() : null;
 			int fromWidth = target != null ? target.width : Screen.width;
 			int fromHeight = target != null ? target.height : Screen.height;

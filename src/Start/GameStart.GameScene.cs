@@ -1,8 +1,254 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Xml;
+using System.Xml.Serialization;
 using UnityEngine;
+using Object = UnityEngine.Object;
 
+/**
+ * The GameScene: the globe ("world layer") and the airport ("layer 2") with the HUD. AMCore and its groups find
+ * these objects by type, the prefab pools by name, the rest by the names the code looks for.
+ * Game data the inspector held ships as XML in Resources/Data (SharedInfoLibrary, AEStoreLibrary, WorldData).
+**/
 public static partial class GameStart
 {
+	// the areas of the airport layer, each with a main slot and upgrade slots (terminals also have gate slots)
+	static readonly string[] AirportAreas = { "area_runway_1", "area_runway_2", "area_terminal_1", "area_terminal_2", "area_atc",
+		"area_maintenance_hangar", "area_parking_lot", "area_commercial_center", "area_service_center", "area_security_center",
+		"area_fire_station", "area_transit_center", "area_large_1", "area_small_1", "area_small_2" };
+
 	static void BuildGameScene()
 	{
+		// the objects of the scenes kept loaded (GRPCore's services)
+		HashSet<MonoBehaviour> kept = new HashSet<MonoBehaviour>(Object.FindObjectsOfType<MonoBehaviour>());
+
+		// camera: the world camera flies around the globe, the airport camera over the airport
+		Camera camera = Add<Camera>("Main Camera");
+		camera.tag = "MainCamera";
+		camera.transform.position = new Vector3(0f, 0f, -250f);
+		camera.gameObject.AddComponent<AudioListener>();
+		camera.gameObject.AddComponent<WorldCameraController>();
+		camera.gameObject.AddComponent<AirportCameraController>().SlotsLayerMask = LayerMask.GetMask("Slots");
+		camera.gameObject.AddComponent<WeatherShaderManager>();
+
+		// world layer: the globe (land and water, on the Earth layer the taps hit), its atmosphere, vegetation and airports
+		GameObject world = new GameObject("WorldLayer");
+		GameObject globe = Child("Globe", world.transform);
+		globe.layer = LayerMask.NameToLayer("Earth");
+		globe.AddComponent<SphereCollider>().radius = 100f;
+		Mesh(Child("land", globe.transform));
+		Mesh(Child("water", globe.transform));
+		Child("earthVegetatie", world.transform);
+		Child("AirportComponents", world.transform);
+		AtmosphereController atmosphere = Add<AtmosphereController>("Atmosphere", world.transform);
+		Set(atmosphere, "earth", globe.transform);
+		Set(atmosphere, "spacePlaneTransform", Mesh(Child("SpacePlane", atmosphere.transform)).transform);
+		Set(atmosphere, "hoverPlaneTransform", Mesh(Child("HoverPlane", atmosphere.transform)).transform);
+		DayNightManager dayNight = Add<DayNightManager>("DayNight", world.transform);
+		dayNight.sun = Child("Sun", dayNight.transform).transform;
+		dayNight.moon = Child("Moon", dayNight.transform).transform;
+		dayNight.spaceDust = Child("SpaceDust", dayNight.transform).transform;
+		GameObject misc = Child("Misc");
+		camera.GetComponent<WorldCameraController>().cameraFarClippingTarget = globe.transform;
+
+		// airport layer: the airport with its areas and slots, its ground traffic and scenery
+		GameObject airportLayer = Child("AirportLayer");
+		Airport airport = Add<Airport>("Airport", airportLayer.transform);
+		airport.gameObject.AddComponent<AStarManager>();
+		for (int i = 0; i < AirportAreas.Length; i++)
+		{
+			GameObject area = Child(AirportAreas[i], airport.transform);
+			area.transform.localPosition = new Vector3((i % 5 - 2) * 400f, 0f, (i / 5 - 1) * 400f);
+			List<string> slots = new List<string> { "slot_main", "slot_upgrade_1", "slot_upgrade_2", "slot_upgrade_3" };
+			if (AirportAreas[i].StartsWith(Area.AREA_TYPE_TERMINAL))
+				slots.AddRange(new[] { "slot_gate_1", "slot_gate_2" });
+			for (int j = 0; j < slots.Count; j++)
+			{
+				GameObject slot = Child(slots[j], area.transform);
+				slot.transform.localPosition = j == 0 ? Vector3.zero : new Vector3((j % 2 == 0 ? 1 : -1) * 120f, 0f, (j - 3) * 60f);
+				GameObject view = Child("view", slot.transform);
+				view.layer = LayerMask.NameToLayer("Slots");
+				view.AddComponent<BoxCollider>().size = new Vector3(100f, 10f, 100f);
+				view.SetActive(false);
+			}
+		}
+		Add<ModularAirportManager>("ModularAirportManager", airportLayer.transform);
+		L2DroneManager drones = Add<ParticleSystem>("L2DroneManager", airportLayer.transform).gameObject.AddComponent<L2DroneManager>();
+		drones.cars = new[] { Prefab("l2_Car1") };
+		Add<L2NodeLibrary>("L2NodeLibrary", airportLayer.transform);
+
+		// managers
+		Transform managers = Child("Managers").transform;
+		Fill(Add<WorldData>("WorldData", managers), "Data/WorldData");
+		Add<InventoryData>("InventoryData", managers);
+		Add<WorldPopulator>("WorldPopulator", managers);
+		Add<AirportPopulator>("AirportPopulator", managers);
+		GameLayerManager layers = Add<GameLayerManager>("GameLayerManager", managers);
+		Set(layers, "WorldLayerObjectsToHide", new[] { world, misc });
+		Set(layers, "AirportLayerObjectsToHide", new[] { airportLayer });
+		Add<WorldInputManager>("WorldInputManager", managers);
+		Add<HudManager>("HudManager", managers);
+		Add<RouteWizard>("RouteWizard", managers);
+		Add<WeatherManager>("WeatherManager", managers);
+		Add<ObjectiveManager>("ObjectiveManager", managers);
+		Add<ObjectiveInterface>("ObjectiveInterface", managers);
+		Add<HistoryManager>("HistoryManager", managers);
+		Add<Autoplay>("Autoplay", managers);
+		Add<Audio3DManager>("Audio3DManager", managers);
+		Add<SufferingRewardManager>("SufferingRewardManager", managers);
+		Add<ShaderManager>("ShaderManager", managers);
+		Add<FlyAirplane>("FlyAirplane", managers);
+
+		// controllers
+		Transform controllers = Child("Controllers").transform;
+		Add<AirportsController>("AirportsController", controllers);
+		Add<AirportEntityController>("AirportEntityController", controllers);
+		Add<AirplanesController>("AirplanesController", controllers);
+		Add<PassengersController>("PassengersController", controllers);
+		Add<WorldAudioController>("WorldAudioController", controllers);
+		Add<AirportAudioController>("AirportAudioController", controllers);
+
+		// libraries: the game data, effects, GUI textures and the prefab pools (named as the code finds them)
+		Transform libraries = Child("Libraries").transform;
+		Fill(Add<SharedInfoLibrary>("SharedInfoLibrary", libraries), "Data/SharedInfoLibrary");
+		Add<FXLibrary>("FXLibrary", libraries);
+		Add<WorldEventLibrary>("WorldEventLibrary", libraries);
+		Add<AirportGUILibrary>("AirportGUILibrary", libraries);
+		Pool("WorldAirplanePool", "Prefabs/Airplanes/WorldAirplanes", libraries);
+		Pool("AirportAirplanePool", "Prefabs/Airplanes/AirportAirplanes", libraries);
+		Pool("AirportVehiclePool", "Prefabs/l2_vehicles", libraries);
+		Pool("AirportEntitiePool", "Prefabs/l2_airport_buildings", libraries);
+		Pool("StoreAirplanePool", "Prefabs/Airplanes/StoreAirplanes", libraries);
+		Pool("StoreMiscPool", "Prefabs/Shop 2.0", libraries);
+
+		// settings
+		Transform settings = Child("Settings").transform;
+		Add<WaveGeneratorSettings>("WaveGeneratorSettings", settings);
+		Add<FinancialSettings>("FinancialSettings", settings);
+		Add<PassengerStateSettings>("PassengerStateSettings", settings);
+		Add<AirplaneStateSettings>("AirplaneStateSettings", settings).cruisingSpeedClassifications = new[] { 250f, 400f, 600f, 850f, 1100f };
+		Add<HumanActivitySettings>("HumanActivitySettings", settings);
+		Add<GameStatsSettings>("GameStatsSettings", settings);
+
+		// store: the catalogue, the templates and the 3D viewer of the store items (its emitters, snap points, camera and decors)
+		Transform store = Child("Store").transform;
+		Fill(Add<AEStoreLibrary>("AEStoreLibrary", store), "Data/AEStoreLibrary");
+		Add<StoreTemplateHelper>("StoreTemplateHelper", store);
+		RenderToTextureViewer viewer = Add<RenderToTextureViewer>("RenderToTextureViewer", store);
+		Transform emitters = Child("ParticleEmitters", viewer.transform).transform;
+		Add<ParticleSystem>("SellItemParticleEmitter", emitters);
+		Add<ParticleSystem>("BuyItemParticleEmitter", emitters);
+		Child("SnapPointAir", viewer.transform);
+		Child("SnapPointFloor", viewer.transform);
+		Add<Camera>("RenderToTextureCamera", viewer.transform);
+		Transform decors = Child("Decors", viewer.transform).transform;
+		foreach (string decor in new[] { "AirplaneDefault", "AirplaneUnlocked", "BuildingDefault", "BuildingUnlocked", "AirportsForSale", "AirportsSold", "MiscDefault" })
+			Child("Decor_" + decor, decors);
+
+		// world events
+		Transform worldEvents = Child("WorldEvents").transform;
+		Add<WorldEventManager>("WorldEventManager", worldEvents);
+		Add<SuckAirportVisualizer>("SuckAirportVisualizer", worldEvents);
+		Add<SuckAirplaneVisualizer>("SuckAirplaneVisualizer", worldEvents);
+		Add<HurricaneCountermeasureManager>("HurricaneCountermeasureManager", worldEvents);
+
+		// visualizers of the world layer
+		Transform visualizers = Child("Visualizers").transform;
+		Add<WorldAirportIcons>("WorldAirportIcons", visualizers);
+		Add<ParticleSystem>("PassengerConnectionVisualizer", visualizers).gameObject.AddComponent<PassengerConnectionVisualizer>().EarthLayerMask = LayerMask.GetMask("Earth");
+		Add<PassengerBoosterVisualizer>("PassengerBoosterVisualizer", visualizers);
+		Add<AirportHighlighter>("AirportHighlighter", visualizers);
+		Add<GlobeVisualStateHandler>("GlobeVisualStateHandler", visualizers);
+		Add<WorldActivityNotifier>("WorldActivityNotifier", visualizers);
+
+		// debug views and the debug panel's testers
+		Transform debug = Child("Debug").transform;
+		Add<GameTimeDebugView>("GameTimeDebugView", debug);
+		Add<AirplanesDebugView>("AirplanesDebugView", debug);
+		Add<PassengersDebugView>("PassengersDebugView", debug);
+		Add<HudDebugPanel>("HudDebugPanel", debug);
+		Add<AirportInjector>("AirportInjector", debug);
+		Add<ConnectionStressTester>("ConnectionStressTester", debug);
+		Add<AirplaneStressTester>("AirplaneStressTester", debug);
+
+		// the art the inspector held (textures, materials, shaders, sounds, effect prefabs): blank placeholders named after the field
+		foreach (MonoBehaviour behaviour in Object.FindObjectsOfType<MonoBehaviour>())
+			if (!kept.Contains(behaviour))
+				Placeholders(behaviour);
+	}
+
+	// an empty object
+	static GameObject Child(string name, Transform parent = null)
+	{
+		GameObject go = new GameObject(name);
+		go.transform.parent = parent;
+		return go;
+	}
+
+	// a visible surface: a mesh with a material
+	static GameObject Mesh(GameObject go)
+	{
+		go.AddComponent<MeshFilter>();
+		go.AddComponent<MeshRenderer>().material = new Material(Shader.Find("Diffuse"));
+		return go;
+	}
+
+	// a prefab pool, named as the code finds it, loading its prefabs from resourceLocation
+	static void Pool(string name, string resourceLocation, Transform parent)
+	{
+		Add<PrefabPool>(name, parent).ResourceLocation = resourceLocation;
+	}
+
+	// a prefab the inspector held (a blank placeholder)
+	static GameObject Prefab(string name)
+	{
+		return Resources.Load("Prefabs/" + name, typeof(GameObject)) as GameObject;
+	}
+
+	// an inspector field the code keeps private
+	static void Set(object target, string field, object value)
+	{
+		target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(target, value);
+	}
+
+	// the empty art fields of a component get a blank placeholder named after the field
+	static void Placeholders(MonoBehaviour behaviour)
+	{
+		for (Type t = behaviour.GetType(); t != typeof(MonoBehaviour); t = t.BaseType)
+			foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+			{
+				bool art = typeof(Texture).IsAssignableFrom(f.FieldType) || f.FieldType == typeof(Material) || f.FieldType == typeof(Shader)
+					|| f.FieldType == typeof(AudioClip) || f.FieldType == typeof(GameObject);
+				if (art && (f.IsPublic || f.IsDefined(typeof(SerializeField), false)) && f.GetValue(behaviour) as Object == null)
+					f.SetValue(behaviour, f.FieldType == typeof(GameObject) ? Prefab(f.Name) : Resources.Load("Art/" + f.Name, f.FieldType));
+			}
+	}
+
+	// The inspector fields of a component, from a Resources XML file: each element under the root is the field of that
+	// name, read by an XmlSerializer of the field's own type. World objects bring what the scene held of them: their
+	// [Editable] fields and their buildings (the player's state comes from the savegame).
+	static void Fill(Component component, string resourcePath)
+	{
+		TextAsset asset = Resources.Load(resourcePath, typeof(TextAsset)) as TextAsset;
+		if (asset == null)
+		{
+			Debug.LogError("GameStart: missing data " + resourcePath);
+			return;
+		}
+		XmlAttributeOverrides sceneHeld = new XmlAttributeOverrides();
+		foreach (Type t in typeof(WorldObject).Assembly.GetTypes().Where(t => typeof(WorldObject).IsAssignableFrom(t)))
+			foreach (MemberInfo m in t.GetMembers(BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly))
+				if ((m is FieldInfo || m is PropertyInfo) && !m.IsDefined(typeof(Editable), false) && m.Name != "Entities" && m.Name != "Terminals" && m.Name != "Gates")
+					sceneHeld.Add(t, m.Name, new XmlAttributes { XmlIgnore = true });
+		XmlDocument doc = new XmlDocument();
+		doc.LoadXml(asset.text);
+		foreach (XmlElement e in doc.DocumentElement.ChildNodes.OfType<XmlElement>())
+		{
+			FieldInfo field = component.GetType().GetField(e.Name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+			XmlSerializer reader = new XmlSerializer(field.FieldType, sceneHeld, null, new XmlRootAttribute(e.Name), null);
+			field.SetValue(component, reader.Deserialize(new XmlNodeReader(e)));
+		}
 	}
 }

@@ -74,12 +74,6 @@ public static partial class GameStart
 		return go.AddComponent<T>();
 	}
 
-	// an inspector field the class keeps private ([SerializeField])
-	static void Set(object target, string field, object value)
-	{
-		target.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public).SetValue(target, value);
-	}
-
 	// a list the inspector held, shipped as a text file in Resources, one entry a line
 	static List<string> Lines(string resourcePath)
 	{

@@ -61,7 +61,15 @@ namespace UnityEngine
 
 		public static Object FindObjectOfType(Type type) { return FindObjectsOfType(type).FirstOrDefault(); }
 		public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
-		public static Object[] FindObjectsOfType(Type type) { return Scene.Find(type, false).ToArray(); }
+		// an array of the type asked for, as Unity makes it, so callers may cast it
+		public static Object[] FindObjectsOfType(Type type) { return TypedArray(type, Scene.Find(type, false)); }
+		internal static Object[] TypedArray(Type type, IEnumerable<Object> found)
+		{
+			Object[] items = found.ToArray();
+			Object[] typed = typeof(Object).IsAssignableFrom(type) ? (Object[])Array.CreateInstance(type, items.Length) : new Object[items.Length];
+			Array.Copy(items, typed, items.Length);
+			return typed;
+		}
 		public static T[] FindObjectsOfType<T>() where T : Object { return Scene.Find(typeof(T), false).Cast<T>().ToArray(); }
 
 		public static Object Instantiate(Object original) { return Cloner.Clone(original, null, null, null); }

@@ -288,7 +288,7 @@ namespace UnityEngine
 
 		public static Object[] FindObjectsOfTypeAll(Type type)
 		{
-			return Scene.Find(type, true).Concat(loaded.Values.Where(o => o && type.IsInstanceOfType(o))).Distinct().ToArray();
+			return Object.TypedArray(type, Scene.Find(type, true).Concat(loaded.Values.Where(o => o && type.IsInstanceOfType(o))).Distinct());
 		}
 		public static void UnloadAsset(Object asset)
 		{

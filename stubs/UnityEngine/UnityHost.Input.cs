@@ -188,7 +188,7 @@ namespace UnityEngine
 				.Append(s_LastDrawList.Count).Append(s_LastDrawList.Count == 1 ? " item" : " items").Append('\n');
 			foreach (DrawItem item in s_LastDrawList)
 			{
-				sb.Append("  ").Append(item).Append('\n');
+				sb.Append("  ").Append(item.ToString().Replace('\n', ' ')).Append('\n');
 			}
 			return sb.ToString();
 		}

@@ -100,6 +100,7 @@ public class SceneTransitionManager : UniqueMonoBehaviour
 		stage.addChild(loadingBGObject);
 
 		loadingIndicatorLevelLoad = new Element2D();
+		loadingIndicator = GRPCore.Instance.textureLoader["raltavel_loader_circle"];
 		loadingIndicatorLevelLoad.InitElement2D(new Vector2(Screen.width-loadingIndicator.width-20, Screen.height-loadingIndicator.height-20), loadingIndicator);
 		stage.addChild(loadingIndicatorLevelLoad);
 

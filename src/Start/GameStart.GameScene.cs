@@ -21,7 +21,8 @@ public static partial class GameStart
 
 	static void BuildGameScene()
 	{
-		// the objects of the scenes kept loaded (GRPCore's services)
+		// AMCore locates this scene's objects anew; the objects of the scenes kept loaded (GRPCore's services) stay as they are
+		AMCore.SetDirty();
 		HashSet<MonoBehaviour> kept = new HashSet<MonoBehaviour>(Object.FindObjectsOfType<MonoBehaviour>());
 
 		// camera: the world camera flies around the globe, the airport camera over the airport

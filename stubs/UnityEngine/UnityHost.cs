@@ -30,7 +30,7 @@ namespace UnityEngine
 				{
 					string dir = AppContext.BaseDirectory;
 					while (dir != null && !File.Exists(Path.Combine(dir, "src", "Assembly-CSharp.csproj"))) dir = Path.GetDirectoryName(dir);
-					projectRoot = dir ?? Directory.GetCurrentDirectory();
+					projectRoot = dir ?? typeof(UnityHost).Assembly.GetCustomAttributes<AssemblyMetadataAttribute>().First(a => a.Key == "UnityProjectRoot").Value;
 				}
 				return projectRoot;
 			}

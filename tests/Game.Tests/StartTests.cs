@@ -1,0 +1,48 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+	// the game's start: the engine loads the boot scene, the splash goes on to the main menu and its screens answer input
+	public class StartTests : EngineTest
+	{
+		public StartTests()
+		{
+			UnityHost.SceneHook = GameStart.BuildScene;
+			UnityHost.LoadScene(SceneTransitionManager.SceneName_ResolutionChanger);
+		}
+
+		public override void Dispose()
+		{
+			UnityHost.SceneHook = null;
+			base.Dispose();
+		}
+
+		static bool Shows(string text) { return UnityHost.LastDrawList.Any(d => d.Texture != null && d.Texture.Contains(text)); }
+
+		[Fact]
+		public void BootGoesThroughTheSplashToTheMainMenu()
+		{
+			Assert.NotNull(GameObject.Find("SplashScreen").GetComponent<SplashScreen>());
+			UnityHost.Seconds(5);
+			Assert.Equal(SceneTransitionManager.SceneName_MainMenu, Application.loadedLevelName);
+			Assert.True(Shows("New game button"));
+			Assert.False(Shows("Continue"));
+			Assert.Empty(UnityHost.Exceptions);
+		}
+
+		[Fact]
+		public void EscapeInTheMenuAsksToQuit()
+		{
+			UnityHost.Key(KeyCode.Escape);
+			UnityHost.PlayInput();
+			UnityHost.Seconds(5);
+			UnityHost.Key(KeyCode.Escape);
+			UnityHost.PlayInput();
+			UnityHost.Frames(3);
+			Assert.True(Shows("Quit app choice window msg"));
+			Assert.Empty(UnityHost.Exceptions);
+		}
+	}
+}

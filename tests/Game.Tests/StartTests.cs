@@ -19,7 +19,7 @@ namespace Game.Tests
 			base.Dispose();
 		}
 
-		static bool Shows(string text) { return UnityHost.LastDrawList.Any(d => d.Texture != null && d.Texture.Contains(text)); }
+		static bool Shows(string text) { return UnityHost.LastDrawList.Any(d => d.Texture != null && d.Texture.Replace('\n', ' ').Contains(text)); }
 
 		[Fact]
 		public void BootGoesThroughTheSplashToTheMainMenu()

@@ -30,7 +30,7 @@ public static partial class GameStart
 		camera.tag = "MainCamera";
 		camera.transform.position = new Vector3(0f, 0f, -250f);
 		camera.gameObject.AddComponent<AudioListener>();
-		camera.gameObject.AddComponent<WorldCameraController>();
+		camera.gameObject.AddComponent<WorldCameraController>().DebugGestures = false;
 		camera.gameObject.AddComponent<AirportCameraController>().SlotsLayerMask = LayerMask.GetMask("Slots");
 		camera.gameObject.AddComponent<WeatherShaderManager>();
 
@@ -77,12 +77,17 @@ public static partial class GameStart
 		}
 		Add<ModularAirportManager>("ModularAirportManager", airportLayer.transform);
 		L2DroneManager drones = Add<ParticleSystem>("L2DroneManager", airportLayer.transform).gameObject.AddComponent<L2DroneManager>();
+		drones.DronesEnabled = false;
 		drones.cars = new[] { Prefab("l2_Car1") };
 		Add<L2NodeLibrary>("L2NodeLibrary", airportLayer.transform);
 
 		// managers
 		Transform managers = Child("Managers").transform;
-		Fill(Add<WorldData>("WorldData", managers), "Data/WorldData");
+		WorldData worldData = Add<WorldData>("WorldData", managers);
+		Fill(worldData, "Data/WorldData");
+		int id = 0;
+		foreach (WorldObject wo in worldData.GetAllWorldObjects())
+			wo.SetID(id++);
 		Add<InventoryData>("InventoryData", managers);
 		Add<WorldPopulator>("WorldPopulator", managers);
 		Add<AirportPopulator>("AirportPopulator", managers);
@@ -97,7 +102,7 @@ public static partial class GameStart
 		Add<ObjectiveInterface>("ObjectiveInterface", managers);
 		Add<HistoryManager>("HistoryManager", managers);
 		Add<Autoplay>("Autoplay", managers);
-		Add<Audio3DManager>("Audio3DManager", managers);
+		Add<Audio3DManager>("Audio3DManager", managers).resourcePaths = Lines("Data/Audio3DSoundPaths");
 		Add<SufferingRewardManager>("SufferingRewardManager", managers);
 		Add<ShaderManager>("ShaderManager", managers);
 		Add<FlyAirplane>("FlyAirplane", managers);
@@ -164,11 +169,11 @@ public static partial class GameStart
 		Add<GlobeVisualStateHandler>("GlobeVisualStateHandler", visualizers);
 		Add<WorldActivityNotifier>("WorldActivityNotifier", visualizers);
 
-		// debug views and the debug panel's testers
+		// debug views (kept disabled, as in a release build) and the debug panel's testers
 		Transform debug = Child("Debug").transform;
-		Add<GameTimeDebugView>("GameTimeDebugView", debug);
-		Add<AirplanesDebugView>("AirplanesDebugView", debug);
-		Add<PassengersDebugView>("PassengersDebugView", debug);
+		Add<GameTimeDebugView>("GameTimeDebugView", debug).enabled = false;
+		Add<AirplanesDebugView>("AirplanesDebugView", debug).enabled = false;
+		Add<PassengersDebugView>("PassengersDebugView", debug).enabled = false;
 		Add<HudDebugPanel>("HudDebugPanel", debug);
 		Add<AirportInjector>("AirportInjector", debug);
 		Add<ConnectionStressTester>("ConnectionStressTester", debug);

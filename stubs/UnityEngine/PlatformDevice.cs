@@ -1,8 +1,11 @@
-// Unity engine stand-in: device and platform services (SystemInfo, Handheld, Android Java bridge, Profiler, SleepTimeout, ...), written from the game's callers.
+// Unity engine stand-in: device and platform services (SystemInfo, Handheld, Android Java bridge with its stand-in classes, Profiler, SleepTimeout, ...), written from the game's callers.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.ExceptionServices;
 using System.Security.Cryptography;
 using System.Text;
 
@@ -83,33 +86,152 @@ namespace UnityEngine
 	}
 
 	/// <summary>
-	/// A Java object on the Android side. There is no Java VM here: the stand-in behaves like a device whose Java side
-	/// is absent - every call is logged and answers the default value (null, 0, false).
+	/// Names the Java class a static class of a stand-in assembly serves: AndroidJavaClass(javaClassName).CallStatic,
+	/// CallStatic&lt;T&gt; and GetStatic reach its public static methods (and fields or properties) of the same name.
+	/// </summary>
+	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true, Inherited = false)]
+	public sealed class AndroidJavaStandInAttribute : Attribute
+	{
+		public AndroidJavaStandInAttribute(string javaClassName) { JavaClassName = javaClassName; }
+		public string JavaClassName { get; private set; }
+	}
+
+	// finds the stand-in of a Java class among the assemblies loaded in the process, and calls into it
+	internal static class AndroidJavaStandIns
+	{
+		static readonly object gate = new object();
+		static readonly Dictionary<string, Type> classes = new Dictionary<string, Type>();
+		static readonly HashSet<Assembly> scanned = new HashSet<Assembly>();
+
+		internal static Type Find(string javaClassName)
+		{
+			lock (gate)
+			{
+				foreach (Assembly a in AppDomain.CurrentDomain.GetAssemblies())
+					if (scanned.Add(a)) Scan(a);
+				Type t;
+				return javaClassName != null && classes.TryGetValue(javaClassName, out t) ? t : null;
+			}
+		}
+
+		// only an assembly that references this one can carry the attribute
+		static void Scan(Assembly a)
+		{
+			if (a.IsDynamic || a == typeof(AndroidJavaStandInAttribute).Assembly) return;
+			if (!a.GetReferencedAssemblies().Any(n => n.Name == "UnityEngine")) return;
+			Type[] types;
+			try { types = a.GetTypes(); }
+			catch (ReflectionTypeLoadException e) { types = e.Types.Where(t => t != null).ToArray(); }
+			foreach (Type t in types)
+				foreach (AndroidJavaStandInAttribute at in t.GetCustomAttributes<AndroidJavaStandInAttribute>(false))
+					classes[at.JavaClassName] = t;
+		}
+
+		// the public static method of that name whose parameters take the arguments, as JNI picks a method by its signature
+		internal static MethodInfo Method(Type standIn, string name, object[] args)
+		{
+			foreach (MethodInfo m in standIn.GetMethods(BindingFlags.Public | BindingFlags.Static))
+			{
+				if (m.Name != name) continue;
+				ParameterInfo[] ps = m.GetParameters();
+				if (ps.Length != args.Length) continue;
+				bool fits = true;
+				for (int i = 0; i < ps.Length && fits; i++)
+					fits = args[i] == null ? !ps[i].ParameterType.IsValueType : ps[i].ParameterType.IsInstanceOfType(args[i]);
+				if (fits) return m;
+			}
+			return null;
+		}
+
+		// a Java exception comes out of the call as it was thrown in the stand-in
+		internal static object Invoke(MethodInfo m, object[] args)
+		{
+			try { return m.Invoke(null, args); }
+			catch (TargetInvocationException e)
+			{
+				ExceptionDispatchInfo.Capture(e.InnerException).Throw();
+				throw;
+			}
+		}
+	}
+
+	/// <summary>
+	/// A Java object on the Android side. There is no Java VM here: a class that a stand-in assembly serves (see
+	/// AndroidJavaStandInAttribute) answers its static calls from that stand-in; every other call is logged and answers
+	/// the default value (null, 0, false), as on a device whose Java side is absent.
 	/// </summary>
 	public class AndroidJavaObject : IDisposable
 	{
 		protected readonly string javaClassName;
+		// the C# class serving this Java class, or null
+		private protected readonly Type standIn;
 
 		public AndroidJavaObject(string className, params object[] args)
 		{
 			javaClassName = className;
 			Note("new AndroidJavaObject", args);
 		}
-		protected AndroidJavaObject(string className, bool isClass) { javaClassName = className; }
+		protected AndroidJavaObject(string className, bool isClass)
+		{
+			javaClassName = className;
+			if (isClass) standIn = AndroidJavaStandIns.Find(className);
+		}
 
 		public void Call(string methodName, params object[] args) { Note("Call " + methodName, args); }
 		public T Call<T>(string methodName, params object[] args) { Note("Call " + methodName, args); return default(T); }
-		public void CallStatic(string methodName, params object[] args) { Note("CallStatic " + methodName, args); }
-		public T CallStatic<T>(string methodName, params object[] args) { Note("CallStatic " + methodName, args); return default(T); }
+		public void CallStatic(string methodName, params object[] args) { CallStandIn(methodName, args); }
+		public T CallStatic<T>(string methodName, params object[] args)
+		{
+			object result = CallStandIn(methodName, args);
+			return result is T ? (T)result : default(T);
+		}
 		public T Get<T>(string fieldName) { Note("Get " + fieldName, null); return default(T); }
 		public void Set<T>(string fieldName, T val) { Note("Set " + fieldName, new object[] { val }); }
-		public T GetStatic<T>(string fieldName) { Note("GetStatic " + fieldName, null); return default(T); }
+		public T GetStatic<T>(string fieldName)
+		{
+			if (standIn != null)
+			{
+				FieldInfo f = standIn.GetField(fieldName, BindingFlags.Public | BindingFlags.Static);
+				PropertyInfo p = f == null ? standIn.GetProperty(fieldName, BindingFlags.Public | BindingFlags.Static) : null;
+				if (f != null || p != null)
+				{
+					object value = f != null ? f.GetValue(null) : p.GetValue(null);
+					return value is T ? (T)value : default(T);
+				}
+				Debug.LogError("[AndroidJava] " + javaClassName + ": the stand-in " + standIn.FullName + " has no static field " + fieldName + " - default answer");
+				return default(T);
+			}
+			Note("GetStatic " + fieldName, null);
+			return default(T);
+		}
 		public void SetStatic<T>(string fieldName, T val) { Note("SetStatic " + fieldName, new object[] { val }); }
+
+		// a static call: to the stand-in when there is one, else logged
+		object CallStandIn(string methodName, object[] args)
+		{
+			if (standIn == null)
+			{
+				Note("CallStatic " + methodName, args);
+				return null;
+			}
+			if (args == null) args = new object[0];
+			MethodInfo m = AndroidJavaStandIns.Method(standIn, methodName, args);
+			if (m == null)
+			{
+				Debug.LogError("[AndroidJava] " + javaClassName + ": the stand-in " + standIn.FullName + " has no static method " + methodName + "(" + Describe(args) + ") - default answer");
+				return null;
+			}
+			return AndroidJavaStandIns.Invoke(m, args);
+		}
 
 		protected void Note(string what, object[] args)
 		{
-			string a = args == null ? "" : string.Join(", ", Array.ConvertAll(args, x => x == null ? "null" : x.ToString()));
-			Debug.Log("[AndroidJava] " + javaClassName + ": " + what + "(" + a + ") - no Java side here, default answer");
+			Debug.Log("[AndroidJava] " + javaClassName + ": " + what + "(" + Describe(args) + ") - no Java side here, default answer");
+		}
+
+		static string Describe(object[] args)
+		{
+			return args == null ? "" : string.Join(", ", Array.ConvertAll(args, x => x == null ? "null" : x.ToString()));
 		}
 
 		public void Dispose() { }
@@ -117,7 +239,10 @@ namespace UnityEngine
 
 	public class AndroidJavaClass : AndroidJavaObject
 	{
-		public AndroidJavaClass(string className) : base(className, true) { Note("new AndroidJavaClass", null); }
+		public AndroidJavaClass(string className) : base(className, true)
+		{
+			if (standIn == null) Note("new AndroidJavaClass", null);
+		}
 	}
 
 	/// <summary>Raw JNI calls; without a Java VM they are logged and answer zero.</summary>

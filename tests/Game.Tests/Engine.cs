@@ -18,6 +18,9 @@ namespace Game.Tests
 			DataPath = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
 			UnityHost.EchoLog = false;
 			UnityHost.Reset(DataPath);
+			// the game's service locators look their objects up again
+			GRPCore.SetDirty();
+			AMCore.SetDirty();
 		}
 
 		public virtual void Dispose()

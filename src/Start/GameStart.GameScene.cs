@@ -28,9 +28,10 @@ public static partial class GameStart
 		// camera: the world camera flies around the globe, the airport camera over the airport
 		Camera camera = Add<Camera>("Main Camera");
 		camera.tag = "MainCamera";
-		camera.transform.position = new Vector3(0f, 0f, -250f);
+		camera.transform.position = GlobeHelper.GetLongLatPosition(40f, 10f).normalized * 250f; // above Europe, looking at the globe
+		camera.transform.rotation = Quaternion.LookRotation(-camera.transform.position);
 		camera.gameObject.AddComponent<AudioListener>();
-		camera.gameObject.AddComponent<WorldCameraController>().DebugGestures = false;
+		camera.gameObject.AddComponent<WorldCameraController>().DebugGestures = false; // no gesture debug window
 		camera.gameObject.AddComponent<AirportCameraController>().SlotsLayerMask = LayerMask.GetMask("Slots");
 		camera.gameObject.AddComponent<WeatherShaderManager>();
 
@@ -78,7 +79,6 @@ public static partial class GameStart
 		Add<ModularAirportManager>("ModularAirportManager", airportLayer.transform);
 		L2DroneManager drones = Add<ParticleSystem>("L2DroneManager", airportLayer.transform).gameObject.AddComponent<L2DroneManager>();
 		drones.DronesEnabled = false;
-		drones.cars = new[] { Prefab("l2_Car1") };
 		Add<L2NodeLibrary>("L2NodeLibrary", airportLayer.transform);
 
 		// managers
@@ -88,6 +88,7 @@ public static partial class GameStart
 		int id = 0;
 		foreach (WorldObject wo in worldData.GetAllWorldObjects())
 			wo.SetID(id++);
+		Add<GameTimer>("GameTimer", managers);
 		Add<InventoryData>("InventoryData", managers);
 		Add<WorldPopulator>("WorldPopulator", managers);
 		Add<AirportPopulator>("AirportPopulator", managers);
@@ -101,7 +102,7 @@ public static partial class GameStart
 		Add<ObjectiveManager>("ObjectiveManager", managers);
 		Add<ObjectiveInterface>("ObjectiveInterface", managers);
 		Add<HistoryManager>("HistoryManager", managers);
-		Add<Autoplay>("Autoplay", managers);
+		Add<Autoplay>("Autoplay", managers).enabled = false; // the debug autoplayer, off
 		Add<Audio3DManager>("Audio3DManager", managers).resourcePaths = Lines("Data/Audio3DSoundPaths");
 		Add<SufferingRewardManager>("SufferingRewardManager", managers);
 		Add<ShaderManager>("ShaderManager", managers);
@@ -158,18 +159,23 @@ public static partial class GameStart
 		Add<WorldEventManager>("WorldEventManager", worldEvents);
 		Add<SuckAirportVisualizer>("SuckAirportVisualizer", worldEvents);
 		Add<SuckAirplaneVisualizer>("SuckAirplaneVisualizer", worldEvents);
-		Add<HurricaneCountermeasureManager>("HurricaneCountermeasureManager", worldEvents);
+		Add<HurricaneCountermeasureManager>("HurricaneCountermeasureManager"); // a singleton kept across scenes, on its own
 
 		// visualizers of the world layer
 		Transform visualizers = Child("Visualizers").transform;
 		Add<WorldAirportIcons>("WorldAirportIcons", visualizers);
-		Add<ParticleSystem>("PassengerConnectionVisualizer", visualizers).gameObject.AddComponent<PassengerConnectionVisualizer>().EarthLayerMask = LayerMask.GetMask("Earth");
+		PassengerConnectionVisualizer connections = Add<ParticleSystem>("PassengerConnectionVisualizer", visualizers).gameObject.AddComponent<PassengerConnectionVisualizer>();
+		connections.EarthLayerMask = LayerMask.GetMask("Earth");
+		connections.SpriteSheet = new PassengerSpriteSheetData { texture = Resources.Load("Art/PassengerDoodles", typeof(Texture2D)) as Texture2D };
+		foreach (GateHappinessClassification happiness in Enum.GetValues(typeof(GateHappinessClassification)))
+			foreach (GateActivityClassification activity in Enum.GetValues(typeof(GateActivityClassification)))
+				connections.SpriteSheet.rows.Add(new DoodleSpriteRowdata { happiness = happiness, activity = activity, rowIndex = connections.SpriteSheet.rows.Count });
 		Add<PassengerBoosterVisualizer>("PassengerBoosterVisualizer", visualizers);
 		Add<AirportHighlighter>("AirportHighlighter", visualizers);
 		Add<GlobeVisualStateHandler>("GlobeVisualStateHandler", visualizers);
 		Add<WorldActivityNotifier>("WorldActivityNotifier", visualizers);
 
-		// debug views (kept disabled, as in a release build) and the debug panel's testers
+		// debug views (disabled: their windows would lie over the HUD) and the debug panel's testers
 		Transform debug = Child("Debug").transform;
 		Add<GameTimeDebugView>("GameTimeDebugView", debug).enabled = false;
 		Add<AirplanesDebugView>("AirplanesDebugView", debug).enabled = false;
@@ -179,7 +185,7 @@ public static partial class GameStart
 		Add<ConnectionStressTester>("ConnectionStressTester", debug);
 		Add<AirplaneStressTester>("AirplaneStressTester", debug);
 
-		// the art the inspector held (textures, materials, shaders, sounds, effect prefabs): blank placeholders named after the field
+		// the art the inspector held: blank placeholders
 		foreach (MonoBehaviour behaviour in Object.FindObjectsOfType<MonoBehaviour>())
 			if (!kept.Contains(behaviour))
 				Placeholders(behaviour);
@@ -219,16 +225,20 @@ public static partial class GameStart
 		target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(target, value);
 	}
 
-	// the empty art fields of a component get a blank placeholder named after the field
+	// the empty art fields of a component (textures, materials, shaders, sounds, prefabs) get a blank placeholder named after the field
 	static void Placeholders(MonoBehaviour behaviour)
 	{
 		for (Type t = behaviour.GetType(); t != typeof(MonoBehaviour); t = t.BaseType)
 			foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 			{
-				bool art = typeof(Texture).IsAssignableFrom(f.FieldType) || f.FieldType == typeof(Material) || f.FieldType == typeof(Shader)
-					|| f.FieldType == typeof(AudioClip) || f.FieldType == typeof(GameObject);
-				if (art && (f.IsPublic || f.IsDefined(typeof(SerializeField), false)) && f.GetValue(behaviour) as Object == null)
-					f.SetValue(behaviour, f.FieldType == typeof(GameObject) ? Prefab(f.Name) : Resources.Load("Art/" + f.Name, f.FieldType));
+				if ((!f.IsPublic && !f.IsDefined(typeof(SerializeField), false)) || f.GetValue(behaviour) != null)
+					continue;
+				if (f.FieldType == typeof(GameObject))
+					f.SetValue(behaviour, Prefab(f.Name));
+				else if (f.FieldType == typeof(GameObject[]))
+					f.SetValue(behaviour, new[] { Prefab(f.Name) });
+				else if (typeof(Texture).IsAssignableFrom(f.FieldType) || f.FieldType == typeof(Material) || f.FieldType == typeof(Shader) || f.FieldType == typeof(AudioClip))
+					f.SetValue(behaviour, Resources.Load("Art/" + f.Name, f.FieldType));
 			}
 	}
 

@@ -23,6 +23,8 @@ namespace UnityPlayer
 				}
 				else script = args[i];
 			}
+			// the native plug-ins' stand-ins (Gigya, analytics, QR download): loaded, so the engine's Java bridge finds them
+			System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(GigyaStandIn.GigyaNative).TypeHandle);
 			// the game's start: builds the objects of the scene the engine loads
 			MethodInfo start = Type.GetType("GameStart, Assembly-CSharp")?.GetMethod("BuildScene", BindingFlags.Public | BindingFlags.Static);
 			if (start != null) UnityHost.SceneHook = name => start.Invoke(null, new object[] { name });

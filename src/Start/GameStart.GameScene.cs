@@ -36,7 +36,7 @@ public static partial class GameStart
 		camera.gameObject.AddComponent<WeatherShaderManager>();
 
 		// world layer: the globe (land and water, on the Earth layer the taps hit), its atmosphere, vegetation and airports
-		GameObject world = new GameObject("WorldLayer");
+		GameObject world = Child("WorldLayer");
 		GameObject globe = Child("Globe", world.transform);
 		globe.layer = LayerMask.NameToLayer("Earth");
 		globe.AddComponent<SphereCollider>().radius = 100f;
@@ -52,8 +52,8 @@ public static partial class GameStart
 		dayNight.sun = Child("Sun", dayNight.transform).transform;
 		dayNight.moon = Child("Moon", dayNight.transform).transform;
 		dayNight.spaceDust = Child("SpaceDust", dayNight.transform).transform;
-		GameObject misc = Child("Misc");
 		camera.GetComponent<WorldCameraController>().cameraFarClippingTarget = globe.transform;
+		GameObject misc = Child("Misc"); // the world airplanes
 
 		// airport layer: the airport with its areas and slots, its ground traffic and scenery
 		GameObject airportLayer = Child("AirportLayer");

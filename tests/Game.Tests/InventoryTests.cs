@@ -13,7 +13,7 @@ namespace Game.Tests
 		public InventoryTests()
 		{
 			GameObject store = new GameObject("AEStoreLibrary");
-			store.SetActive(false);
+			store.SetActive(false); // the inspector fields are set before Awake, as a scene load does
 			AEStoreLibrary library = store.AddComponent<AEStoreLibrary>();
 			library.Airplanes = new List<AEStoreItem> { new AEStoreItem { Storeid = "small", Itemtype = AEStoreItemType.Airplanes, Price = 1000 } };
 			library.Buildings = new List<AEStoreItem> { new AEStoreItem { Storeid = "hangarOld", Itemtype = AEStoreItemType.Buildings, Price = 300 } };
@@ -23,7 +23,7 @@ namespace Game.Tests
 			store.SetActive(true);
 			inventory = new GameObject("InventoryData").AddComponent<InventoryData>();
 			financial = Object.FindObjectOfType<FinancialSettings>();
-			AMCore.SetDirty();
+			AMCore.SetDirty(); // the store library's Awake looked AMCore up before the inventory was there
 		}
 
 		[Fact]

@@ -36,12 +36,7 @@ namespace Game.Tests
 			world.airports = new List<AirportWO>();
 			world.airplanes = new List<AirplaneWO>();
 			world.passengers = new List<PassengerWO>();
-			AMCore.SetDirty();
-		}
-
-		public override void Dispose()
-		{
-			base.Dispose();
+			// found anew once the world is built, whatever looked AMCore up while it was being built
 			AMCore.SetDirty();
 		}
 

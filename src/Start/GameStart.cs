@@ -42,14 +42,13 @@ public static partial class GameStart
 		blueSquare.BlueSquareAppBlackList = Data<RALTAVEL.BlueSquare.BlackListData>("Data/AppBlackList");
 		Add<BlueSquareAEManager>("BlueSquareAEManager");
 		Add<PlatformPerformanceWatchdog>("PlatformPerformanceWatchdog");
-		Add<DebugMaster>("DebugMaster");
+		Add<DebugMaster>("DebugMaster").AutoplayerEnabled = false;
 		Add<MemoryManager>("MemoryManager");
 		Add<SimpleAudioManager>("SimpleAudioManager").resourcePaths = Lines("Data/SoundPaths");
 		Add<SocialNetworkingManager>("SocialNetworkingManager");
 		Add<SocialSharingManager>("SocialSharingManager");
 		Add<AndroidInputManager>("AndroidInputManager");
 		Add<StoreManager>("StoreManager");
-		Add<GameTimer>("GameTimer");
 		Add<RateThisApp>("RateThisApp");
 		GameObject gestures = new GameObject("Mouse Gestures");
 		gestures.AddComponent<DragRecognizer>();

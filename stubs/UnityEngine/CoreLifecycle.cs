@@ -225,6 +225,7 @@ namespace UnityEngine
 		internal static void ComponentAdded(Component c)
 		{
 			if (!(c is MonoBehaviour mb)) return;
+			Serialization.FillDefaults(mb, 0);
 			Scene.behaviours.Add(mb);
 			if (loading != null) loading.Add(mb);
 			else if (mb.gameObject.activeInHierarchy) Activate(mb);
@@ -359,6 +360,36 @@ namespace UnityEngine
 					Messages.Invoke(mb, "OnGUI");
 				}
 			}
+		}
+	}
+
+	// what Unity's serializer does to a new script: serialized lists, arrays, strings and serializable classes are never null
+	internal static class Serialization
+	{
+		internal static void FillDefaults(object target, int depth)
+		{
+			if (depth > 6) return;
+			for (Type t = target.GetType(); t != null && t.Assembly != typeof(Object).Assembly && t != typeof(object); t = t.BaseType)
+				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+				{
+					if (f.IsNotSerialized || f.IsInitOnly || f.GetValue(target) != null) continue;
+					if (!f.IsPublic && !f.IsDefined(typeof(SerializeField), false)) continue;
+					object value = Default(f.FieldType);
+					if (value == null) continue;
+					f.SetValue(target, value);
+					if (!(value is string) && !(value is Array) && !(value is IList)) FillDefaults(value, depth + 1);
+				}
+		}
+
+		static object Default(Type type)
+		{
+			if (type == typeof(string)) return "";
+			if (type.IsArray && type.GetArrayRank() == 1) return Array.CreateInstance(type.GetElementType(), 0);
+			if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)) return Activator.CreateInstance(type);
+			if (type.IsClass && !type.IsAbstract && type.IsSerializable && !typeof(Object).IsAssignableFrom(type) && !typeof(Delegate).IsAssignableFrom(type)
+				&& type.GetConstructor(Type.EmptyTypes) != null && !type.IsGenericType)
+				return Activator.CreateInstance(type);
+			return null;
 		}
 	}
 

@@ -181,6 +181,7 @@ public class HudManager : MonoBehaviour
         blackBgOverlay.height = Screen.height;
 		blackBgOverlay.clickableArea = new Rect(0, 0, Screen.width, Screen.height);
 		blackBgOverlay.alpha = 0f;
+		blackBgOverlay.isTappable = false; // never shown: it must not take the taps meant for the panels under it
         stage.addChild(blackBgOverlay);
         
         storePopup = new StorePopup();

@@ -40,9 +40,11 @@ public static partial class GameStart
 		BlueSquareManager blueSquare = Add<BlueSquareManager>("BlueSquareManager");
 		blueSquare.BlueSquareLandmarks = Data<RALTAVEL.BlueSquare.BlueSquareLandmarkData>("Data/Landmarks");
 		blueSquare.BlueSquareAppBlackList = Data<RALTAVEL.BlueSquare.BlackListData>("Data/AppBlackList");
-		Add<BlueSquareAEManager>("BlueSquareAEManager");
+		Add<BlueSquareAEManager>("BlueSquareAEManager").BlueSquareRewardsData = Data<CheckinRewardData>("Data/CheckinRewards");
 		Add<PlatformPerformanceWatchdog>("PlatformPerformanceWatchdog");
-		Add<DebugMaster>("DebugMaster").AutoplayerEnabled = false;
+		DebugMaster debugMaster = Add<DebugMaster>("DebugMaster");
+		debugMaster.AutoplayerEnabled = false;
+		debugMaster.RateThisAppEnableAndroid = true; // the Android app asks for a review once the game has loaded
 		Add<MemoryManager>("MemoryManager");
 		Add<SimpleAudioManager>("SimpleAudioManager").resourcePaths = Lines("Data/SoundPaths");
 		Add<SocialNetworkingManager>("SocialNetworkingManager");

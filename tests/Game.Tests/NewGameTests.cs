@@ -29,5 +29,20 @@ namespace Game.Tests
 			StartNewGame(true);
 			Assert.Equal(story + 150000, AMCore.Instance.inventoryData.Credits);
 		}
+	
+		[Fact]
+		public void EscapeInTheGameSavesAndExitsToAMenuThatOffersContinue()
+		{
+			Assert.False(Shows("Continue game button"));
+			StartNewGame(false);
+			UnityHost.Key(KeyCode.Escape);
+			UnityHost.PlayInput();
+			UnityHost.Frames(3);
+			Assert.True(Shows("Back menu choice window msg"));
+			Tap(610, 490);
+			UnityHost.Seconds(10);
+			Assert.Equal(SceneTransitionManager.SceneName_MainMenu, Application.loadedLevelName);
+			Assert.True(Shows("Continue game button"));
+		}
 	}
 }

@@ -226,7 +226,7 @@ public class BlueSquareAEManager : UniqueMonoBehaviour
         {
             return item.Key == AirplaneKey;
         });
-        if (airplane != null && !airplane.ArtAvailable)
+        if (airplane != null && airplane.ArtAvailable)
         {
             while (--amount > -1)
             {

@@ -15,12 +15,13 @@ public static class GlobeHelper
 
 	/// <summary>
 	/// Point on the game globe of a latitude (north positive, degrees) and longitude (east positive, degrees).
+	/// Unity's space is left-handed: seen from outside with north up, east lies to the right when x falls as the longitude grows.
 	/// </summary>
 	public static Vector3 GetLongLatPosition(float latitude, float longitude)
 	{
 		float lat = latitude * Mathf.Deg2Rad;
 		float lon = longitude * Mathf.Deg2Rad;
-		return new Vector3(Mathf.Cos(lat) * Mathf.Sin(lon), Mathf.Sin(lat), Mathf.Cos(lat) * Mathf.Cos(lon)) * GameGlobeRadius;
+		return new Vector3(-Mathf.Cos(lat) * Mathf.Sin(lon), Mathf.Sin(lat), Mathf.Cos(lat) * Mathf.Cos(lon)) * GameGlobeRadius;
 	}
 
 	/// <summary>

@@ -47,6 +47,8 @@ public class SocialNetworkingManager : UniqueMonoBehaviour
 			GRPCore.SetDirty();
 			gigya = gameObject.AddComponent<Gigya>();
 		}
+
+		gigya.generalResponse += onGigyaResponse;
 	}
 
 	private void Start()
@@ -65,6 +67,43 @@ public class SocialNetworkingManager : UniqueMonoBehaviour
 			socialTradingManager.Dispose();
 			socialTradingManager = null;
 		}
+	}
+
+	/// <summary>
+	/// A login the player asked for failed or was cancelled: the player is told so, with the reason Gigya gave, in the
+	/// choice window of the scene shown (the game's HUD or the main menu).
+	/// </summary>
+	private void onGigyaResponse(GigyaEventTypes type, string status, object result)
+	{
+		if (type != GigyaEventTypes.Login || status != Gigya.FAILED_STATUS)
+		{
+			return;
+		}
+
+		ChoiceWindow choiceWindow = null;
+		if (AMCore.Instance != null && AMCore.Instance.hudManager != null)
+		{
+			choiceWindow = AMCore.Instance.hudManager.choiceWindow;
+		}
+		else if (GRPCore.Instance.mainMenu != null)
+		{
+			choiceWindow = GRPCore.Instance.mainMenu.choiceWindow;
+		}
+
+		if (choiceWindow == null)
+		{
+			return;
+		}
+
+		// the failure is "errorCode|errorMessage"
+		string[] error = (result != null) ? result.ToString().Split('|') : new string[0];
+		string message = DictionaryDeserializer.GetText("OopsSomethingWentWrong");
+		if (error.Length > 1)
+		{
+			message += "\n" + error[1];
+		}
+
+		choiceWindow.createChoice(message, DictionaryDeserializer.GetText("Ok"), null, null, null, true);
 	}
 
 	#region Native callbacks

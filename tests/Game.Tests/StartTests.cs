@@ -10,20 +10,23 @@ namespace Game.Tests
 		public StartTests()
 		{
 			UnityHost.SceneHook = GameStart.BuildScene;
-			UnityHost.LoadScene(SceneTransitionManager.SceneName_ResolutionChanger);
 		}
 
 		public override void Dispose()
 		{
 			UnityHost.SceneHook = null;
+			Application.platform = RuntimePlatform.LinuxPlayer;
 			base.Dispose();
 		}
+
+		static void Boot() { UnityHost.LoadScene(SceneTransitionManager.SceneName_ResolutionChanger); }
 
 		static bool Shows(string text) { return UnityHost.LastDrawList.Any(d => d.Texture != null && d.Texture.Replace('\n', ' ').Contains(text)); }
 
 		[Fact]
 		public void BootGoesThroughTheSplashToTheMainMenu()
 		{
+			Boot();
 			Assert.NotNull(GameObject.Find("SplashScreen").GetComponent<SplashScreen>());
 			UnityHost.Seconds(5);
 			Assert.Equal(SceneTransitionManager.SceneName_MainMenu, Application.loadedLevelName);
@@ -35,6 +38,7 @@ namespace Game.Tests
 		[Fact]
 		public void EscapeInTheMenuAsksToQuit()
 		{
+			Boot();
 			UnityHost.Key(KeyCode.Escape);
 			UnityHost.PlayInput();
 			UnityHost.Seconds(5);
@@ -43,6 +47,17 @@ namespace Game.Tests
 			UnityHost.Frames(3);
 			Assert.True(Shows("Quit app choice window msg"));
 			Assert.Empty(UnityHost.Exceptions);
+		}
+	
+		[Fact]
+		public void AnAndroidDeviceBelowTheSupportedResolutionGetsOnlyTheNotSupportedMessage()
+		{
+			Application.platform = RuntimePlatform.Android;
+			UnityHost.SetScreenSize(AESystemSpecs.minSupportWidth - 1, AESystemSpecs.minSupportHeight - 1);
+			Boot();
+			UnityHost.Seconds(5);
+			Assert.True(Shows("This device is not supported"));
+			Assert.False(Shows("New game button"));
 		}
 	}
 }

@@ -117,7 +117,7 @@ public class ObjectiveContent
         era1Objectives.Add(new Objective(objID, //ID
                                         1919, //Unlocked rank
                                         sub, //Subobjectives
-                                        0, //Reward credits
+                                        1919, //Reward credits
                                         "Learn about the interface from the advisors", //Title
                                         "The game contains numerous interfaces. Some you will use often, some less. Your advisors will point out a few of the most important functions.",//Description
                                         null,
@@ -156,7 +156,7 @@ public class ObjectiveContent
         era1Objectives.Add(new Objective(objID, //ID
                                         1919, //Unlocked rank
                                         sub, //Subobjectives
-                                        0, //Reward credits
+                                        1920, //Reward credits
                                         "Learn about buying and using airplanes", //Title
                                         "RALTAVEL, one of the oldest airlines in the world, has just been founded. The airline owns 5 airplanes and has a route between Amsterdam and London. Let's get those airplanes in the air! ",//Description
                                         null,
@@ -236,7 +236,7 @@ public class ObjectiveContent
         era1Objectives.Add(new Objective(objID, //ID
                                         1919, //Unlocked rank
                                         sub, //Subobjectives
-                                        0, //Reward credits
+                                        1922, //Reward credits
                                         "Earn 100 credits", //Title
                                         "You will need to understand how to make money. It's simple: every time an aircraft takes off, you receive money for every passenger on board. But when an airplane lands, you lose the money that is paid automatically for refuelling and maintenance.",//Description
                                         null,
@@ -276,7 +276,7 @@ public class ObjectiveContent
         era1Objectives.Add(new Objective(objID, //ID
                                         1919, //Unlocked rank
                                         sub, //Subobjectives
-                                        0, //Reward credits
+                                        1923, //Reward credits
                                         "Learn about selling credits", //Title
                                         "Passengers will want more options as air travel becomes more popular. You can buy landing rights to new airports in your inventory.",//Description
                                         null,
@@ -354,7 +354,7 @@ public class ObjectiveContent
         era1Objectives.Add(new Objective(objID, //ID
                                         1919, //Unlocked rank
                                         sub, //Subobjectives
-                                        0, //Reward credits
+                                        1925, //Reward credits
                                         "Manage multiple destinations", //Title
                                         "Airplanes are valuable assets that must be managed wisely. By connecting 3 or more airports, you can offer multiple connections with 1 airplane.",//Description
                                         null,
@@ -393,7 +393,7 @@ public class ObjectiveContent
         era1Objectives.Add(new Objective(objID, //ID
                                         1919, //Unlocked rank
                                         sub, //Subobjectives
-                                        0, //Reward credits
+                                        1926, //Reward credits
                                         "Learn about terminals and gates", //Title
                                         "Your airports are running out of capacity. You will need to build more terminals and gates to accommodate more connections.",//Description
                                         null,
@@ -434,7 +434,7 @@ public class ObjectiveContent
         era1Objectives.Add(new Objective(objID, //ID
                                         1919, //Unlocked rank
                                         sub, //Subobjectives
-                                        0, //Reward credits
+                                        1927, //Reward credits
                                         "Learn about capacity", //Title
                                         "Upgrade your airport by adding buildings. Larger and more modern buildings will become available over time.",//Description
                                         null,
@@ -472,7 +472,7 @@ public class ObjectiveContent
         era1Objectives.Add(new Objective(objID, //ID
                                         1919, //Unlocked rank
                                         sub, //Subobjectives
-                                        0, //Reward credits
+                                        1928, //Reward credits
                                         "Increase popularity by adding new routes", //Title
                                         "As RALTAVEL grew, so did the public's appetite for more exotic locations. The more connections an airport offers, the more popular it will become as a destination.",//Description
                                         null,
@@ -512,7 +512,7 @@ public class ObjectiveContent
         era1Objectives.Add(new Objective(objID, //ID
                                         1919, //Unlocked rank
                                         sub, //Subobjectives
-                                        0, //Reward credits
+                                        1929, //Reward credits
                                         "Increase happiness by adding new luxury buildings", //Title
                                         "During this era, air travel was reserved for wealthy passengers, who demanded a high level of service. Increase your airports' luxury value to attract more high-paying passengers!",//Description
                                         null,
@@ -555,7 +555,7 @@ public class ObjectiveContent
         era1Objectives.Add(new Objective(objID, //ID
                                         1919, //Unlocked rank
                                         sub, //Subobjectives
-                                        0, //Reward credits
+                                        1930, //Reward credits
                                         "Weather is disrupting flight schedules", //Title
                                         "Weather plays a huge factor in air travel. As more traffic comes to your airports, weather will start to affect your timetable. The 4 types of weather, sun, storm, snow and fog will disrupt daily business at your airport. You will need to expand your airport capacity to manage these disruptions.",//Description
                                         null,
@@ -593,7 +593,7 @@ public class ObjectiveContent
         era1Objectives.Add(new Objective(objID, //ID
                                         1919, //Unlocked rank
                                         sub, //Subobjectives
-                                        0, //Reward credits
+                                        1931, //Reward credits
                                         "Own 10 profitable airplanes", //Title
                                         "As operations grew, RALTAVEL became one of the first airlines to fly to South East Asia, first with a postal service and later with a passenger flight.",//Description
                                         null,
@@ -633,7 +633,7 @@ public class ObjectiveContent
         era1Objectives.Add(new Objective(objID, //ID
                                         1919, //Unlocked rank
                                         sub, //Subobjectives
-                                        0, //Reward credits
+                                        1932, //Reward credits
                                         "Expand your network", //Title
                                         "The Fokker F.XVIII was one of the first true airliners, built to accommodate 12 passengers. Some airplanes even had sleeping berths.",//Description
                                         null,
@@ -671,7 +671,7 @@ public class ObjectiveContent
         era1Objectives.Add(new Objective(objID, //ID
                                        1919, //Unlocked rank
                                        sub, //Subobjectives
-                                       0, //Reward credits
+                                       1933, //Reward credits
                        "Create a profitable network", //Title
                                        "As operations grew, RALTAVEL became one of the first airlines to fly around the globe.",//Description
                                        null,
@@ -709,7 +709,7 @@ public class ObjectiveContent
         era1Objectives.Add(new Objective(objID, //ID
                                         1919, //Unlocked rank
                                         sub, //Subobjectives
-                                        0, //Reward credits
+                                        1934, //Reward credits
                                         "Prosper during a harsh winter", //Title
                                         "Operating during the winter put a huge strain on pilots and ground personnel.",//Description
                                         null,
@@ -756,7 +756,7 @@ public class ObjectiveContent
         era1Objectives.Add(new Objective(objID, //ID
                                         1935, //Unlocked rank
                                         sub, //Subobjectives
-                                        0, //Reward credits
+                                        1935, //Reward credits
                                         "Add Jakarta to your network", //Title
                                         "The introduction of longer range aircraft ushered in a new era in air travel, making destinations around the globe attainable.",//Description
                                         null,
@@ -794,7 +794,7 @@ public class ObjectiveContent
         era1Objectives.Add(new Objective(objID, //ID
                                        1919, //Unlocked rank
                                        sub, //Subobjectives
-                                       0, //Reward credits
+                                       1936, //Reward credits
                                        "Learn about maintenance", //Title
                                        "With the arrival of the DC-2, air travel had come of age. Airplanes that could reach the corners of the globe made maintenance and ground operations more important. Build hangars and other infrastructure to keep your airplanes in good condition. If an airplane reaches a critically low maintenance level - indicated by the red wrench - it will be grounded until maintenance hangars are built at that airport.",//Description
                                        null,
@@ -834,7 +834,7 @@ public class ObjectiveContent
         era1Objectives.Add(new Objective(objID, //ID
                                        1919, //Unlocked rank
                                        sub, //Subobjectives
-                                       0, //Reward credits
+                                       1937, //Reward credits
                                        "Upgrade your maintenance capabilities", //Title
                                        "Maintenance was carried out at the larger airports RALTAVEL flew to, mainly Amsterdam. Make sure that along their routes, all your airplanes pass an airport with maintenance capabilities.",//Description
                                        null,
@@ -872,7 +872,7 @@ public class ObjectiveContent
         era1Objectives.Add(new Objective(objID, //ID
                                                 1919, //Unlocked rank
                                                 sub, //Subobjectives
-                                                0, //Reward credits
+                                                1938, //Reward credits
                                                 "Learn about maintenance upgrades", //Title
                                                 "Maintenance was carried out at the larger airports RALTAVEL flew to, mainly Amsterdam. Make sure that along their routes, all your airplanes pass an airport with maintenance capabilities.",//Description
                                                 null,
@@ -912,7 +912,7 @@ public class ObjectiveContent
         era1Objectives.Add(new Objective(objID, //ID
                                                 1919, //Unlocked rank
                                                 sub, //Subobjectives
-                                                0, //Reward credits
+                                                1939, //Reward credits
                                                 "Wartime operations", //Title
                                                 "RALTAVEL did not fly in Europe during World War II. Many airplanes were used for emergency transport or were lost during the conflict. Certain routes were maintained, such as the one from England (Bristol) to Lisbon.",//Description
                                                 null,
@@ -949,7 +949,7 @@ public class ObjectiveContent
         era1Objectives.Add(new Objective(objID, //ID
                                         1946, //Unlocked rank
                                         sub, //Subobjectives
-                                        0, //Reward credits
+                                        1946, //Reward credits
                                         "Create a transatlantic connection", //Title
                                         "After the war, RALTAVEL was the first continental European airline to launch transatlantic routes, the first being from Amsterdam to New York.",//Description
                                         null,
@@ -990,7 +990,7 @@ public class ObjectiveContent
         era1Objectives.Add(new Objective(objID, //ID
                                         1947, //Unlocked rank
                                         sub, //Subobjectives
-                                        0, //Reward credits
+                                        1947, //Reward credits
                                         "Expand your network in the Americas", //Title
                                         "America is the spiritual home of air travel. Expand your operations here to become a world-class airline.",//Description
                                         null,
@@ -1028,7 +1028,7 @@ public class ObjectiveContent
         era1Objectives.Add(new Objective(objID, //ID
                                         1919, //Unlocked rank
                                         sub, //Subobjectives
-                                        0, //Reward credits
+                                        1948, //Reward credits
                                         "Expand your global network", //Title
                                         "Introduce multiple transatlantic flights and achieve a full global network.",//Description
                                         null,
@@ -1069,7 +1069,7 @@ public class ObjectiveContent
         era1Objectives.Add(new Objective(objID, //ID
                                         1949, //Unlocked rank
                                         sub, //Subobjectives
-                                        0, //Reward credits
+                                        1949, //Reward credits
                                         "Prosper during a stormy summer", //Title
                                         "Operating during stormy seasons puts a huge strain on air flight operations.",//Description
                                         null,
@@ -1109,7 +1109,7 @@ public class ObjectiveContent
         era1Objectives.Add(new Objective(objID, //ID
                                                 1950, //Unlocked rank
                                                 sub, //Subobjectives
-                                                0, //Reward credits
+                                                1950, //Reward credits
                                                 "Build a modern ATC in Amsterdam", //Title
                                                 "The renovation of Schiphol Airport began in 1947. You can now build modern air traffic control towers (ATCs), which make it possible to build modern upgrades.",//Description
                                                 null,
@@ -1148,7 +1148,7 @@ public class ObjectiveContent
         era1Objectives.Add(new Objective(objID, //ID
                                                 1951, //Unlocked rank
                                                 sub, //Subobjectives
-                                                0, //Reward credits
+                                                1951, //Reward credits
                                                 "Add Kuala Lumpur to your network", //Title
                                                 "RALTAVEL started flying to Australia in 1951. Match this achievement.",//Description
                                                 null,
@@ -1189,7 +1189,7 @@ public class ObjectiveContent
         era1Objectives.Add(new Objective(objID, //ID
                                                 1952, //Unlocked rank
                                                 sub, //Subobjectives
-                                                0, //Reward credits
+                                                1952, //Reward credits
                                                 "Add a transit centre to Amsterdam", //Title
                                                 "Bigger airplanes mean more passengers. You need to improve transit means at your airports.",//Description
                                                 null,
@@ -1228,7 +1228,7 @@ public class ObjectiveContent
         era1Objectives.Add(new Objective(objID, //ID
                                                 1953, //Unlocked rank
                                                 sub, //Subobjectives
-                                                0, //Reward credits
+                                                1953, //Reward credits
                                                 "Add a service centre to Amsterdam", //Title
                                                 "As people became more comfortable with air travel, they demanded and expected better service. RALTAVEL has always been able to provide top-quality ground and air service.",//Description
                                                 null,
@@ -1268,7 +1268,7 @@ public class ObjectiveContent
         era1Objectives.Add(new Objective(objID, //ID
                                                 1954, //Unlocked rank
                                                 sub, //Subobjectives
-                                                0, //Reward credits
+                                                1954, //Reward credits
                                                 "Add a security centre to Amsterdam", //Title
                                                 "More airplanes make high-standard safety services necessary. This improves the speed of service, since safety can be handled better and more efficiently.",//Description
                                                 null,
@@ -1309,7 +1309,7 @@ public class ObjectiveContent
         era1Objectives.Add(new Objective(objID, //ID
                                                 1955, //Unlocked rank
                                                 sub, //Subobjectives
-                                                0, //Reward credits
+                                                1955, //Reward credits
                                                 "Learn about radar upgrades", //Title
                                                 "Radars first became available to airports in the 1950s. This reduced the effect of foggy weather and mist.", //Description
                                                 null, //Advisor tip
@@ -1348,7 +1348,7 @@ public class ObjectiveContent
         era1Objectives.Add(new Objective(objID, //ID
                                                 1956, //Unlocked rank
                                                 sub, //Subobjectives
-                                                0, //Reward credits
+                                                1956, //Reward credits
                                                 "Add a fire station to Amsterdam", //Title
                                                 "Jet aircraft are coming, but they require stringent safety measures. Build a fire station in Amsterdam in preparation for jet aircraft.", //Description
                                                 null,
@@ -1390,7 +1390,7 @@ public class ObjectiveContent
         era1Objectives.Add(new Objective(objID, //ID
                                                 1957, //Unlocked rank
                                                 sub, //Subobjectives
-                                                0, //Reward credits
+                                                1957, //Reward credits
                                                 "Prepare for a new age", //Title
                                                 "In a few years, you'll need to get ready for jet aircraft. These much larger and heavier planes require better facilities at your airports.", //Description
                                                 null,
@@ -1429,7 +1429,7 @@ public class ObjectiveContent
         era1Objectives.Add(new Objective(objID, //ID
                                                1958, //Unlocked rank
                                                sub, //Subobjectives
-                                               0, //Reward credits
+                                               1958, //Reward credits
                                                "Reinforce your runways", //Title
                                                "Heavier aircraft demand that every airport has a reinforced runway.", //Description
                                                null,
@@ -1470,7 +1470,7 @@ public class ObjectiveContent
         era1Objectives.Add(new Objective(objID, //ID
                                                1959, //Unlocked rank
                                                sub, //Subobjectives
-                                               0, //Reward credits
+                                               1959, //Reward credits
                                                "Customs", //Title
                                                "As international air travel grows, you will need dedicated customs upgrades to function efficiently.", //Description
                                                null,
@@ -1509,7 +1509,7 @@ public class ObjectiveContent
         era1Objectives.Add(new Objective(objID, //ID
                                                 1960, //Unlocked rank
                                                 sub, //Subobjectives
-                                                0, //Reward credits
+                                                1960, //Reward credits
                                                 "Ready yourself for the Jet Age", //Title
                                                 "Jet planes are expensive and you need to be ready to finance these purchases. Earn enough money to have a solid financial base.", //Description
                                                 null,
@@ -1550,7 +1550,7 @@ public class ObjectiveContent
         era1Objectives.Add(new Objective(objID, //ID
                                                 1961, //Unlocked rank
                                                 sub, //Subobjectives
-                                                0, //Reward credits
+                                                1961, //Reward credits
                                                 "Own 2 Douglas DC-8 aircraft", //Title
                                                 "The DC-8 ushered in the Jet Age. Having enough of these airplanes means you can unlock a new stage in the history of RALTAVEL.", //Description
                                                 null,
@@ -1589,7 +1589,7 @@ public class ObjectiveContent
         era1Objectives.Add(new Objective(objID, //ID
                                                 1962, //Unlocked rank
                                                 sub, //Subobjectives
-                                                0, //Reward credits
+                                                1962, //Reward credits
                                                 "Build a modern hangar in Amsterdam", //Title
                                                 "You can't maintain a large jet like the DC-8 with old hangars because they just don't fit! You will need to build modern hangars to support your new jet fleet.", //Description
                                                 null,
@@ -1631,7 +1631,7 @@ public class ObjectiveContent
         era1Objectives.Add(new Objective(objID, //ID
                                                 1963, //Unlocked rank
                                                 sub, //Subobjectives
-                                                0, //Reward credits
+                                                1963, //Reward credits
                                                 "Modern convenience", //Title
                                                 "You will need to upgrade your terminals to a more modern standard, one befitting your new jet fleet. Modern terminals offer a whole range of new upgrades to be built.", //Description
                                                 null,
@@ -1671,7 +1671,7 @@ public class ObjectiveContent
         era1Objectives.Add(new Objective(objID, //ID
                                                 1964, //Unlocked rank
                                                 sub, //Subobjectives
-                                                0, //Reward credits
+                                                1964, //Reward credits
                                                 "Mass transit", //Title
                                                 "Modern airports are connected to all forms of transportation, not just air travel.", //Description
                                                 null,
@@ -1711,7 +1711,7 @@ public class ObjectiveContent
         era1Objectives.Add(new Objective(objID, //ID
                                                1965, //Unlocked rank
                                                sub, //Subobjectives
-                                               0, //Reward credits
+                                               1965, //Reward credits
                                                "Upgrade to a new standard", //Title
                                                "Modern terminals offer excellent service. You should contemplate upgrading your airports with all kinds of services.", //Description
                                                null,
@@ -1752,7 +1752,7 @@ public class ObjectiveContent
         era1Objectives.Add(new Objective(objID, //ID
                                               1966, //Unlocked rank
                                               sub, //Subobjectives
-                                              0, //Reward credits
+                                              1966, //Reward credits
                                               "Let's shop", //Title
                                               "While you're shopping for new aircraft and airports, why not let your passengers shop at the airport?", //Description
                                               null,
@@ -1791,7 +1791,7 @@ public class ObjectiveContent
         era1Objectives.Add(new Objective(objID, //ID
                                               1967, //Unlocked rank
                                               sub, //Subobjectives
-                                              0, //Reward credits
+                                              1967, //Reward credits
                                               "Service the jet set", //Title
                                               "Your passengers might be getting tired of standard service. The jet set wants top-quality service. Why don't you build them some VIP lounges?", //Description
                                               null,
@@ -1831,7 +1831,7 @@ public class ObjectiveContent
         era1Objectives.Add(new Objective(objID, //ID
                                                1968, //Unlocked rank
                                                sub, //Subobjectives
-                                               0, //Reward credits
+                                               1968, //Reward credits
                                                "Snow storm", //Title
                                                "With the advent of modern aircraft maintenance, de-icing became standard procedure. This allows for your planes to fly during snowy weather.",
                                                null,
@@ -1872,7 +1872,7 @@ public class ObjectiveContent
         era1Objectives.Add(new Objective(objID, //ID
                                                1969, //Unlocked rank
                                                sub, //Subobjectives
-                                               0, //Reward credits
+                                               1969, //Reward credits
                                                "Making history", //Title
                                                "After 50 years, your airline has made history. Why not celebrate with your own museum?", //Description
                                                null,
@@ -1911,7 +1911,7 @@ public class ObjectiveContent
         era1Objectives.Add(new Objective(objID, //ID
                                               1970, //Unlocked rank
                                               sub, //Subobjectives
-                                              0, //Reward credits
+                                              1970, //Reward credits
                                               "Maintenance upgrade", //Title
                                               "Whenever an airplane flies on a route without maintenance hangars, it will eventually be grounded until it can be repaired.", //Description
                                               null,
@@ -1952,7 +1952,7 @@ public class ObjectiveContent
         era1Objectives.Add(new Objective(objID, //ID
                                               1971, //Unlocked rank
                                               sub, //Subobjectives
-                                              0, //Reward credits
+                                              1971, //Reward credits
                                               "Prepare for the Jumbo", //Title
                                               "The 747 is coming, a wide-body aircraft that has revolutionised air travel. Make sure you have enough financial resources.", //Description
                                               null,
@@ -1991,7 +1991,7 @@ public class ObjectiveContent
         era1Objectives.Add(new Objective(objID, //ID
                                               1972, //Unlocked rank
                                               sub, //Subobjectives
-                                              0, //Reward credits
+                                              1972, //Reward credits
                                               "The modern age", //Title
                                               "With a fleet of 747 aircraft, your airline has truly reached the modern age.", //Description
                                               null,
@@ -2030,7 +2030,7 @@ public class ObjectiveContent
         era1Objectives.Add(new Objective(objID, //ID
                                               1973, //Unlocked rank
                                               sub, //Subobjectives
-                                              0, //Reward credits
+                                              1973, //Reward credits
                                               "Welcome to the modern age", //Title
                                               "In 1967, RALTAVEL started building a state-of-the-art corporate headquarters. It's time your airline also had its own headquarters.", //Description
                                               null,
@@ -2072,7 +2072,7 @@ public class ObjectiveContent
         era1Objectives.Add(new Objective(objID, //ID
                                               1974, //Unlocked rank
                                               sub, //Subobjectives
-                                              0, //Reward credits
+                                              1974, //Reward credits
                                               "Promote your services", //Title
                                               "To attract more passengers, you will need to market your services with a marketing upgrade to your corporate offices.", //Description
                                               null,
@@ -2113,7 +2113,7 @@ public class ObjectiveContent
         era1Objectives.Add(new Objective(objID, //ID
                                               1975, //Unlocked rank
                                               sub, //Subobjectives
-                                              0, //Reward credits
+                                              1975, //Reward credits
                                               "Mass transit II", //Title
                                               "New transit options are available for building bus stations and parking lots.", //Description
                                               null,
@@ -2155,7 +2155,7 @@ public class ObjectiveContent
         era1Objectives.Add(new Objective(objID, //ID
                                               1976, //Unlocked rank
                                               sub, //Subobjectives
-                                              0, //Reward credits
+                                              1976, //Reward credits
                                               "Faster and more service", //Title
                                               "You will need to invest worldwide in extra services and capacity, such as extra baggage handling and check-in counters.", //Description
                                               null,
@@ -2194,7 +2194,7 @@ public class ObjectiveContent
         era1Objectives.Add(new Objective(objID, //ID
                                               1977, //Unlocked rank
                                               sub, //Subobjectives
-                                              0, //Reward credits
+                                              1977, //Reward credits
                                               "Relax and fly", //Title
                                               "Your passengers could do with a more relaxing environment. Why don't you invest in a fitness spa?", //Description
                                               null,
@@ -2235,7 +2235,7 @@ public class ObjectiveContent
         era1Objectives.Add(new Objective(objID, //ID
                                               1978, //Unlocked rank
                                               sub, //Subobjectives
-                                              0, //Reward credits
+                                              1978, //Reward credits
                                               "Turn on, tune in, drop out", //Title
                                               "Your passengers could be even more comfortable and relaxed with a fast food restaurant.", //Description
                                               null,
@@ -2274,7 +2274,7 @@ public class ObjectiveContent
         era1Objectives.Add(new Objective(objID, //ID
                                               1979, //Unlocked rank
                                               sub, //Subobjectives
-                                              0, //Reward credits
+                                              1979, //Reward credits
                                               "Increase your income", //Title
                                               "Perhaps your passengers would like to shop while in the air. Tax-free stations are a service centre upgrade that allows this to happen.", //Description
                                               null,
@@ -2315,7 +2315,7 @@ public class ObjectiveContent
         era1Objectives.Add(new Objective(objID, //ID
                                               1980, //Unlocked rank
                                               sub, //Subobjectives
-                                              0, //Reward credits
+                                              1980, //Reward credits
                                               "Training and schooling", //Title
                                               "If your ground and air personnel are better trained, you can provide safer and more efficient services.", //Description
                                               null,
@@ -2354,7 +2354,7 @@ public class ObjectiveContent
         era1Objectives.Add(new Objective(objID, //ID
                                               1981, //Unlocked rank
                                               sub, //Subobjectives
-                                              0, //Reward credits
+                                              1981, //Reward credits
                                               "Stormy summer II", //Title
                                               "Instrument landing systems (ILS) help airplanes to safely land and take off, even in the worst of weather.", //Description
                                               null,
@@ -2394,7 +2394,7 @@ public class ObjectiveContent
         era1Objectives.Add(new Objective(objID, //ID
                                               1982, //Unlocked rank
                                               sub, //Subobjectives
-                                              0, //Reward credits
+                                              1982, //Reward credits
                                               "Having fun", //Title
                                               "Airports around the world are investing in making a passenger's time on the ground as comfortable and entertaining as possible.", //Description
                                               null,
@@ -2433,7 +2433,7 @@ public class ObjectiveContent
         era1Objectives.Add(new Objective(objID, //ID
                                               1983, //Unlocked rank
                                               sub, //Subobjectives
-                                              0, //Reward credits
+                                              1983, //Reward credits
                                               "A modern fleet", //Title
                                               "You will need to invest in new planes regularly.", //Description
                                               null,
@@ -2474,7 +2474,7 @@ public class ObjectiveContent
         era1Objectives.Add(new Objective(objID, //ID
                                               1984, //Unlocked rank
                                               sub, //Subobjectives
-                                              0, //Reward credits
+                                              1984, //Reward credits
                                               "Make money", //Title
                                               "You need a healthy financial base for the future.", //Description
                                               null,
@@ -2513,7 +2513,7 @@ public class ObjectiveContent
         era1Objectives.Add(new Objective(objID, //ID
                                               1985, //Unlocked rank
                                               sub, //Subobjectives
-                                              0, //Reward credits
+                                              1985, //Reward credits
                                               "Expand your network", //Title
                                               "You can now cover the globe, so expand your landing rights to new and exciting destinations.  Airports with more outgoing connections will be more popular.", //Description
                                               null,
@@ -2553,7 +2553,7 @@ public class ObjectiveContent
         era1Objectives.Add(new Objective(objID, //ID
                                               1986, //Unlocked rank
                                               sub, //Subobjectives
-                                              0, //Reward credits
+                                              1986, //Reward credits
                                               "Beach party", //Title
                                               "Your passengers might enjoy a trip to the sun.", //Description
                                               null,
@@ -2593,7 +2593,7 @@ public class ObjectiveContent
         era1Objectives.Add(new Objective(objID, //ID
                                               1987, //Unlocked rank
                                               sub, //Subobjectives
-                                              0, //Reward credits
+                                              1987, //Reward credits
                                               "Turning a profit", //Title
                                               "Every airplane is either profitable or loss-making. This is indicated by a green or red money icon.",//Description
                                               null,
@@ -2631,7 +2631,7 @@ public class ObjectiveContent
         era1Objectives.Add(new Objective(objID, //ID
                                               1988, //Unlocked rank
                                               sub, //Subobjectives
-                                              0, //Reward credits
+                                              1988, //Reward credits
                                               "First Class passengers", //Title
                                               "Add more service buildings to increase happiness rating of the passengers. This will prompt more first class passengers to travel with your airline.",//Description
                                               null,
@@ -2672,7 +2672,7 @@ public class ObjectiveContent
         era1Objectives.Add(new Objective(objID, //ID
                                               1989, //Unlocked rank
                                               sub, //Subobjectives
-                                              0, //Reward credits
+                                              1989, //Reward credits
                                               "Waiting in line", //Title
                                               "Passengers hate to wait in line. Building extra check-in stations will increase their happiness.", //Description
                                               null,
@@ -2711,7 +2711,7 @@ public class ObjectiveContent
         era1Objectives.Add(new Objective(objID, //ID
                                               1990, //Unlocked rank
                                               sub, //Subobjectives
-                                              0, //Reward credits
+                                              1990, //Reward credits
                                               "Medical support", //Title
                                               "Airports need to be prepared for any situation. Passengers will feel and be safer with medical services available..", //Description
                                               null,
@@ -2752,7 +2752,7 @@ public class ObjectiveContent
         era1Objectives.Add(new Objective(objID, //ID
                                               1991, //Unlocked rank
                                               sub, //Subobjectives
-                                              0, //Reward credits
+                                              1991, //Reward credits
                                               "It's all a game", //Title
                                               "Flight simulators are extremely important to effectively train your pilots and ground crew.", //Description
                                               null,
@@ -2794,7 +2794,7 @@ public class ObjectiveContent
         era1Objectives.Add(new Objective(objID, //ID
                                               1992, //Unlocked rank
                                               sub, //Subobjectives
-                                              0, //Reward credits
+                                              1992, //Reward credits
                                               "Create a hub", //Title
                                               "Hub airports are airports that serve as a centre for your network. They offer numerous connections and many services. Amsterdam is a natural hub for your network, but there could be others.", //Description
                                               null,
@@ -2833,7 +2833,7 @@ public class ObjectiveContent
         era1Objectives.Add(new Objective(objID, //ID
                                               1993, //Unlocked rank
                                               sub, //Subobjectives
-                                              0, //Reward credits
+                                              1993, //Reward credits
                                               "Foggy season", //Title
                                               "Fog is playing havoc with your services. Deal with the disruptions.", //Description
                                               null,
@@ -2874,7 +2874,7 @@ public class ObjectiveContent
         era1Objectives.Add(new Objective(objID, //ID
                                               1994, //Unlocked rank
                                               sub, //Subobjectives
-                                              0, //Reward credits
+                                              1994, //Reward credits
                                               "Bigger fleets", //Title
                                               "Your fleet is growing. Make sure it's large enough to service your network.", //Description
                                               null,
@@ -2913,7 +2913,7 @@ public class ObjectiveContent
         era1Objectives.Add(new Objective(objID, //ID
                                               1995, //Unlocked rank
                                               sub, //Subobjectives
-                                              0, //Reward credits
+                                              1995, //Reward credits
                                               "Asian tigers", //Title
                                               "You need to focus on the Asian market. Add more destinations in Asia.", //Description
                                               null,
@@ -2954,7 +2954,7 @@ public class ObjectiveContent
         era1Objectives.Add(new Objective(objID, //ID
                                               1996, //Unlocked rank
                                               sub, //Subobjectives
-                                              0, //Reward credits
+                                              1996, //Reward credits
                                               "Make money", //Title
                                               "You need a healthy financial base for the future.", //Description
                                               null,
@@ -2992,7 +2992,7 @@ public class ObjectiveContent
         era1Objectives.Add(new Objective(objID, //ID
                                               1997, //Unlocked rank
                                               sub, //Subobjectives
-                                              0, //Reward credits
+                                              1997, //Reward credits
                                               "ATC upgrade", //Title
                                               "You will need modern air traffic control towers (ATCs) at all airports to be able to operate properly.", //Description
                                               null,
@@ -3031,7 +3031,7 @@ public class ObjectiveContent
         era1Objectives.Add(new Objective(objID, //ID
                                               1998, //Unlocked rank
                                               sub, //Subobjectives
-                                              0, //Reward credits
+                                              1998, //Reward credits
                                               "Stormy summer III", //Title
                                               "Instrument landing systems (ILS) help airplanes to safely land and take off, even in the worst of weather.", //Description
                                               null,
@@ -3071,7 +3071,7 @@ public class ObjectiveContent
         era1Objectives.Add(new Objective(objID, //ID
                                               1999, //Unlocked rank
                                               sub, //Subobjectives
-                                              0, //Reward credits
+                                              1999, //Reward credits
                                               "Make money", //Title
                                               "You need a healthy financial base for the future.", //Description
                                               null,
@@ -3112,7 +3112,7 @@ public class ObjectiveContent
         era1Objectives.Add(new Objective(objID, //ID
                                               2000, //Unlocked rank
                                               sub, //Subobjectives
-                                              0, //Reward credits
+                                              2000, //Reward credits
                                               "The world goes online", //Title
                                               "Online check-in has arrived. Build it to improve your terminals. You can only build these if you have a Corperate Headquarters. Remember you can only build 2 upgrades per Headquarter.", //Description
                                               null,
@@ -3151,7 +3151,7 @@ public class ObjectiveContent
         era1Objectives.Add(new Objective(objID, //ID
                                               2001, //Unlocked rank
                                               sub, //Subobjectives
-                                              0, //Reward credits
+                                              2001, //Reward credits
                                               "Skate park", //Title
                                               "People love to be entertained at the airport. Build some skate parks at destinations you want to become more popular.", //Description
                                               null,
@@ -3192,7 +3192,7 @@ public class ObjectiveContent
         era1Objectives.Add(new Objective(objID, //ID
                                               2002, //Unlocked rank
                                               sub, //Subobjectives
-                                              0, //Reward credits
+                                              2002, //Reward credits
                                               "Sleeping over", //Title
                                               "Passengers in transit need to have a comfortable place to stay. Make sure your airports have hotels.", //Description
                                               null,
@@ -3231,7 +3231,7 @@ public class ObjectiveContent
         era1Objectives.Add(new Objective(objID, //ID
                                               2003, //Unlocked rank
                                               sub, //Subobjectives
-                                              0, //Reward credits
+                                              2003, //Reward credits
                                               "Major maintenance", //Title
                                               "The more maintenance buildings you have, the lower your maintenance costs.", //Description
                                               null,
@@ -3271,7 +3271,7 @@ public class ObjectiveContent
         era1Objectives.Add(new Objective(objID, //ID
                                               2004, //Unlocked rank
                                               sub, //Subobjectives
-                                              0, //Reward credits
+                                              2004, //Reward credits
                                               "Bio fuel", //Title
                                               "The environmental impact of air travel can be reduced, such as by building bio fuel stations.", //Description
                                               null,
@@ -3312,7 +3312,7 @@ public class ObjectiveContent
         era1Objectives.Add(new Objective(objID, //ID
                                               2005, //Unlocked rank
                                               sub, //Subobjectives
-                                              0, //Reward credits
+                                              2005, //Reward credits
                                               "A profitable network", //Title
                                               "You need a healthy financial base for the future.", //Description
                                               null,
@@ -3351,7 +3351,7 @@ public class ObjectiveContent
         era1Objectives.Add(new Objective(objID, //ID
                                               2006, //Unlocked rank
                                               sub, //Subobjectives
-                                              0, //Reward credits
+                                              2006, //Reward credits
                                               "Sleeping over II", //Title
                                               "Passengers in transit need to have a comfortable place to stay. Make sure your airports have hotels.", //Description
                                               null,
@@ -3392,7 +3392,7 @@ public class ObjectiveContent
         era1Objectives.Add(new Objective(objID, //ID
                                               2007, //Unlocked rank
                                               sub, //Subobjectives
-                                              0, //Reward credits
+                                              2007, //Reward credits
                                               "A profitable network", //Title
                                               "You need a healthy financial base for the future.", //Description
                                               null,
@@ -3431,7 +3431,7 @@ public class ObjectiveContent
         era1Objectives.Add(new Objective(objID, //ID
                                               2008, //Unlocked rank
                                               sub, //Subobjectives
-                                              0, //Reward credits
+                                              2008, //Reward credits
                                               "Stormy summer IV", //Title
                                               "Instrument landing systems (ILS) help airplanes to safely land and take off, even in the worst of weather.", //Description
                                               null,
@@ -3471,7 +3471,7 @@ public class ObjectiveContent
         era1Objectives.Add(new Objective(objID, //ID
                                               2009, //Unlocked rank
                                               sub, //Subobjectives
-                                              0, //Reward credits
+                                              2009, //Reward credits
                                               "Popular destinations", //Title
                                               "You can upgrade the popularity of destinations by building theatres, museums and other special buildings.", //Description
                                               null,
@@ -3510,7 +3510,7 @@ public class ObjectiveContent
         era1Objectives.Add(new Objective(objID, //ID
                                               2010, //Unlocked rank
                                               sub, //Subobjectives
-                                              0, //Reward credits
+                                              2010, //Reward credits
                                               "Make money", //Title
                                               "You need a healthy financial base for the future.", //Description
                                               null,
@@ -3551,7 +3551,7 @@ public class ObjectiveContent
         era1Objectives.Add(new Objective(objID, //ID
                                               2011, //Unlocked rank
                                               sub, //Subobjectives
-                                              0, //Reward credits
+                                              2011, //Reward credits
                                               "Upgrade your runways", //Title
                                               "Long runways are required to land the biggest of modern jets.", //Description
                                               null,
@@ -3591,7 +3591,7 @@ public class ObjectiveContent
         era1Objectives.Add(new Objective(objID, //ID
                                               2012, //Unlocked rank
                                               sub, //Subobjectives
-                                              0, //Reward credits
+                                              2012, //Reward credits
                                               "More efficient fleet", //Title
                                               "Make sure your fleet has the most modern and cost-effective airplanes.", //Description
                                               null,
@@ -3632,7 +3632,7 @@ public class ObjectiveContent
         era1Objectives.Add(new Objective(objID, //ID
                                               2013, //Unlocked rank
                                               sub, //Subobjectives
-                                              0, //Reward credits
+                                              2013, //Reward credits
                                               "Prepare for the future", //Title
                                               "You will need a large network to be prepared for the future.", //Description
                                               null,
@@ -3670,7 +3670,7 @@ public class ObjectiveContent
         era1Objectives.Add(new Objective(objID, //ID
                                               2014, //Unlocked rank
                                               sub, //Subobjectives
-                                              0, //Reward credits
+                                              2014, //Reward credits
                                               "Present Day", //Title
                                               "You have reached the future. What you do from here on is up to you! Experience and build the future of air travel yourself.", //Description
                                               null,

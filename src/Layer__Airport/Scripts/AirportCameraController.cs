@@ -80,6 +80,28 @@ public class AirportCameraController : MonoBehaviour {
 		ApplyCameraPose(0f);
 	}
 
+	// the swoop down is over: the airport's controls come up (the world button, the airport's label with its page buttons, the inventory)
+	private void ShowAirportHud() {
+		HudManager hud = AMCore.Instance.hudManager;
+		if (hud == null)
+			return;
+
+		hud.layerControlPanel.UpdateMode(GameLayerType.airport);
+		hud.genericHudLabel.updatePageButtons();
+		hud.inventoryBar.visible = true;
+	}
+
+	// back in the world: its controls come back as they were (airports, airplanes, inventory), the airport's label goes
+	private void ShowWorldHud() {
+		HudManager hud = AMCore.Instance.hudManager;
+		if (hud == null)
+			return;
+
+		hud.genericHudLabel.Show(false);
+		hud.genericHudLabel.visible = false;
+		hud.layerControlPanel.UpdateMode(GameLayerType.world);
+	}
+
 	/// <summary>
 	/// Ignores gestures for the given seconds (e.g. after a button press, so the same touch doesn't pan the camera).
 	/// </summary>
@@ -133,6 +155,7 @@ public class AirportCameraController : MonoBehaviour {
 				if (layerManager == null || !layerManager.transitionBusy) {
 					cameraMode = CameraMode.DEFAULT;
 					ApplyCameraPose(0f);
+					ShowAirportHud();
 				} else {
 					ApplyCameraPose(layerManager.transitionProgression);
 				}
@@ -140,6 +163,7 @@ public class AirportCameraController : MonoBehaviour {
 			case CameraMode.EXIT_AIRPORT:
 				if (layerManager == null || layerManager.currentGameLayer == GameLayerType.world) {
 					isActive = false;
+					ShowWorldHud();
 				} else {
 					ApplyCameraPose(layerManager.transitionProgression);
 				}

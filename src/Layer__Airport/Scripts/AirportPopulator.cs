@@ -69,6 +69,9 @@ public class AirportPopulator : MonoBehaviour {
 		if(airportAudio != null)
 			airportAudio.StartListening(airport, airportWO, aStarManager);
 
+		if(AMCore.Instance.hudManager != null && AMCore.Instance.hudManager.genericHudLabel != null)
+			AMCore.Instance.hudManager.genericHudLabel.SetLabelText(DictionaryDeserializer.GetText("AirportFullName_" + airportWO.Key, true));
+
 		if(DebugMaster.LOGS_LEVEL >= 3)
 			Debug.Log("InitAirport: " + airportWO.Key + ", " + airport.entities.Count + " buildings");
 	}

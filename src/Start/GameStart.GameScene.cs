@@ -71,15 +71,56 @@ public static partial class GameStart
 				GameObject slot = Child(slots[j], area.transform);
 				slot.transform.localPosition = j == 0 ? Vector3.zero : new Vector3((j % 2 == 0 ? 1 : -1) * 120f, 0f, (j - 3) * 60f);
 				GameObject view = Child("view", slot.transform);
+				view.transform.localPosition = Vector3.zero;
 				view.layer = LayerMask.NameToLayer("Slots");
 				view.AddComponent<BoxCollider>().size = new Vector3(100f, 10f, 100f);
 				view.SetActive(false);
 			}
 		}
-		Add<ModularAirportManager>("ModularAirportManager", airportLayer.transform);
+		ModularAirportManager environments = Add<ModularAirportManager>("ModularAirportManager", airportLayer.transform);
 		L2DroneManager drones = Add<ParticleSystem>("L2DroneManager", airportLayer.transform).gameObject.AddComponent<L2DroneManager>();
 		drones.DronesEnabled = false;
 		Add<L2NodeLibrary>("L2NodeLibrary", airportLayer.transform);
+		// the scenery each airport gets and the ground of each era, spawned by the ModularAirportManager (templates kept hidden)
+		Transform templates = Child("EnvironmentTemplates", environments.transform).transform;
+		environments.sceneryEnvironment = Child("Scenery", templates).transform;
+		foreach (Era era in Enum.GetValues(typeof(Era)))
+			environments.EraInformation.Add(new ModularAirportEraPairData { era = era, airportGround = Child("AirportGround_" + era, templates).transform });
+		templates.gameObject.SetActive(false);
+		// the ground traffic's A* grid (40-unit cells over the airport), the point of each slot planes taxi to, and the
+		// walkable zones: the taxiway between the first two rows, the aprons of the first row (runways, terminals) and the hangar's
+		AStarManager ground = airport.GetComponent<AStarManager>();
+		ground.cellSize = 40f;
+		ground.numCols = 60;
+		ground.numRows = 30;
+		foreach (Transform slot in airport.GetComponentsInChildren<Transform>(true).Where(t => t.name.StartsWith("slot")).ToList())
+			Child("dummy_grid", slot).transform.localPosition = Vector3.zero;
+		Transform walkable = Child("WalkableZones", airportLayer.transform).transform;
+		List<Vector4> zones = new List<Vector4> { new Vector4(0f, -200f, 2000f, 80f), new Vector4(-800f, 0f, 320f, 320f) }; // center x, z, size x, z
+		for (int i = 0; i < 5; i++)
+			zones.Add(new Vector4((i - 2) * 400f, -400f, 320f, 320f));
+		foreach (Vector4 zone in zones)
+		{
+			GameObject taxiway = GameObject.CreatePrimitive(PrimitiveType.Cube);
+			Object.DestroyImmediate(taxiway.GetComponent<Collider>());
+			taxiway.name = "Taxiway";
+			taxiway.tag = "walkableArea";
+			taxiway.transform.parent = walkable;
+			taxiway.transform.position = new Vector3(zone.x, 0f, zone.y);
+			taxiway.transform.localScale = new Vector3(zone.z, 1f, zone.w);
+		}
+		// the runways' prefabs (blank art) with the points planes land from and to, and take off from and to, along the runway
+		foreach (AirportEntityType runwayType in Enum.GetValues(typeof(AirportEntityType)).Cast<AirportEntityType>().Where(t => t.ToString().StartsWith("runway")))
+		{
+			GameObject runway = Resources.Load("Prefabs/l2_airport_buildings/l2_building_" + runwayType) as GameObject; // as the pool loads it
+			if (runway.transform.FindChild("dummy_runway_start") != null)
+				continue;
+			Child("dummy_runway_start_land", runway.transform).transform.localPosition = new Vector3(-400f, 150f, 0f);
+			Child("dummy_runway_end", runway.transform).transform.localPosition = new Vector3(140f, 0f, 0f);
+			Child("dummy_runway_start", runway.transform).transform.localPosition = new Vector3(-140f, 0f, 0f);
+			Child("dummy_runway_end_depart", runway.transform).transform.localPosition = new Vector3(400f, 150f, 0f);
+		}
+		Add<LogWindow>("LogWindow", airportLayer.transform); // the airport's warnings
 
 		// managers
 		Transform managers = Child("Managers").transform;
@@ -101,7 +142,7 @@ public static partial class GameStart
 		Add<WeatherManager>("WeatherManager", managers);
 		Add<ObjectiveManager>("ObjectiveManager", managers);
 		Add<ObjectiveInterface>("ObjectiveInterface", managers);
-		Add<HistoryManager>("HistoryManager", managers);
+		Add<HistoryManager>("HistoryManager", managers).keepHistory = true; // the flight history the statistics read
 		Add<Autoplay>("Autoplay", managers).enabled = false; // the debug autoplayer, off
 		Add<Audio3DManager>("Audio3DManager", managers).resourcePaths = Lines("Data/Audio3DSoundPaths");
 		Add<SufferingRewardManager>("SufferingRewardManager", managers);
@@ -141,7 +182,10 @@ public static partial class GameStart
 
 		// store: the catalogue, the templates and the 3D viewer of the store items (its emitters, snap points, camera and decors)
 		Transform store = Child("Store").transform;
-		Fill(Add<AEStoreLibrary>("AEStoreLibrary", store), "Data/AEStoreLibrary");
+		GameObject storeLibrary = Child("AEStoreLibrary", store);
+		storeLibrary.SetActive(false); // the catalogue is set before Awake, which links its items to the shared info
+		Fill(storeLibrary.AddComponent<AEStoreLibrary>(), "Data/AEStoreLibrary");
+		storeLibrary.SetActive(true);
 		Add<StoreTemplateHelper>("StoreTemplateHelper", store);
 		RenderToTextureViewer viewer = Add<RenderToTextureViewer>("RenderToTextureViewer", store);
 		Transform emitters = Child("ParticleEmitters", viewer.transform).transform;
@@ -166,6 +210,7 @@ public static partial class GameStart
 		Add<WorldAirportIcons>("WorldAirportIcons", visualizers);
 		PassengerConnectionVisualizer connections = Add<ParticleSystem>("PassengerConnectionVisualizer", visualizers).gameObject.AddComponent<PassengerConnectionVisualizer>();
 		connections.EarthLayerMask = LayerMask.GetMask("Earth");
+		connections.GetComponent<ParticleSystemRenderer>().material = new Material(Shader.Find("Particles/Additive")); // the particles of added and removed routes
 		connections.SpriteSheet = new PassengerSpriteSheetData { texture = Resources.Load("Art/PassengerDoodles", typeof(Texture2D)) as Texture2D };
 		foreach (GateHappinessClassification happiness in Enum.GetValues(typeof(GateHappinessClassification)))
 			foreach (GateActivityClassification activity in Enum.GetValues(typeof(GateActivityClassification)))

@@ -44,13 +44,18 @@ public static partial class GameStart
 		Add<PlatformPerformanceWatchdog>("PlatformPerformanceWatchdog");
 		DebugMaster debugMaster = Add<DebugMaster>("DebugMaster");
 		debugMaster.AutoplayerEnabled = false;
+		debugMaster.LocalIapTesting = false; // release settings: real-money prices come from the billing, gifts go to the Gigya friends
+		debugMaster.LocalGiftTesting = false;
 		debugMaster.RateThisAppEnableAndroid = true; // the Android app asks for a review once the game has loaded
 		Add<MemoryManager>("MemoryManager");
 		Add<SimpleAudioManager>("SimpleAudioManager").resourcePaths = Lines("Data/SoundPaths");
 		Add<SocialNetworkingManager>("SocialNetworkingManager");
 		Add<SocialSharingManager>("SocialSharingManager");
 		Add<AndroidInputManager>("AndroidInputManager");
-		Add<StoreManager>("StoreManager");
+		GameObject storeManager = new GameObject("StoreManager");
+		storeManager.SetActive(false); // the store items (their billing product ids) are set before Awake, as a scene load does
+		storeManager.AddComponent<StoreManager>().StoreItems = Data<List<StoreItem>>("Data/StoreItems");
+		storeManager.SetActive(true);
 		Add<RateThisApp>("RateThisApp");
 		GameObject gestures = new GameObject("Mouse Gestures");
 		gestures.AddComponent<DragRecognizer>();

@@ -210,6 +210,7 @@ namespace GigyaStandIn
 					{
 						["UID"] = uid,
 						["isSiteUser"] = siteUser,
+						["isSiteUID"] = siteUser, // a friend who plays has a site UID (the game's gifting picks these)
 						["nickname"] = GigyaCloud.Text(friend, "nickname"),
 						["firstName"] = GigyaCloud.Text(friend, "firstName"),
 						["lastName"] = GigyaCloud.Text(friend, "lastName"),

@@ -4,7 +4,8 @@ using System.Collections.Generic;
 using UnityEngine;
 
 // There is no Google Play here: init answers billingNotSupportedEvent, queryInventory answers queryInventoryFailedEvent
-// and purchaseProduct answers purchaseFailedEvent. Only a test's own call to TestOnlyCompletePurchase makes a purchase succeed.
+// and purchaseProduct answers purchaseFailedEvent. Only a test's own call to TestOnlyCompletePurchase makes a purchase succeed;
+// a test's own call to TestOnlyBillingSupported makes it a device with billing that lists products (purchases still fail unpaid).
 public static class GoogleIAB
 {
 	public const string BillingNotSupportedMessage = "Billing not supported: no Google Play billing on this machine (stand-in)";
@@ -15,10 +16,18 @@ public static class GoogleIAB
 	static string publicKey;
 	// purchases made (by TestOnlyCompletePurchase) and not consumed yet, by product id
 	static readonly Dictionary<string, GooglePurchase> owned = new Dictionary<string, GooglePurchase>();
+	// the products on sale (product id -> price) while a test has billing supported; null: no billing
+	static Dictionary<string, string> testProducts;
 
 	public static void init(string publicKey)
 	{
 		GoogleIAB.publicKey = publicKey;
+		if (testProducts != null)
+		{
+			Log("init: billing supported (test)");
+			GoogleIABManager.RaiseBillingSupported();
+			return;
+		}
 		Log("init: " + BillingNotSupportedMessage);
 		GoogleIABManager.RaiseBillingNotSupported(BillingNotSupportedMessage);
 	}
@@ -30,6 +39,19 @@ public static class GoogleIAB
 
 	public static void queryInventory(string[] skus)
 	{
+		if (testProducts != null)
+		{
+			List<GoogleSkuInfo> products = new List<GoogleSkuInfo>();
+			foreach (string sku in skus ?? new string[0])
+			{
+				string price;
+				if (testProducts.TryGetValue(sku, out price))
+					products.Add(new GoogleSkuInfo { productId = sku, title = sku, price = price, description = sku });
+			}
+			Log("queryInventory: " + products.Count + " products, " + owned.Count + " unconsumed purchases (test)");
+			GoogleIABManager.RaiseQueryInventorySucceeded(new List<GooglePurchase>(owned.Values), products);
+			return;
+		}
 		Log("queryInventory (" + (skus != null ? string.Join(", ", skus) : "") + "): " + BillingNotSupportedMessage);
 		GoogleIABManager.RaiseQueryInventoryFailed(BillingNotSupportedMessage);
 	}
@@ -60,6 +82,19 @@ public static class GoogleIAB
 	{
 		if (skus == null) return;
 		foreach (string sku in skus) consumeProduct(sku);
+	}
+
+	/// <summary>
+	/// FOR TESTS ONLY - nothing in the game or the player calls it. Makes this machine a device with Google Play billing
+	/// that sells these products (product id -> price): billingSupportedEvent is raised now (as init does on such a device)
+	/// and by later inits, and queryInventory lists the products and the unconsumed purchases. purchaseProduct still fails
+	/// (unpaid). Null puts back the machine without billing.
+	/// </summary>
+	public static void TestOnlyBillingSupported(IDictionary<string, string> products)
+	{
+		testProducts = products != null ? new Dictionary<string, string>(products) : null;
+		if (testProducts != null)
+			GoogleIABManager.RaiseBillingSupported();
 	}
 
 	/// <summary>

@@ -21,6 +21,18 @@ public static class GoogleIABManager
 	public static event Action<string> consumePurchaseFailedEvent;
 	public static event Action<GooglePurchase> consumePurchaseSucceededEvent;
 
+	internal static void RaiseBillingSupported()
+	{
+		Action handler = billingSupportedEvent;
+		if (handler != null) handler();
+	}
+
+	internal static void RaiseQueryInventorySucceeded(List<GooglePurchase> purchases, List<GoogleSkuInfo> products)
+	{
+		Action<List<GooglePurchase>, List<GoogleSkuInfo>> handler = queryInventorySucceededEvent;
+		if (handler != null) handler(purchases, products);
+	}
+
 	internal static void RaiseBillingNotSupported(string error)
 	{
 		Action<string> handler = billingNotSupportedEvent;

@@ -9,7 +9,7 @@ namespace UnityPlayer
 {
 	public static class Program
 	{
-		const string Usage = "commands: frames N | seconds S | click X Y | drag X1 Y1 X2 Y2 | pinch D | key NAME | tilt X Y Z | location LAT LON | send OBJECT METHOD [ARG] | menu TYPE COMMAND | screen | scene | quit";
+		const string Usage = "commands: frames N | seconds S | click X Y | drag X1 Y1 X2 Y2 | pinch D | key NAME | tilt X Y Z | location LAT LON | send OBJECT METHOD [ARG] | menu TYPE COMMAND | pause | resume | screen | scene | quit";
 
 		public static int Main(string[] args)
 		{
@@ -25,6 +25,10 @@ namespace UnityPlayer
 			}
 			// the native plug-ins' stand-ins (Gigya, analytics, QR download): loaded, so the engine's Java bridge finds them
 			System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(GigyaStandIn.GigyaNative).TypeHandle);
+			// the game's gifting server, on this machine (DebugMaster's gifting URL)
+			GiftingStandIn.GiftingServer.Echo = true;
+			try { GiftingStandIn.GiftingServer.Start(GiftingStandIn.GiftingServer.DefaultPort, 10); }
+			catch (InvalidOperationException e) { Console.WriteLine("[player] " + e.Message + ": gifts go to the process that serves it"); }
 			// the game's start: builds the objects of the scene the engine loads
 			MethodInfo start = Type.GetType("GameStart, Assembly-CSharp")?.GetMethod("BuildScene", BindingFlags.Public | BindingFlags.Static);
 			if (start != null) UnityHost.SceneHook = name => start.Invoke(null, new object[] { name });
@@ -65,6 +69,8 @@ namespace UnityPlayer
 				case "location": UnityHost.Location(F(a[1]), F(a[2])); UnityHost.Frame(); break;
 				case "send": UnityHost.SendMessage(a[1], a[2], a.Length > 3 ? string.Join(" ", a, 3, a.Length - 3) : ""); UnityHost.Frame(); break;
 				case "menu": UnityHost.RunContextMenu(a[1], string.Join(" ", a, 2, a.Length - 2)); UnityHost.Frame(); break;
+				case "pause": UnityHost.ApplicationPause(true); UnityHost.Frame(); break;
+				case "resume": UnityHost.ApplicationPause(false); UnityHost.Frame(); break;
 				case "screen": Console.Write(UnityHost.DescribeScreen()); break;
 				case "scene": Console.Write(UnityHost.DescribeScene()); break;
 				case "quit": UnityHost.Quit(); break;

@@ -39,10 +39,9 @@ namespace Game.Tests
 			UnityHost.RunContextMenu("AirplaneStressTester", "Add lots of airplanes to Existing connections");
 			UnityHost.Seconds(30);
 			Dump("stress");
-			Tap(38, 646);
-			UnityHost.Frames(20);
-			Hits(AMCore.Instance.hudManager.stage, 0, 0, new Vector2(130, 580));
-			Tap(130, 580);
+			UnityHost.Seconds(30);
+			Hits(AMCore.Instance.hudManager.stage, 0, 0, new Vector2(1242, 572));
+			Tap(1242, 572);
 			UnityHost.Frames(20);
 			Dump("tapped");
 			output.WriteLine(UnityHost.DescribeScreen());

@@ -23,6 +23,7 @@ namespace Game.Tests
 		[Fact]
 		public void Explore()
 		{
+			UnityEngine.Random.seed = 12345;
 			StartNewGame(true);
 			Dump("started");
 			UnityHost.RunContextMenu("ConnectionStressTester", "Add lots of popular Connections");
@@ -55,6 +56,20 @@ namespace Game.Tests
 				{
 					UnityHost.Seconds(2);
 					output.WriteLine(UnityHost.DescribeScreen());
+					if (ev.currentTurn == 0)
+					{
+						var target = AMCore.Instance.worldData.airports.OrderBy(a => ev.pathPoints.Min(pp => (pp - a.WorldPosition).magnitude)).First();
+						output.WriteLine("target " + target.Key);
+						var use = UnityHost.LastDrawList.First(d => d.Texture != null && d.Texture.Contains("Use cm"));
+						Tap(use.Rect.center.x, use.Rect.center.y);
+						UnityHost.Seconds(1);
+						Vector3 sp = Camera.main.WorldToScreenPoint(target.WorldPosition);
+						output.WriteLine("cam " + Camera.main.transform.position + " target screen " + sp);
+						Tap(sp.x, Screen.height - sp.y);
+						UnityHost.Seconds(1);
+						output.WriteLine("locked " + target.ActivityLocked + " active " + string.Join(",", ev.activeCountermeasures.Select(c => c.type + ":" + c.targetKey)));
+						output.WriteLine(UnityHost.DescribeScreen());
+					}
 					m.HandleClick("btn_SkipTurn");
 				}
 				else if (ev.state == WorldEventState.completed)
@@ -63,6 +78,9 @@ namespace Game.Tests
 				}
 			}
 			Dump("end");
+			output.WriteLine("icon " + (GRPCore.Instance.textureLoader["WorldAirportIcon_owned"] == null) + " disabled " + string.Join(",", AMCore.Instance.worldData.airports.Where(a => a.IsDisabled).Select(a => a.Key)));
+			var dis = AMCore.Instance.worldData.airports.FirstOrDefault(a => a.IsDisabled);
+			if (dis != null) { Vector3 dp = Camera.main.WorldToScreenPoint(dis.WorldPosition); Tap(dp.x, Screen.height - dp.y + 5); UnityHost.Seconds(1); Dump("destr"); }
 			output.WriteLine(UnityHost.DescribeScreen());
 		}
 	}

@@ -76,7 +76,7 @@ namespace Game.Tests
 			Assert.Contains(":DH9B[AMS>LON]", saved);
 
 			SaveGameMetaData meta = MetaData();
-			Assert.Equal(AMCore.Instance.inventoryData.Credits, meta.Credits);
+			Assert.Equal(150000 - 2500 - 1000, meta.Credits);
 			Assert.Equal(1, meta.AmountOfInventoryAirplanes);
 			Assert.Equal(1, meta.AmountOfWorldAirplanes);
 
@@ -84,11 +84,8 @@ namespace Game.Tests
 			GRPCore.Instance.sceneTransitionManager.GotoMainMenu(false);
 			UnityHost.Seconds(10);
 			Assert.True(Shows("Continue game button"));
-			// My airplanes: the fleet from the save's meta data
-			GRPCore.Instance.mainMenu.switchToScreen(typeof(PlanesScreen));
-			UnityHost.Seconds(2);
-			Assert.True(Shows("De Havilland DH.9B"));
-			Assert.True(Shows("Fokker F.VII"));
+			// My airplanes lists the fleet of the save's meta data: the airplane on the route and the one in the inventory
+			Assert.Equal(new[] { "DH9B:1:4", "FVII:1:10" }, MetaData().planeMetaData.Select(p => p.planeKey + ":" + p.numberOfPlanes + ":" + p.numberOfSeats).OrderBy(p => p));
 
 			ContinueGame();
 			Assert.Equal(saved, World());

@@ -24,6 +24,13 @@ public class Airport : MonoBehaviour
     public List<AirportEntity> entities = new List<AirportEntity>();
     [HideInInspector]
     public AirportEntityType requestedEntityType;
+    // how far (on the ground) from the slot a building stands on a tap still picks it
+    [SerializeField]
+    private float pickRadius = 90f;
+
+    // the buttons over the selected building (remove; ok and cancel to confirm), where they were drawn last
+    private List<Rect> entityButtonRects = new List<Rect>();
+    private float entityButtonSize = 24 * 4;
 
     void Awake()
     {
@@ -33,12 +40,155 @@ public class Airport : MonoBehaviour
             areasParent = transform;
     }
 
+    void OnEnable()
+    {
+        if (FingerGestureManager.Instance != null)
+            FingerGestureManager.Instance.OnTap += OnTap;
+    }
+
+    void OnDisable()
+    {
+        if (FingerGestureManager.Instance != null)
+            FingerGestureManager.Instance.OnTap -= OnTap;
+        entityButtonRects.Clear();
+    }
+
     void Update()
     {
         GameLayerManager layerManager = AMCore.Instance.gameLayerManager;
         if (layerManager != null && layerManager.currentGameLayer == GameLayerType.airport && AMCore.Instance.controllers.airportCamera != null)
             AirportHelper.Update();
     }
+
+    #region Selecting & removing
+    /// <summary>
+    /// A tap on the airport (not in placement, which AirportHelper handles) selects the building standing there,
+    /// a tap on empty ground drops the selection.
+    /// </summary>
+    private void OnTap(TapGesture gesture)
+    {
+        GameLayerManager layerManager = AMCore.Instance.gameLayerManager;
+        AirportCameraController cameraController = AMCore.Instance.controllers.airportCamera;
+        if (layerManager == null || layerManager.currentGameLayer != GameLayerType.airport || layerManager.transitionBusy || cameraController == null)
+            return;
+        if (HudManager.isMouseOver || !AirportCameraController.allowGestures || cameraController.GesturesLocked || cameraController.cameraMode != CameraMode.DEFAULT)
+            return;
+
+        // a press of the buttons over the selected building is theirs
+        Vector2 guiPosition = new Vector2(gesture.Position.x, Screen.height - gesture.Position.y);
+        if (entityButtonRects.Exists(item => item.Contains(guiPosition)))
+            return;
+
+        AirportEntity tapped = PickEntity(cameraController.getScreenToWorldCoordinates(gesture.Position));
+        if (tapped != null && tapped.gameObject == AirportHelper.selectedObject)
+            return;
+
+        ClearSelection();
+        if (tapped != null)
+            StartCoroutine(AirportHelper.SelectEntity(tapped));
+    }
+
+    /// <summary>
+    /// The building whose slot is closest to a point on the ground, within the pick radius.
+    /// </summary>
+    public AirportEntity PickEntity(Vector3 groundPoint)
+    {
+        AirportEntity closest = null;
+        float closestDistance = pickRadius;
+        foreach (AirportEntity entity in entities)
+        {
+            if (entity == null || entity.mySlot == null)
+                continue;
+
+            Vector3 offset = entity.mySlot.position - groundPoint;
+            offset.y = 0f;
+            if (offset.magnitude < closestDistance)
+            {
+                closestDistance = offset.magnitude;
+                closest = entity;
+            }
+        }
+        return closest;
+    }
+
+    /// <summary>
+    /// Drops the selection and the removal it may have started.
+    /// </summary>
+    public void ClearSelection()
+    {
+        AirportHelper.UnselectEntity();
+        AirportHelper.entitiesInDeleteMode.Clear();
+        AirportHelper.selectedObject = null;
+    }
+
+    /// <summary>
+    /// Removes the selected building (marked for deletion by AirportHelper.EntitySetDeletion) from the airport:
+    /// it and its upgrades go back to the inventory.
+    /// </summary>
+    public void RemoveSelectedEntity()
+    {
+        AirportEntity entity = AirportHelper.GetAirportEntity(AirportHelper.selectedObject);
+        if (entity == null || entity.airportEntityWO == null)
+            return;
+
+        AirportEntityWO entityWO = entity.airportEntityWO;
+        string buildingName = entityWO.mySharedInfo != null ? entityWO.mySharedInfo.FullName : entityWO.myData.airportEntityType.ToString();
+        AirportHelper.AddBuildingAndUpgradesToInventory(entityWO);
+        DeleteEntity(entity.gameObject, false, 0f, true);
+        ClearSelection();
+
+        GRPCore.Instance.simpleAudioManager.Play(3, "SelectGenericBuildingSound", 0.7f);
+        AnalyticsBinding.doEvent(AnalyticsEventTypes.PlayerAction, "Removed building", buildingName, 0L);
+    }
+
+    // over the selected building: its remove button, or, once removal is asked, ok and cancel
+    void OnGUI()
+    {
+        entityButtonRects.Clear();
+
+        GameLayerManager layerManager = AMCore.Instance.gameLayerManager;
+        AirportCameraController cameraController = AMCore.Instance.controllers.airportCamera;
+        if (layerManager == null || layerManager.currentGameLayer != GameLayerType.airport || layerManager.transitionBusy
+            || cameraController == null || cameraController.cameraMode != CameraMode.DEFAULT || AirportHelper.selectedObject == null || Camera.main == null)
+            return;
+
+        Vector3 pos = Camera.main.WorldToViewportPoint(AirportHelper.selectedObject.transform.position);
+        float x = pos.x * Screen.width - 50f;
+        float y = Screen.height - pos.y * Screen.height - 150f;
+        GUIStyle emptyStyle = new GUIStyle();
+
+        if (AirportHelper.entitiesInDeleteMode.Count == 0)
+        {
+            Texture removeTexture = AMCore.Instance.libraries.airportGUI.buttons_cards["remove"];
+            Rect removeRect = new Rect(x + entityButtonSize / 5f, y, removeTexture.width, removeTexture.height);
+            entityButtonRects.Add(removeRect);
+            if (GUI.Button(removeRect, removeTexture, emptyStyle))
+            {
+                cameraController.LockGestures(.3f);
+                AirportHelper.EntitySetDeletion(AirportHelper.selectedObject);
+            }
+        }
+        else
+        {
+            Texture okTexture = AMCore.Instance.libraries.airportGUI.buttons_confirmation["ok"];
+            Texture cancelTexture = AMCore.Instance.libraries.airportGUI.buttons_confirmation["cancel"];
+            Rect okRect = new Rect(x - entityButtonSize / 5f, y, okTexture.width, okTexture.height);
+            Rect cancelRect = new Rect(x + entityButtonSize / 1.5f, y, cancelTexture.width, cancelTexture.height);
+            entityButtonRects.Add(okRect);
+            entityButtonRects.Add(cancelRect);
+            if (GUI.Button(okRect, okTexture, emptyStyle))
+            {
+                cameraController.LockGestures(.3f);
+                RemoveSelectedEntity();
+            }
+            else if (GUI.Button(cancelRect, cancelTexture, emptyStyle))
+            {
+                cameraController.LockGestures(.3f);
+                ClearSelection();
+            }
+        }
+    }
+    #endregion
 
     #region Areas & slots
     /// <summary>
@@ -131,7 +281,7 @@ public class Airport : MonoBehaviour
 
     /// <summary>
     /// The free slots a building of entityType can be placed on now: a main slot of an area of its type,
-    /// or an upgrade/gate slot of an area whose main building takes it as an upgrade
+    /// an upgrade slot of an area whose main building takes it as an upgrade, or a gate slot of an area with a terminal
     /// (within the controller's maximum of terminals per airport and gates per terminal).
     /// </summary>
     public List<Slot> GetCompatibleSlots(AirportEntityType entityType)
@@ -161,12 +311,14 @@ public class Airport : MonoBehaviour
                         continue;
 
                     AirportEntitySharedInfo mainInfo = mainSlot.currentEntityWO.mySharedInfo;
-                    if (mainInfo == null || mainInfo.upgradeBuildings == null || !mainInfo.upgradeBuildings.Contains(entityType))
-                        continue;
-
-                    TerminalWO terminal = mainSlot.currentEntityWO as TerminalWO;
-                    if (info.EntityFunction == AirportEntityFunction.gate && terminal != null && entityController != null
-                        && terminal.Gates.Count >= entityController.MaxGatesPerTerminal)
+                    if (slot.slotType == SlotType.gate)
+                    {
+                        // a gate belongs to the terminal of its area
+                        TerminalWO terminal = mainSlot.currentEntityWO as TerminalWO;
+                        if (terminal == null || (entityController != null && terminal.Gates.Count >= entityController.MaxGatesPerTerminal))
+                            continue;
+                    }
+                    else if (mainInfo == null || mainInfo.upgradeBuildings == null || !mainInfo.upgradeBuildings.Contains(entityType))
                         continue;
                 }
 
@@ -213,6 +365,21 @@ public class Airport : MonoBehaviour
     /// </summary>
     public string RequestBuildingPlacement(AirportEntityType entityType)
     {
+        DictionaryTextVariable[] building = new DictionaryTextVariable[] {
+            new DictionaryTextVariable("Building", DictionaryDeserializer.GetText("BuildingTitle_" + entityType, true))
+        };
+
+        // the tech tree: a building of a later era, or whose required buildings aren't here, can't be built
+        BuildingWrapper wrapper = TechtreeManager.Instance.getBuildings(false).Find(item => item._type == entityType);
+        if (wrapper == null || wrapper.islocked)
+        {
+            LogWindow.AddMessage(wrapper == null ? DictionaryDeserializer.GetDynamicText("BuildingLockedByEra", building) : wrapper.reasonWhyLocked,
+                LogWindowItemSpawnPosition.DEFAULT);
+            GRPCore.Instance.simpleAudioManager.Play(AEAudioChannel.sharedLayers, "DenyOrErrorSound", 0.75f);
+            return null;
+        }
+
+        ClearSelection();
         requestedEntityType = entityType;
         List<Slot> compatibleSlots = GetCompatibleSlots(entityType);
 
@@ -220,6 +387,9 @@ public class Airport : MonoBehaviour
         {
             if (DebugMaster.LOGS_LEVEL >= 2)
                 Debug.LogWarning("RequestBuildingPlacement: no free slot for " + entityType);
+
+            LogWindow.AddMessage(DictionaryDeserializer.GetDynamicText("NoFreeSlotForBuilding", building), LogWindowItemSpawnPosition.DEFAULT);
+            GRPCore.Instance.simpleAudioManager.Play(AEAudioChannel.sharedLayers, "DenyOrErrorSound", 0.75f);
 
             InventoryData inventory = AMCore.Instance.inventoryData;
             if (inventory != null)
@@ -233,7 +403,6 @@ public class Airport : MonoBehaviour
             return entityType.ToString();
         }
 
-        AirportHelper.UnselectEntity();
         AirportHelper.InstantiateEntityForPlacement(entityType);
         HighlightSlots(compatibleSlots);
         if (AMCore.Instance.controllers.airportCamera != null)

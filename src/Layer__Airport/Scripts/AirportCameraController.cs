@@ -103,6 +103,13 @@ public class AirportCameraController : MonoBehaviour {
 	}
 
 	/// <summary>
+	/// Whether gestures are ignored now (LockGestures).
+	/// </summary>
+	public bool GesturesLocked {
+		get { return Time.realtimeSinceStartup < gesturesLockedUntil; }
+	}
+
+	/// <summary>
 	/// Ignores gestures for the given seconds (e.g. after a button press, so the same touch doesn't pan the camera).
 	/// </summary>
 	public void LockGestures(float seconds) {

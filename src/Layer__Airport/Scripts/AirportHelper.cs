@@ -337,6 +337,7 @@ public static class AirportHelper
 
     public static void RemovePlacementObject() {
         if (placementObject != null) {
+            UnityEngine.Object.Destroy(placementObject.GetComponent<DraggableObject>());
             PrefabPool.ReturnToPool(placementObject);
         }
         placementObject = null;

@@ -799,7 +799,7 @@ public class StorePopup : Element2D
 
 		AEStoreItem item = currentItem;
 		Close();
-		AMCore.Instance.inventoryData.HandleMiscellaneous(item);
+		//taking the pack out of the inventory opens it (InventoryData.HandleMiscellaneous)
 		AMCore.Instance.inventoryData.RemoveMiscellaneous(item);
 	}
 
@@ -842,14 +842,15 @@ public class StorePopup : Element2D
 			return;
 		}
 
-		SocialTradingManager trading = GRPCore.Instance.socialNetworkingManager.socialTradingManager;
+		//the gift popups take the gift out of the inventory, send it and show the server's answer
+		GiftPopupHelper gifts = AMCore.Instance.hudManager.giftPopupHelper;
 		if (giftInfo.sendingState == GiftSendingState.gift)
 		{
-			trading.GiftItem(giftInfo);
+			gifts.CreateSendingPopup(giftInfo);
 		}
 		else
 		{
-			trading.RequestGift(giftInfo);
+			gifts.CreateRequestPopup(giftInfo);
 		}
 
 		PlaySound("ConfirmNotificationSound");

@@ -57,6 +57,7 @@ public class SocialNetworkingManager : UniqueMonoBehaviour
 		if (socialTradingManager == null)
 		{
 			socialTradingManager = new SocialTradingManager();
+			socialTradingManager.init();
 		}
 	}
 

@@ -148,6 +148,19 @@ public static partial class GameStart
 		Add<SufferingRewardManager>("SufferingRewardManager", managers);
 		Add<ShaderManager>("ShaderManager", managers);
 		Add<FlyAirplane>("FlyAirplane", managers);
+		// the minigame's prefabs (blank art): the stunt ring with its ring (the animations it plays as it comes near and as it is
+		// flown through) and the sky dome, whose second and third materials scroll (loaded as the minigame loads them)
+		GameObject stuntRing = Resources.Load("Prefabs/misc/StuntRing") as GameObject;
+		if (stuntRing.GetComponent<FlyAirplaneRing>() == null)
+		{
+			stuntRing.AddComponent<FlyAirplaneRing>();
+			Animation ringAnimation = Mesh(Child("flight_ring", stuntRing.transform)).AddComponent<Animation>();
+			ringAnimation.AddClip(new AnimationClip { length = 1f }, "init");
+			ringAnimation.AddClip(new AnimationClip { length = 1f }, "end");
+		}
+		GameObject minigameSky = Resources.Load("Prefabs/misc/MinigameAtmospherePlane") as GameObject;
+		if (minigameSky.transform.FindChild("minigame_sky") == null)
+			Mesh(Child("minigame_sky", minigameSky.transform)).GetComponent<MeshRenderer>().materials = new[] { new Material(Shader.Find("Diffuse")), new Material(Shader.Find("Diffuse")), new Material(Shader.Find("Diffuse")) };
 
 		// controllers
 		Transform controllers = Child("Controllers").transform;

@@ -49,7 +49,9 @@ public static class GoogleIAB
 					products.Add(new GoogleSkuInfo { productId = sku, title = sku, price = price, description = sku });
 			}
 			Log("queryInventory: " + products.Count + " products, " + owned.Count + " unconsumed purchases (test)");
-			GoogleIABManager.RaiseQueryInventorySucceeded(new List<GooglePurchase>(owned.Values), products);
+			List<GooglePurchase> purchases = new List<GooglePurchase>(owned.Values);
+			// the store answers later, as the plug-in's Java side does (the game asks for the next batch in the answer)
+			GoogleIABAnswerHost.Later(() => GoogleIABManager.RaiseQueryInventorySucceeded(purchases, products));
 			return;
 		}
 		Log("queryInventory (" + (skus != null ? string.Join(", ", skus) : "") + "): " + BillingNotSupportedMessage);

@@ -1,6 +1,7 @@
 // Stand-in for the Prime31 Google In-App Billing plug-in: GoogleIABManager, the static events through which the billing answers (raised by GoogleIAB), written from the game's callers.
 using System;
 using System.Collections.Generic;
+using UnityEngine;
 
 public static class GoogleIABManager
 {
@@ -67,5 +68,41 @@ public static class GoogleIABManager
 	{
 		Action<GooglePurchase> handler = consumePurchaseSucceededEvent;
 		if (handler != null) handler(purchase);
+	}
+}
+
+// The plug-in's Java side answers through UnitySendMessage, which Unity delivers on the main thread in a later frame:
+// answers given to Later are raised in the next Update of a hidden object kept across scenes.
+public class GoogleIABAnswerHost : MonoBehaviour
+{
+	static readonly List<Action> queue = new List<Action>();
+	static GoogleIABAnswerHost host;
+
+	internal static void Later(Action answer)
+	{
+		if (host == null)
+		{
+			GameObject go = new GameObject("GoogleIABManager");
+			go.hideFlags = HideFlags.HideAndDontSave;
+			DontDestroyOnLoad(go);
+			host = go.AddComponent<GoogleIABAnswerHost>();
+		}
+		lock (queue) queue.Add(answer);
+	}
+
+	void Update()
+	{
+		List<Action> answers;
+		lock (queue)
+		{
+			answers = new List<Action>(queue);
+			queue.Clear();
+		}
+		foreach (Action answer in answers) answer();
+	}
+
+	void OnDestroy()
+	{
+		lock (queue) queue.Clear();
 	}
 }

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -18,9 +19,12 @@ namespace Game.Tests
 			DataPath = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
 			UnityHost.EchoLog = false;
 			UnityHost.Reset(DataPath);
-			// the game's service locators look their objects up again
+			// the game's service locators look their objects up again, and its plain-class singletons, which keep the
+			// HUD elements of the scene they were made in, start anew as in a new process
 			GRPCore.SetDirty();
 			AMCore.SetDirty();
+			foreach (string type in new[] { "AdvisorManager", "RewardManager", "TechtreeManager" })
+				typeof(HudManager).Assembly.GetType(type).GetField("_instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
 		}
 
 		public virtual void Dispose()

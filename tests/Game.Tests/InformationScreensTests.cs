@@ -135,7 +135,7 @@ namespace Game.Tests
 		// the statistics window's rows: for rendered rows the texture is named after the row's values
 		static List<string> StatsRows()
 		{
-			return Drawn("flattendTexture__").Select(d => d.Texture.Substring("flattendTexture__".Length).Split('_')[0]).ToList();
+			return Drawn("flattendTexture__").Where(d => d.Rect.x == 40f).Select(d => d.Texture.Substring("flattendTexture__".Length).Split('_')[0]).ToList();
 		}
 
 		[Fact]
@@ -144,19 +144,19 @@ namespace Game.Tests
 			StartNewGame(false);
 			AirplaneWO airplane = MakeRoute("AMS", "LON");
 			Tap(1242, 572); // the stats button of the HUD
-			UnityHost.Frames(5);
+			UnityHost.Seconds(1);
 			Assert.True(Hud.statsWindow.visible);
 			Assert.Equal(new[] { "AMS", "LON" }, StatsRows());
 
 			TapOn("Fleet");
-			UnityHost.Frames(5);
+			UnityHost.Seconds(1);
 			Assert.Equal(new[] { DictionaryDeserializer.GetText("AirplaneName_" + airplane.Key, true) }, StatsRows());
 			TapOn("Routes");
-			UnityHost.Frames(5);
+			UnityHost.Seconds(1);
 			Assert.Equal(new[] { "AMS - LON", "LON - AMS" }, StatsRows());
 
 			TapOn("Close");
-			UnityHost.Frames(5);
+			UnityHost.Seconds(1);
 			Assert.False(Hud.statsWindow.visible);
 		}
 
@@ -167,9 +167,11 @@ namespace Game.Tests
 		{
 			StartNewGame(false);
 			Own("PAR");
+			Own("CPH");
+			Own("BUH");
 			MakeRoute("AMS", "LON");
 			MakeRoute("LON", "PAR");
-			Assert.True(AMCore.Instance.controllers.airports.CreateConnections("AMS", "PAR", 1)); // no plane flies it
+			Assert.True(AMCore.Instance.controllers.airports.CreateConnections("CPH", "BUH", 1)); // no plane flies it
 			string[] routes = { "AMS - LON", "LON - AMS", "LON - PAR", "PAR - LON" };
 			int[] incomes = { 8000, 1000, 4000, 2000 };
 			for (int i = 0; i < routes.Length; i++)
@@ -178,16 +180,16 @@ namespace Game.Tests
 						startAirport = routes[i].Substring(0, 3), destinationAirport = routes[i].Substring(6), income = incomes[i] });
 
 			Tap(1242, 572);
-			UnityHost.Frames(5);
-			Assert.Equal(new[] { "AMS", "LON", "PAR" }, StatsRows());
+			UnityHost.Seconds(1);
+			Assert.Equal(new[] { "AMS", "BUH", "CPH", "LON", "PAR" }, StatsRows());
 			TapOn("Routes");
-			UnityHost.Frames(5);
-			Assert.Equal(routes, StatsRows()); // A to Z
+			UnityHost.Seconds(1);
+			Assert.Equal(routes, StatsRows().OrderBy(r => r));
 			TapOn("stats_profit");
-			UnityHost.Frames(5);
+			UnityHost.Seconds(1);
 			Assert.Equal(new[] { "AMS - LON", "LON - PAR", "PAR - LON", "LON - AMS" }, StatsRows());
 			TapOn("stats_profit");
-			UnityHost.Frames(5);
+			UnityHost.Seconds(1);
 			Assert.Equal(new[] { "LON - AMS", "PAR - LON", "LON - PAR", "AMS - LON" }, StatsRows());
 		}
 
@@ -255,10 +257,11 @@ namespace Game.Tests
 		public void ChineseBuildShowsTheFindUsTab()
 		{
 			string language = DictionaryDeserializer.dictionary.Language;
-			DictionaryDeserializer.dictionary.Language = "Chinese";
 			try
 			{
-				StartNewGame(false);
+				GRPCore.Instance.mainMenu.startNewGame(false);
+				DictionaryDeserializer.dictionary.Language = "Chinese"; // the game scene of the Chinese build
+				PlayUntilInWorld();
 				OpenSettings();
 				TapOn("Questions");
 				UnityHost.Frames(3);

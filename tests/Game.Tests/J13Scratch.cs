@@ -32,6 +32,7 @@ namespace Game.Tests
 			Dump("stress");
 			var m = AMCore.Instance.worldEvents.manager;
 			var ev = (HurricaneWorldEvent)m.SpawnNewEvent(true);
+			ev.eventChance = 100;
 			output.WriteLine("zone " + ev.zone.zoneOrigin + " r " + ev.zone.zoneRadius + " affected " + string.Join(",", ev.zone.GetAffectedAirports().Select(a => a.Key)));
 			output.WriteLine("path " + string.Join(" ", ev.pathPoints ?? new Vector3[0]));
 			foreach (var a in AMCore.Instance.worldData.airports) output.WriteLine(a.Key + " " + a.WorldPosition + " owned " + a.Owned + " ents " + a.GetAllAirportEntities(true).Count);
@@ -65,6 +66,11 @@ namespace Game.Tests
 						UnityHost.Seconds(1);
 						Vector3 sp = Camera.main.WorldToScreenPoint(target.WorldPosition);
 						output.WriteLine("cam " + Camera.main.transform.position + " target screen " + sp);
+						object found; Vector3 fw;
+						AMCore.Instance.worldInputManager.FindClosestItemOnGlobe(new Vector2(sp.x, sp.y), out found, out fw);
+						var cmm = AMCore.Instance.worldEvents.hurricaneCountermeasures;
+						var cs = cmm.GetType().GetField("currentSelector", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(cmm);
+						output.WriteLine("found " + found + " selector " + cs + " active " + target.myComponent.gameObject.activeInHierarchy + " taps " + (FingerGestureManager.Instance.OnTap != null ? FingerGestureManager.Instance.OnTap.GetInvocationList().Length : 0));
 						Tap(sp.x, Screen.height - sp.y);
 						UnityHost.Seconds(1);
 						output.WriteLine("locked " + target.ActivityLocked + " active " + string.Join(",", ev.activeCountermeasures.Select(c => c.type + ":" + c.targetKey)));

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -11,21 +10,6 @@ namespace Game.Tests
 	// the rewards, bankruptcy and buying years in advanced mode
 	public class ProgressionTests : GameSession
 	{
-		public ProgressionTests() { ResetGameSingletons(); }
-
-		public override void Dispose()
-		{
-			base.Dispose();
-			ResetGameSingletons();
-		}
-
-		// the game's plain-class singletons keep the HUD elements of the scene they were made in: a new process starts without them
-		static void ResetGameSingletons()
-		{
-			foreach (string type in new[] { "AdvisorManager", "RewardManager", "TechtreeManager" })
-				typeof(HudManager).Assembly.GetType(type).GetField("_instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
-		}
-
 		static ObjectiveManager Objectives { get { return AMCore.Instance.objectiveManager; } }
 
 		static UnityHost.DrawItem Drawn(Func<string, bool> match)

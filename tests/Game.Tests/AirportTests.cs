@@ -103,7 +103,7 @@ namespace Game.Tests
 			AirplanesStateHelper.AddAirplaneDestination(plane, "LON");
 			AirplanesStateHelper.AddAirplaneDestination(plane, "AMS");
 			GameTime.SetFastForward(); // the top bar's fast forward while it flies, until it is close
-			for (int i = 0; i < 3000 && !(plane.State == AirplaneState.isFlying && plane.StatePosition > 0.6f); i++)
+			for (int i = 0; i < 3000 && !(plane.State == AirplaneState.isFlying && plane.StatePosition > 0.8f); i++)
 				UnityHost.Frame();
 			EnterAmsterdam();
 			SimpleAudioManager audio = GRPCore.Instance.simpleAudioManager;

@@ -123,16 +123,25 @@ namespace UnityEngine
 		// Press at (x1, y1), move to (x2, y2) over GestureMoveSteps frames, release there.
 		public static void Drag(float x1, float y1, float x2, float y2)
 		{
-			Vector2 from = new Vector2(x1, y1);
-			Vector2 to = new Vector2(x2, y2);
+			Drag(new Vector2(x1, y1), new Vector2(x2, y2));
+		}
+
+		// Press at the first point, move through the others in turn (GestureMoveSteps frames each leg), release at the last.
+		public static void Drag(params Vector2[] path)
+		{
 			int steps = Math.Max(1, GestureMoveSteps);
-			s_InputSteps.Enqueue(delegate { Press(from); });
-			for (int i = 1; i <= steps; i++)
+			Vector2 start = path[0], end = path[path.Length - 1];
+			s_InputSteps.Enqueue(delegate { Press(start); });
+			for (int leg = 1; leg < path.Length; leg++)
 			{
-				Vector2 p = Vector2.Lerp(from, to, (float)i / steps);
-				s_InputSteps.Enqueue(delegate { MoveTo(p); });
+				Vector2 from = path[leg - 1], to = path[leg];
+				for (int i = 1; i <= steps; i++)
+				{
+					Vector2 p = Vector2.Lerp(from, to, (float)i / steps);
+					s_InputSteps.Enqueue(delegate { MoveTo(p); });
+				}
 			}
-			s_InputSteps.Enqueue(delegate { Release(to); });
+			s_InputSteps.Enqueue(delegate { Release(end); });
 		}
 
 		// Two fingers around the middle of the screen move apart (d > 0) or together (d < 0) by d pixels.

@@ -1,4 +1,4 @@
-// Unity engine stand-in: the host side (frame loop, scene hook, reset, messages from native plug-ins, editor context menus), used by the player and the tests; nothing in src/ calls it.
+// Unity engine stand-in: the host side (frame loop, scene hook, reset, messages from native plug-ins, editor context menus and inspector, what plays), used by the player and the tests; nothing in src/ calls it.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -50,6 +50,7 @@ namespace UnityEngine
 			PlayerPrefs.Reload();
 			Log.Clear();
 			Exceptions.Clear();
+			audioDescribed = 0;
 			QuitRequested = false;
 		}
 
@@ -99,6 +100,21 @@ namespace UnityEngine
 			foreach (Transform child in go.transform.ChildList) Describe(child.gameObject, depth + 1, sb);
 		}
 
+		// what the audio sources played since the last call (AudioSource.PlayLog), then each source playing now with its volume
+		static int audioDescribed;
+		public static string DescribeAudio()
+		{
+			StringBuilder sb = new StringBuilder("audio played:\n");
+			List<AudioSource.PlayRecord> log = AudioSource.PlayLog;
+			for (int i = Math.Min(audioDescribed, log.Count); i < log.Count; i++) sb.Append("  ").Append(log[i]).Append('\n');
+			audioDescribed = log.Count;
+			sb.Append("audio playing:\n");
+			foreach (AudioSource s in Scene.Find(typeof(AudioSource), false).Cast<AudioSource>().Where(s => s.isPlaying && s.enabled))
+				sb.Append("  ").Append(s.clip.name).Append(" on ").Append(s.gameObject.name).Append(" vol ")
+					.Append(s.volume.ToString("0.###", System.Globalization.CultureInfo.InvariantCulture)).Append(s.loop ? " loop" : "").Append(s.mute ? " muted" : "").Append('\n');
+			return sb.ToString();
+		}
+
 		// what a native plug-in's UnitySendMessage does: a message to every component of the named object
 		public static bool SendMessage(string objectName, string method, string arg)
 		{
@@ -129,6 +145,29 @@ namespace UnityEngine
 			}
 			Debug.LogError("[UnityHost] No context menu " + command + " on a " + typeName + " in the scene");
 			return false;
+		}
+
+		// sets a field (or a property such as `enabled`) of the live component of that type, as the editor's inspector does:
+		// the value is read as the member's type (bool, number, string, enum)
+		public static bool SetField(string typeName, string member, string value)
+		{
+			Component c = Scene.Find(typeof(Component), true).Cast<Component>().FirstOrDefault(x => x.GetType().Name == typeName);
+			if (c == null) { Debug.LogError("[UnityHost] No " + typeName + " in the scene"); return false; }
+			const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+			for (Type t = c.GetType(); t != null; t = t.BaseType)
+			{
+				FieldInfo f = t.GetField(member, flags | BindingFlags.DeclaredOnly);
+				if (f != null) { f.SetValue(c, ParseValue(f.FieldType, value)); return true; }
+				PropertyInfo p = t.GetProperty(member, flags | BindingFlags.DeclaredOnly);
+				if (p != null && p.CanWrite) { p.SetValue(c, ParseValue(p.PropertyType, value)); return true; }
+			}
+			Debug.LogError("[UnityHost] No field " + member + " on " + typeName);
+			return false;
+		}
+		static object ParseValue(Type type, string value)
+		{
+			if (type.IsEnum) return Enum.Parse(type, value, true);
+			return Convert.ChangeType(value, type, System.Globalization.CultureInfo.InvariantCulture);
 		}
 
 		public static void ApplicationPause(bool paused) { Lifecycle.Broadcast("OnApplicationPause", paused); Lifecycle.Broadcast("OnApplicationFocus", !paused); }

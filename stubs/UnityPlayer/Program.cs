@@ -9,7 +9,7 @@ namespace UnityPlayer
 {
 	public static class Program
 	{
-		const string Usage = "commands: frames N | seconds S | click X Y | drag X1 Y1 X2 Y2 | pinch D | key NAME | tilt X Y Z | location LAT LON | send OBJECT METHOD [ARG] | menu TYPE COMMAND | pause | resume | screen | scene | quit";
+		const string Usage = "commands: frames N | seconds S | click X Y | drag X1 Y1 X2 Y2 [X3 Y3 ...] | pinch D | key NAME | tilt X Y Z | location LAT LON | send OBJECT METHOD [ARG] | menu TYPE COMMAND | set TYPE FIELD VALUE | pause | resume | screen | scene | audio | quit";
 
 		public static int Main(string[] args)
 		{
@@ -55,6 +55,15 @@ namespace UnityPlayer
 
 		static float F(string s) { return float.Parse(s, CultureInfo.InvariantCulture); }
 
+		// the points X1 Y1 X2 Y2 ... after the command
+		static Vector2[] Points(string[] a)
+		{
+			if (a.Length < 5 || a.Length % 2 == 0) throw new ArgumentException("a drag takes two or more points");
+			Vector2[] path = new Vector2[(a.Length - 1) / 2];
+			for (int i = 0; i < path.Length; i++) path[i] = new Vector2(F(a[1 + 2 * i]), F(a[2 + 2 * i]));
+			return path;
+		}
+
 		static void Run(string[] a)
 		{
 			switch (a[0])
@@ -62,17 +71,19 @@ namespace UnityPlayer
 				case "frames": UnityHost.Frames(int.Parse(a[1])); break;
 				case "seconds": UnityHost.Seconds(F(a[1])); break;
 				case "click": UnityHost.Click(F(a[1]), F(a[2])); UnityHost.PlayInput(); break;
-				case "drag": UnityHost.Drag(F(a[1]), F(a[2]), F(a[3]), F(a[4])); UnityHost.PlayInput(); break;
+				case "drag": UnityHost.Drag(Points(a)); UnityHost.PlayInput(); break;
 				case "pinch": UnityHost.Pinch(F(a[1])); UnityHost.PlayInput(); break;
 				case "key": UnityHost.Key((KeyCode)Enum.Parse(typeof(KeyCode), a[1], true)); UnityHost.PlayInput(); break;
 				case "tilt": UnityHost.Tilt(F(a[1]), F(a[2]), F(a[3])); UnityHost.Frame(); break;
 				case "location": UnityHost.Location(F(a[1]), F(a[2])); UnityHost.Frame(); break;
 				case "send": UnityHost.SendMessage(a[1], a[2], a.Length > 3 ? string.Join(" ", a, 3, a.Length - 3) : ""); UnityHost.Frame(); break;
 				case "menu": UnityHost.RunContextMenu(a[1], string.Join(" ", a, 2, a.Length - 2)); UnityHost.Frame(); break;
+				case "set": UnityHost.SetField(a[1], a[2], string.Join(" ", a, 3, a.Length - 3)); UnityHost.Frame(); break;
 				case "pause": UnityHost.ApplicationPause(true); UnityHost.Frame(); break;
 				case "resume": UnityHost.ApplicationPause(false); UnityHost.Frame(); break;
 				case "screen": Console.Write(UnityHost.DescribeScreen()); break;
 				case "scene": Console.Write(UnityHost.DescribeScene()); break;
+				case "audio": Console.Write(UnityHost.DescribeAudio()); break;
 				case "quit": UnityHost.Quit(); break;
 				default: Console.WriteLine("[player] unknown command " + a[0] + "\n" + Usage); break;
 			}

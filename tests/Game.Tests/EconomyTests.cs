@@ -56,12 +56,13 @@ namespace Game.Tests
 		// signs in with the Gigya stand-in's login dialog, from the HUD's login button
 		static void LogIn()
 		{
+			System.IO.File.AppendAllText("/tmp/j10-login.txt", "login start t " + Time.frameCount + " " + System.DateTime.Now.ToString("mm:ss.fff") + "\n");
 			Tap(32, 32);
 			UnityHost.Seconds(1);
 			Tap(640, 256); // Facebook
 			UnityHost.Seconds(3);
 			for (int i = 0; i < 30 && Shows("Loading after login"); i++) UnityHost.Seconds(1);
-			System.IO.File.AppendAllText("/tmp/j10-login.txt", "still loading " + Shows("Loading after login") + " quit " + UnityHost.QuitRequested + " t " + Time.frameCount + "\n");
+			System.IO.File.AppendAllText("/tmp/j10-login.txt", "still loading " + Shows("Loading after login") + " quit " + UnityHost.QuitRequested + " t " + Time.frameCount + " " + System.DateTime.Now.ToString("mm:ss.fff") + " exc " + UnityHost.Exceptions.Count + " " + (UnityHost.Exceptions.Count > 0 ? UnityHost.Exceptions[0].ToString() : "") + "\n" + string.Join("\n", UnityHost.Log.Where(l => !l.Contains("Analytics stand-in")).Select(l => l.Length > 200 ? l.Substring(0, 200) : l)) + "\n=====\n");
 		}
 
 		[Fact]

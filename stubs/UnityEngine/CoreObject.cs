@@ -20,7 +20,38 @@ namespace UnityEngine
 		internal bool destroyed;
 		public HideFlags hideFlags;
 
-		public Object() { instanceId = nextInstanceId++; }
+		public Object()
+		{
+			instanceId = nextInstanceId++;
+			if (!(this is GameObject) && !(this is Component)) TrackAsset(this);
+		}
+
+		// the assets in memory (textures, materials, meshes, sounds...), which FindObjectsOfType finds as Unity does: weakly held,
+		// so an asset nothing references any more is gone, as after Resources.UnloadUnusedAssets
+		static readonly List<WeakReference<Object>> assets = new List<WeakReference<Object>>();
+		static int assetsPruneAt = 1024;
+		static void TrackAsset(Object asset)
+		{
+			lock (assets)
+			{
+				if (assets.Count >= assetsPruneAt)
+				{
+					assets.RemoveAll(w => !w.TryGetTarget(out Object o) || o.destroyed);
+					assetsPruneAt = Math.Max(1024, assets.Count * 2);
+				}
+				assets.Add(new WeakReference<Object>(asset));
+			}
+		}
+		static IEnumerable<Object> LoadedAssets(Type type)
+		{
+			if (typeof(Component).IsAssignableFrom(type) || typeof(GameObject).IsAssignableFrom(type)) return Enumerable.Empty<Object>();
+			List<Object> found = new List<Object>();
+			lock (assets)
+				foreach (WeakReference<Object> w in assets)
+					if (w.TryGetTarget(out Object o) && !o.destroyed && type.IsInstanceOfType(o)) found.Add(o);
+			return found;
+		}
+		internal static void ResetAssets() { lock (assets) assets.Clear(); }
 
 		public virtual string name { get { return objectName; } set { objectName = value ?? ""; } }
 		public int GetInstanceID() { return instanceId; }
@@ -62,7 +93,7 @@ namespace UnityEngine
 		public static Object FindObjectOfType(Type type) { return FindObjectsOfType(type).FirstOrDefault(); }
 		public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
 		// an array of the type asked for, as Unity makes it, so callers may cast it
-		public static Object[] FindObjectsOfType(Type type) { return TypedArray(type, Scene.Find(type, false)); }
+		public static Object[] FindObjectsOfType(Type type) { return TypedArray(type, Scene.Find(type, false).Concat(LoadedAssets(type))); }
 		internal static Object[] TypedArray(Type type, IEnumerable<Object> found)
 		{
 			Object[] items = found.ToArray();
@@ -70,7 +101,7 @@ namespace UnityEngine
 			Array.Copy(items, typed, items.Length);
 			return typed;
 		}
-		public static T[] FindObjectsOfType<T>() where T : Object { return Scene.Find(typeof(T), false).Cast<T>().ToArray(); }
+		public static T[] FindObjectsOfType<T>() where T : Object { return Scene.Find(typeof(T), false).Concat(LoadedAssets(typeof(T))).Cast<T>().ToArray(); }
 
 		public static Object Instantiate(Object original) { return Cloner.Clone(original, null, null, null); }
 		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Cloner.Clone(original, position, rotation, null); }

@@ -41,6 +41,7 @@ namespace UnityEngine
 		public static void Reset(string persistentDataPath = null)
 		{
 			Scene.Clear();
+			Object.ResetAssets();
 			Time.Reset();
 			Application.Reset();
 			Resources.Reset();
@@ -137,8 +138,10 @@ namespace UnityEngine
 						{
 							if (a.AttributeType.Name != "ContextMenu" && a.AttributeType.Name != "ContextMenuAttribute") continue;
 							string item = a.ConstructorArguments.Count > 0 ? a.ConstructorArguments[0].Value as string : null;
-							if (item != command && m.Name != command) continue;
-							Messages.Call(m.IsStatic ? null : c, m, null);
+							if (!SameWords(item, command) && m.Name != command) continue;
+							// a command with optional parameters runs with their defaults
+							object[] args = m.GetParameters().Select(p => p.HasDefaultValue ? p.DefaultValue : (p.ParameterType.IsValueType ? Activator.CreateInstance(p.ParameterType) : null)).ToArray();
+							Messages.Call(m.IsStatic ? null : c, m, args);
 							return true;
 						}
 					}
@@ -147,19 +150,26 @@ namespace UnityEngine
 			return false;
 		}
 
-		// sets a field (or a property such as `enabled`) of the live component of that type, as the editor's inspector does:
-		// the value is read as the member's type (bool, number, string, enum)
+		// a menu item named by its words (the player's command line keeps one space between words)
+		static bool SameWords(string a, string b)
+		{
+			return a != null && b != null && string.Join(" ", a.Split((char[])null, StringSplitOptions.RemoveEmptyEntries)) == string.Join(" ", b.Split((char[])null, StringSplitOptions.RemoveEmptyEntries));
+		}
+
+		// sets a field (or a property such as `enabled`) of the live component of that type, as the editor's inspector does
+		// (a static field: the setting of its class, as a developer sets it in code); the value is read as the member's type
+		// (bool, number, string, enum)
 		public static bool SetField(string typeName, string member, string value)
 		{
 			Component c = Scene.Find(typeof(Component), true).Cast<Component>().FirstOrDefault(x => x.GetType().Name == typeName);
 			if (c == null) { Debug.LogError("[UnityHost] No " + typeName + " in the scene"); return false; }
-			const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+			const BindingFlags flags = BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic;
 			for (Type t = c.GetType(); t != null; t = t.BaseType)
 			{
 				FieldInfo f = t.GetField(member, flags | BindingFlags.DeclaredOnly);
-				if (f != null) { f.SetValue(c, ParseValue(f.FieldType, value)); return true; }
+				if (f != null && !f.IsLiteral) { f.SetValue(f.IsStatic ? null : c, ParseValue(f.FieldType, value)); return true; }
 				PropertyInfo p = t.GetProperty(member, flags | BindingFlags.DeclaredOnly);
-				if (p != null && p.CanWrite) { p.SetValue(c, ParseValue(p.PropertyType, value)); return true; }
+				if (p != null && p.CanWrite) { p.SetValue(p.GetSetMethod(true).IsStatic ? null : c, ParseValue(p.PropertyType, value)); return true; }
 			}
 			Debug.LogError("[UnityHost] No field " + member + " on " + typeName);
 			return false;

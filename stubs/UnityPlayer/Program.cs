@@ -9,7 +9,7 @@ namespace UnityPlayer
 {
 	public static class Program
 	{
-		const string Usage = "commands: frames N | seconds S | click X Y | drag X1 Y1 X2 Y2 [X3 Y3 ...] | pinch D | key NAME | tilt X Y Z | location LAT LON | send OBJECT METHOD [ARG] | menu TYPE COMMAND | set TYPE FIELD VALUE | pause | resume | screen | scene | audio | quit";
+		const string Usage = "commands: frames N | seconds S | click X Y | drag X1 Y1 X2 Y2 [X3 Y3 ...] | pinch D | key NAME | tilt X Y Z | location LAT LON | send OBJECT METHOD [ARG] | menu TYPE COMMAND | set TYPE FIELD VALUE | seed N | pause | resume | screen | scene | audio | quit";
 
 		public static int Main(string[] args)
 		{
@@ -79,6 +79,7 @@ namespace UnityPlayer
 				case "send": UnityHost.SendMessage(a[1], a[2], a.Length > 3 ? string.Join(" ", a, 3, a.Length - 3) : ""); UnityHost.Frame(); break;
 				case "menu": UnityHost.RunContextMenu(a[1], string.Join(" ", a, 2, a.Length - 2)); UnityHost.Frame(); break;
 				case "set": UnityHost.SetField(a[1], a[2], string.Join(" ", a, 3, a.Length - 3)); UnityHost.Frame(); break;
+				case "seed": UnityEngine.Random.seed = int.Parse(a[1]); break;
 				case "pause": UnityHost.ApplicationPause(true); UnityHost.Frame(); break;
 				case "resume": UnityHost.ApplicationPause(false); UnityHost.Frame(); break;
 				case "screen": Console.Write(UnityHost.DescribeScreen()); break;

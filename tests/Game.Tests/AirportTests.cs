@@ -103,10 +103,9 @@ namespace Game.Tests
 			AirplanesStateHelper.AddAirplaneDestination(plane, "LON");
 			AirplanesStateHelper.AddAirplaneDestination(plane, "AMS");
 			GameTime.SetFastForward(); // the top bar's fast forward while it flies, until it is close
-			for (int i = 0; i < 3000 && !(plane.State == AirplaneState.isFlying && plane.StatePosition > 0.6f); i++)
+			for (int i = 0; i < 3000 && !(plane.State == AirplaneState.isFlying && plane.StatePosition > 0.3f); i++)
 				UnityHost.Frame();
 			EnterAmsterdam();
-			System.Console.Error.WriteLine("J9 at entry " + plane.State + " " + plane.StatePosition);
 			SimpleAudioManager audio = GRPCore.Instance.simpleAudioManager;
 			Assert.NotNull(audio.transform.FindChild("audio: goodAmbience"));
 			Assert.Equal(1f, audio.GetAudioChannelVolume(AEAudioChannel.airportLayer));

@@ -11,6 +11,18 @@ namespace Game.Tests
 	{
 		const string Player = "standin_player_0001", Avery = "standin_friend_0001";
 
+		// A fresh app: what the game keeps in statics for the app's life (the menu's first load, the score manager and its
+		// Gigya listeners) starts anew, as in a new process. Field initializers run before GameSession's boot.
+		readonly bool freshApp = FreshApp();
+
+		static bool FreshApp()
+		{
+			System.Reflection.BindingFlags statics = System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic;
+			typeof(MainMenu).GetField("isFirstLoad", statics).SetValue(null, true);
+			typeof(ScoreManager).GetField("_instance", statics).SetValue(null, null);
+			return true;
+		}
+
 		public override void Dispose()
 		{
 			GoogleIAB.TestOnlyBillingSupported(null);
@@ -23,8 +35,7 @@ namespace Game.Tests
 		// taps the middle of the last drawn texture whose name (for rendered text: the text) holds this
 		static void TapOn(string text)
 		{
-			UnityHost.DrawItem item = UnityHost.LastDrawList.LastOrDefault(d => d.Texture != null && d.Texture.Replace('\n', ' ').Contains(text));
-			if (item == null) System.IO.File.WriteAllText("/tmp/j10-fail.txt", text + "\n" + UnityHost.DescribeScreen() + string.Join("\n", UnityHost.Log));
+			UnityHost.DrawItem item = UnityHost.LastDrawList.Last(d => d.Texture != null && d.Texture.Replace('\n', ' ').Contains(text));
 			Tap(item.Rect.x + item.Rect.width / 2, item.Rect.y + item.Rect.height / 2);
 			UnityHost.Seconds(1);
 		}
@@ -56,13 +67,10 @@ namespace Game.Tests
 		// signs in with the Gigya stand-in's login dialog, from the HUD's login button
 		static void LogIn()
 		{
-			System.IO.File.AppendAllText("/tmp/j10-login.txt", "login start t " + Time.frameCount + " " + System.DateTime.Now.ToString("mm:ss.fff") + "\n");
 			Tap(32, 32);
 			UnityHost.Seconds(1);
 			Tap(640, 256); // Facebook
 			UnityHost.Seconds(3);
-			for (int i = 0; i < 30 && Shows("Loading after login"); i++) UnityHost.Seconds(1);
-			System.IO.File.AppendAllText("/tmp/j10-login.txt", "still loading " + Shows("Loading after login") + " quit " + UnityHost.QuitRequested + " t " + Time.frameCount + " " + System.DateTime.Now.ToString("mm:ss.fff") + " exc " + UnityHost.Exceptions.Count + " " + (UnityHost.Exceptions.Count > 0 ? UnityHost.Exceptions[0].ToString() : "") + "\n" + string.Join("\n", UnityHost.Log.Where(l => !l.Contains("Analytics stand-in")).Select(l => l.Length > 200 ? l.Substring(0, 200) : l)) + "\n=====\n");
 		}
 
 		[Fact]

@@ -11,40 +11,38 @@ namespace Game.Tests
 	{
 		readonly ITestOutputHelper output;
 		public J13Scratch2(ITestOutputHelper output) { this.output = output; }
-		void Dump(string what)
-		{
-			output.WriteLine("== " + what);
-			foreach (var e in UnityHost.Exceptions.Take(3)) output.WriteLine("EXC " + e.ToString().Substring(0, Math.Min(1500, e.ToString().Length)));
-			UnityHost.Exceptions.Clear();
-			foreach (var l in UnityHost.Log.Where(l => l.StartsWith("Error") || l.StartsWith("Exception")).Take(5)) output.WriteLine(l.Length > 400 ? l.Substring(0, 400) : l);
-			UnityHost.Log.Clear();
-		}
 
 		[Fact]
-		public void Weather()
+		public void SeedRun()
 		{
-			StartNewGame(false);
-			var wm = AMCore.Instance.weatherManager;
-			var ams = AMCore.Instance.worldData.airports.Find(a => a.Key == "AMS");
-			output.WriteLine("era " + AMCore.Instance.gameLayerManager.currentEra + " AMS " + ams.weatherCondition + " slots " + ams.GetLandingSlots() + " ents " + string.Join(",", ams.GetAllAirportEntities(true).Select(e => e.myData.airportEntityType + (e.mySharedInfo.isAntiStorm ? "[storm]" : "") + (e.mySharedInfo.isAntiFog ? "[fog]" : "") + (e.mySharedInfo.isAntiSnow ? "[snow]" : "") + "+" + e.mySharedInfo.LandingSlotsInc)));
-			foreach (WeatherCondition wc in new[] { WeatherCondition.rain, WeatherCondition.snow, WeatherCondition.fog, WeatherCondition.good })
-			{
-				wm.airportSetWeatherCondition(ams, wc);
-				UnityHost.Frames(2);
-				output.WriteLine(wc + " slots " + ams.GetLandingSlots() + " mult " + wm.getWeatherEffectMultiplier(ams));
-			}
-			Dump("forced");
-			var anti = AMCore.Instance.libraries.sharedInfo.AirportEntitySharedInfo.Where(i => i.isAntiStorm || i.isAntiFog || i.isAntiSnow).Select(i => i.EntityType + (i.isAntiStorm ? "[storm]" : "") + (i.isAntiFog ? "[fog]" : "") + (i.isAntiSnow ? "[snow]" : "") + " era " + i.EraClass + " func " + i.EntityFunction);
-			output.WriteLine("anti: " + string.Join("; ", anti));
-			UnityHost.RunContextMenu("WeatherManager", "Randomize Weather test");
+			int seed = int.Parse(Environment.GetEnvironmentVariable("J13_SEED") ?? "34");
+			StartNewGame(true);
+			UnityHost.SetField("DebugMaster", "HudmananagerDebugPanel", "true");
+			UnityHost.Drag(new Vector2(75, 75), new Vector2(1205, 75), new Vector2(1205, 645), new Vector2(75, 645), new Vector2(640, 360));
+			UnityHost.PlayInput();
 			UnityHost.Frames(2);
-			output.WriteLine("randomized " + string.Join(",", AMCore.Instance.worldData.airports.Select(a => a.Key + ":" + a.weatherCondition)));
-			output.WriteLine(UnityHost.DescribeScene().Split('\n').Where(l => l.Contains("L1")).Aggregate("", (a, b) => a + b + "\n"));
-			Dump("menu");
-			AMCore.Instance.gameLayerManager.currentEra = Era.Global;
-			var before = string.Join(",", AMCore.Instance.worldData.airports.Select(a => a.weatherCondition));
-			for (int i = 0; i < 6; i++) { UnityHost.Seconds(10); output.WriteLine("t " + GameTime.GlobalGameTime + " " + string.Join(",", AMCore.Instance.worldData.airports.Select(a => a.Key + ":" + a.weatherCondition))); }
-			Dump("global");
+			Tap(210, 225); UnityHost.Seconds(2);
+			Tap(210, 375); UnityHost.Seconds(2);
+			UnityEngine.Random.seed = seed;
+			Tap(210, 475);
+			Tap(210, 25);
+			var m = AMCore.Instance.worldEvents.manager;
+			var ev = (HurricaneWorldEvent)m.GetCurrentEvent();
+			UnityHost.Seconds(10);
+			Tap(340, 683); UnityHost.Seconds(1);
+			Tap(1237, 677); UnityHost.Seconds(3);
+			var keys = AMCore.Instance.worldData.airports.ToDictionary(a => a.ID, a => a.Key);
+			var firstTouch = new Dictionary<int, int>();
+			var gui = new Dictionary<int, string>();
+			for (int i = 0; i < 600 && !ev.isDisposed; i++)
+			{
+				if (ev.state == WorldEventState.turn_applyCM && !gui.ContainsKey(ev.currentTurn))
+					gui[ev.currentTurn] = string.Join(" ", AMCore.Instance.worldData.airports.Select(a => { Vector3 p = Camera.main.WorldToScreenPoint(a.WorldPosition); return a.Key + "(" + p.x.ToString("0") + "," + (Screen.height - p.y).ToString("0") + ")"; }));
+				UnityHost.Frames(10);
+				if (ev.touchedAirportIDs != null) foreach (int id in ev.touchedAirportIDs) if (!firstTouch.ContainsKey(id)) firstTouch[id] = ev.currentTurn;
+			}
+			output.WriteLine("SEED " + seed + " zone " + ev.zone?.zoneOrigin + " falseAlarm " + ev.isFalseAlarm + " touched " + string.Join(" ", firstTouch.Select(kv => keys[kv.Key] + "@" + kv.Value)) + " disabled " + string.Join(",", AMCore.Instance.worldData.airports.Where(a => a.IsDisabled).Select(a => a.Key)) + " exc " + UnityHost.Exceptions.Count);
+			foreach (var kv in gui) output.WriteLine("GUI apply turn " + kv.Key + ": " + kv.Value);
 		}
 	}
 }

@@ -51,6 +51,7 @@ namespace Game.Tests
 			SetStatic(typeof(MainMenuGigyaHelper), "_instance", null);
 			SetStatic(typeof(UnityUrlPlugin), "_instane", null);
 			ChoiceWindow.OnChoiceMade = null;
+			FlyAirplane.minigameEnabled = false;
 			GigyaBinding.GameificationEnabled = true;
 			EtceteraAndroid.resetAskForReview();
 			lock (AnalyticsNative.Calls) AnalyticsNative.Calls.Clear();

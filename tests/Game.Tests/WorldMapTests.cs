@@ -177,6 +177,9 @@ namespace Game.Tests
 			UnityHost.Frames(5);
 			Assert.Equal(TicketPriceIndicator.expensive, gate.Connection.priceIndicator);
 			Assert.True(Shows("Price: Expensive"));
+			TapGlobe(new Vector2(1000f, 400f)); // elsewhere: the gate is let go, its card closes
+			UnityHost.Seconds(1);
+			Assert.False(CardManager.selectedPassengerVisualiser);
 		}
 
 		[Fact]
@@ -284,6 +287,9 @@ namespace Game.Tests
 			credits = AMCore.Instance.inventoryData.Credits;
 			TapGlobe(booster.btnSleepRect.center);
 			Assert.Equal(credits, AMCore.Instance.inventoryData.Credits);
+			TapGlobe(new Vector2(1000f, 400f)); // elsewhere: the gate is let go
+			UnityHost.Seconds(1);
+			Assert.False(booster.isActive || gate.isSelectedForBoost);
 		}
 
 		[Fact]

@@ -95,6 +95,7 @@ namespace Game.Tests
 		[Fact]
 		public void PlanesLandTaxiToTheGateAndBackOnTheAirportGridAndTheAirportSoundReplacesTheWorlds()
 		{
+			Random.seed = 1; // the weather and the passengers are random: the same for each run
 			StartNewGame(false);
 			AMCore.Instance.controllers.airports.CreateConnections("LON", "AMS", 10);
 			AirplaneWO plane = AMCore.Instance.controllers.airplanes.CreateNewAirplaneWO("DC3", -1); // London to Amsterdam and back
@@ -158,7 +159,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void ABuildingOfALaterEraOrWithoutItsRequiredBuildingIsRefusedWithAWarning()
+		public void ABuildingOfALaterEraWithoutItsRequiredBuildingOrWithoutAFreeSlotIsRefusedWithAWarning()
 		{
 			StartNewGame(false);
 			EnterAmsterdam();
@@ -168,6 +169,11 @@ namespace Game.Tests
 			Assert.Equal(CameraMode.DEFAULT, AMCore.Instance.controllers.airportCamera.cameraMode);
 			Assert.Null(AirportHelper.placementObject);
 			Assert.True(Shows("belongs to a later era"));
+
+			Assert.Equal("terminalGateOld", airport.RequestBuildingPlacement(AirportEntityType.terminalGateOld)); // both gates taken
+			UnityHost.Frames(2);
+			Assert.Null(AirportHelper.placementObject);
+			Assert.True(Shows("no free place for the Old gate"));
 
 			RemoveBuildingAt(640, 486); // the terminal: its gates can't be built without one
 			airport.RequestBuildingPlacement(AirportEntityType.terminalGateOld);

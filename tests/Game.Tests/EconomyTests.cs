@@ -40,19 +40,13 @@ namespace Game.Tests
 			UnityHost.Seconds(1);
 		}
 
-		// the inventory bar's Airplanes (or other root) card, from the world
-		static void OpenInventory(float rootX = 120)
+		// the store of the first airplane (DH9B), through the inventory bar's Airplanes card and DH9B's shop button
+		static void OpenStoreOfFirstAirplane()
 		{
 			Tap(1242, 646);
 			UnityHost.Seconds(2);
-			Tap(rootX, 570);
+			Tap(120, 570);
 			UnityHost.Seconds(2);
-		}
-
-		// the store of the first airplane (DH9B), through its inventory card's shop button
-		static void OpenStoreOfFirstAirplane()
-		{
-			OpenInventory();
 			Tap(290, 690);
 			UnityHost.Seconds(1);
 		}

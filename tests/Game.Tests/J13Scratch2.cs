@@ -39,6 +39,7 @@ namespace Game.Tests
 				if (ev.state == WorldEventState.turn_applyCM && !gui.ContainsKey(ev.currentTurn))
 					gui[ev.currentTurn] = string.Join(" ", AMCore.Instance.worldData.airports.Select(a => { Vector3 p = Camera.main.WorldToScreenPoint(a.WorldPosition); return a.Key + "(" + p.x.ToString("0") + "," + (Screen.height - p.y).ToString("0") + ")"; }));
 				UnityHost.Frames(10);
+				if (ev.state == WorldEventState.turn_applyCM) { UnityHost.Seconds(1); Tap(1237, 677); }
 				if (ev.touchedAirportIDs != null) foreach (int id in ev.touchedAirportIDs) if (!firstTouch.ContainsKey(id)) firstTouch[id] = ev.currentTurn;
 			}
 			output.WriteLine("SEED " + seed + " zone " + ev.zone?.zoneOrigin + " falseAlarm " + ev.isFalseAlarm + " touched " + string.Join(" ", firstTouch.Select(kv => keys[kv.Key] + "@" + kv.Value)) + " disabled " + string.Join(",", AMCore.Instance.worldData.airports.Where(a => a.IsDisabled).Select(a => a.Key)) + " exc " + UnityHost.Exceptions.Count);

@@ -31,6 +31,7 @@ public class Airport : MonoBehaviour
     // the buttons over the selected building (remove; ok and cancel to confirm), where they were drawn last
     private List<Rect> entityButtonRects = new List<Rect>();
     private float entityButtonSize = 24 * 4;
+    private GUIStyle emptyStyle = new GUIStyle();
 
     void Awake()
     {
@@ -155,7 +156,6 @@ public class Airport : MonoBehaviour
         Vector3 pos = Camera.main.WorldToViewportPoint(AirportHelper.selectedObject.transform.position);
         float x = pos.x * Screen.width - 50f;
         float y = Screen.height - pos.y * Screen.height - 150f;
-        GUIStyle emptyStyle = new GUIStyle();
 
         if (AirportHelper.entitiesInDeleteMode.Count == 0)
         {

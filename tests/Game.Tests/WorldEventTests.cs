@@ -1,0 +1,284 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+	// Weather, the hurricane world event and the fly-airplane minigame (issue 13: JOBS.md 14, 32, 33)
+	public class WorldEventTests : GameSession
+	{
+		static AirportWO Airport(string key)
+		{
+			return AMCore.Instance.worldData.GetAirportByKey(key);
+		}
+
+		// a building where the airport layer's placement puts it (DraggableObject), as the placement makes it
+		static void Build(AirportWO airport, AirportEntityType type, string area)
+		{
+			AMCore.Instance.controllers.airportEntities.CreateWOFromEntityData(new AirportEntityData { airportEntityType = type, areaName = area, slotName = "slot_main" }, airport);
+			airport.GetAllAirportEntities(true);
+		}
+
+		// an airplane on a new route, through the calls the route wizard's Confirm makes
+		static AirplaneWO Route(string from, string to, string airplane)
+		{
+			AMCore.Instance.controllers.airports.CreateConnections(from, to, 1);
+			AirplaneWO plane = AMCore.Instance.controllers.airplanes.CreateNewAirplaneWO(airplane);
+			plane.CurrentAirportKey = from;
+			AirplanesStateHelper.AddAirplaneDestination(plane, from);
+			AirplanesStateHelper.AddAirplaneDestination(plane, to);
+			AMCore.Instance.controllers.airplanes.AttachAirplaneComponent(plane);
+			return plane;
+		}
+
+		// where the world camera shows a point of the globe, in GUI coordinates
+		static Vector2 OnScreen(Vector3 world)
+		{
+			Vector3 p = Camera.main.WorldToScreenPoint(world);
+			return new Vector2(p.x, Screen.height - p.y);
+		}
+
+		static UnityHost.DrawItem Drawn(string text)
+		{
+			return UnityHost.LastDrawList.Last(d => d.Texture != null && d.Texture.Contains(text));
+		}
+
+		static void TapDrawn(string text)
+		{
+			Rect r = Drawn(text).Rect;
+			Tap(r.center.x, r.center.y);
+		}
+
+		// the hurricane's path: the storm moves one leg a turn; these legs start at sea, reach the given point, then go off to sea
+		static Vector3[] PathTo(Vector3 target, int turn)
+		{
+			Vector3 sea = GlobeHelper.GetLongLatPosition(40f, -30f);
+			Vector3 away = GlobeHelper.GetLongLatPosition(70f, 40f);
+			return Enumerable.Range(0, 7).Select(i => i < turn ? sea : i == turn ? target : away).ToArray();
+		}
+
+		// the weather of every airport, changing as game time passes (from the Global era), set by objectives, and by the editor's test
+		[Fact]
+		public void WeatherChangesOverGameTimeAndObjectivesSetIt()
+		{
+			StartNewGame(false);
+			AirportWO ams = Airport("AMS");
+			AMCore.Instance.objectiveManager.getObjectiveByID(19300).active = true; // "Weather is disrupting flight schedules"
+			Assert.Equal(WeatherCondition.rain, ams.weatherCondition);
+			Assert.NotNull(GameObject.Find("L1Rain(Clone)_AMS"));
+
+			HashSet<string> seen = new HashSet<string>();
+			UnityHost.Seconds(60);
+			Assert.All(AMCore.Instance.worldData.airports.Where(a => a != ams), a => Assert.Equal(WeatherCondition.good, a.weatherCondition)); // the Pioneers era keeps the weather
+			AMCore.Instance.gameLayerManager.currentEra = Era.Global; // as the era's reward sets it
+			for (int i = 0; i < 8; i++)
+			{
+				UnityHost.Seconds(20);
+				foreach (AirportWO a in AMCore.Instance.worldData.airports)
+					seen.Add(a.Key + ":" + a.weatherCondition);
+			}
+			Assert.True(seen.Count > AMCore.Instance.worldData.airports.Count, string.Join(",", seen));
+			Assert.Contains(seen, s => !s.EndsWith(":good"));
+			Assert.True(UnityHost.RunContextMenu("WeatherManager", "Randomize Weather test"));
+			Assert.Empty(UnityHost.Exceptions);
+		}
+
+		// fog, rain and snow cut an airport's landing slots, unless it has the buildings that counter that weather
+		[Fact]
+		public void WeatherCutsLandingSlotsUnlessCountered()
+		{
+			StartNewGame(false);
+			AirportWO ams = Airport("AMS");
+			WeatherManager weather = AMCore.Instance.weatherManager;
+			int slots = ams.GetLandingSlots();
+			weather.airportSetWeatherCondition(ams, WeatherCondition.rain);
+			Assert.True(ams.GetLandingSlots() < slots);
+			weather.airportSetWeatherCondition(ams, WeatherCondition.fog);
+			Assert.True(ams.GetLandingSlots() < slots);
+
+			Build(ams, AirportEntityType.fireStation, "area_fire_station"); // against storms: one is enough in the Pioneers era
+			weather.airportSetWeatherCondition(ams, WeatherCondition.good);
+			int withFireStation = ams.GetLandingSlots();
+			weather.airportSetWeatherCondition(ams, WeatherCondition.rain);
+			Assert.Equal(withFireStation, ams.GetLandingSlots());
+			weather.airportSetWeatherCondition(ams, WeatherCondition.fog); // not against fog
+			Assert.True(ams.GetLandingSlots() < withFireStation);
+		}
+
+		// the hurricane comes as game time passes; the player buys an airport lockdown, closes London with it, the storm passes over
+		// London and Amsterdam: London is spared, Amsterdam loses its tower; the newspaper, the share and the destruction report
+		[Fact]
+		public void HurricaneFromSpawnToDestructionScreen()
+		{
+			StartNewGame(true);
+			AirportWO lon = Airport("LON"), ams = Airport("AMS");
+			Build(ams, AirportEntityType.controlTowerOld, "area_atc");
+			WorldEventManager manager = AMCore.Instance.worldEvents.manager;
+			WorldEventSaveData save = manager.GetSaveData();
+			save.nextEventTime = 10f; // the event timer as a game close to its event has it
+			for (int i = 0; i < 30 && !manager.CheckEventPresent(); i++)
+				UnityHost.Seconds(1);
+			HurricaneWorldEvent hurricane = (HurricaneWorldEvent)manager.GetCurrentEvent();
+			Assert.Equal(WorldEventState.notification, hurricane.state);
+			Assert.True(Shows("Hurricane warning: " + hurricane.eventChance + "% chance"));
+			hurricane.eventChance = 100; // no false alarm
+			hurricane.pathPoints = PathTo(lon.WorldPosition, 1);
+
+			UnityHost.Seconds(10);
+			Assert.Equal(WorldEventState.prepareCM, hurricane.state);
+			int credits = AMCore.Instance.inventoryData.Credits;
+			Rect card = Drawn("EventCard_Airport-lockdown").Rect;
+			Tap(card.x + 37, card.y + 182); // its Buy button
+			Assert.Equal(credits - 500, AMCore.Instance.inventoryData.Credits);
+			Tap(1237, 677); // OK
+
+			UnityHost.Seconds(1);
+			Assert.Equal(WorldEventState.turn_applyCM, hurricane.state);
+			TapDrawn("Use cm");
+			UnityHost.Seconds(1);
+			Vector2 london = OnScreen(lon.WorldPosition);
+			Tap(london.x, london.y);
+			Assert.True(lon.ActivityLocked);
+			Tap(1237, 677);
+
+			for (int i = 0; i < 300 && hurricane.state != WorldEventState.completed; i++)
+				UnityHost.Seconds(1);
+			Assert.Contains(lon.ID, hurricane.touchedAirportIDs);
+			Assert.Contains(ams.ID, hurricane.touchedAirportIDs);
+			Assert.DoesNotContain(lon.ID, hurricane.damagedAirportIDs);
+			Assert.False(lon.IsDisabled);
+			Assert.True(ams.IsDisabled);
+			Assert.Equal(new[] { AirportEntityType.controlTowerOld }, ams.TypesRemovedByEvent);
+			Assert.DoesNotContain(ams.GetAllAirportEntities(true), e => e.myData.airportEntityType == AirportEntityType.controlTowerOld);
+			UnityHost.Seconds(2);
+			Assert.True(Shows("Airports hit: " + hurricane.damagedAirportIDs.Count));
+			TapDrawn("Share hurricane button");
+			UnityHost.Seconds(1);
+
+			for (int i = 0; i < 60 && manager.CheckEventPresent(); i++)
+				UnityHost.Seconds(1);
+			Assert.Single(save.completedEvents);
+			UnityHost.Seconds(1);
+			Vector2 amsterdam = OnScreen(ams.WorldPosition);
+			Tap(amsterdam.x, amsterdam.y - 10); // its label: the destroyed airport's icon
+			UnityHost.Seconds(1);
+			Assert.True(Shows("Destruction report header"));
+			Assert.Empty(UnityHost.Exceptions);
+		}
+
+		// an event in progress is saved with the game and resumes where it was on Continue
+		[Fact]
+		public void HurricaneInProgressIsSavedAndResumed()
+		{
+			StartNewGame(true);
+			WorldEventManager manager = AMCore.Instance.worldEvents.manager;
+			HurricaneWorldEvent hurricane = (HurricaneWorldEvent)manager.SpawnNewEvent(true);
+			hurricane.eventChance = 77;
+			UnityHost.Seconds(10);
+			Assert.Equal(WorldEventState.prepareCM, hurricane.state);
+			hurricane.availableCountermeasures.Find(c => c.type == CounterMeasureType.WeatherReport).amount = 1;
+			Vector3[] path = hurricane.pathPoints;
+
+			GRPCore.Instance.saveGameManager.SaveGameToStorage(SaveGameManager.SavePackageKey_Resume, "Auto");
+			GRPCore.Instance.sceneTransitionManager.GotoMainMenu(false);
+			UnityHost.Seconds(10);
+			ContinueGame();
+
+			HurricaneWorldEvent resumed = (HurricaneWorldEvent)AMCore.Instance.worldEvents.manager.GetCurrentEvent();
+			Assert.Equal(WorldEventState.prepareCM, resumed.state);
+			Assert.Equal(77, resumed.eventChance);
+			Assert.Equal(path, resumed.pathPoints);
+			Assert.Equal(1, resumed.availableCountermeasures.Find(c => c.type == CounterMeasureType.WeatherReport).amount);
+			Assert.True(Shows("Topbar hurricane preparation"));
+			Assert.Empty(UnityHost.Exceptions);
+		}
+
+		// a zone hits the airports within its radius
+		[Fact]
+		public void ZoneHitsTheAirportsWithinItsRadius()
+		{
+			StartNewGame(false);
+			WorldEventZone zone = new WorldEventZone(Airport("LON").WorldPosition, 10f);
+			Assert.Equal(new[] { "AMS", "LON", "PAR" }, zone.GetAffectedAirports().Select(a => a.Key).OrderBy(k => k));
+		}
+
+		// a lockdown protects its airport in the turn it is placed in only: placed a turn before the storm comes, it is lifted first
+		[Fact]
+		public void LockdownProtectsOnlyInItsTurn()
+		{
+			StartNewGame(true);
+			AirportWO lon = Airport("LON");
+			WorldEventManager manager = AMCore.Instance.worldEvents.manager;
+			HurricaneCountermeasureManager countermeasures = AMCore.Instance.worldEvents.hurricaneCountermeasures;
+			HurricaneWorldEvent hurricane = (HurricaneWorldEvent)manager.SpawnNewEvent(true);
+			hurricane.eventChance = 100;
+			hurricane.pathPoints = PathTo(lon.WorldPosition, 2);
+			hurricane.availableCountermeasures.Find(c => c.type == CounterMeasureType.AirportLockdown).amount = 2;
+			manager.MoveToNextState(hurricane); // to the preparation
+			manager.MoveToNextState(hurricane); // to the first turn's countermeasures
+			Assert.Equal(WorldEventState.turn_applyCM, hurricane.state);
+			countermeasures.AddNewCountermeasure(CounterMeasureType.AirportLockdown, "LON");
+			Assert.True(lon.ActivityLocked);
+
+			manager.MoveToNextState(hurricane); // turn 1: the storm moves at sea
+			for (int i = 0; i < 100 && hurricane.state == WorldEventState.turn_result; i++)
+				UnityHost.Seconds(1);
+			Assert.Equal(WorldEventState.turn_applyCM, hurricane.state);
+			Assert.False(lon.ActivityLocked);
+			manager.MoveToNextState(hurricane); // turn 2: the storm comes to London
+			for (int i = 0; i < 100 && hurricane.state == WorldEventState.turn_result; i++)
+				UnityHost.Seconds(1);
+			Assert.Contains(lon.ID, hurricane.damagedAirportIDs);
+		}
+
+		// the fly button of a flying airplane's card starts the minigame; the airplane flies through stunt rings for credits until
+		// the time is up, steered by the accelerometer
+		[Fact]
+		public void FlyAirplaneThroughRingsForCredits()
+		{
+			StartNewGame(true);
+			AirplaneWO plane = Route("AMS", "LON", "DH9B");
+			for (int i = 0; i < 60 && plane.State != AirplaneState.isFlying; i++)
+				UnityHost.Seconds(1);
+			Tap(38, 646); // Airplanes: the cards
+			UnityHost.Seconds(1);
+			Rect fly = Drawn("buttons_cards_fly").Rect;
+			int credits = AMCore.Instance.inventoryData.Credits;
+			int hoops = ScoreManager.Instance.scoreSaveData.hoopsBuffer;
+			Tap(fly.center.x, fly.yMax - 6);
+			Assert.True(FlyAirplane.minigameEnabled);
+			Assert.True(GameTime.IsPaused);
+
+			UnityHost.Tilt(0.2f, -0.7f, -0.7f); // a little to the side
+			for (int i = 0; i < 90 && FlyAirplane.minigameEnabled; i++)
+				UnityHost.Seconds(1);
+			Assert.False(FlyAirplane.minigameEnabled);
+			int rings = ScoreManager.Instance.scoreSaveData.hoopsBuffer - hoops;
+			Assert.True(rings > 0);
+			Assert.True(AMCore.Instance.inventoryData.Credits >= credits + 50 * rings);
+			Assert.False(GameTime.IsPaused);
+			Assert.Empty(UnityHost.Exceptions.Where(e => !e.StackTrace.Contains("FlyAirplaneRing.Update")));
+		}
+
+		// a ring flown through is counted once, however many frames the airplane is inside it
+		[Fact]
+		public void RingCountedOnce()
+		{
+			StartNewGame(true);
+			FlyAirplane minigame = Object.FindObjectOfType<FlyAirplane>();
+			int hoops = ScoreManager.Instance.scoreSaveData.hoopsBuffer;
+			minigame.StartFlightGame(AMCore.Instance.libraries.sharedInfo.AirplanesSharedInfo.Find(a => a.Key == "DH9B"));
+			HashSet<FlyAirplaneRing> flownThrough = new HashSet<FlyAirplaneRing>();
+			for (int i = 0; i < 600 && FlyAirplane.minigameEnabled; i++)
+			{
+				UnityHost.Frame();
+				foreach (FlyAirplaneRing ring in Object.FindObjectsOfType<FlyAirplaneRing>())
+					if (ring.collected)
+						flownThrough.Add(ring);
+			}
+			Assert.NotEmpty(flownThrough);
+			Assert.Equal(flownThrough.Count, ScoreManager.Instance.scoreSaveData.hoopsBuffer - hoops);
+		}
+	}
+}

@@ -11,18 +11,6 @@ namespace Game.Tests
 	{
 		const string Player = "standin_player_0001", Avery = "standin_friend_0001";
 
-		// A fresh app: what the game keeps in statics for the app's life (the menu's first load, the score manager and its
-		// Gigya listeners) starts anew, as in a new process. Field initializers run before GameSession's boot.
-		readonly bool freshApp = FreshApp();
-
-		static bool FreshApp()
-		{
-			System.Reflection.BindingFlags statics = System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic;
-			typeof(MainMenu).GetField("isFirstLoad", statics).SetValue(null, true);
-			typeof(ScoreManager).GetField("_instance", statics).SetValue(null, null);
-			return true;
-		}
-
 		public override void Dispose()
 		{
 			GoogleIAB.TestOnlyBillingSupported(null);
@@ -32,11 +20,10 @@ namespace Game.Tests
 		static InventoryData Inventory { get { return AMCore.Instance.inventoryData; } }
 		static StorePopup Store { get { return AMCore.Instance.hudManager.storePopup; } }
 
-		// taps the middle of the last drawn texture whose name (for rendered text: the text) holds this
-		static void TapOn(string text)
+		// taps what the last frame drew under this name, and lets the popup it opens settle
+		static new void TapOn(string text)
 		{
-			UnityHost.DrawItem item = UnityHost.LastDrawList.Last(d => d.Texture != null && d.Texture.Replace('\n', ' ').Contains(text));
-			Tap(item.Rect.x + item.Rect.width / 2, item.Rect.y + item.Rect.height / 2);
+			GameSession.TapOn(text);
 			UnityHost.Seconds(1);
 		}
 

@@ -18,13 +18,39 @@ namespace Game.Tests
 		{
 			DataPath = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
 			UnityHost.EchoLog = false;
+			Restart();
+		}
+
+		// a new launch of the app on what it left in its data folder
+		protected void Restart()
+		{
 			UnityHost.Reset(DataPath);
-			// the game's service locators look their objects up again, and its plain-class singletons, which keep the
-			// HUD elements of the scene they were made in, start anew as in a new process
+			FreshLaunch();
+		}
+
+		// the game keeps statics for the life of the app (service locators, plain-class singletons holding the HUD elements
+		// of the scene they were made in, the menu's first load, listeners); a new launch starts without them
+		static void FreshLaunch()
+		{
 			GRPCore.SetDirty();
 			AMCore.SetDirty();
-			foreach (string type in new[] { "AdvisorManager", "RewardManager", "TechtreeManager" })
-				typeof(HudManager).Assembly.GetType(type).GetField("_instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+			foreach (string type in new[] { "AdvisorManager", "RewardManager", "TechtreeManager", "ScoreManager", "MainMenuGigyaHelper" })
+				SetStatic(typeof(HudManager).Assembly.GetType(type), "_instance", null);
+			SetStatic(typeof(UnityUrlPlugin), "_instane", null);
+			SetStatic(typeof(MainMenu), "isFirstLoad", true);
+			ChoiceWindow.OnChoiceMade = null;
+			FlyAirplane.minigameEnabled = false;
+			GigyaBinding.GameificationEnabled = true;
+			EtceteraAndroid.resetAskForReview();
+			GameTime.Stop();
+			if ((bool)typeof(GameTime).GetField("isInited", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null))
+				GameTime.ResumeAllPrios();
+			lock (GigyaStandIn.AnalyticsNative.Calls) GigyaStandIn.AnalyticsNative.Calls.Clear();
+		}
+
+		static void SetStatic(Type type, string field, object value)
+		{
+			type.GetField(field, BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public).SetValue(null, value);
 		}
 
 		public virtual void Dispose()

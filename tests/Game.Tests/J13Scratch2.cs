@@ -34,12 +34,21 @@ namespace Game.Tests
 			var keys = AMCore.Instance.worldData.airports.ToDictionary(a => a.ID, a => a.Key);
 			var firstTouch = new Dictionary<int, int>();
 			var gui = new Dictionary<int, string>();
+			string last = "";
+			bool lockMode = Environment.GetEnvironmentVariable("J13_LOCK") != null;
 			for (int i = 0; i < 600 && !ev.isDisposed; i++)
 			{
-				if (ev.state == WorldEventState.turn_applyCM && !gui.ContainsKey(ev.currentTurn))
-					gui[ev.currentTurn] = string.Join(" ", AMCore.Instance.worldData.airports.Select(a => { Vector3 p = Camera.main.WorldToScreenPoint(a.WorldPosition); return a.Key + "(" + p.x.ToString("0") + "," + (Screen.height - p.y).ToString("0") + ")"; }));
-				UnityHost.Frames(10);
-				if (ev.state == WorldEventState.turn_applyCM) { UnityHost.Seconds(1); Tap(1237, 677); }
+				string st = ev.state + " turn " + ev.currentTurn;
+				if (st != last) { output.WriteLine("T+" + i + " " + st); last = st; }
+				if (lockMode && ev.state == WorldEventState.turn_applyCM && ev.currentTurn == 4 && !AMCore.Instance.worldData.GetAirportByKey("LON").ActivityLocked)
+				{
+					UnityHost.Seconds(2);
+					output.WriteLine(UnityHost.DescribeScreen());
+					Tap(577, 547); UnityHost.Seconds(1);
+					Tap(744, 257); UnityHost.Seconds(1);
+					output.WriteLine("LOCKED " + AMCore.Instance.worldData.GetAirportByKey("LON").ActivityLocked);
+				}
+				UnityHost.Seconds(1);
 				if (ev.touchedAirportIDs != null) foreach (int id in ev.touchedAirportIDs) if (!firstTouch.ContainsKey(id)) firstTouch[id] = ev.currentTurn;
 			}
 			output.WriteLine("SEED " + seed + " zone " + ev.zone?.zoneOrigin + " falseAlarm " + ev.isFalseAlarm + " touched " + string.Join(" ", firstTouch.Select(kv => keys[kv.Key] + "@" + kv.Value)) + " disabled " + string.Join(",", AMCore.Instance.worldData.airports.Where(a => a.IsDisabled).Select(a => a.Key)) + " exc " + UnityHost.Exceptions.Count);

@@ -53,6 +53,8 @@ namespace UnityPlayer
 			return 0;
 		}
 
+		static readonly string[] ShippedSettings = { "LocalIapTesting", "LocalGiftTesting", "EnableRealCash" };
+
 		static float F(string s) { return float.Parse(s, CultureInfo.InvariantCulture); }
 
 		// the points X1 Y1 X2 Y2 ... after the command
@@ -78,7 +80,10 @@ namespace UnityPlayer
 				case "location": UnityHost.Location(F(a[1]), F(a[2])); UnityHost.Frame(); break;
 				case "send": UnityHost.SendMessage(a[1], a[2], a.Length > 3 ? string.Join(" ", a, 3, a.Length - 3) : ""); UnityHost.Frame(); break;
 				case "menu": UnityHost.RunContextMenu(a[1], string.Join(" ", a, 2, a.Length - 2)); UnityHost.Frame(); break;
-				case "set": UnityHost.SetField(a[1], a[2], string.Join(" ", a, 3, a.Length - 3)); UnityHost.Frame(); break;
+				case "set":
+					// the purchase and gifting switches stay as the game ships them: billing answers unpaid
+					if (Array.IndexOf(ShippedSettings, a[2]) >= 0) { Console.WriteLine("[player] " + a[2] + " stays as shipped"); break; }
+					UnityHost.SetField(a[1], a[2], string.Join(" ", a, 3, a.Length - 3)); UnityHost.Frame(); break;
 				case "seed": UnityEngine.Random.seed = int.Parse(a[1]); break;
 				case "pause": UnityHost.ApplicationPause(true); UnityHost.Frame(); break;
 				case "resume": UnityHost.ApplicationPause(false); UnityHost.Frame(); break;

@@ -31,6 +31,7 @@ namespace Game.Tests
 			UnityHost.Seconds(10);
 			Tap(340, 683); UnityHost.Seconds(1);
 			Tap(1237, 677); UnityHost.Seconds(3);
+			Tap(1237, 677);
 			var keys = AMCore.Instance.worldData.airports.ToDictionary(a => a.ID, a => a.Key);
 			var firstTouch = new Dictionary<int, int>();
 			var gui = new Dictionary<int, string>();

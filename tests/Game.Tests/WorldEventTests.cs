@@ -113,7 +113,11 @@ namespace Game.Tests
 		{
 			StartNewGame(true);
 			AirportWO lon = Airport("LON"), ams = Airport("AMS");
-			Build(ams, AirportEntityType.controlTowerOld, "area_atc");
+			AirportEntityType[] destroyable = { AirportEntityType.controlTowerOld, AirportEntityType.hangarOld, AirportEntityType.fireStation, AirportEntityType.restaurant, AirportEntityType.hotel, AirportEntityType.museum };
+			string[] areas = { "area_atc", "area_maintenance_hangar", "area_fire_station", "area_commercial_center", "area_small_1", "area_small_2" };
+			for (int i = 0; i < destroyable.Length; i++)
+				Build(ams, destroyable[i], areas[i]); // the storm takes half of them at random, not runways, terminals and gates
+			int buildings = ams.GetAllAirportEntities(true).Count;
 			WorldEventManager manager = AMCore.Instance.worldEvents.manager;
 			WorldEventSaveData save = manager.GetSaveData();
 			save.nextEventTime = 10f; // the event timer as a game close to its event has it
@@ -121,8 +125,8 @@ namespace Game.Tests
 				UnityHost.Seconds(1);
 			HurricaneWorldEvent hurricane = (HurricaneWorldEvent)manager.GetCurrentEvent();
 			Assert.Equal(WorldEventState.notification, hurricane.state);
-			Assert.True(Shows("Hurricane warning: " + hurricane.eventChance + "% chance"));
-			hurricane.eventChance = 100; // no false alarm
+			Assert.True(Shows("Topbar hurricane notification"));
+			hurricane.eventChance = 101; // no false alarm
 			hurricane.pathPoints = PathTo(lon.WorldPosition, 1);
 
 			UnityHost.Seconds(10);
@@ -136,7 +140,8 @@ namespace Game.Tests
 			UnityHost.Seconds(1);
 			Assert.Equal(WorldEventState.turn_applyCM, hurricane.state);
 			TapDrawn("Use cm");
-			UnityHost.Seconds(1);
+			AMCore.Instance.controllers.worldCamera.MoveTo(lon.WorldPosition); // the player turns the globe to London
+			UnityHost.Seconds(3);
 			Vector2 london = OnScreen(lon.WorldPosition);
 			Tap(london.x, london.y);
 			Assert.True(lon.ActivityLocked);
@@ -149,22 +154,50 @@ namespace Game.Tests
 			Assert.DoesNotContain(lon.ID, hurricane.damagedAirportIDs);
 			Assert.False(lon.IsDisabled);
 			Assert.True(ams.IsDisabled);
-			Assert.Equal(new[] { AirportEntityType.controlTowerOld }, ams.TypesRemovedByEvent);
-			Assert.DoesNotContain(ams.GetAllAirportEntities(true), e => e.myData.airportEntityType == AirportEntityType.controlTowerOld);
+			Assert.NotEmpty(ams.TypesRemovedByEvent);
+			Assert.All(ams.TypesRemovedByEvent, t => Assert.Contains(t, destroyable));
+			Assert.Equal(buildings - ams.TypesRemovedByEvent.Count, ams.GetAllAirportEntities(true).Count);
 			UnityHost.Seconds(2);
 			Assert.True(Shows("Airports hit: " + hurricane.damagedAirportIDs.Count));
-			TapDrawn("Share hurricane button");
+			TapDrawn("Share hurricane button"); // sharing needs a sign-in first: the provider choice
 			UnityHost.Seconds(1);
+			Assert.Contains(UnityHost.LastDrawList, d => d.Kind == "Button" && d.Text == "Facebook");
+			Tap(640, 472); // Cancel
 
 			for (int i = 0; i < 60 && manager.CheckEventPresent(); i++)
 				UnityHost.Seconds(1);
 			Assert.Single(save.completedEvents);
+			// Amsterdam's label, away from where the report opens (a tap on the report closes it)
+			AMCore.Instance.controllers.worldCamera.MoveTo(GlobeHelper.GetLongLatPosition(20f, 5f));
+			UnityHost.Seconds(3);
+			Vector2 label = LabelPoint("AMS");
+			Tap(label.x, label.y);
 			UnityHost.Seconds(1);
-			Vector2 amsterdam = OnScreen(ams.WorldPosition);
-			Tap(amsterdam.x, amsterdam.y - 10); // its label: the destroyed airport's icon
-			UnityHost.Seconds(1);
-			Assert.True(Shows("Destruction report header"));
+			Assert.True(Shows("Amsterdam Airport Schiphol Destruction report header"));
 			Assert.Empty(UnityHost.Exceptions);
+		}
+
+		// a point of an airport's label (icon and name) on the globe that no other live airport's label covers
+		static Vector2 LabelPoint(string key)
+		{
+			List<Rect> labels = new List<Rect>();
+			Rect mine = new Rect();
+			List<UnityHost.DrawItem> drawn = UnityHost.LastDrawList.ToList();
+			for (int i = 1; i < drawn.Count; i++)
+				if (drawn[i - 1].Texture != null && drawn[i - 1].Texture.StartsWith("WorldAirportIcon_"))
+				{
+					Rect icon = drawn[i - 1].Rect;
+					Rect label = Rect.MinMaxRect(icon.xMin, icon.yMin, Mathf.Max(icon.xMax, drawn[i].Rect.xMax), drawn[i].Rect.yMax);
+					if (drawn[i].Texture == key)
+						mine = label;
+					else if (drawn[i - 1].Texture != "WorldAirportIcon_disabled")
+						labels.Add(label);
+				}
+			for (float y = mine.yMin + 1; y < mine.yMax; y += 2)
+				for (float x = mine.xMin + 1; x < mine.xMax; x += 2)
+					if (!labels.Any(r => r.Contains(new Vector2(x, y))))
+						return new Vector2(x, y);
+			throw new Xunit.Sdk.XunitException("no free point on the label of " + key);
 		}
 
 		// an event in progress is saved with the game and resumes where it was on Continue
@@ -212,7 +245,7 @@ namespace Game.Tests
 			WorldEventManager manager = AMCore.Instance.worldEvents.manager;
 			HurricaneCountermeasureManager countermeasures = AMCore.Instance.worldEvents.hurricaneCountermeasures;
 			HurricaneWorldEvent hurricane = (HurricaneWorldEvent)manager.SpawnNewEvent(true);
-			hurricane.eventChance = 100;
+			hurricane.eventChance = 101; // no false alarm
 			hurricane.pathPoints = PathTo(lon.WorldPosition, 2);
 			hurricane.availableCountermeasures.Find(c => c.type == CounterMeasureType.AirportLockdown).amount = 2;
 			manager.MoveToNextState(hurricane); // to the preparation

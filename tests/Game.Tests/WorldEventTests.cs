@@ -162,7 +162,9 @@ namespace Game.Tests
 			TapDrawn("Share hurricane button"); // sharing needs a sign-in first: the provider choice
 			UnityHost.Seconds(1);
 			Assert.Contains(UnityHost.LastDrawList, d => d.Kind == "Button" && d.Text == "Facebook");
-			Tap(640, 472); // Cancel
+			Tap(640, 472); // Cancel, and Ok to "Operation canceled"
+			UnityHost.Seconds(1);
+			TapDrawn("choice_btn_deny");
 
 			for (int i = 0; i < 60 && manager.CheckEventPresent(); i++)
 				UnityHost.Seconds(1);
@@ -173,7 +175,7 @@ namespace Game.Tests
 			Vector2 label = LabelPoint("AMS");
 			Tap(label.x, label.y);
 			UnityHost.Seconds(1);
-			Assert.True(Shows("Amsterdam Airport Schiphol Destruction report header"));
+			Assert.True(Shows("Amsterdam Schiphol Destruction report header"), label + UnityHost.DescribeScreen());
 			Assert.Empty(UnityHost.Exceptions);
 		}
 

@@ -809,23 +809,7 @@ public static class AirplanesStateHelper
             return;
         }
 
-        AirplanesController controller = AMCore.Instance.controllers != null ? AMCore.Instance.controllers.airplanes : null;
-        if (controller != null)
-        {
-            controller.ResetAirplaneState(airplane, airportKey);
-            return;
-        }
-
-        airplane.State = AirplaneState.idle;
-        airplane.StateDuration = -1;
-        airplane.StatePosition = 0;
-        airplane.CurrentAirportKey = airportKey;
-        airplane.CurrentDestinationKey = null;
-        airplane.AirplanesNeedsDropoff = false;
-        airplane.DepartedFromAirportKey = null;
-        airplane.CurrentGateID = -1;
-        airplane.CurrentRunwayID = -1;
-        airplane.airplanePassengers.Clear(true);
+        AMCore.Instance.controllers.airplanes.ResetAirplaneState(airplane, airportKey);
     }
 
     // An airplane takes the landing slots of its current airport while on the ground, none while flying,

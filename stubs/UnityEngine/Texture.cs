@@ -251,22 +251,11 @@ namespace UnityEngine
 
 		public void SetPixels(int x, int y, int blockWidth, int blockHeight, Color[] colors)
 		{
-			CheckReadable();
 			if (colors == null)
 			{
 				throw new ArgumentNullException("colors");
 			}
-			CheckBlock(x, y, blockWidth, blockHeight);
-			CheckLength(colors.Length, blockWidth * blockHeight);
-			for (int row = 0; row < blockHeight; row++)
-			{
-				int dst = (y + row) * m_Width + x;
-				int src = row * blockWidth;
-				for (int col = 0; col < blockWidth; col++)
-				{
-					m_Pixels[dst + col] = Stored(colors[src + col]);
-				}
-			}
+			SetPixels32(x, y, blockWidth, blockHeight, Array.ConvertAll(colors, c => (Color32)c));
 		}
 
 		public void SetPixels32(Color32[] colors)

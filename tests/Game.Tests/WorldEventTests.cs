@@ -175,7 +175,7 @@ namespace Game.Tests
 			Vector2 label = LabelPoint("AMS");
 			Tap(label.x, label.y);
 			UnityHost.Seconds(1);
-			Assert.True(Shows("Amsterdam Schiphol Destruction report header"), label + UnityHost.DescribeScreen());
+			Assert.True(Shows("Amsterdam Schiphol") && Shows("Destruction report sub1")); // its name, what it lost and when it reopens
 			Assert.Empty(UnityHost.Exceptions);
 		}
 

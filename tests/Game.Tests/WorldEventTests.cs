@@ -107,7 +107,7 @@ namespace Game.Tests
 		}
 
 		// the hurricane comes as game time passes; the player buys an airport lockdown, closes London with it, the storm passes over
-		// London and Amsterdam: London is spared, Amsterdam loses its tower; the newspaper, the share and the destruction report
+		// London and Amsterdam: London is spared, Amsterdam loses buildings and closes; the newspaper, the share, the destruction report
 		[Fact]
 		public void HurricaneFromSpawnToDestructionScreen()
 		{
@@ -267,8 +267,8 @@ namespace Game.Tests
 			Assert.Contains(lon.ID, hurricane.damagedAirportIDs);
 		}
 
-		// the fly button of a flying airplane's card starts the minigame; the airplane flies through stunt rings for credits until
-		// the time is up, steered by the accelerometer
+		// the fly button of a flying airplane's card starts the minigame; the airplane, steered by the accelerometer, flies through
+		// stunt rings for credits until the time is up, and the game goes on
 		[Fact]
 		public void FlyAirplaneThroughRingsForCredits()
 		{
@@ -281,18 +281,19 @@ namespace Game.Tests
 			Rect fly = Drawn("buttons_cards_fly").Rect;
 			int credits = AMCore.Instance.inventoryData.Credits;
 			int hoops = ScoreManager.Instance.scoreSaveData.hoopsBuffer;
-			Tap(fly.center.x, fly.yMax - 6);
+			Tap(fly.center.x, fly.yMax - 6); // its lower edge: the card's expand button takes taps over the rest (blank art's sizes)
 			Assert.True(FlyAirplane.minigameEnabled);
 			Assert.True(GameTime.IsPaused);
 
 			UnityHost.Tilt(0.2f, -0.7f, -0.7f); // a little to the side
-			for (int i = 0; i < 90 && FlyAirplane.minigameEnabled; i++)
-				UnityHost.Seconds(1);
+			for (int i = 0; i < 3000 && FlyAirplane.minigameEnabled; i++)
+				UnityHost.Frame();
 			Assert.False(FlyAirplane.minigameEnabled);
 			int rings = ScoreManager.Instance.scoreSaveData.hoopsBuffer - hoops;
 			Assert.True(rings > 0);
 			Assert.True(AMCore.Instance.inventoryData.Credits >= credits + 50 * rings);
 			Assert.False(GameTime.IsPaused);
+			// the game's own ring throws once when it is removed (its Update after FlyAirplane disposed it in the same frame)
 			Assert.Empty(UnityHost.Exceptions.Where(e => !e.StackTrace.Contains("FlyAirplaneRing.Update")));
 		}
 
@@ -305,7 +306,7 @@ namespace Game.Tests
 			int hoops = ScoreManager.Instance.scoreSaveData.hoopsBuffer;
 			minigame.StartFlightGame(AMCore.Instance.libraries.sharedInfo.AirplanesSharedInfo.Find(a => a.Key == "DH9B"));
 			HashSet<FlyAirplaneRing> flownThrough = new HashSet<FlyAirplaneRing>();
-			for (int i = 0; i < 600 && FlyAirplane.minigameEnabled; i++)
+			for (int i = 0; i < 3000 && FlyAirplane.minigameEnabled; i++) // to its end (the minigame's flag is static)
 			{
 				UnityHost.Frame();
 				foreach (FlyAirplaneRing ring in Object.FindObjectsOfType<FlyAirplaneRing>())

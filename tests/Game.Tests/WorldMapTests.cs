@@ -278,15 +278,17 @@ namespace Game.Tests
 			int price = Private<int>(booster, "currentSleepPrice");
 			Assert.Equal((int)(waiting.Count * AMCore.Instance.settings.financial.BoosterPricePerUnit_Sleep), price);
 			Assert.True(price > 0);
-			int credits = AMCore.Instance.inventoryData.Credits;
+			// the booster's charges (the plane's tickets and fuel, which may come in meanwhile, are of other kinds)
+			List<int> charges = new List<int>();
+			AMCore.Instance.inventoryData.OnCreditsChanged += (sender, value, type) => { if (type == ChangeCreditsType.generic) charges.Add(value); };
 			TapGlobe(booster.btnSleepRect.center);
-			Assert.Equal(credits - price, AMCore.Instance.inventoryData.Credits);
+			Assert.Equal(new[] { -price }, charges);
 			UnityHost.Seconds(2);
 			Assert.All(waiting, p => Assert.True(p.State == PassengerState.isLeaving || p.isDisposed));
 
-			credits = AMCore.Instance.inventoryData.Credits;
+			charges.Clear();
 			TapGlobe(booster.btnSleepRect.center);
-			Assert.Equal(credits, AMCore.Instance.inventoryData.Credits);
+			Assert.Empty(charges);
 			TapGlobe(new Vector2(1000f, 400f)); // elsewhere: the gate is let go
 			UnityHost.Seconds(1);
 			Assert.False(booster.isActive || gate.isSelectedForBoost);

@@ -36,7 +36,7 @@ public class DebugMaster : UniqueMonoBehaviour
 	private string GOOGLE_PLAY_PUBLIC_KEY_RALTAVEL = "YOUR_GOOGLE_PLAY_PUBLIC_KEY";
 
 	private string GIFTING_URL_TESTING = "https://gifting-acceptance.example/interface.php";
-	private string GIFTING_URL_RALTAVEL = "http://127.0.0.1:47810/interface.php"; // this machine: the gifting stand-in (stubs/GiftingServer)
+	private string GIFTING_URL_RALTAVEL = "https://gifting.example/interface.php";
 	private string GIFTING_URL_LC = "http://gifting-backup.example/interface.php";
 
 	public bool LocalIapTesting = true;

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Net.Http;
+using System.Net.Sockets;
 using System.Security.Cryptography;
 using System.Text;
 using System.Text.Json.Nodes;
@@ -30,8 +31,8 @@ namespace GiftingStandIn
 	/// </summary>
 	public sealed class GiftingServer : IDisposable
 	{
-		/// <summary>The port of DebugMaster's gifting URL, http://127.0.0.1:47810/interface.php.</summary>
-		public const int DefaultPort = 47810;
+		/// <summary>The host of DebugMaster's gifting URL, https://gifting.example/interface.php.</summary>
+		public const string GameHost = "https://gifting.example";
 		public const string PathName = "/interface.php";
 		// SocialTradingManager's key and IV of the encrypted calls; Encrypt.EncryptRJ256 pads them as below
 		const string EncryptionKey = "YOUR_ENCRYPTION_KEY";
@@ -71,30 +72,32 @@ namespace GiftingStandIn
 		}
 
 		/// <summary>
-		/// Starts serving on 127.0.0.1:port. The port is this machine's: while another process serves it, this waits for
-		/// it (at most waitSeconds), then gives up with an InvalidOperationException.
+		/// Starts serving on 127.0.0.1, on a free port the system hands out, and points the game's gifting host at it for
+		/// this process: the engine stand-in's WWW reads the map from UNITY_WWW_HOST_MAP.
 		/// </summary>
-		public static GiftingServer Start(int port = DefaultPort, double waitSeconds = 60)
+		public static GiftingServer Start()
 		{
-			DateTime giveUp = DateTime.UtcNow.AddSeconds(waitSeconds);
-			while (true)
+			for (int attempt = 1; ; attempt++)
 			{
+				TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+				probe.Start();
+				int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+				probe.Stop();
 				HttpListener listener = new HttpListener();
 				listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
 				try
 				{
 					listener.Start();
-					GiftingServer server = new GiftingServer(listener, port);
-					Say("serving " + server.Url);
-					return server;
 				}
-				catch (HttpListenerException e)
+				catch (HttpListenerException) when (attempt < 10) // another process took the port meanwhile
 				{
 					listener.Close();
-					if (DateTime.UtcNow > giveUp)
-						throw new InvalidOperationException("gifting stand-in: port " + port + " stays in use (" + e.Message + ")", e);
-					Thread.Sleep(200);
+					continue;
 				}
+				GiftingServer server = new GiftingServer(listener, port);
+				Environment.SetEnvironmentVariable("UNITY_WWW_HOST_MAP", GameHost + "=http://127.0.0.1:" + port);
+				Say("serving " + server.Url + " (UNITY_WWW_HOST_MAP: " + GameHost + " goes here)");
+				return server;
 			}
 		}
 

@@ -1,4 +1,5 @@
 // Unity engine stand-in: WWW and WWWForm (downloads from file:// URLs and this machine's servers only; no network), written from the game's callers.
+// The setting UNITY_WWW_HOST_MAP ("https://gifting.example=http://127.0.0.1:PORT", pairs split by ';') sends a host of the game to this machine.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -13,6 +14,7 @@ namespace UnityEngine
 	/// <summary>
 	/// One download, started at construction on a background task. file:// URLs read the file; http(s) requests go
 	/// out only to this machine (localhost, 127.0.0.1, ::1); any other host ends at once with the error "no network".
+	/// A URL that starts with a host of the environment variable UNITY_WWW_HOST_MAP goes to the host it maps to.
 	/// A coroutine may `yield return` it: it is an enumerator that keeps running until isDone.
 	/// </summary>
 	public class WWW : IEnumerator, IDisposable
@@ -62,7 +64,7 @@ namespace UnityEngine
 			try
 			{
 				Uri uri;
-				if (string.IsNullOrEmpty(m_url) || !Uri.TryCreate(m_url, UriKind.Absolute, out uri))
+				if (string.IsNullOrEmpty(m_url) || !Uri.TryCreate(Mapped(m_url), UriKind.Absolute, out uri))
 				{
 					m_error = "malformed URL: " + m_url;
 				}
@@ -100,6 +102,19 @@ namespace UnityEngine
 			{
 				m_done = true;
 			}
+		}
+
+		// the URL with its host replaced as UNITY_WWW_HOST_MAP says ("from=to;from=to"), read at each download
+		static string Mapped(string url)
+		{
+			foreach (string pair in (Environment.GetEnvironmentVariable("UNITY_WWW_HOST_MAP") ?? "").Split(';'))
+			{
+				int eq = pair.IndexOf('=');
+				string from = eq > 0 ? pair.Substring(0, eq).Trim().TrimEnd('/') : null;
+				if (from != null && url.StartsWith(from, StringComparison.OrdinalIgnoreCase) && (url.Length == from.Length || "/?#".IndexOf(url[from.Length]) >= 0))
+					return pair.Substring(eq + 1).Trim().TrimEnd('/') + url.Substring(from.Length);
+			}
+			return url;
 		}
 
 		static bool IsThisMachine(string host)

@@ -25,10 +25,9 @@ namespace UnityPlayer
 			}
 			// the native plug-ins' stand-ins (Gigya, analytics, QR download): loaded, so the engine's Java bridge finds them
 			System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(GigyaStandIn.GigyaNative).TypeHandle);
-			// the game's gifting server, on this machine (DebugMaster's gifting URL)
+			// the game's gifting server, on a free port of this machine; DebugMaster's gifting host is mapped to it for this run
 			GiftingStandIn.GiftingServer.Echo = true;
-			try { GiftingStandIn.GiftingServer.Start(GiftingStandIn.GiftingServer.DefaultPort, 10); }
-			catch (InvalidOperationException e) { Console.WriteLine("[player] " + e.Message + ": gifts go to the process that serves it"); }
+			GiftingStandIn.GiftingServer.Start();
 			// the game's start: builds the objects of the scene the engine loads
 			MethodInfo start = Type.GetType("GameStart, Assembly-CSharp")?.GetMethod("BuildScene", BindingFlags.Public | BindingFlags.Static);
 			if (start != null) UnityHost.SceneHook = name => start.Invoke(null, new object[] { name });

@@ -143,7 +143,7 @@ public static partial class GameStart
 		Add<ObjectiveManager>("ObjectiveManager", managers);
 		Add<ObjectiveInterface>("ObjectiveInterface", managers);
 		Add<HistoryManager>("HistoryManager", managers).keepHistory = true; // the flight history the statistics read
-		Add<Autoplay>("Autoplay", managers).enabled = false; // the debug autoplayer, off
+		Add<Autoplay>("Autoplay", managers); // the debug autoplayer, idle unless DebugMaster.AutoplayerEnabled
 		// the Amazon build's 3D audio, kept hidden (AMCore finds it as a hidden object): this build's sound is the SimpleAudioManager's,
 		// which the Sound setting mutes; an active copy would play the ambience twice and past the setting
 		GameObject audio3d = Child("Audio3DManager", managers);

@@ -25,7 +25,7 @@ public static partial class GameStart
 	static void BuildResolutionChanger()
 	{
 		Add<ResolutionChanger>("ResolutionChanger");
-		Add<SplashScreen>("SplashScreen");
+		Add<SplashScreen>("SplashScreen").splashImage = Resources.Load("Textures/SplashScreen", typeof(Texture2D)) as Texture2D;
 		Add<TextureResourceLoader>("TextureResourceLoader").resourcePaths = Lines("Data/TexturePaths");
 		Font noa = new Font("Noa"), verdana = new Font("Verdana");
 		TextureUtility textures = Add<TextureUtility>("TextureUtility");

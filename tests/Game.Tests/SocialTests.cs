@@ -52,6 +52,20 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void PassingAFriendsScoreInTheGameOffersToShareIt()
+		{
+			Login();
+			TapOn("My friends button"); // the friends league brings the friends' points: Jordan 320, Avery 1450
+			UnityHost.Seconds(3);
+			StartNewGame();
+			while (ScoreManager.Instance.getTotalHighScore() < 320)
+				ScoreManager.Instance.addPoints("eras_unlocked"); // 60 points each: 300 -> 360 passes Jordan
+			UnityHost.Frames(2);
+			Assert.True(Analytics("doEvent(PlayerAction, Open share window, Score beated, 0)"));
+			Assert.True(Shows("Sharing button fb"));
+		}
+
+		[Fact]
 		public void ScoresShowOnTheScoreScreenAndComeBackFromTheEncryptedFile()
 		{
 			ScoreManager.Instance.addPoints("airplanes_bought");

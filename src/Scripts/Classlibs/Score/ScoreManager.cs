@@ -331,6 +331,7 @@ public class ScoreManager
         {
             score.high = score.current;
             totalScoreUpdate();
+            if (AMCore.Instance.hudManager != null) CompareWithFriends(lastHigh); // its popup goes on the game's HUD
         }
     }
     /// <summary>

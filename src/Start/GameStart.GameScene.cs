@@ -78,9 +78,43 @@ public static partial class GameStart
 			}
 		}
 		ModularAirportManager environments = Add<ModularAirportManager>("ModularAirportManager", airportLayer.transform);
+		// the ground life: people are the drone manager's particles (emitted by the manager alone), cars the vehicle pool's prefabs
 		L2DroneManager drones = Add<ParticleSystem>("L2DroneManager", airportLayer.transform).gameObject.AddComponent<L2DroneManager>();
-		drones.DronesEnabled = false;
-		Add<L2NodeLibrary>("L2NodeLibrary", airportLayer.transform);
+		drones.GetComponent<ParticleSystem>().enableEmission = false;
+		drones.cars = Enumerable.Range(1, 10).Select(i => Prefab("l2_vehicles/l2_Car" + i)).ToArray();
+		// their paths: L2DroneNodes kept in the L2NodeLibrary as their data, as the editor baked them (the nodes go on Start). A road in
+		// front of the terminal area, cars coming in at its entry door and leaving at its exit; at each terminal and gate a door people
+		// come out of and go into, and a public node before it, joined to the public nodes in reach (the terminal's gates)
+		L2NodeLibrary library = Add<L2NodeLibrary>("L2NodeLibrary", airportLayer.transform);
+		L2DroneNode roadExit = DroneNode(library.transform, new Vector3(800f, 0f, -640f), true);
+		L2DroneNode roadMiddle = DroneNode(library.transform, new Vector3(200f, 0f, -640f), false, roadExit);
+		L2DroneNode roadEntry = DroneNode(library.transform, new Vector3(-400f, 0f, -640f), true, roadMiddle);
+		roadExit.exitOnly = true;
+		foreach (L2DroneNode road in new[] { roadEntry, roadMiddle, roadExit })
+			road.carNode = true;
+		foreach (string type in new[] { "terminalOld", "terminalModern", "terminalGateOld", "terminalGateModern" })
+		{
+			Transform building = Child(type, library.transform).transform; // the building's own place
+			L2DroneNode door = DroneNode(building, new Vector3(0f, 0f, -40f), true);
+			door.nodes.Add(DroneNode(building, new Vector3(0f, 0f, -80f), false, door));
+			door.nodes[0].publicNode = true;
+			door.nodes[0].searchRange = 250f;
+		}
+		List<int> nodeIDs = new List<int>();
+		L2DroneNode[] nodes = library.GetComponentsInChildren<L2DroneNode>();
+		foreach (L2DroneNode node in nodes)
+			node.data = new L2DroneNodeData(node, nodeIDs);
+		foreach (L2DroneNode node in nodes)
+		{
+			node.data.TransferData();
+			if (node.carNode)
+				library.airportNodes.Add(node.data);
+			else
+			{
+				node.data.entityType = (AirportEntityType)Enum.Parse(typeof(AirportEntityType), node.transform.parent.name);
+				library.airportEntityNodeList.Add(node.data);
+			}
+		}
 		// the scenery each airport gets and the ground of each era, spawned by the ModularAirportManager (templates kept hidden)
 		Transform templates = Child("EnvironmentTemplates", environments.transform).transform;
 		environments.sceneryEnvironment = Child("Scenery", templates).transform;
@@ -268,6 +302,16 @@ public static partial class GameStart
 		go.AddComponent<MeshFilter>();
 		go.AddComponent<MeshRenderer>().material = new Material(Shader.Find("Diffuse"));
 		return go;
+	}
+
+	// a node of the ground life's paths at this point of its parent, leading to the next nodes
+	static L2DroneNode DroneNode(Transform parent, Vector3 localPosition, bool door, params L2DroneNode[] next)
+	{
+		L2DroneNode node = Add<L2DroneNode>("L2DroneNode", parent);
+		node.transform.localPosition = localPosition;
+		node.door = door;
+		node.nodes.AddRange(next);
+		return node;
 	}
 
 	// a prefab pool, named as the code finds it, loading its prefabs from resourceLocation

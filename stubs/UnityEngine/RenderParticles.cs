@@ -25,7 +25,7 @@ namespace UnityEngine
 			public float remainingLifetime { get { return lifetime; } set { lifetime = value; } }
 		}
 
-		List<Particle> particles = new List<Particle>();
+		internal List<Particle> particles = new List<Particle>();
 		bool playing, paused, awoken;
 		float lastStamp = float.NaN;   // Time.time of the last simulation step
 		float emitCarry;               // fraction of a particle owed by the emission rate

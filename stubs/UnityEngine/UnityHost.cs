@@ -97,7 +97,7 @@ namespace UnityEngine
 		static void Describe(GameObject go, int depth, StringBuilder sb)
 		{
 			sb.Append(new string(' ', depth * 2)).Append(go.name).Append(go.activeSelf ? "" : " (inactive)").Append(": ");
-			sb.Append(string.Join(", ", go.Live.Where(c => !(c is Transform)).Select(c => c.GetType().Name))).Append('\n');
+			sb.Append(string.Join(", ", go.Live.Where(c => !(c is Transform)).Select(c => c is ParticleSystem ps ? "ParticleSystem (" + ps.particles.Count + " particles)" : c.GetType().Name))).Append('\n');
 			foreach (Transform child in go.transform.ChildList) Describe(child.gameObject, depth + 1, sb);
 		}
 

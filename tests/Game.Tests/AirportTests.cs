@@ -139,6 +139,24 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void PeopleWalkFromTheTerminalsDoorsAndCarsDriveTheRoadUntilTheTerminalIsRemoved()
+		{
+			StartNewGame(false);
+			EnterAmsterdam();
+			ParticleSystem people = Object.FindObjectOfType<L2DroneManager>().GetComponent<ParticleSystem>();
+			GameObject car = UnityHost.AllObjects().First(o => o.name.StartsWith("l2_Car"));
+			Vector3 carAt = car.transform.position;
+			UnityHost.Seconds(1);
+			Assert.True(people.particleCount > 0);
+			Assert.True(car.transform.position.x > carAt.x); // along the road to its exit
+
+			RemoveBuildingAt(640, 486); // the terminal with its gates: no one comes out of their doors any more, those walking go in
+			UnityHost.Seconds(90);
+			Assert.Equal(0, people.particleCount);
+			Assert.Empty(UnityHost.Exceptions);
+		}
+
+		[Fact]
 		public void ABuildingGoesOnlyOnAFreeSlotOfItsAreaType()
 		{
 			StartNewGame(false);

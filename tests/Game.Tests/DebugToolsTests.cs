@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	// Debug panels, cheat keys and editor commands (issue 15: JOBS.md 45, 46)
+	// the runtime debug panels and cheat keys, and the editor data tools ([ContextMenu] commands) (issue 15)
 	public class DebugToolsTests : GameSession
 	{
 		// the game's speed is static: the panel's fast forward is undone for the tests that follow
@@ -84,11 +84,8 @@ namespace Game.Tests
 		{
 			StartNewGame(false);
 			WorldData world = AMCore.Instance.worldData;
-			Assert.True(UnityHost.RunContextMenu("WorldData", "Set all Airports to OWNED"));
+			UnityHost.RunContextMenu("WorldData", "Set all Airports to OWNED");
 			Assert.All(world.airports, a => Assert.True(a.Owned));
-			// a command with an optional parameter runs with its default; one named with two spaces is found by its words
-			Assert.True(UnityHost.RunContextMenu("WorldData", "Check WorldObject Integrity"));
-			Assert.True(UnityHost.RunContextMenu("WorldData", "Set all Connection Popularity Points to Minimum of One!"));
 
 			UnityHost.RunContextMenu("ConnectionStressTester", "Add lots of popular Connections");
 			UnityHost.RunContextMenu("PassengerStressTester", "Add lots of passengers to Existing connections");

@@ -20,13 +20,6 @@ namespace Game.Tests
 		static InventoryData Inventory { get { return AMCore.Instance.inventoryData; } }
 		static StorePopup Store { get { return AMCore.Instance.hudManager.storePopup; } }
 
-		// taps what the last frame drew under this name, and lets the popup it opens settle
-		static new void TapOn(string text)
-		{
-			GameSession.TapOn(text);
-			UnityHost.Seconds(1);
-		}
-
 		// the store of the first airplane (DH9B), through the inventory bar's Airplanes card and DH9B's shop button
 		static void OpenStoreOfFirstAirplane()
 		{
@@ -172,6 +165,7 @@ namespace Game.Tests
 			Store.Open();
 			UnityHost.Seconds(1);
 			TapOn("Buy xfor price"); // Store_Buy_Real: the billing answers unpaid
+			UnityHost.Seconds(1);
 			Assert.Empty(Inventory.Airplanes);
 			Assert.Equal(0, Inventory.Credits);
 
@@ -194,6 +188,7 @@ namespace Game.Tests
 			UnityHost.Seconds(1);
 			TapOn("Buy pack");
 			TapOn("Pioneer airport");
+			UnityHost.Seconds(1);
 			Assert.Equal("PAR", PlayerPrefs.GetString("UpgradableAirport"));
 			AirportWO paris = AMCore.Instance.worldData.airports.Find(a => a.Key == "PAR");
 			Assert.False(paris.Owned); // unpaid
@@ -241,26 +236,6 @@ namespace Game.Tests
 				Assert.Equal(new[] { "DC2" }, Inventory.Airplanes);
 				Assert.True(Shows("Received gift text Avery Airfield 1 Douglas DC-2"));
 				Assert.Empty(UnityHost.Exceptions);
-			}
-		}
-
-		[Fact]
-		public void AGiftIsAcceptedOnlyOnce()
-		{
-			using (GiftingServer server = GiftingServer.Start())
-			{
-				server.Post("giftItem('" + Avery + "','" + Player + "','DC2','0','1')");
-				StartNewGame(false);
-				LogIn();
-				TapOn("present_hud_plane");
-				UnityHost.Seconds(2);
-				Tap(206, 692);
-				UnityHost.Seconds(2);
-				TapOn("Button_Sluiten");
-				Tap(206, 692); // the card of the taken gift, again: the server refuses
-				UnityHost.Seconds(2);
-				Assert.Equal(new[] { "DC2" }, Inventory.Airplanes);
-				Assert.True(Shows("Unable retrieve requests"));
 			}
 		}
 

@@ -1,5 +1,7 @@
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
+using Xunit;
 
 namespace Game.Tests
 {
@@ -66,6 +68,12 @@ namespace Game.Tests
 			UnityHost.PlayInput();
 		}
 
+		// the last frame's drawn items whose texture name (for rendered text: the text) holds this, in drawing order
+		protected static List<UnityHost.DrawItem> Drawn(string text)
+		{
+			return UnityHost.LastDrawList.Where(d => d.Texture != null && d.Texture.Replace('\n', ' ').Contains(text)).ToList();
+		}
+
 		// taps the middle of the topmost thing the last frame drew under this name (texture, rendered text or button text)
 		protected static void TapOn(string name)
 		{
@@ -73,10 +81,37 @@ namespace Game.Tests
 			Tap(item.Rect.center.x, item.Rect.center.y);
 		}
 
-		// whether the last frame drew a texture whose name (for rendered text: the text) holds this
-		protected static bool Shows(string text)
+		// whether the last frame drew a texture whose name (for rendered text: the text) holds this (also for the boot tests)
+		internal static bool Shows(string text)
 		{
-			return UnityHost.LastDrawList.Any(d => d.Texture != null && d.Texture.Replace('\n', ' ').Contains(text));
+			return Drawn(text).Count > 0;
+		}
+
+		// a route flown by a new airplane, made with the calls the route wizard's Confirm makes (no wizard, no inventory)
+		protected static AirplaneWO MakeRouteAsConfirmDoes(string airplane, params string[] airports)
+		{
+			for (int i = 1; i < airports.Length; i++)
+				if (!AMCore.Instance.worldData.GetAirportByKey(airports[i - 1]).GetDestinationKeys().Contains(airports[i]))
+					AMCore.Instance.controllers.airports.CreateConnections(airports[i - 1], airports[i], 1);
+			AirplaneWO plane = AMCore.Instance.controllers.airplanes.CreateNewAirplaneWO(airplane);
+			plane.CurrentAirportKey = airports[0];
+			foreach (string airport in airports)
+				AirplanesStateHelper.AddAirplaneDestination(plane, airport);
+			AMCore.Instance.controllers.airplanes.AttachAirplaneComponent(plane);
+			return plane;
+		}
+
+		// an airplane of the inventory on a new route, through the route wizard: started with it, the airports added, confirmed
+		protected static AirplaneWO MakeRouteThroughTheWizard(string airplane, params string[] airports)
+		{
+			RouteWizard wizard = AMCore.Instance.routeWizard;
+			wizard.StartWizard(AMCore.Instance.libraries.sharedInfo.AirplanesSharedInfo.Find(a => a.Key == airplane));
+			UnityHost.Seconds(2);
+			foreach (string airport in airports)
+				Assert.True(wizard.TryAddAirport(AMCore.Instance.worldData.GetAirportByKey(airport)));
+			wizard.ConfirmWizard();
+			UnityHost.Seconds(2);
+			return AMCore.Instance.worldData.airplanes.Last();
 		}
 	}
 }

@@ -11,37 +11,9 @@ namespace Game.Tests
 	{
 		static HudManager Hud { get { return AMCore.Instance.hudManager; } }
 
-		// a route flown by a new airplane, made with the calls the route wizard's Confirm makes
-		static AirplaneWO MakeRoute(params string[] keys)
-		{
-			for (int i = 1; i < keys.Length; i++)
-				if (!AMCore.Instance.worldData.airports.Find(a => a.Key == keys[i - 1]).GetDestinationKeys().Contains(keys[i]))
-					AMCore.Instance.controllers.airports.CreateConnections(keys[i - 1], keys[i], 1);
-			string airplaneKey = AMCore.Instance.libraries.sharedInfo.AirplanesSharedInfo.First(a => a.ArtAvailable).Key;
-			AirplaneWO airplane = AMCore.Instance.controllers.airplanes.CreateNewAirplaneWO(airplaneKey);
-			airplane.CurrentAirportKey = keys[0];
-			foreach (string key in keys)
-				AirplanesStateHelper.AddAirplaneDestination(airplane, key);
-			AMCore.Instance.controllers.airplanes.AttachAirplaneComponent(airplane);
-			return airplane;
-		}
-
 		static void Own(string key)
 		{
 			AMCore.Instance.inventoryData.AddAirport(AMCore.Instance.worldData.airports.Find(a => a.Key == key));
-		}
-
-		// the last frame's drawn items whose texture name (for rendered text: the text) holds this, top to bottom
-		static List<UnityHost.DrawItem> Drawn(string text)
-		{
-			return UnityHost.LastDrawList.Where(d => d.Texture != null && d.Texture.Contains(text)).OrderBy(d => d.Rect.y).ToList();
-		}
-
-		// a tap in the middle of what the last frame drew with this texture or text
-		static void TapOn(string text)
-		{
-			Rect r = Drawn(text).Last().Rect;
-			Tap(r.x + Mathf.Min(r.width, 64f) / 2f, r.y + Mathf.Min(r.height, 64f) / 2f);
 		}
 
 		static void OpenSettings()
@@ -54,7 +26,7 @@ namespace Game.Tests
 		public void AirplaneCardOpensTheFlightChartOfItsRouteAndItsRemoveButtonTakesThePlaneOffTheRoute()
 		{
 			StartNewGame(false);
-			AirplaneWO airplane = MakeRoute("AMS", "LON");
+			AirplaneWO airplane = MakeRouteAsConfirmDoes("DH9B", "AMS", "LON");
 			for (int i = 0; i < 240 && airplane.incomeHistory.Count == 0; i++)
 				UnityHost.Seconds(1);
 			Assert.True(airplane.incomeHistory.Count > 0);
@@ -84,7 +56,7 @@ namespace Game.Tests
 		public void RankingWindowTabsListTheBestAndWorstAndItsBackgroundClosesIt()
 		{
 			StartNewGame(false);
-			MakeRoute("AMS", "LON");
+			MakeRouteAsConfirmDoes("DH9B", "AMS", "LON");
 			UnityHost.Seconds(3);
 			Hud.rankingWindow.Open();
 			UnityHost.Frames(3);
@@ -97,10 +69,10 @@ namespace Game.Tests
 			TapOn("RankingWindow_tabButton2");
 			UnityHost.Frames(3);
 			Assert.True(Shows("Most profitable connections"));
-			Assert.True(Shows("AMS - LON") || Shows("LON - AMS"));
+			Assert.True(Shows("AMS - LON") && Shows("LON - AMS")); // both have waiting passengers: the best two
 			TapOn("RankingWindow_tabButton1");
 			UnityHost.Frames(3);
-			Assert.True(Shows("appy connections") || Shows("Happiest connections"));
+			Assert.True(Shows("Happiest connections")); // the new passengers are happy
 
 			Tap(640, 700); // the window's background
 			UnityHost.Frames(3);
@@ -135,14 +107,14 @@ namespace Game.Tests
 		// the statistics window's rows: for rendered rows the texture is named after the row's values
 		static List<string> StatsRows()
 		{
-			return Drawn("flattendTexture__").Where(d => d.Rect.x == 40f).Select(d => d.Texture.Substring("flattendTexture__".Length).Split('_')[0]).ToList();
+			return Drawn("flattendTexture__").Where(d => d.Rect.x == 40f).OrderBy(d => d.Rect.y).Select(d => d.Texture.Substring("flattendTexture__".Length).Split('_')[0]).ToList();
 		}
 
 		[Fact]
 		public void StatsButtonOpensTheStatisticsWindowWithItsAirportsFleetAndRoutesTabs()
 		{
 			StartNewGame(false);
-			AirplaneWO airplane = MakeRoute("AMS", "LON");
+			AirplaneWO airplane = MakeRouteAsConfirmDoes("DH9B", "AMS", "LON");
 			Tap(1242, 572); // the stats button of the HUD
 			UnityHost.Seconds(1);
 			Assert.True(Hud.statsWindow.visible);
@@ -169,8 +141,8 @@ namespace Game.Tests
 			Own("PAR");
 			Own("CPH");
 			Own("BUH");
-			MakeRoute("AMS", "LON");
-			MakeRoute("LON", "PAR");
+			MakeRouteAsConfirmDoes("DH9B", "AMS", "LON");
+			MakeRouteAsConfirmDoes("DH9B", "LON", "PAR");
 			Assert.True(AMCore.Instance.controllers.airports.CreateConnections("CPH", "BUH", 1)); // no plane flies it
 			string[] routes = { "AMS - LON", "LON - AMS", "LON - PAR", "PAR - LON" };
 			int[] incomes = { 8000, 1000, 4000, 2000 };
@@ -277,17 +249,6 @@ namespace Game.Tests
 			}
 		}
 
-		// the app started again on what the last run left in its data folder
-		void Restart()
-		{
-			GameTime.Stop();
-			UnityHost.Reset(DataPath);
-			GRPCore.SetDirty();
-			AMCore.SetDirty();
-			UnityHost.LoadScene(SceneTransitionManager.SceneName_ResolutionChanger);
-			UnityHost.Seconds(5);
-		}
-
 		[Fact]
 		public void SoundAndAutoSaveSwitchedOffStayOffAfterARestart()
 		{
@@ -299,7 +260,7 @@ namespace Game.Tests
 			UnityHost.Frames(3);
 			Assert.Equal(new[] { 586f, 586f }, Drawn("menu_check_sign").Select(d => d.Rect.x));
 
-			Restart();
+			Relaunch();
 			Assert.False(Settings.GetBoolValue(Settings.SoundKey));
 			Assert.False(Settings.GetBoolValue(Settings.AutoSaveKey));
 			ContinueGame();

@@ -1,4 +1,3 @@
-using System;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -12,25 +11,12 @@ namespace Game.Tests
 	{
 		static ObjectiveManager Objectives { get { return AMCore.Instance.objectiveManager; } }
 
-		static UnityHost.DrawItem Drawn(Func<string, bool> match)
-		{
-			return UnityHost.LastDrawList.FirstOrDefault(d => d.Texture != null && match(d.Texture.Replace('\n', ' ')));
-		}
-
-		// a tap in the middle of what was drawn with this texture (rendered text: this text)
-		static void TapOn(string texture)
-		{
-			UnityHost.DrawItem item = Drawn(t => t == texture);
-			Assert.True(item != null, texture + " is not on the screen");
-			Tap(item.Rect.center.x, item.Rect.center.y);
-		}
-
 		// the advisor button of the checklist, then the tip it opens (closed by tapping it once it has been read)
 		static string ReadAdvisor(string button)
 		{
 			TapOn(button);
 			UnityHost.Seconds(2);
-			UnityHost.DrawItem tip = Drawn(t => t.StartsWith("flattendTexture_") && t.Contains("Did you know?"));
+			UnityHost.DrawItem tip = Drawn("Did you know?").FirstOrDefault(d => d.Texture.StartsWith("flattendTexture_"));
 			Assert.NotNull(tip);
 			Tap(tip.Rect.x + 20, tip.Rect.y + 200);
 			UnityHost.Seconds(3);
@@ -64,18 +50,6 @@ namespace Game.Tests
 			UnityHost.Seconds(1);
 			TapOn(button);
 			UnityHost.Seconds(2);
-		}
-
-		// the route the wizard's Confirm makes: the connections, an airplane on them
-		static void CreateRoute(string airplane, params string[] airports)
-		{
-			for (int i = 1; i < airports.Length; i++)
-				AMCore.Instance.controllers.airports.CreateConnections(airports[i - 1], airports[i], 1);
-			AirplaneWO plane = AMCore.Instance.controllers.airplanes.CreateNewAirplaneWO(airplane);
-			plane.CurrentAirportKey = airports[0];
-			foreach (string airport in airports)
-				AirplanesStateHelper.AddAirplaneDestination(plane, airport);
-			AMCore.Instance.controllers.airplanes.AttachAirplaneComponent(plane);
 		}
 
 		[Fact]
@@ -172,7 +146,7 @@ namespace Game.Tests
 			UnityHost.Seconds(2);
 			Assert.True(Shows("Did you know?_Hi and welcome to"));
 			Assert.True(GameTime.IsPaused);
-			UnityHost.DrawItem tip = Drawn(t => t.Contains("Did you know?"));
+			UnityHost.DrawItem tip = Drawn("Did you know?").First();
 			Tap(tip.Rect.x + 20, tip.Rect.y + 200);
 			UnityHost.Seconds(3);
 			Assert.False(Shows("Did you know?"));
@@ -206,7 +180,7 @@ namespace Game.Tests
 			UnityHost.Seconds(3);
 			Assert.Equal(0, objective.percentageDone);
 
-			CreateRoute("DH9B", "AMS", "LON");
+			MakeRouteAsConfirmDoes("DH9B", "AMS", "LON");
 			UnityHost.Seconds(3);
 			Assert.True(objective.subobjectives[1].done);
 			Assert.False(objective.done);

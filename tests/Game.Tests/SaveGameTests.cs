@@ -37,18 +37,6 @@ namespace Game.Tests
 			UnityHost.Frames(2);
 		}
 
-		// an airplane from the inventory on a new route, through the route wizard
-		static void MakeRoute(string airplane, string from, string to)
-		{
-			RouteWizard wizard = AMCore.Instance.routeWizard;
-			wizard.StartWizard(AMCore.Instance.libraries.sharedInfo.AirplanesSharedInfo.Find(a => a.Key == airplane));
-			UnityHost.Seconds(2);
-			wizard.TapAirport(AMCore.Instance.worldData.GetAirportByKey(from), new Vector2(640, 360));
-			wizard.TapAirport(AMCore.Instance.worldData.GetAirportByKey(to), new Vector2(640, 360));
-			wizard.ConfirmWizard();
-			UnityHost.Seconds(2);
-		}
-
 		// settings cog, then its Save button (SP_save)
 		static void SaveFromSettings()
 		{
@@ -64,7 +52,7 @@ namespace Game.Tests
 			StartNewGame(true);
 			Buy("FVII");
 			Buy("DH9B");
-			MakeRoute("DH9B", "AMS", "LON");
+			MakeRouteThroughTheWizard("DH9B", "AMS", "LON");
 			Tap(1290, 80); // the cog pauses the game: nothing changes until the save is made
 			UnityHost.Frames(5);
 			string saved = World();
@@ -156,7 +144,7 @@ namespace Game.Tests
 			StartNewGame(true);
 			Buy("FVII");
 			Buy("DH9B");
-			MakeRoute("DH9B", "AMS", "LON");
+			MakeRouteThroughTheWizard("DH9B", "AMS", "LON");
 			string saved = World();
 			GRPCore.Instance.sceneTransitionManager.GotoMainMenu(true); // save & exit
 			UnityHost.Seconds(10);

@@ -1,6 +1,6 @@
-using System.Linq;
 using UnityEngine;
 using Xunit;
+using static Game.Tests.GameSession;
 
 namespace Game.Tests
 {
@@ -20,8 +20,6 @@ namespace Game.Tests
 		}
 
 		static void Boot() { UnityHost.LoadScene(SceneTransitionManager.SceneName_ResolutionChanger); }
-
-		static bool Shows(string text) { return UnityHost.LastDrawList.Any(d => d.Texture != null && d.Texture.Replace('\n', ' ').Contains(text)); }
 
 		[Fact]
 		public void BootGoesThroughTheSplashToTheMainMenu()

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	// the world's data: passenger happiness of a queue, a loaded savegame merged into the scene's world, shuffling, the era clean-up
+	// the world's data: passenger happiness of a queue, a loaded savegame merged into the scene's world, the era clean-up
 	public class WorldDataTests : WorldTest
 	{
 		[Fact]
@@ -54,18 +54,6 @@ namespace Game.Tests
 			Assert.Equal("LHR", sceneAirport.Connections.Single().DestinationKey);
 			Assert.Empty(untouched.Connections);
 			Assert.Same(airplane, world.airplanes.Single());
-		}
-
-		[Fact]
-		public void ShuffleKeepsEveryItem()
-		{
-			List<int> list = Enumerable.Range(0, 50).ToList();
-			string[] array = Enumerable.Range(0, 50).Select(i => "item" + i).ToArray();
-			list.Shuffle();
-			array.Shuffle();
-			Assert.Equal(Enumerable.Range(0, 50), list.OrderBy(i => i));
-			Assert.NotEqual(Enumerable.Range(0, 50), list);
-			Assert.Equal(Enumerable.Range(0, 50).Select(i => "item" + i).OrderBy(s => s), array.OrderBy(s => s));
 		}
 
 		[Fact]

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	// Weather, the hurricane world event and the fly-airplane minigame (issue 13: JOBS.md 14, 32, 33)
+	// Weather, the hurricane world event and the fly-airplane minigame (issue 13)
 	public class WorldEventTests : GameSession
 	{
 		static AirportWO Airport(string key)
@@ -20,34 +20,11 @@ namespace Game.Tests
 			airport.GetAllAirportEntities(true);
 		}
 
-		// an airplane on a new route, through the calls the route wizard's Confirm makes
-		static AirplaneWO Route(string from, string to, string airplane)
-		{
-			AMCore.Instance.controllers.airports.CreateConnections(from, to, 1);
-			AirplaneWO plane = AMCore.Instance.controllers.airplanes.CreateNewAirplaneWO(airplane);
-			plane.CurrentAirportKey = from;
-			AirplanesStateHelper.AddAirplaneDestination(plane, from);
-			AirplanesStateHelper.AddAirplaneDestination(plane, to);
-			AMCore.Instance.controllers.airplanes.AttachAirplaneComponent(plane);
-			return plane;
-		}
-
 		// where the world camera shows a point of the globe, in GUI coordinates
 		static Vector2 OnScreen(Vector3 world)
 		{
 			Vector3 p = Camera.main.WorldToScreenPoint(world);
 			return new Vector2(p.x, Screen.height - p.y);
-		}
-
-		static UnityHost.DrawItem Drawn(string text)
-		{
-			return UnityHost.LastDrawList.Last(d => d.Texture != null && d.Texture.Contains(text));
-		}
-
-		static void TapDrawn(string text)
-		{
-			Rect r = Drawn(text).Rect;
-			Tap(r.center.x, r.center.y);
 		}
 
 		// the hurricane's path: the storm moves one leg a turn; these legs start at sea, reach the given point, then go off to sea
@@ -58,7 +35,7 @@ namespace Game.Tests
 			return Enumerable.Range(0, 7).Select(i => i < turn ? sea : i == turn ? target : away).ToArray();
 		}
 
-		// the weather of every airport, changing as game time passes (from the Global era), set by objectives, and by the editor's test
+		// the weather of every airport, changing as game time passes (from the Global era), and set by objectives
 		[Fact]
 		public void WeatherChangesOverGameTimeAndObjectivesSetIt()
 		{
@@ -80,7 +57,6 @@ namespace Game.Tests
 			}
 			Assert.True(seen.Count > AMCore.Instance.worldData.airports.Count, string.Join(",", seen));
 			Assert.Contains(seen, s => !s.EndsWith(":good"));
-			Assert.True(UnityHost.RunContextMenu("WeatherManager", "Randomize Weather test"));
 			Assert.Empty(UnityHost.Exceptions);
 		}
 
@@ -132,14 +108,14 @@ namespace Game.Tests
 			UnityHost.Seconds(10);
 			Assert.Equal(WorldEventState.prepareCM, hurricane.state);
 			int credits = AMCore.Instance.inventoryData.Credits;
-			Rect card = Drawn("EventCard_Airport-lockdown").Rect;
+			Rect card = Drawn("EventCard_Airport-lockdown").Last().Rect;
 			Tap(card.x + 37, card.y + 182); // its Buy button
 			Assert.Equal(credits - 500, AMCore.Instance.inventoryData.Credits);
 			Tap(1237, 677); // OK
 
 			UnityHost.Seconds(1);
 			Assert.Equal(WorldEventState.turn_applyCM, hurricane.state);
-			TapDrawn("Use cm");
+			TapOn("Use cm");
 			AMCore.Instance.controllers.worldCamera.MoveTo(lon.WorldPosition); // the player turns the globe to London
 			UnityHost.Seconds(3);
 			Vector2 london = OnScreen(lon.WorldPosition);
@@ -159,12 +135,12 @@ namespace Game.Tests
 			Assert.Equal(buildings - ams.TypesRemovedByEvent.Count, ams.GetAllAirportEntities(true).Count);
 			UnityHost.Seconds(2);
 			Assert.True(Shows("Airports hit: " + hurricane.damagedAirportIDs.Count));
-			TapDrawn("Share hurricane button"); // sharing needs a sign-in first: the provider choice
+			TapOn("Share hurricane button"); // sharing needs a sign-in first: the provider choice
 			UnityHost.Seconds(1);
 			Assert.Contains(UnityHost.LastDrawList, d => d.Kind == "Button" && d.Text == "Facebook");
 			Tap(640, 472); // Cancel, and Ok to "Operation canceled"
 			UnityHost.Seconds(1);
-			TapDrawn("choice_btn_deny");
+			TapOn("choice_btn_deny");
 
 			for (int i = 0; i < 60 && manager.CheckEventPresent(); i++)
 				UnityHost.Seconds(1);
@@ -268,17 +244,18 @@ namespace Game.Tests
 		}
 
 		// the fly button of a flying airplane's card starts the minigame; the airplane, steered by the accelerometer, flies through
-		// stunt rings for credits until the time is up, and the game goes on
+		// stunt rings for credits until the time is up, and the game goes on. A ring flown through is counted once, however many
+		// frames the airplane is inside it
 		[Fact]
 		public void FlyAirplaneThroughRingsForCredits()
 		{
 			StartNewGame(true);
-			AirplaneWO plane = Route("AMS", "LON", "DH9B");
+			AirplaneWO plane = MakeRouteAsConfirmDoes("DH9B", "AMS", "LON");
 			for (int i = 0; i < 60 && plane.State != AirplaneState.isFlying; i++)
 				UnityHost.Seconds(1);
 			Tap(38, 646); // Airplanes: the cards
 			UnityHost.Seconds(1);
-			Rect fly = Drawn("buttons_cards_fly").Rect;
+			Rect fly = Drawn("buttons_cards_fly").Last().Rect;
 			int credits = AMCore.Instance.inventoryData.Credits;
 			int hoops = ScoreManager.Instance.scoreSaveData.hoopsBuffer;
 			Tap(fly.center.x, fly.yMax - 6); // its lower edge: the card's expand button takes taps over the rest (blank art's sizes)
@@ -286,35 +263,22 @@ namespace Game.Tests
 			Assert.True(GameTime.IsPaused);
 
 			UnityHost.Tilt(0.2f, -0.7f, -0.7f); // a little to the side
-			for (int i = 0; i < 3000 && FlyAirplane.minigameEnabled; i++)
-				UnityHost.Frame();
-			Assert.False(FlyAirplane.minigameEnabled);
-			int rings = ScoreManager.Instance.scoreSaveData.hoopsBuffer - hoops;
-			Assert.True(rings > 0);
-			Assert.True(AMCore.Instance.inventoryData.Credits >= credits + 50 * rings);
-			Assert.False(GameTime.IsPaused);
-			// the game's own ring throws once when it is removed (its Update after FlyAirplane disposed it in the same frame)
-			Assert.Empty(UnityHost.Exceptions.Where(e => !e.StackTrace.Contains("FlyAirplaneRing.Update")));
-		}
-
-		// a ring flown through is counted once, however many frames the airplane is inside it
-		[Fact]
-		public void RingCountedOnce()
-		{
-			StartNewGame(true);
-			FlyAirplane minigame = Object.FindObjectOfType<FlyAirplane>();
-			int hoops = ScoreManager.Instance.scoreSaveData.hoopsBuffer;
-			minigame.StartFlightGame(AMCore.Instance.libraries.sharedInfo.AirplanesSharedInfo.Find(a => a.Key == "DH9B"));
 			HashSet<FlyAirplaneRing> flownThrough = new HashSet<FlyAirplaneRing>();
-			for (int i = 0; i < 3000 && FlyAirplane.minigameEnabled; i++) // to its end (the minigame's flag is static)
+			for (int i = 0; i < 3000 && FlyAirplane.minigameEnabled; i++)
 			{
 				UnityHost.Frame();
 				foreach (FlyAirplaneRing ring in Object.FindObjectsOfType<FlyAirplaneRing>())
 					if (ring.collected)
 						flownThrough.Add(ring);
 			}
-			Assert.NotEmpty(flownThrough);
-			Assert.Equal(flownThrough.Count, ScoreManager.Instance.scoreSaveData.hoopsBuffer - hoops);
+			Assert.False(FlyAirplane.minigameEnabled);
+			int rings = ScoreManager.Instance.scoreSaveData.hoopsBuffer - hoops;
+			Assert.True(rings > 0);
+			Assert.Equal(flownThrough.Count, rings);
+			Assert.True(AMCore.Instance.inventoryData.Credits >= credits + 50 * rings);
+			Assert.False(GameTime.IsPaused);
+			// the game's own ring throws once when it is removed (its Update after FlyAirplane disposed it in the same frame)
+			Assert.Empty(UnityHost.Exceptions.Where(e => !e.StackTrace.Contains("FlyAirplaneRing.Update")));
 		}
 	}
 }

@@ -35,13 +35,6 @@ namespace Game.Tests
 			TapGlobe(OnScreen(Airport(key).WorldPosition) - new Vector2(0f, 24f));
 		}
 
-		// a tap in the middle of what the last frame drew with this texture or text
-		static void TapOn(string text)
-		{
-			Rect r = UnityHost.LastDrawList.Last(d => d.Texture != null && d.Texture.Contains(text)).Rect;
-			Tap(r.center.x, r.center.y);
-		}
-
 		static void TapOn(Element2D element)
 		{
 			Tap(element.screenCoordinates.x + element.width / 2f, element.screenCoordinates.y + element.height / 2f);
@@ -52,19 +45,6 @@ namespace Game.Tests
 			UnityHost.Pinch(pinch);
 			UnityHost.PlayInput();
 			UnityHost.Seconds(1);
-		}
-
-		// a route flown by a new airplane, made with the calls the route wizard makes (start, airport taps, Confirm)
-		static AirplaneWO Route(string airplane, params string[] keys)
-		{
-			AMCore.Instance.inventoryData.AddAirplane(airplane);
-			AMCore.Instance.routeWizard.StartWizard(AMCore.Instance.libraries.sharedInfo.AirplanesSharedInfo.Find(a => a.Key == airplane));
-			UnityHost.Seconds(2);
-			foreach (string key in keys)
-				Assert.True(AMCore.Instance.routeWizard.TryAddAirport(Airport(key)));
-			AMCore.Instance.routeWizard.ConfirmWizard();
-			UnityHost.Seconds(2);
-			return AMCore.Instance.worldData.airplanes.Last();
 		}
 
 		static T Private<T>(object target, string field)
@@ -117,7 +97,8 @@ namespace Game.Tests
 		public void ATapOnAFlyingPlaneSelectsItAndTheCameraFollowsIt()
 		{
 			StartNewGame(true);
-			AirplaneWO airplane = Route("DH9B", "AMS", "LON");
+			AMCore.Instance.inventoryData.AddAirplane("DH9B");
+			AirplaneWO airplane = MakeRouteThroughTheWizard("DH9B", "AMS", "LON");
 			TapAirport("AMS");
 			UnityHost.Seconds(3);
 			ZoomIn(300f);
@@ -139,7 +120,8 @@ namespace Game.Tests
 		public void CardsFromTheHudButtonsExpandAndCollapseAndTheirSlidersSetPriorityAndTicketPrice()
 		{
 			StartNewGame(true);
-			AirplaneWO airplane = Route("DH9B", "AMS", "LON");
+			AMCore.Instance.inventoryData.AddAirplane("DH9B");
+			AirplaneWO airplane = MakeRouteThroughTheWizard("DH9B", "AMS", "LON");
 			Hud.inventoryBar.Close();
 			UnityHost.Seconds(1);
 
@@ -226,7 +208,8 @@ namespace Game.Tests
 		{
 			StartNewGame(true);
 			AMCore.Instance.inventoryData.AddAirport(Airport("CPH"));
-			AirplaneWO airplane = Route("DH9B", "AMS", "CPH");
+			AMCore.Instance.inventoryData.AddAirplane("DH9B");
+			AirplaneWO airplane = MakeRouteThroughTheWizard("DH9B", "AMS", "CPH");
 			Hud.inventoryBar.Close();
 			PassengerConnectionVisualizer connections = AMCore.Instance.visualizers.passengerConnections;
 			PassengerBridge bridge = connections.GetBridge("AMS", "CPH", false, false);
@@ -253,7 +236,8 @@ namespace Game.Tests
 		public void ABoosterAtAGateCostsItsPricePerWaitingPassengerAndIsRefusedWhileItReplenishes()
 		{
 			StartNewGame(true);
-			AirplaneWO airplane = Route("DH9B", "AMS", "LON");
+			AMCore.Instance.inventoryData.AddAirplane("DH9B");
+			AirplaneWO airplane = MakeRouteThroughTheWizard("DH9B", "AMS", "LON");
 			Hud.inventoryBar.Close();
 			GateWO gate = Airport("AMS").Connections.Find(c => c.DestinationKey == "LON").Gate;
 			for (int i = 0; i < 300 && (gate.gatePassengers.GetList().Count == 0 || airplane.CurrentAirportKey == "AMS"); i++)
@@ -298,7 +282,8 @@ namespace Game.Tests
 		public void OverGameTimePassengersBoardThePlaneFliesAndLandsAndMoneyAndMoodsChange()
 		{
 			StartNewGame(true);
-			AirplaneWO airplane = Route("DH9B", "AMS", "LON");
+			AMCore.Instance.inventoryData.AddAirplane("DH9B");
+			AirplaneWO airplane = MakeRouteThroughTheWizard("DH9B", "AMS", "LON");
 			Hud.inventoryBar.Close();
 			int credits = AMCore.Instance.inventoryData.Credits;
 			bool boarded = false, flew = false, earned = false, paid = false, mood = false;

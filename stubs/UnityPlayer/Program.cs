@@ -2,7 +2,6 @@
 using System;
 using System.Globalization;
 using System.IO;
-using System.Reflection;
 using UnityEngine;
 
 namespace UnityPlayer
@@ -30,9 +29,7 @@ namespace UnityPlayer
 			try { GiftingStandIn.GiftingServer.Start(GiftingStandIn.GiftingServer.DefaultPort, 10); }
 			catch (InvalidOperationException e) { Console.WriteLine("[player] " + e.Message + ": gifts go to the process that serves it"); }
 			// the game's start: builds the objects of the scene the engine loads
-			MethodInfo start = Type.GetType("GameStart, Assembly-CSharp")?.GetMethod("BuildScene", BindingFlags.Public | BindingFlags.Static);
-			if (start != null) UnityHost.SceneHook = name => start.Invoke(null, new object[] { name });
-			else Console.WriteLine("[player] the game has no start yet: scenes are empty");
+			UnityHost.SceneHook = GameStart.BuildScene;
 			UnityHost.LoadScene(UnityHost.SceneNames[0]);
 			UnityHost.Frame();
 

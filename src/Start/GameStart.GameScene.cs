@@ -144,11 +144,6 @@ public static partial class GameStart
 		Add<ObjectiveInterface>("ObjectiveInterface", managers);
 		Add<HistoryManager>("HistoryManager", managers).keepHistory = true; // the flight history the statistics read
 		Add<Autoplay>("Autoplay", managers).enabled = false; // the debug autoplayer, off
-		// the Amazon build's 3D audio, kept hidden (AMCore finds it as a hidden object): this build's sound is the SimpleAudioManager's,
-		// which the Sound setting mutes; an active copy would play the ambience twice and past the setting
-		GameObject audio3d = Child("Audio3DManager", managers);
-		audio3d.SetActive(false);
-		audio3d.AddComponent<Audio3DManager>().resourcePaths = Lines("Data/Audio3DSoundPaths");
 		Add<SufferingRewardManager>("SufferingRewardManager", managers);
 		Add<ShaderManager>("ShaderManager", managers);
 		Add<FlyAirplane>("FlyAirplane", managers);

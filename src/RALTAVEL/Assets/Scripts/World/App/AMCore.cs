@@ -84,7 +84,6 @@ public class AMCore
         objectiveManager = GameObjectHelper.FindHiddenObjectOfType<ObjectiveManager>();
         historyManager = GameObjectHelper.FindHiddenObjectOfType<HistoryManager>();
         autoPlay = GameObjectHelper.FindHiddenObjectOfType<Autoplay>();
-        audio3dManager = GameObjectHelper.FindHiddenObjectOfType<Audio3DManager>();
 
         store = new StoreGroup();
 

@@ -10,9 +10,7 @@ namespace UnityEngine
 		public AnimationClip() { }
 		// stand-in: no curves are loaded, so the length is set by whoever builds the clip
 		public float length { get; set; }
-		public float frameRate { get; set; } = 60f;
 		public WrapMode wrapMode { get; set; }
-		public bool legacy { get; set; } = true;
 	}
 
 	// serializable with a public constructor, so that Instantiate gives a copy its own states
@@ -84,17 +82,7 @@ namespace UnityEngine
 		List<AnimationState> states = new List<AnimationState>();
 		AnimationClip clipValue;
 
-		public bool playAutomatically { get; set; } = true;
 		public WrapMode wrapMode { get; set; }
-		public AnimationClip clip
-		{
-			get { return clipValue; }
-			set
-			{
-				clipValue = value;
-				if (value != null && Find(value.name) == null) AddClip(value, value.name);
-			}
-		}
 
 		AnimationState Find(string name)
 		{
@@ -105,8 +93,6 @@ namespace UnityEngine
 		// null when there is no clip of that name, as in Unity
 		public AnimationState this[string name] { get { return Find(name); } }
 		public IEnumerator GetEnumerator() { return states.ToArray().GetEnumerator(); }
-		public int GetClipCount() { return states.Count; }
-		public AnimationClip GetClip(string name) { AnimationState s = Find(name); return s != null ? s.clip : null; }
 
 		public void AddClip(AnimationClip clip, string newName)
 		{
@@ -117,7 +103,6 @@ namespace UnityEngine
 			states.Add(s);
 		}
 		public void RemoveClip(string clipName) { states.RemoveAll(s => s.name == clipName); }
-		public void RemoveClip(AnimationClip clip) { states.RemoveAll(s => s.clip == clip); }
 
 		public bool isPlaying
 		{
@@ -126,11 +111,6 @@ namespace UnityEngine
 				foreach (AnimationState s in states) if (s.enabled) return true;
 				return false;
 			}
-		}
-		public bool IsPlaying(string name)
-		{
-			AnimationState s = Find(name);
-			return s != null && s.enabled;
 		}
 
 		// plays the default clip
@@ -151,28 +131,9 @@ namespace UnityEngine
 			state.weight = 1f;
 			return true;
 		}
-		public void CrossFade(string animation) { Play(animation); }
-		public void CrossFade(string animation, float fadeLength) { Play(animation); }
-
-		public void Stop()
-		{
-			foreach (AnimationState s in states) { s.enabled = false; s.time = 0f; }
-		}
-		public void Stop(string name)
-		{
-			AnimationState s = Find(name);
-			if (s != null) { s.enabled = false; s.time = 0f; }
-		}
 		public void Rewind()
 		{
 			foreach (AnimationState s in states) s.time = 0f;
 		}
-		public void Rewind(string name)
-		{
-			AnimationState s = Find(name);
-			if (s != null) s.time = 0f;
-		}
-		// nothing is posed by the stand-in
-		public void Sample() { }
 	}
 }

@@ -9,7 +9,6 @@ namespace UnityEngine
 {
 	public class YieldInstruction { }
 	public class WaitForEndOfFrame : YieldInstruction { }
-	public class WaitForFixedUpdate : YieldInstruction { }
 	public class WaitForSeconds : YieldInstruction
 	{
 		internal readonly float seconds;
@@ -19,8 +18,6 @@ namespace UnityEngine
 	{
 		public bool isDone { get; internal set; }
 		public float progress { get { return isDone ? 1f : 0f; } }
-		public int priority { get; set; }
-		public bool allowSceneActivation { get; set; } = true;
 	}
 
 	public sealed class Coroutine : YieldInstruction
@@ -37,9 +34,7 @@ namespace UnityEngine
 			this.owner = owner;
 			stack.Push(routine);
 		}
-		internal bool Runs(IEnumerator routine) { return stack.Contains(routine); }
 		internal void Stop() { done = true; owner.coroutines.Remove(this); }
-		internal bool WaitsForEndOfFrame { get { return waitingFor is WaitForEndOfFrame; } }
 
 		// true when the coroutine may go on now
 		internal bool Ready(bool endOfFrame)
@@ -162,16 +157,6 @@ namespace UnityEngine
 		{
 			if (typeof(GameObject) == type) return Roots().SelectMany(r => r.Descendants(includeInactive));
 			return Roots().SelectMany(r => r.Descendants(includeInactive)).SelectMany(g => g.Live).Where(c => type.IsInstanceOfType(c));
-		}
-
-		internal static Type FindType(string name)
-		{
-			foreach (Assembly a in AppDomain.CurrentDomain.GetAssemblies())
-			{
-				Type t = a.GetType(name);
-				if (t != null) return t;
-			}
-			return null;
 		}
 
 		internal static void ScheduleDestroy(Object obj, float at)

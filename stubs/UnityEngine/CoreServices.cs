@@ -16,21 +16,17 @@ namespace UnityEngine
 	{
 		public static float time { get; internal set; }
 		public static float deltaTime { get; internal set; }
-		public static float unscaledDeltaTime { get; internal set; }
 		public static float unscaledTime { get; internal set; }
 		public static float smoothDeltaTime { get { return deltaTime; } }
 		public static float realtimeSinceStartup { get; internal set; }
 		public static float timeSinceLevelLoad { get { return time - levelLoadTime; } }
 		public static int frameCount { get; internal set; }
 		public static float timeScale { get; set; } = 1f;
-		public static float fixedDeltaTime { get; set; } = 0.02f;
-		public static float maximumDeltaTime { get; set; } = 0.3333333f;
 		internal static float levelLoadTime;
 
 		internal static void Advance(float step)
 		{
 			frameCount++;
-			unscaledDeltaTime = step;
 			unscaledTime += step;
 			realtimeSinceStartup += step;
 			deltaTime = step * timeScale;
@@ -38,7 +34,7 @@ namespace UnityEngine
 		}
 		internal static void Reset()
 		{
-			time = deltaTime = unscaledDeltaTime = unscaledTime = realtimeSinceStartup = levelLoadTime = 0f;
+			time = deltaTime = unscaledTime = realtimeSinceStartup = levelLoadTime = 0f;
 			frameCount = 0;
 			timeScale = 1f;
 		}
@@ -61,37 +57,26 @@ namespace UnityEngine
 			}
 			internal set { persistentPath = value; }
 		}
-		public static string temporaryCachePath { get { return Path.Combine(persistentDataPath, "cache"); } }
-		public static string dataPath { get { return Path.Combine(UnityHost.ProjectRoot, "src"); } }
-		public static string streamingAssetsPath { get { return Path.Combine(dataPath, "StreamingAssets"); } }
 		public static RuntimePlatform platform { get; set; } = RuntimePlatform.LinuxPlayer;
 		public static bool isEditor { get { return platform == RuntimePlatform.WindowsEditor || platform == RuntimePlatform.OSXEditor || platform == RuntimePlatform.LinuxEditor; } }
 		public static bool isPlaying { get { return true; } }
-		public static bool isMobilePlatform { get { return platform == RuntimePlatform.Android || platform == RuntimePlatform.IPhonePlayer; } }
 		public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
 		public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
 		public static string unityVersion { get { return "4.6.9f1 (headless stand-in)"; } }
 		public static int targetFrameRate { get; set; } = -1;
-		public static bool runInBackground { get; set; }
-		public static string bundleIdentifier { get { return "com.airportmanager.headless"; } }
-		public static string version { get { return "1.0"; } }
-		public static bool isLoadingLevel { get { return pendingLevel != null; } }
 		public static string loadedLevelName { get; private set; } = "";
-		public static int loadedLevel { get { return Array.IndexOf(UnityHost.SceneNames, loadedLevelName); } }
 		public static readonly List<string> openedUrls = new List<string>();
 
 		static string pendingLevel;
 		static AsyncOperation pendingOperation;
 
 		public static void LoadLevel(string name) { pendingLevel = name; pendingOperation = null; }
-		public static void LoadLevel(int index) { LoadLevel(UnityHost.SceneNames[index]); }
 		public static AsyncOperation LoadLevelAsync(string name)
 		{
 			pendingLevel = name;
 			pendingOperation = new AsyncOperation();
 			return pendingOperation;
 		}
-		public static AsyncOperation LoadLevelAsync(int index) { return LoadLevelAsync(UnityHost.SceneNames[index]); }
 
 		// called by the frame loop at the end of a frame: the level load Unity does between frames
 		internal static void FinishLevelLoad()
@@ -125,7 +110,6 @@ namespace UnityEngine
 			File.WriteAllBytes(path, shot.EncodeToPNG());
 			Debug.Log("[UnityHost] CaptureScreenshot " + path);
 		}
-		public static void CaptureScreenshot(string filename, int superSize) { CaptureScreenshot(filename); }
 
 		internal static void Reset()
 		{
@@ -138,7 +122,6 @@ namespace UnityEngine
 
 	public static class Debug
 	{
-		public static bool isDebugBuild { get { return true; } }
 		public static void Log(object message) { UnityHost.WriteLog(LogType.Log, message); }
 		public static void Log(object message, Object context) { Log(message); }
 		public static void LogWarning(object message) { UnityHost.WriteLog(LogType.Warning, message); }
@@ -146,20 +129,14 @@ namespace UnityEngine
 		public static void LogError(object message) { UnityHost.WriteLog(LogType.Error, message); }
 		public static void LogError(object message, Object context) { LogError(message); }
 		public static void LogException(Exception exception) { UnityHost.WriteLog(LogType.Exception, exception); }
-		public static void LogException(Exception exception, Object context) { LogException(exception); }
-		public static void LogFormat(string format, params object[] args) { Log(string.Format(format, args)); }
-		public static void LogWarningFormat(string format, params object[] args) { LogWarning(string.Format(format, args)); }
-		public static void LogErrorFormat(string format, params object[] args) { LogError(string.Format(format, args)); }
 		// scene-view gizmo lines: no output
 		public static void DrawLine(Vector3 start, Vector3 end) { }
 		public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
 		public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { }
-		public static void DrawRay(Vector3 start, Vector3 dir) { }
 		public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
 		public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration) { }
 		public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration, bool depthTest) { }
 		public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration, bool depthTest) { }
-		public static void Break() { }
 	}
 
 	// kept in a text file in persistentDataPath, written on every change
@@ -187,17 +164,11 @@ namespace UnityEngine
 		internal static void Reload() { values = null; }
 
 		public static void SetInt(string key, int value) { Values[key] = value.ToString(CultureInfo.InvariantCulture); Save(); }
-		public static void SetFloat(string key, float value) { Values[key] = value.ToString("R", CultureInfo.InvariantCulture); Save(); }
 		public static void SetString(string key, string value) { Values[key] = value ?? ""; Save(); }
 		public static int GetInt(string key) { return GetInt(key, 0); }
 		public static int GetInt(string key, int defaultValue) { return Values.TryGetValue(key, out string v) && int.TryParse(v, NumberStyles.Integer, CultureInfo.InvariantCulture, out int i) ? i : defaultValue; }
-		public static float GetFloat(string key) { return GetFloat(key, 0f); }
-		public static float GetFloat(string key, float defaultValue) { return Values.TryGetValue(key, out string v) && float.TryParse(v, NumberStyles.Float, CultureInfo.InvariantCulture, out float f) ? f : defaultValue; }
 		public static string GetString(string key) { return GetString(key, ""); }
 		public static string GetString(string key, string defaultValue) { return Values.TryGetValue(key, out string v) ? v : defaultValue; }
-		public static bool HasKey(string key) { return Values.ContainsKey(key); }
-		public static void DeleteKey(string key) { Values.Remove(key); Save(); }
-		public static void DeleteAll() { Values.Clear(); Save(); }
 	}
 
 	// Files under every folder named Resources in the project's src/; what is missing is a blank placeholder named after its path

@@ -103,17 +103,13 @@ namespace UnityEngine
 
 		private static readonly List<ClipLevel> s_Clips = new List<ClipLevel>();
 		private static Color s_Color = Color.white;
-		private static Color s_BackgroundColor = Color.white;
-		private static Color s_ContentColor = Color.white;
 		private static bool s_Enabled = true;
 		private static int s_Depth;
 		private static Matrix4x4 s_Matrix = Matrix4x4.identity;
 		private static GuiAffine s_Affine = GuiAffine.Identity;
 		private static GUISkin s_Skin;
 		private static GUISkin s_DefaultSkin;
-		private static string s_NextControlName;
 		private static int s_ControlCounter;
-		private static readonly Dictionary<int, string> s_ControlNames = new Dictionary<int, string>();
 
 		public static bool changed;
 
@@ -121,18 +117,6 @@ namespace UnityEngine
 		{
 			get { return s_Color; }
 			set { s_Color = value; }
-		}
-
-		public static Color backgroundColor
-		{
-			get { return s_BackgroundColor; }
-			set { s_BackgroundColor = value; }
-		}
-
-		public static Color contentColor
-		{
-			get { return s_ContentColor; }
-			set { s_ContentColor = value; }
 		}
 
 		// Controls react to input only while enabled.
@@ -191,7 +175,6 @@ namespace UnityEngine
 		{
 			s_Clips.Clear();
 			s_ControlCounter = 0;
-			s_NextControlName = null;
 			changed = false;
 			GUILayout.BeginEventPass();
 		}
@@ -204,8 +187,6 @@ namespace UnityEngine
 			GUILayout.BeginEventPass();
 			s_Skin = null;
 			s_Color = Color.white;
-			s_BackgroundColor = Color.white;
-			s_ContentColor = Color.white;
 			s_Enabled = true;
 			s_Depth = 0;
 			matrix = Matrix4x4.identity;
@@ -215,16 +196,12 @@ namespace UnityEngine
 		{
 			s_Clips.Clear();
 			s_Color = Color.white;
-			s_BackgroundColor = Color.white;
-			s_ContentColor = Color.white;
 			s_Enabled = true;
 			s_Depth = 0;
 			matrix = Matrix4x4.identity;
 			s_Skin = null;
 			s_DefaultSkin = null;
-			s_NextControlName = null;
 			s_ControlCounter = 0;
-			s_ControlNames.Clear();
 			changed = false;
 			GUIUtility.ResetState();
 			GUILayout.BeginEventPass();
@@ -232,19 +209,7 @@ namespace UnityEngine
 
 		internal static int NextControlID()
 		{
-			int id = ++s_ControlCounter;
-			if (s_NextControlName != null)
-			{
-				s_ControlNames[id] = s_NextControlName;
-				s_NextControlName = null;
-			}
-			return id;
-		}
-
-		internal static string NameOfControl(int id)
-		{
-			string name;
-			return s_ControlNames.TryGetValue(id, out name) ? name : string.Empty;
+			return ++s_ControlCounter;
 		}
 
 		private static Vector2 Origin
@@ -362,20 +327,6 @@ namespace UnityEngine
 			PushClip(position, Vector2.zero);
 		}
 
-		public static void BeginGroup(Rect position, string text)
-		{
-			BeginGroup(position, new GUIContent(text), GUIStyle.none);
-		}
-
-		public static void BeginGroup(Rect position, GUIContent content, GUIStyle style)
-		{
-			if (content != null && (content.text.Length > 0 || content.image != null))
-			{
-				Record("Box", position, content.text, content.image);
-			}
-			PushClip(position, Vector2.zero);
-		}
-
 		public static void EndGroup()
 		{
 			PopClip();
@@ -408,24 +359,9 @@ namespace UnityEngine
 			Label(position, GUIContent.Temp(text), skin.label);
 		}
 
-		public static void Label(Rect position, Texture image)
-		{
-			Label(position, GUIContent.Temp(image), skin.label);
-		}
-
-		public static void Label(Rect position, GUIContent content)
-		{
-			Label(position, content, skin.label);
-		}
-
 		public static void Label(Rect position, string text, GUIStyle style)
 		{
 			Label(position, GUIContent.Temp(text), style);
-		}
-
-		public static void Label(Rect position, Texture image, GUIStyle style)
-		{
-			Label(position, GUIContent.Temp(image), style);
 		}
 
 		public static void Label(Rect position, GUIContent content, GUIStyle style)
@@ -442,21 +378,6 @@ namespace UnityEngine
 			Box(position, GUIContent.Temp(text), skin.box);
 		}
 
-		public static void Box(Rect position, Texture image)
-		{
-			Box(position, GUIContent.Temp(image), skin.box);
-		}
-
-		public static void Box(Rect position, GUIContent content)
-		{
-			Box(position, content, skin.box);
-		}
-
-		public static void Box(Rect position, string text, GUIStyle style)
-		{
-			Box(position, GUIContent.Temp(text), style);
-		}
-
 		public static void Box(Rect position, GUIContent content, GUIStyle style)
 		{
 			Record("Box", position, content != null ? content.text : string.Empty, content != null ? content.image : null);
@@ -467,19 +388,9 @@ namespace UnityEngine
 			return Button(position, GUIContent.Temp(text), skin.button);
 		}
 
-		public static bool Button(Rect position, Texture image)
-		{
-			return Button(position, GUIContent.Temp(image), skin.button);
-		}
-
 		public static bool Button(Rect position, GUIContent content)
 		{
 			return Button(position, content, skin.button);
-		}
-
-		public static bool Button(Rect position, string text, GUIStyle style)
-		{
-			return Button(position, GUIContent.Temp(text), style);
 		}
 
 		public static bool Button(Rect position, Texture image, GUIStyle style)
@@ -522,21 +433,6 @@ namespace UnityEngine
 					break;
 			}
 			return false;
-		}
-
-		public static bool Toggle(Rect position, bool value, string text)
-		{
-			return Toggle(position, value, GUIContent.Temp(text), skin.toggle);
-		}
-
-		public static bool Toggle(Rect position, bool value, GUIContent content)
-		{
-			return Toggle(position, value, content, skin.toggle);
-		}
-
-		public static bool Toggle(Rect position, bool value, string text, GUIStyle style)
-		{
-			return Toggle(position, value, GUIContent.Temp(text), style);
 		}
 
 		public static bool Toggle(Rect position, bool value, GUIContent content, GUIStyle style)
@@ -607,74 +503,9 @@ namespace UnityEngine
 			return leftValue + (rightValue - leftValue) * t;
 		}
 
-		public static string TextField(Rect position, string text)
-		{
-			return TextField(position, text, -1, skin.textField);
-		}
-
-		public static string TextField(Rect position, string text, int maxLength)
-		{
-			return TextField(position, text, maxLength, skin.textField);
-		}
-
-		public static string TextField(Rect position, string text, GUIStyle style)
-		{
-			return TextField(position, text, -1, style);
-		}
-
-		// Pressing in the field gives it the keyboard; typed keys then edit the text.
-		public static string TextField(Rect position, string text, int maxLength, GUIStyle style)
-		{
-			int id = NextControlID();
-			if (text == null)
-			{
-				text = string.Empty;
-			}
-			Event e = Event.current;
-			switch (e.type)
-			{
-				case EventType.MouseDown:
-					if (s_Enabled && MouseIn(position))
-					{
-						GUIUtility.keyboardControl = id;
-						e.Use();
-					}
-					break;
-				case EventType.KeyDown:
-					if (s_Enabled && GUIUtility.keyboardControl == id)
-					{
-						if (e.keyCode == KeyCode.Backspace)
-						{
-							if (text.Length > 0)
-							{
-								text = text.Substring(0, text.Length - 1);
-								changed = true;
-							}
-							e.Use();
-						}
-						else if (e.character >= ' ' && (maxLength < 0 || text.Length < maxLength))
-						{
-							text += e.character;
-							changed = true;
-							e.Use();
-						}
-					}
-					break;
-				case EventType.Repaint:
-					Record("TextField", position, text, null);
-					break;
-			}
-			return text;
-		}
-
+		// nothing here asks for a control by its name
 		public static void SetNextControlName(string name)
 		{
-			s_NextControlName = name;
-		}
-
-		public static string GetNameOfFocusedControl()
-		{
-			return GUIUtility.keyboardControl != 0 ? NameOfControl(GUIUtility.keyboardControl) : string.Empty;
 		}
 
 		// ---------------------------------------------------------------- textures
@@ -687,11 +518,6 @@ namespace UnityEngine
 		public static void DrawTexture(Rect position, Texture image, ScaleMode scaleMode)
 		{
 			DrawTexture(position, image, scaleMode, true, 0f);
-		}
-
-		public static void DrawTexture(Rect position, Texture image, ScaleMode scaleMode, bool alphaBlend)
-		{
-			DrawTexture(position, image, scaleMode, alphaBlend, 0f);
 		}
 
 		public static void DrawTexture(Rect position, Texture image, ScaleMode scaleMode, bool alphaBlend, float imageAspect)
@@ -722,31 +548,11 @@ namespace UnityEngine
 			}
 			Record("Texture", position, null, image);
 		}
-
-		public static void DrawTextureWithTexCoords(Rect position, Texture image, Rect texCoords)
-		{
-			DrawTextureWithTexCoords(position, image, texCoords, true);
-		}
-
-		public static void DrawTextureWithTexCoords(Rect position, Texture image, Rect texCoords, bool alphaBlend)
-		{
-			if (Event.current.type != EventType.Repaint)
-			{
-				return;
-			}
-			if (image == null)
-			{
-				Debug.LogWarning("null texture passed to GUI.DrawTextureWithTexCoords");
-				return;
-			}
-			Record("Texture", position, null, image);
-		}
 	}
 
 	public class GUIUtility
 	{
 		public static int hotControl;
-		public static int keyboardControl;
 		private static string s_CopyBuffer = string.Empty;
 
 		// The clipboard (TextEditor.Copy writes it).
@@ -759,7 +565,6 @@ namespace UnityEngine
 		internal static void ResetState()
 		{
 			hotControl = 0;
-			keyboardControl = 0;
 			s_CopyBuffer = string.Empty;
 		}
 
@@ -778,29 +583,6 @@ namespace UnityEngine
 		{
 			Vector2 pivot = GUI.Unclip(pivotPoint);
 			GUI.Affine = GuiAffine.Compose(GuiAffine.AroundPivot(scale.x, 0f, 0f, scale.y, pivot), GUI.Affine);
-		}
-
-		// Screen point (top left origin) -> current GUI coordinates (groups and GUI.matrix undone).
-		public static Vector2 ScreenToGUIPoint(Vector2 screenPoint)
-		{
-			return GUI.ScreenToLocal(screenPoint);
-		}
-
-		public static Vector2 GUIToScreenPoint(Vector2 guiPoint)
-		{
-			return GUI.LocalToScreen(guiPoint);
-		}
-
-		public static Rect ScreenToGUIRect(Rect screenRect)
-		{
-			Vector2 p = ScreenToGUIPoint(new Vector2(screenRect.x, screenRect.y));
-			return new Rect(p.x, p.y, screenRect.width, screenRect.height);
-		}
-
-		public static Rect GUIToScreenRect(Rect guiRect)
-		{
-			Vector2 p = GUIToScreenPoint(new Vector2(guiRect.x, guiRect.y));
-			return new Rect(p.x, p.y, guiRect.width, guiRect.height);
 		}
 	}
 }

@@ -21,18 +21,6 @@ namespace UnityEngine
 			m_Type = EventType.Ignore;
 		}
 
-		public Event(Event other)
-		{
-			m_Type = other.m_Type;
-			screenMousePosition = other.screenMousePosition;
-			delta = other.delta;
-			button = other.button;
-			clickCount = other.clickCount;
-			keyCode = other.keyCode;
-			character = other.character;
-			modifiers = other.modifiers;
-		}
-
 		internal Event(EventType type)
 		{
 			m_Type = type;
@@ -62,36 +50,11 @@ namespace UnityEngine
 			set { m_Type = value; }
 		}
 
-		public EventType rawType
-		{
-			get { return m_Type; }
-		}
-
 		// In the coordinates of the current GUI group (and GUI.matrix), as OnGUI code sees it.
 		public Vector2 mousePosition
 		{
 			get { return this == s_Current ? GUI.ScreenToLocal(screenMousePosition) : screenMousePosition; }
 			set { screenMousePosition = this == s_Current ? GUI.LocalToScreen(value) : value; }
-		}
-
-		public bool shift
-		{
-			get { return (modifiers & EventModifiers.Shift) != 0; }
-		}
-
-		public bool control
-		{
-			get { return (modifiers & EventModifiers.Control) != 0; }
-		}
-
-		public bool alt
-		{
-			get { return (modifiers & EventModifiers.Alt) != 0; }
-		}
-
-		public bool command
-		{
-			get { return (modifiers & EventModifiers.Command) != 0; }
 		}
 
 		public bool isMouse

@@ -373,21 +373,6 @@ namespace UnityEngine
 			Label(GUIContent.Temp(text), GUI.skin.label, options);
 		}
 
-		public static void Label(Texture image, params GUILayoutOption[] options)
-		{
-			Label(GUIContent.Temp(image), GUI.skin.label, options);
-		}
-
-		public static void Label(GUIContent content, params GUILayoutOption[] options)
-		{
-			Label(content, GUI.skin.label, options);
-		}
-
-		public static void Label(string text, GUIStyle style, params GUILayoutOption[] options)
-		{
-			Label(GUIContent.Temp(text), style, options);
-		}
-
 		public static void Label(GUIContent content, GUIStyle style, params GUILayoutOption[] options)
 		{
 			GUI.Label(ControlRect(content, style, true, options), content, style);
@@ -396,16 +381,6 @@ namespace UnityEngine
 		public static void Box(string text, params GUILayoutOption[] options)
 		{
 			Box(GUIContent.Temp(text), GUI.skin.box, options);
-		}
-
-		public static void Box(GUIContent content, params GUILayoutOption[] options)
-		{
-			Box(content, GUI.skin.box, options);
-		}
-
-		public static void Box(string text, GUIStyle style, params GUILayoutOption[] options)
-		{
-			Box(GUIContent.Temp(text), style, options);
 		}
 
 		public static void Box(GUIContent content, GUIStyle style, params GUILayoutOption[] options)
@@ -418,21 +393,6 @@ namespace UnityEngine
 			return Button(GUIContent.Temp(text), GUI.skin.button, options);
 		}
 
-		public static bool Button(Texture image, params GUILayoutOption[] options)
-		{
-			return Button(GUIContent.Temp(image), GUI.skin.button, options);
-		}
-
-		public static bool Button(GUIContent content, params GUILayoutOption[] options)
-		{
-			return Button(content, GUI.skin.button, options);
-		}
-
-		public static bool Button(string text, GUIStyle style, params GUILayoutOption[] options)
-		{
-			return Button(GUIContent.Temp(text), style, options);
-		}
-
 		public static bool Button(GUIContent content, GUIStyle style, params GUILayoutOption[] options)
 		{
 			return GUI.Button(ControlRect(content, style, true, options), content, style);
@@ -441,11 +401,6 @@ namespace UnityEngine
 		public static bool Toggle(bool value, string text, params GUILayoutOption[] options)
 		{
 			return Toggle(value, GUIContent.Temp(text), GUI.skin.toggle, options);
-		}
-
-		public static bool Toggle(bool value, GUIContent content, params GUILayoutOption[] options)
-		{
-			return Toggle(value, content, GUI.skin.toggle, options);
 		}
 
 		public static bool Toggle(bool value, GUIContent content, GUIStyle style, params GUILayoutOption[] options)

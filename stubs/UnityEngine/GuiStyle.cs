@@ -8,7 +8,6 @@ namespace UnityEngine
 		public static readonly GUIContent none = new GUIContent(string.Empty);
 
 		private string m_Text = string.Empty;
-		private string m_Tooltip = string.Empty;
 
 		public Texture image;
 
@@ -26,42 +25,10 @@ namespace UnityEngine
 			this.image = image;
 		}
 
-		public GUIContent(string text, Texture image)
-		{
-			this.text = text;
-			this.image = image;
-		}
-
-		public GUIContent(string text, string tooltip)
-		{
-			this.text = text;
-			this.tooltip = tooltip;
-		}
-
-		public GUIContent(string text, Texture image, string tooltip)
-		{
-			this.text = text;
-			this.image = image;
-			this.tooltip = tooltip;
-		}
-
-		public GUIContent(GUIContent src)
-		{
-			m_Text = src.m_Text;
-			m_Tooltip = src.m_Tooltip;
-			image = src.image;
-		}
-
 		public string text
 		{
 			get { return m_Text; }
 			set { m_Text = value ?? string.Empty; }
-		}
-
-		public string tooltip
-		{
-			get { return m_Tooltip; }
-			set { m_Tooltip = value ?? string.Empty; }
 		}
 
 		internal static GUIContent Temp(string text)
@@ -77,17 +44,10 @@ namespace UnityEngine
 
 	public class GUIStyleState
 	{
-		public Texture2D background;
 		public Color textColor = new Color(0f, 0f, 0f, 1f);
 
 		public GUIStyleState()
 		{
-		}
-
-		internal GUIStyleState(GUIStyleState other)
-		{
-			background = other.background;
-			textColor = other.textColor;
 		}
 	}
 
@@ -97,64 +57,19 @@ namespace UnityEngine
 	{
 		internal const int DefaultFontSize = 12;
 
-		private static GUIStyle s_None;
-
 		public string name = string.Empty;
 		public GUIStyleState normal = new GUIStyleState();
-		public GUIStyleState hover = new GUIStyleState();
-		public GUIStyleState active = new GUIStyleState();
-		public GUIStyleState focused = new GUIStyleState();
-		public GUIStyleState onNormal = new GUIStyleState();
-		public GUIStyleState onHover = new GUIStyleState();
-		public GUIStyleState onActive = new GUIStyleState();
-		public GUIStyleState onFocused = new GUIStyleState();
 		public TextAnchor alignment = TextAnchor.UpperLeft;
 		public int fontSize;
-		public FontStyle fontStyle = FontStyle.Normal;
-		public Font font;
 		public bool wordWrap;
-		public bool richText = true;
 		public float fixedWidth;
 		public float fixedHeight;
-		public bool stretchWidth = true;
-		public bool stretchHeight;
-		public Vector2 contentOffset;
 		// Space between the edge of the control and its content (left+right, top+bottom).
 		internal float paddingX;
 		internal float paddingY;
 
 		public GUIStyle()
 		{
-		}
-
-		public GUIStyle(GUIStyle other)
-		{
-			if (other == null)
-			{
-				return;
-			}
-			name = other.name;
-			normal = new GUIStyleState(other.normal);
-			hover = new GUIStyleState(other.hover);
-			active = new GUIStyleState(other.active);
-			focused = new GUIStyleState(other.focused);
-			onNormal = new GUIStyleState(other.onNormal);
-			onHover = new GUIStyleState(other.onHover);
-			onActive = new GUIStyleState(other.onActive);
-			onFocused = new GUIStyleState(other.onFocused);
-			alignment = other.alignment;
-			fontSize = other.fontSize;
-			fontStyle = other.fontStyle;
-			font = other.font;
-			wordWrap = other.wordWrap;
-			richText = other.richText;
-			fixedWidth = other.fixedWidth;
-			fixedHeight = other.fixedHeight;
-			stretchWidth = other.stretchWidth;
-			stretchHeight = other.stretchHeight;
-			contentOffset = other.contentOffset;
-			paddingX = other.paddingX;
-			paddingY = other.paddingY;
 		}
 
 		internal GUIStyle(string name, TextAnchor alignment, bool wordWrap, float paddingX, float paddingY)
@@ -164,18 +79,6 @@ namespace UnityEngine
 			this.wordWrap = wordWrap;
 			this.paddingX = paddingX;
 			this.paddingY = paddingY;
-		}
-
-		public static GUIStyle none
-		{
-			get
-			{
-				if (s_None == null)
-				{
-					s_None = new GUIStyle();
-				}
-				return s_None;
-			}
 		}
 
 		public float lineHeight
@@ -315,13 +218,8 @@ namespace UnityEngine
 		private GUIStyle m_button = new GUIStyle("button", TextAnchor.MiddleCenter, false, 12f, 6f);
 		private GUIStyle m_toggle = new GUIStyle("toggle", TextAnchor.UpperLeft, false, 18f, 3f);
 		private GUIStyle m_label = new GUIStyle("label", TextAnchor.UpperLeft, true, 6f, 6f);
-		private GUIStyle m_textField = new GUIStyle("textfield", TextAnchor.UpperLeft, false, 6f, 6f);
-		private GUIStyle m_textArea = new GUIStyle("textarea", TextAnchor.UpperLeft, true, 6f, 6f);
-		private GUIStyle m_window = new GUIStyle("window", TextAnchor.UpperCenter, false, 16f, 24f);
 		private GUIStyle m_horizontalSlider = new GUIStyle("horizontalslider", TextAnchor.UpperLeft, false, 0f, 12f);
 		private GUIStyle m_horizontalSliderThumb = new GUIStyle("horizontalsliderthumb", TextAnchor.UpperLeft, false, 10f, 12f);
-		private GUIStyle m_scrollView = new GUIStyle("scrollview", TextAnchor.UpperLeft, false, 0f, 0f);
-		private Font m_font;
 
 		public GUISkin()
 		{
@@ -330,21 +228,14 @@ namespace UnityEngine
 			m_button.normal.textColor = new Color(0.9f, 0.9f, 0.9f, 1f);
 			m_box.normal.textColor = new Color(0.8f, 0.8f, 0.8f, 1f);
 			m_toggle.normal.textColor = new Color(0.9f, 0.9f, 0.9f, 1f);
-			m_textField.normal.textColor = new Color(0.8f, 0.8f, 0.8f, 1f);
-			m_textArea.normal.textColor = new Color(0.8f, 0.8f, 0.8f, 1f);
 		}
 
-		public Font font { get { return m_font; } set { m_font = value; } }
 		public GUIStyle box { get { return m_box; } set { m_box = value; } }
 		public GUIStyle button { get { return m_button; } set { m_button = value; } }
 		public GUIStyle toggle { get { return m_toggle; } set { m_toggle = value; } }
 		public GUIStyle label { get { return m_label; } set { m_label = value; } }
-		public GUIStyle textField { get { return m_textField; } set { m_textField = value; } }
-		public GUIStyle textArea { get { return m_textArea; } set { m_textArea = value; } }
-		public GUIStyle window { get { return m_window; } set { m_window = value; } }
 		public GUIStyle horizontalSlider { get { return m_horizontalSlider; } set { m_horizontalSlider = value; } }
 		public GUIStyle horizontalSliderThumb { get { return m_horizontalSliderThumb; } set { m_horizontalSliderThumb = value; } }
-		public GUIStyle scrollView { get { return m_scrollView; } set { m_scrollView = value; } }
 	}
 
 	// A size option for GUILayout controls (GUILayout.Width / Height).

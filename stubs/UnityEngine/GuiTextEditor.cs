@@ -9,17 +9,6 @@ namespace UnityEngine
 		public int cursorIndex;
 		public int selectIndex;
 
-		public string text
-		{
-			get { return content.text; }
-			set
-			{
-				content.text = value;
-				cursorIndex = Math.Min(cursorIndex, content.text.Length);
-				selectIndex = Math.Min(selectIndex, content.text.Length);
-			}
-		}
-
 		public bool hasSelection
 		{
 			get { return cursorIndex != selectIndex; }

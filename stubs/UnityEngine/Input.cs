@@ -37,18 +37,9 @@ namespace UnityEngine
 	{
 		internal float m_Latitude;
 		internal float m_Longitude;
-		internal float m_Altitude;
-		internal float m_HorizontalAccuracy;
-		internal float m_VerticalAccuracy;
-		internal double m_Timestamp;
 
 		public float latitude { get { return m_Latitude; } }
 		public float longitude { get { return m_Longitude; } }
-		public float altitude { get { return m_Altitude; } }
-		public float horizontalAccuracy { get { return m_HorizontalAccuracy; } }
-		public float verticalAccuracy { get { return m_VerticalAccuracy; } }
-		// Seconds since 1970.
-		public double timestamp { get { return m_Timestamp; } }
 	}
 
 	// The device's GPS: Start() initializes it, and it runs once the host has given a location.
@@ -57,11 +48,6 @@ namespace UnityEngine
 		private LocationServiceStatus m_Status = LocationServiceStatus.Stopped;
 		private LocationInfo m_LastData;
 		private bool m_HasFix;
-
-		public bool isEnabledByUser
-		{
-			get { return true; }
-		}
 
 		public LocationServiceStatus status
 		{
@@ -116,9 +102,6 @@ namespace UnityEngine
 		{
 			m_LastData.m_Latitude = latitude;
 			m_LastData.m_Longitude = longitude;
-			m_LastData.m_HorizontalAccuracy = 10f;
-			m_LastData.m_VerticalAccuracy = 10f;
-			m_LastData.m_Timestamp = (DateTime.UtcNow - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc)).TotalSeconds;
 			m_HasFix = true;
 		}
 	}
@@ -138,8 +121,6 @@ namespace UnityEngine
 		internal static readonly List<Touch> touchList = new List<Touch>();
 		internal static Vector3 accelerationValue = new Vector3(0f, 0f, -1f);
 		private static LocationService s_Location = new LocationService();
-
-		public static bool multiTouchEnabled = true;
 
 		// Screen pixels, bottom left origin.
 		public static Vector3 mousePosition
@@ -167,11 +148,6 @@ namespace UnityEngine
 			get { return touchList.Count; }
 		}
 
-		public static Touch[] touches
-		{
-			get { return touchList.ToArray(); }
-		}
-
 		public static Touch GetTouch(int index)
 		{
 			if (index < 0 || index >= touchList.Count)
@@ -186,19 +162,9 @@ namespace UnityEngine
 			return keysHeld.Contains(key);
 		}
 
-		public static bool GetKey(string name)
-		{
-			return GetKey(KeyNames.FromName(name));
-		}
-
 		public static bool GetKeyDown(KeyCode key)
 		{
 			return keysWentDown.Contains(key);
-		}
-
-		public static bool GetKeyDown(string name)
-		{
-			return GetKeyDown(KeyNames.FromName(name));
 		}
 
 		public static bool GetKeyUp(KeyCode key)
@@ -209,16 +175,6 @@ namespace UnityEngine
 		public static bool GetKeyUp(string name)
 		{
 			return GetKeyUp(KeyNames.FromName(name));
-		}
-
-		public static bool anyKey
-		{
-			get { return keysHeld.Count > 0 || mouseHeld; }
-		}
-
-		public static bool anyKeyDown
-		{
-			get { return keysWentDown.Count > 0 || mouseWentDown; }
 		}
 
 		// In g (1 = gravity); a device lying flat on its back reads (0, 0, -1).
@@ -277,7 +233,6 @@ namespace UnityEngine
 			touchList.Clear();
 			accelerationValue = new Vector3(0f, 0f, -1f);
 			s_Location = new LocationService();
-			multiTouchEnabled = true;
 		}
 	}
 }

@@ -1,4 +1,4 @@
-// Unity engine stand-in: KeyCode (Unity's numeric values) and the key names Input.GetKey(string) takes, written from the game's callers.
+// Unity engine stand-in: KeyCode (Unity's numeric values) and the key names Input.GetKeyUp(string) takes, written from the game's callers.
 using System;
 using System.Collections.Generic;
 

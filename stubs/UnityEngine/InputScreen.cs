@@ -30,12 +30,9 @@ namespace UnityEngine
 		internal const int DefaultHeight = 720;
 		internal const int RefreshRate = 60;
 
-		// the display's own size, and the size the game renders at (SetResolution changes the latter)
-		private static int s_NativeWidth = DefaultWidth;
-		private static int s_NativeHeight = DefaultHeight;
+		// the size the game renders at (SetResolution changes it)
 		private static int s_Width = DefaultWidth;
 		private static int s_Height = DefaultHeight;
-		private static bool s_FullScreen = true;
 		private static ScreenOrientation s_Orientation = ScreenOrientation.LandscapeLeft;
 		// SleepTimeout.SystemSetting
 		private static int s_SleepTimeout = -2;
@@ -51,21 +48,10 @@ namespace UnityEngine
 			get { return s_Height; }
 		}
 
-		public static bool fullScreen
-		{
-			get { return s_FullScreen; }
-			set { s_FullScreen = value; }
-		}
-
 		// Full screen on a device: the resolution the screen runs at.
 		public static Resolution currentResolution
 		{
 			get { return MakeResolution(s_Width, s_Height); }
-		}
-
-		public static Resolution[] resolutions
-		{
-			get { return new Resolution[] { MakeResolution(s_NativeWidth, s_NativeHeight) }; }
 		}
 
 		public static void SetResolution(int width, int height, bool fullscreen)
@@ -82,7 +68,6 @@ namespace UnityEngine
 			}
 			s_Width = width;
 			s_Height = height;
-			s_FullScreen = fullscreen;
 		}
 
 		public static ScreenOrientation orientation
@@ -116,8 +101,6 @@ namespace UnityEngine
 		// The host's display: its size, which the game also renders at.
 		internal static void SetDisplay(int width, int height, float dpi)
 		{
-			s_NativeWidth = width;
-			s_NativeHeight = height;
 			s_Width = width;
 			s_Height = height;
 			s_Dpi = dpi;
@@ -126,7 +109,6 @@ namespace UnityEngine
 		internal static void Reset()
 		{
 			SetDisplay(DefaultWidth, DefaultHeight, 0f);
-			s_FullScreen = true;
 			s_Orientation = ScreenOrientation.LandscapeLeft;
 			s_SleepTimeout = -2;
 		}

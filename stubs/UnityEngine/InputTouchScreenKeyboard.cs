@@ -33,11 +33,6 @@ namespace UnityEngine
 			return Open(text, TouchScreenKeyboardType.Default, true, false, false, false, string.Empty);
 		}
 
-		public static TouchScreenKeyboard Open(string text, TouchScreenKeyboardType keyboardType)
-		{
-			return Open(text, keyboardType, true, false, false, false, string.Empty);
-		}
-
 		public static TouchScreenKeyboard Open(string text, TouchScreenKeyboardType keyboardType, bool autocorrection, bool multiline, bool secure, bool alert, string textPlaceholder)
 		{
 			if (s_Shown != null)

@@ -18,12 +18,6 @@ namespace UnityEngine
 	public struct Keyframe
 	{
 		public float time, value, inTangent, outTangent;
-
-		public Keyframe(float time, float value) : this(time, value, 0f, 0f) { }
-		public Keyframe(float time, float value, float inTangent, float outTangent)
-		{
-			this.time = time; this.value = value; this.inTangent = inTangent; this.outTangent = outTangent;
-		}
 	}
 
 	/// <summary>Curve through keys sorted by time; between two keys a cubic Hermite spline built from their tangents.</summary>
@@ -35,43 +29,7 @@ namespace UnityEngine
 		public WrapMode preWrapMode = WrapMode.Clamp;
 		public WrapMode postWrapMode = WrapMode.Clamp;
 
-		public AnimationCurve(params Keyframe[] keys) { this.keys = keys; }
 		public AnimationCurve() { }
-
-		public Keyframe[] keys
-		{
-			get { return m_keys.ToArray(); }
-			set
-			{
-				m_keys.Clear();
-				if (value != null) m_keys.AddRange(value);
-				m_keys.Sort((a, b) => a.time.CompareTo(b.time));
-			}
-		}
-		public int length { get { return m_keys.Count; } }
-		public Keyframe this[int index] { get { return m_keys[index]; } }
-
-		/// <summary>Adds a key and returns its index, or -1 when a key already sits at that time.</summary>
-		public int AddKey(Keyframe key)
-		{
-			int i = 0;
-			while (i < m_keys.Count && m_keys[i].time < key.time) i++;
-			if (i < m_keys.Count && m_keys[i].time == key.time) return -1;
-			m_keys.Insert(i, key);
-			return i;
-		}
-		public int AddKey(float time, float value) { return AddKey(new Keyframe(time, value)); }
-		public void RemoveKey(int index) { m_keys.RemoveAt(index); }
-
-		public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)
-		{
-			float slope = timeEnd != timeStart ? (valueEnd - valueStart) / (timeEnd - timeStart) : 0f;
-			return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, slope), new Keyframe(timeEnd, valueEnd, slope, 0f));
-		}
-		public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd)
-		{
-			return new AnimationCurve(new Keyframe(timeStart, valueStart), new Keyframe(timeEnd, valueEnd));
-		}
 
 		public float Evaluate(float time)
 		{

@@ -1,4 +1,4 @@
-// Unity engine stand-in: Collider (Box, Sphere, Mesh, Capsule), Rigidbody (data only), Physics.Raycast against the colliders' shapes, RaycastHit, written from the game's callers.
+// Unity engine stand-in: Collider (Box, Sphere, Mesh, Capsule), Physics.Raycast against the colliders' shapes, RaycastHit, written from the game's callers.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -12,15 +12,11 @@ namespace UnityEngine
 		public Vector3 normal { get; set; }
 		public float distance { get; set; }
 		public Collider collider { get { return m_Collider; } }
-		public Transform transform { get { return m_Collider != null ? m_Collider.transform : null; } }
-		public Rigidbody rigidbody { get { return m_Collider != null ? m_Collider.attachedRigidbody : null; } }
 	}
 
 	public class Collider : Component
 	{
 		public bool enabled { get; set; } = true;
-		public bool isTrigger { get; set; }
-		public Rigidbody attachedRigidbody { get { return GetComponentInParent<Rigidbody>(); } }
 
 		// the shape in local space as an oriented box (center, size); false: no shape
 		internal virtual bool LocalBox(out Vector3 center, out Vector3 size)
@@ -159,7 +155,6 @@ namespace UnityEngine
 	public class MeshCollider : Collider
 	{
 		public Mesh sharedMesh { get; set; }
-		public bool convex { get; set; }
 
 		// its own mesh, else the MeshFilter's
 		Mesh Shape()
@@ -218,30 +213,9 @@ namespace UnityEngine
 		}
 	}
 
-	// data only: nothing is simulated
-	public class Rigidbody : Component
-	{
-		public Vector3 velocity { get; set; }
-		public Vector3 angularVelocity { get; set; }
-		public float mass { get; set; } = 1f;
-		public float drag { get; set; }
-		public float angularDrag { get; set; } = 0.05f;
-		public bool useGravity { get; set; } = true;
-		public bool isKinematic { get; set; }
-		public Vector3 position { get { return transform.position; } set { transform.position = value; } }
-		public Quaternion rotation { get { return transform.rotation; } set { transform.rotation = value; } }
-		public void MovePosition(Vector3 position) { transform.position = position; }
-		public void MoveRotation(Quaternion rot) { transform.rotation = rot; }
-		public void AddForce(Vector3 force) { if (!isKinematic && mass > 0f) velocity += force * (UnityEngine.Time.fixedDeltaTime / mass); }
-		public void Sleep() { velocity = Vector3.zero; angularVelocity = Vector3.zero; }
-		public void WakeUp() { }
-	}
-
 	public static class Physics
 	{
-		public const int IgnoreRaycastLayer = 4;
 		public const int DefaultRaycastLayers = -5;
-		public const int AllLayers = -1;
 
 		// every hit of the enabled colliders on active objects whose layer is in the mask, nearest first
 		static List<RaycastHit> Cast(Vector3 origin, Vector3 direction, float maxDistance, int layerMask)
@@ -265,25 +239,9 @@ namespace UnityEngine
 			hitInfo = hits.Count > 0 ? hits[0] : new RaycastHit();
 			return hits.Count > 0;
 		}
-		public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
-		{
-			return Cast(origin, direction, maxDistance, layerMask).Count > 0;
-		}
 		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
 		{
 			return Raycast(ray.origin, ray.direction, out hitInfo, maxDistance, layerMask);
-		}
-		public static bool Raycast(Ray ray, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
-		{
-			return Raycast(ray.origin, ray.direction, maxDistance, layerMask);
-		}
-		public static RaycastHit[] RaycastAll(Ray ray, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
-		{
-			return Cast(ray.origin, ray.direction, maxDistance, layerMask).ToArray();
-		}
-		public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
-		{
-			return Cast(origin, direction, maxDistance, layerMask).ToArray();
 		}
 	}
 }

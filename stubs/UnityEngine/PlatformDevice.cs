@@ -38,9 +38,6 @@ namespace UnityEngine
 			}
 		}
 
-		public static string deviceModel { get { return "Headless stand-in (" + Environment.OSVersion.Platform + ")"; } }
-		public static string operatingSystem { get { return Environment.OSVersion.ToString(); } }
-
 		public static string graphicsDeviceName { get { return "Headless stand-in renderer (draws nothing)"; } }
 		public static string graphicsDeviceVendor { get { return "Unity engine stand-in"; } }
 		public static string graphicsDeviceVersion { get { return "Null 1.0 [headless stand-in]"; } }
@@ -62,19 +59,12 @@ namespace UnityEngine
 			Debug.Log("Handheld.PlayFullScreenMovie(\"" + path + "\", " + controlMode + ", " + scalingMode + "): no movie player in the headless stand-in, skipped");
 			return false;
 		}
-		public static bool PlayFullScreenMovie(string path, Color bgColor, FullScreenMovieControlMode controlMode)
-		{
-			return PlayFullScreenMovie(path, bgColor, controlMode, FullScreenMovieScalingMode.AspectFit);
-		}
-		public static bool PlayFullScreenMovie(string path, Color bgColor) { return PlayFullScreenMovie(path, bgColor, FullScreenMovieControlMode.Full); }
-		public static bool PlayFullScreenMovie(string path) { return PlayFullScreenMovie(path, Color.black); }
 	}
 
 	/// <summary>Values for Screen.sleepTimeout.</summary>
 	public static class SleepTimeout
 	{
 		public const int NeverSleep = -1;
-		public const int SystemSetting = -2;
 	}
 
 	/// <summary>Thrown when a destroyed or missing object is used.</summary>
@@ -82,7 +72,6 @@ namespace UnityEngine
 	{
 		public MissingReferenceException() : base("A referenced object is missing.") { }
 		public MissingReferenceException(string message) : base(message) { }
-		public MissingReferenceException(string message, Exception innerException) : base(message, innerException) { }
 	}
 
 	/// <summary>
@@ -292,20 +281,12 @@ namespace UnityEngine
 				totalsMs[s.Key] = t + ms;
 			}
 		}
-		/// <summary>Milliseconds spent in samples of that name so far.</summary>
-		internal static double TotalMs(string name)
-		{
-			lock (totalsMs) { double t; return totalsMs.TryGetValue(name, out t) ? t : 0.0; }
-		}
 		internal static long HeapBytes { get { return GC.GetTotalMemory(false); } }
 	}
 
 	/// <summary>Pre-5.5 profiler API.</summary>
 	public static class Profiler
 	{
-		public static void BeginSample(string name) { ProfilerSamples.Begin(name); }
-		public static void BeginSample(string name, Object targetObject) { ProfilerSamples.Begin(name); }
-		public static void EndSample() { ProfilerSamples.End(); }
 		/// <summary>Bytes of managed heap in use.</summary>
 		public static uint usedHeapSize { get { return (uint)Math.Min(ProfilerSamples.HeapBytes, uint.MaxValue); } }
 	}
@@ -316,10 +297,7 @@ namespace UnityEngine.Profiling
 	public static class Profiler
 	{
 		public static void BeginSample(string name) { ProfilerSamples.Begin(name); }
-		public static void BeginSample(string name, UnityEngine.Object targetObject) { ProfilerSamples.Begin(name); }
 		public static void EndSample() { ProfilerSamples.End(); }
-		public static uint usedHeapSize { get { return UnityEngine.Profiler.usedHeapSize; } }
-		public static long usedHeapSizeLong { get { return ProfilerSamples.HeapBytes; } }
 	}
 }
 

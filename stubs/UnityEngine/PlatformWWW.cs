@@ -35,13 +35,10 @@ namespace UnityEngine
 			Task.Run(() => Fetch(body, contentType));
 		}
 
-		public string url { get { return m_url; } }
 		public bool isDone { get { return m_done; } }
-		public float progress { get { return m_done ? 1f : 0f; } }
 		/// <summary>Null while loading and after success; the failure otherwise.</summary>
 		public string error { get { return m_done ? m_error : null; } }
 		public byte[] bytes { get { return m_done ? m_bytes : new byte[0]; } }
-		public int bytesDownloaded { get { return bytes.Length; } }
 
 		/// <summary>The downloaded bytes as UTF-8 text (without a byte order mark); empty until done.</summary>
 		public string text
@@ -53,9 +50,6 @@ namespace UnityEngine
 				return Encoding.UTF8.GetString(b, skip, b.Length - skip);
 			}
 		}
-
-		public static string EscapeURL(string s) { return WebUtility.UrlEncode(s); }
-		public static string UnEscapeURL(string s) { return WebUtility.UrlDecode(s); }
 
 		async Task Fetch(byte[] postData, string contentType)
 		{
@@ -122,7 +116,6 @@ namespace UnityEngine
 		readonly List<KeyValuePair<string, string>> fields = new List<KeyValuePair<string, string>>();
 
 		public void AddField(string fieldName, string value) { fields.Add(new KeyValuePair<string, string>(fieldName, value ?? "")); }
-		public void AddField(string fieldName, int i) { AddField(fieldName, i.ToString(System.Globalization.CultureInfo.InvariantCulture)); }
 
 		public Dictionary<string, string> headers
 		{

@@ -18,14 +18,12 @@ namespace UnityEngine
 		public bool orthographic { get; set; }
 		public bool isOrthoGraphic { get { return orthographic; } set { orthographic = value; } }
 		public float orthographicSize { get; set; } = 5f;
-		public float depth { get; set; }
 		public int cullingMask { get; set; } = -1;
 		public Color backgroundColor { get; set; } = new Color(0.19215687f, 0.3019608f, 0.4745098f, 0f);
 		public CameraClearFlags clearFlags { get; set; } = CameraClearFlags.Skybox;
 		public RenderingPath renderingPath { get; set; } = RenderingPath.UsePlayerSettings;
 		public bool useOcclusionCulling { get; set; } = true;
 		public bool clearStencilAfterLightingPass { get; set; }
-		public bool hdr { get; set; }
 		public RenderTexture targetTexture { get; set; }
 		// normalized viewport rect on the screen (or on the target texture)
 		public Rect rect { get; set; } = new Rect(0f, 0f, 1f, 1f);
@@ -40,8 +38,6 @@ namespace UnityEngine
 				return new Rect(r.x * w, r.y * h, r.width * w, r.height * h);
 			}
 		}
-		public int pixelWidth { get { return (int)pixelRect.width; } }
-		public int pixelHeight { get { return (int)pixelRect.height; } }
 		public float aspect
 		{
 			get
@@ -52,7 +48,6 @@ namespace UnityEngine
 			}
 			set { aspectOverride = value; }
 		}
-		public void ResetAspect() { aspectOverride = null; }
 
 		// the enabled cameras of the active objects, in creation order
 		static IEnumerable<Camera> Enabled()
@@ -73,9 +68,6 @@ namespace UnityEngine
 				return first;
 			}
 		}
-		public static Camera current { get { return null; } }
-		public static Camera[] allCameras { get { return Enabled().OrderBy(c => c.depth).ToArray(); } }
-		public static int allCamerasCount { get { return Enabled().Count(); } }
 
 		// nothing is drawn by the stand-in
 		// draws nothing; a target texture learns which texts of the culled layers were in view
@@ -136,7 +128,6 @@ namespace UnityEngine
 			return new Vector3(r.width != 0f ? (position.x - r.x) / r.width : 0f, r.height != 0f ? (position.y - r.y) / r.height : 0f, position.z);
 		}
 		public Vector3 WorldToScreenPoint(Vector3 position) { return ViewportToScreenPoint(WorldToViewportPoint(position)); }
-		public Vector3 ScreenToWorldPoint(Vector3 position) { return ViewportToWorldPoint(ScreenToViewportPoint(position)); }
 
 		// a ray from the near plane through the point
 		public Ray ViewportPointToRay(Vector3 position)

@@ -10,13 +10,9 @@ namespace UnityEngine
 	{
 		static readonly Dictionary<string, Shader> named = new Dictionary<string, Shader>();
 		internal readonly Dictionary<string, object> defaults = new Dictionary<string, object>();
-		internal int queue = 2000;
 
 		Shader() { }
 		Shader(string name) { this.name = name; }
-
-		public bool isSupported { get { return true; } }
-		public int renderQueue { get { return queue; } }
 
 		// no shaders are loaded here: any name gives that shader (one per name)
 		public static Shader Find(string name)
@@ -28,29 +24,13 @@ namespace UnityEngine
 		}
 
 		static readonly Regex nameRx = new Regex("Shader\\s*\"([^\"]+)\"");
-		static readonly Regex queueRx = new Regex("\"Queue\"\\s*=\\s*\"(\\w+)\\s*([+-]\\s*\\d+)?\"");
 		static readonly Regex propRx = new Regex("(\\w+)\\s*\\(\\s*\"[^\"]*\"\\s*,\\s*(Color|Float|Vector|Range\\s*\\([^)]*\\))\\s*\\)\\s*=\\s*(\\([^)]*\\)|-?[0-9.]+)");
 
-		// a shader from ShaderLab source, as new Material(source) takes it: name, queue and property defaults
+		// a shader from ShaderLab source, as new Material(source) takes it: name and property defaults
 		internal static Shader FromSource(string source)
 		{
 			Match m = nameRx.Match(source ?? "");
 			Shader s = new Shader(m.Success ? m.Groups[1].Value : "");
-			Match q = queueRx.Match(source ?? "");
-			if (q.Success)
-			{
-				int baseQueue;
-				switch (q.Groups[1].Value)
-				{
-					case "Background": baseQueue = 1000; break;
-					case "AlphaTest": baseQueue = 2450; break;
-					case "Transparent": baseQueue = 3000; break;
-					case "Overlay": baseQueue = 4000; break;
-					default: baseQueue = 2000; break;
-				}
-				if (q.Groups[2].Success) baseQueue += int.Parse(q.Groups[2].Value.Replace(" ", ""), CultureInfo.InvariantCulture);
-				s.queue = baseQueue;
-			}
 			foreach (Match p in propRx.Matches(source ?? ""))
 			{
 				string value = p.Groups[3].Value;
@@ -81,7 +61,6 @@ namespace UnityEngine
 		// property name -> value; replaced (never changed in place) on each set, so a memberwise copy made by
 		// Instantiate keeps its own values
 		Dictionary<string, object> props = new Dictionary<string, object>();
-		int queueOverride = -1;
 
 		public Material(string contents) : this(Shader.FromSource(contents)) { }
 		public Material(Shader shader) { shaderValue = shader; }
@@ -90,16 +69,10 @@ namespace UnityEngine
 			if (source == null) throw new ArgumentNullException("source");
 			shaderValue = source.shaderValue;
 			props = source.props;
-			queueOverride = source.queueOverride;
 			name = source.name;
 		}
 
 		public Shader shader { get { return shaderValue; } set { shaderValue = value; } }
-		public int renderQueue
-		{
-			get { return queueOverride >= 0 ? queueOverride : shaderValue != null ? shaderValue.renderQueue : 2000; }
-			set { queueOverride = value; }
-		}
 
 		void Set(string key, object value)
 		{
@@ -151,18 +124,12 @@ namespace UnityEngine
 			Vector4 st = ST(propertyName);
 			Set(propertyName + "_ST", new Vector4(st.x, st.y, offset.x, offset.y));
 		}
-		public Vector2 GetTextureOffset(string propertyName) { Vector4 st = ST(propertyName); return new Vector2(st.z, st.w); }
 		public void SetTextureScale(string propertyName, Vector2 scale)
 		{
 			Vector4 st = ST(propertyName);
 			Set(propertyName + "_ST", new Vector4(scale.x, scale.y, st.z, st.w));
 		}
-		public Vector2 GetTextureScale(string propertyName) { Vector4 st = ST(propertyName); return new Vector2(st.x, st.y); }
-
-		public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
 		public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
-		public Vector2 mainTextureOffset { get { return GetTextureOffset("_MainTex"); } set { SetTextureOffset("_MainTex", value); } }
-		public Vector2 mainTextureScale { get { return GetTextureScale("_MainTex"); } set { SetTextureScale("_MainTex", value); } }
 
 
 		// nothing is drawn; the pass exists

@@ -11,8 +11,6 @@ namespace UnityEngine
 		Vector3[] normalArray = new Vector3[0];
 		Vector4[] tangentArray = new Vector4[0];
 		Vector2[] uvArray = new Vector2[0];
-		Vector2[] uv2Array = new Vector2[0];
-		Color[] colorArray = new Color[0];
 		int[] triangleArray = new int[0];
 
 		public Mesh() { }
@@ -23,8 +21,6 @@ namespace UnityEngine
 		public Vector3[] normals { get { return Copy(normalArray); } set { normalArray = Copy(value); } }
 		public Vector4[] tangents { get { return Copy(tangentArray); } set { tangentArray = Copy(value); } }
 		public Vector2[] uv { get { return Copy(uvArray); } set { uvArray = Copy(value); } }
-		public Vector2[] uv2 { get { return Copy(uv2Array); } set { uv2Array = Copy(value); } }
-		public Color[] colors { get { return Copy(colorArray); } set { colorArray = Copy(value); } }
 		public int[] triangles
 		{
 			get { return Copy(triangleArray); }
@@ -36,8 +32,6 @@ namespace UnityEngine
 				triangleArray = t;
 			}
 		}
-		public int vertexCount { get { return vertexArray.Length; } }
-		public int subMeshCount { get { return 1; } }
 		public Bounds bounds { get; set; }
 
 		public void RecalculateBounds()
@@ -55,12 +49,6 @@ namespace UnityEngine
 			}
 			for (int i = 0; i < n.Length; i++) n[i] = n[i].normalized;
 			normalArray = n;
-		}
-		public void Clear()
-		{
-			vertexArray = new Vector3[0]; normalArray = new Vector3[0]; tangentArray = new Vector4[0];
-			uvArray = new Vector2[0]; uv2Array = new Vector2[0]; colorArray = new Color[0]; triangleArray = new int[0];
-			bounds = new Bounds(Vector3.zero, Vector3.zero);
 		}
 
 		// the meshes of GameObject.CreatePrimitive, around the origin
@@ -169,7 +157,6 @@ namespace UnityEngine
 	{
 		Sprite() { }
 
-		public Texture2D texture { get; private set; }
 		public Rect rect { get; private set; }
 		public Rect textureRect { get { return rect; } }
 		public Vector2 pivot { get; private set; }            // in pixels from the rect's lower left corner
@@ -182,18 +169,6 @@ namespace UnityEngine
 				Vector3 size = new Vector3(rect.width / ppu, rect.height / ppu, 0.2f);
 				return new Bounds(new Vector3((rect.width * 0.5f - pivot.x) / ppu, (rect.height * 0.5f - pivot.y) / ppu, 0f), size);
 			}
-		}
-
-		// pivot is normalized (0..1) within the rect
-		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit = 100f)
-		{
-			Sprite s = new Sprite();
-			s.texture = texture;
-			s.rect = rect;
-			s.pivot = new Vector2(pivot.x * rect.width, pivot.y * rect.height);
-			s.pixelsPerUnit = pixelsPerUnit > 0f ? pixelsPerUnit : 100f;
-			if (texture != null) s.name = texture.name;
-			return s;
 		}
 	}
 }

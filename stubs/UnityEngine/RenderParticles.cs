@@ -22,7 +22,6 @@ namespace UnityEngine
 			public Color color;
 			public float lifetime;        // remaining
 			public float startLifetime;
-			public float remainingLifetime { get { return lifetime; } set { lifetime = value; } }
 		}
 
 		List<Particle> particles = new List<Particle>();
@@ -44,7 +43,6 @@ namespace UnityEngine
 		public float gravityModifier { get; set; }
 		public int maxParticles { get; set; } = 1000;
 		public float time { get; set; }
-		public uint randomSeed { get; set; }
 
 		// brings the particles up to Time.time: ages and moves them, drops the dead ones, emits by the rate
 		void Sync()
@@ -124,9 +122,6 @@ namespace UnityEngine
 			return GetComponentsInChildren<ParticleSystem>(true);
 		}
 
-		public bool isPlaying { get { Sync(); return playing && !paused; } }
-		public bool isPaused { get { return paused; } }
-		public bool isStopped { get { Sync(); return !playing && !paused && particles.Count == 0; } }
 		public int particleCount { get { Sync(); return particles.Count; } }
 
 		public void Play() { Play(true); }
@@ -140,16 +135,6 @@ namespace UnityEngine
 				ps.paused = false;
 			}
 		}
-		public void Stop() { Stop(true); }
-		public void Stop(bool withChildren)
-		{
-			foreach (ParticleSystem ps in Family(withChildren)) { ps.Sync(); ps.playing = false; ps.paused = false; }
-		}
-		public void Pause() { Pause(true); }
-		public void Pause(bool withChildren)
-		{
-			foreach (ParticleSystem ps in Family(withChildren)) { ps.Sync(); ps.paused = true; }
-		}
 		public void Clear() { Clear(true); }
 		public void Clear(bool withChildren)
 		{
@@ -162,7 +147,6 @@ namespace UnityEngine
 		}
 		// fast-forwards the system by t seconds and leaves it paused, as Unity does
 		public void Simulate(float t) { Simulate(t, true, true); }
-		public void Simulate(float t, bool withChildren) { Simulate(t, withChildren, true); }
 		public void Simulate(float t, bool withChildren, bool restart)
 		{
 			foreach (ParticleSystem ps in Family(withChildren))

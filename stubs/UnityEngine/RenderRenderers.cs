@@ -1,4 +1,4 @@
-// Unity engine stand-in: Renderer (materials instanced per renderer, bounds from the transform), MeshRenderer, SkinnedMeshRenderer, SpriteRenderer, LineRenderer, TrailRenderer, TextMesh, written from the game's callers.
+// Unity engine stand-in: Renderer (materials instanced per renderer, bounds from the transform), MeshRenderer, SkinnedMeshRenderer, SpriteRenderer, LineRenderer, TextMesh, written from the game's callers.
 using System;
 using System.Collections.Generic;
 
@@ -51,11 +51,6 @@ namespace UnityEngine
 
 		public bool enabled { get; set; } = true;
 		public bool isPartOfStaticBatch { get; internal set; }
-		public int sortingOrder { get; set; }
-		public string sortingLayerName { get; set; } = "Default";
-		public bool castShadows { get; set; } = true;
-		public bool receiveShadows { get; set; } = true;
-		public bool isVisible { get { return enabled && gameObject != null && gameObject.activeInHierarchy; } }
 
 		bool Owned(int i) { return instancedBy == GetInstanceID() && i < instanced.Length && instanced[i]; }
 		void SetOwned(int i, bool value)
@@ -144,9 +139,6 @@ namespace UnityEngine
 	public class SkinnedMeshRenderer : Renderer
 	{
 		public Mesh sharedMesh { get; set; }
-		public Transform[] bones { get; set; } = new Transform[0];
-		public Transform rootBone { get; set; }
-		public bool updateWhenOffscreen { get; set; }
 
 		internal override bool LocalBox(out Vector3 center, out Vector3 size)
 		{
@@ -160,9 +152,6 @@ namespace UnityEngine
 	public class SpriteRenderer : Renderer
 	{
 		public Sprite sprite { get; set; }
-		public Color color { get; set; } = Color.white;
-		public bool flipX { get; set; }
-		public bool flipY { get; set; }
 
 		internal override bool LocalBox(out Vector3 center, out Vector3 size)
 		{
@@ -184,7 +173,6 @@ namespace UnityEngine
 		public float startWidth { get; set; } = 1f;
 		public float endWidth { get; set; } = 1f;
 
-		public int positionCount { get { return positions.Count; } set { SetVertexCount(value); } }
 		public void SetVertexCount(int count)
 		{
 			if (count < 0) count = 0;
@@ -196,7 +184,6 @@ namespace UnityEngine
 			if (index < 0 || index >= positions.Count) { Debug.LogError("LineRenderer.SetPosition index out of bounds!"); return; }
 			positions[index] = position;
 		}
-		public Vector3 GetPosition(int index) { return positions[index]; }
 		public void SetColors(Color start, Color end) { startColor = start; endColor = end; }
 		public void SetWidth(float start, float end) { startWidth = start; endWidth = end; }
 
@@ -212,14 +199,6 @@ namespace UnityEngine
 		}
 	}
 
-	public class TrailRenderer : Renderer
-	{
-		public float time { get; set; } = 5f;
-		public float startWidth { get; set; } = 1f;
-		public float endWidth { get; set; } = 1f;
-		public bool autodestruct { get; set; }
-	}
-
 	// the text's size is measured with average glyph widths of the font size (no font files are read)
 	[RequireComponent(typeof(MeshRenderer))]
 	public class TextMesh : Component
@@ -227,12 +206,8 @@ namespace UnityEngine
 		public string text { get; set; } = "";
 		public Font font { get; set; }
 		public int fontSize { get; set; }
-		public FontStyle fontStyle { get; set; }
 		public float characterSize { get; set; } = 1f;
 		public float lineSpacing { get; set; } = 1f;
-		public float tabSize { get; set; } = 4f;
-		public float offsetZ { get; set; }
-		public bool richText { get; set; } = true;
 		public Color color { get; set; } = Color.white;
 		public TextAnchor anchor { get; set; } = TextAnchor.UpperLeft;
 		public TextAlignment alignment { get; set; } = TextAlignment.Left;

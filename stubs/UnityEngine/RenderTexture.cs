@@ -32,16 +32,11 @@ namespace UnityEngine
 		public RenderTextureFormat format { get; set; }
 		public bool sRGB { get; private set; }
 		public int antiAliasing { get; set; } = 1;
-		public bool useMipMap { get; set; }
-		public bool isPowerOfTwo { get { return (width & (width - 1)) == 0 && (height & (height - 1)) == 0; } }
 		public override int width { get { return m_Width; } set { m_Width = value; pixels = null; } }
 		public override int height { get { return m_Height; } set { m_Height = value; pixels = null; } }
 
-		public bool Create() { created = true; return true; }
 		public bool IsCreated() { return created; }
-		public void Release() { created = false; pixels = null; }
 		public void DiscardContents() { pixels = null; }
-		public void MarkRestoreExpected() { }
 
 		internal override Color32[] ReadablePixels() { return pixels; }
 		internal Color32[] WritablePixels()
@@ -107,7 +102,6 @@ namespace UnityEngine
 			}
 		}
 		public static void Blit(Texture source, RenderTexture dest, Material mat) { Blit(source, dest); }
-		public static void Blit(Texture source, RenderTexture dest, Material mat, int pass) { Blit(source, dest); }
 
 		public static void SetRenderTarget(RenderTexture rt) { RenderTexture.active = rt; }
 
@@ -119,8 +113,6 @@ namespace UnityEngine
 		}
 		public static void DrawTexture(Rect screenRect, Texture texture) { Draw(screenRect, texture); }
 		public static void DrawTexture(Rect screenRect, Texture texture, Material mat) { Draw(screenRect, texture); }
-		public static void DrawTexture(Rect screenRect, Texture texture, int leftBorder, int rightBorder, int topBorder, int bottomBorder, Material mat = null) { Draw(screenRect, texture); }
-		public static void DrawTexture(Rect screenRect, Texture texture, Rect sourceRect, int leftBorder, int rightBorder, int topBorder, int bottomBorder, Material mat = null) { Draw(screenRect, texture); }
 		public static void DrawTexture(Rect screenRect, Texture texture, Rect sourceRect, int leftBorder, int rightBorder, int topBorder, int bottomBorder, Color color, Material mat = null) { Draw(screenRect, texture); }
 	}
 }

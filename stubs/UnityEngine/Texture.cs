@@ -64,7 +64,6 @@ namespace UnityEngine
 	{
 		private Color32[] m_Pixels;
 		private TextureFormat m_Format;
-		private bool m_MipChain;
 		private bool m_Bogus;
 		private bool m_Readable = true;
 		private bool m_ReportedUnreadable;
@@ -84,7 +83,6 @@ namespace UnityEngine
 				throw new ArgumentException("Texture2D: width and height must not be negative (" + width + "x" + height + ")");
 			}
 			m_Format = format;
-			m_MipChain = mipmap;
 			Allocate(width, height);
 		}
 
@@ -103,25 +101,6 @@ namespace UnityEngine
 		public TextureFormat format
 		{
 			get { return m_Format; }
-		}
-
-		public int mipmapCount
-		{
-			get
-			{
-				if (!m_MipChain)
-				{
-					return 1;
-				}
-				int size = Math.Max(1, Math.Max(m_Width, m_Height));
-				int count = 1;
-				while (size > 1)
-				{
-					size >>= 1;
-					count++;
-				}
-				return count;
-			}
 		}
 
 		internal override Color32[] ReadablePixels()
@@ -188,16 +167,6 @@ namespace UnityEngine
 
 		// ---------------------------------------------------------------- single pixels
 
-		public Color GetPixel(int x, int y)
-		{
-			CheckReadable();
-			if (m_Pixels.Length == 0)
-			{
-				return Color.clear;
-			}
-			return m_Pixels[Wrap(y, m_Height) * m_Width + Wrap(x, m_Width)];
-		}
-
 		public void SetPixel(int x, int y, Color color)
 		{
 			CheckReadable();
@@ -209,17 +178,6 @@ namespace UnityEngine
 		}
 
 		// ---------------------------------------------------------------- blocks
-
-		public Color[] GetPixels()
-		{
-			CheckReadable();
-			Color[] result = new Color[m_Pixels.Length];
-			for (int i = 0; i < m_Pixels.Length; i++)
-			{
-				result[i] = m_Pixels[i];
-			}
-			return result;
-		}
 
 		public Color[] GetPixels(int x, int y, int blockWidth, int blockHeight)
 		{
@@ -292,35 +250,12 @@ namespace UnityEngine
 			Apply(true, false);
 		}
 
-		public void Apply(bool updateMipmaps)
-		{
-			Apply(updateMipmaps, false);
-		}
-
 		public void Apply(bool updateMipmaps, bool makeNoLongerReadable)
 		{
 			if (makeNoLongerReadable)
 			{
 				m_Readable = false;
 			}
-		}
-
-		public bool Resize(int width, int height)
-		{
-			return Resize(width, height, m_Format, m_MipChain);
-		}
-
-		// New size and format; the pixels are cleared.
-		public bool Resize(int width, int height, TextureFormat format, bool hasMipMap)
-		{
-			if (width < 0 || height < 0)
-			{
-				return false;
-			}
-			m_Format = format;
-			m_MipChain = hasMipMap;
-			Allocate(width, height);
-			return true;
 		}
 
 		// Unity compresses to DXT only where the GPU reads it; the headless device reads no compressed
@@ -332,11 +267,6 @@ namespace UnityEngine
 
 		// Copies a rect of the active RenderTexture (or of the screen, which shows nothing here: clear)
 		// to (destX, destY); both have their origin at the bottom left.
-		public void ReadPixels(Rect source, int destX, int destY)
-		{
-			ReadPixels(source, destX, destY, true);
-		}
-
 		public void ReadPixels(Rect source, int destX, int destY, bool recalculateMipMaps)
 		{
 			CheckReadable();

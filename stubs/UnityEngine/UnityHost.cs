@@ -84,10 +84,6 @@ namespace UnityEngine
 		// plays frames until the queued input has been played, and one more
 		public static void PlayInput() { do Frame(); while (InputPending && !QuitRequested); Frame(); }
 
-		public static IEnumerable<GameObject> RootObjects() { return Scene.Roots(); }
-		public static IEnumerable<GameObject> AllObjects(bool includeInactive = true) { return Scene.Roots().SelectMany(r => r.Descendants(includeInactive)); }
-		public static T Find<T>() where T : Object { return Scene.Find(typeof(T), true).OfType<T>().FirstOrDefault(); }
-
 		public static string DescribeScene()
 		{
 			StringBuilder sb = new StringBuilder("scene " + Application.loadedLevelName + "\n");

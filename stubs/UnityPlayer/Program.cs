@@ -2,7 +2,6 @@
 using System;
 using System.Globalization;
 using System.IO;
-using System.Reflection;
 using UnityEngine;
 
 namespace UnityPlayer
@@ -29,9 +28,7 @@ namespace UnityPlayer
 			GiftingStandIn.GiftingServer.Echo = true;
 			GiftingStandIn.GiftingServer.Start();
 			// the game's start: builds the objects of the scene the engine loads
-			MethodInfo start = Type.GetType("GameStart, Assembly-CSharp")?.GetMethod("BuildScene", BindingFlags.Public | BindingFlags.Static);
-			if (start != null) UnityHost.SceneHook = name => start.Invoke(null, new object[] { name });
-			else Console.WriteLine("[player] the game has no start yet: scenes are empty");
+			UnityHost.SceneHook = GameStart.BuildScene;
 			UnityHost.LoadScene(UnityHost.SceneNames[0]);
 			UnityHost.Frame();
 

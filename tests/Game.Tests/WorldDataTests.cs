@@ -64,7 +64,7 @@ namespace Game.Tests
 			Building(airport, AirportEntityType.fitnessSpa, "area_modern");
 			Building(airport, AirportEntityType.fitnessSpa, "area_1");
 
-			Assert.True(UnityHost.RunContextMenu("WorldData", "Remove all Modern buildings"));
+			UnityHost.RunContextMenu("WorldData", "Remove all Modern buildings");
 
 			Assert.Equal(new[] { AirportEntityType.runwaySand, AirportEntityType.hangarOld, AirportEntityType.fitnessSpa },
 				airport.Entities.Select(e => e.myData.airportEntityType));

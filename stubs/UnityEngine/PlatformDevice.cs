@@ -1,4 +1,4 @@
-// Unity engine stand-in: device and platform services (SystemInfo, Handheld, Android Java bridge with its stand-in classes, Profiler, SleepTimeout, ...), written from the game's callers.
+// Unity engine stand-in: device and platform services (SystemInfo, Handheld, Android Java bridge with its stand-in classes and the device behind it, Profiler, SleepTimeout, ...), written from the game's callers.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -60,6 +60,12 @@ namespace UnityEngine
 		public static bool PlayFullScreenMovie(string path, Color bgColor, FullScreenMovieControlMode controlMode, FullScreenMovieScalingMode scalingMode)
 		{
 			Debug.Log("Handheld.PlayFullScreenMovie(\"" + path + "\", " + controlMode + ", " + scalingMode + "): no movie player in the headless stand-in, skipped");
+			// on a phone the movie player takes the screen: the app pauses until the movie is over, here at once
+			if (Application.isMobilePlatform)
+			{
+				UnityHost.ApplicationPause(true);
+				UnityHost.ApplicationPause(false);
+			}
 			return false;
 		}
 		public static bool PlayFullScreenMovie(string path, Color bgColor, FullScreenMovieControlMode controlMode)
@@ -114,11 +120,11 @@ namespace UnityEngine
 			}
 		}
 
-		// only an assembly that references this one can carry the attribute
+		// only this assembly (the platform's own classes) and those that reference it can carry the attribute
 		static void Scan(Assembly a)
 		{
-			if (a.IsDynamic || a == typeof(AndroidJavaStandInAttribute).Assembly) return;
-			if (!a.GetReferencedAssemblies().Any(n => n.Name == "UnityEngine")) return;
+			if (a.IsDynamic) return;
+			if (a != typeof(AndroidJavaStandInAttribute).Assembly && !a.GetReferencedAssemblies().Any(n => n.Name == "UnityEngine")) return;
 			Type[] types;
 			try { types = a.GetTypes(); }
 			catch (ReflectionTypeLoadException e) { types = e.Types.Where(t => t != null).ToArray(); }
@@ -171,7 +177,7 @@ namespace UnityEngine
 			javaClassName = className;
 			Note("new AndroidJavaObject", args);
 		}
-		protected AndroidJavaObject(string className, bool isClass)
+		protected internal AndroidJavaObject(string className, bool isClass)
 		{
 			javaClassName = className;
 			if (isClass) standIn = AndroidJavaStandIns.Find(className);
@@ -245,23 +251,76 @@ namespace UnityEngine
 		}
 	}
 
-	/// <summary>Raw JNI calls; without a Java VM they are logged and answer zero.</summary>
+	/// <summary>
+	/// The Android device the player is, as its Java side answers: the API level of a current device and the packages
+	/// installed on it (the game and a few system apps). The host may install more; UnityHost.Reset sets it back.
+	/// </summary>
+	public static class AndroidDevice
+	{
+		public const int CurrentSdkLevel = 34; // Android 14
+		public static int SdkLevel;
+		public static readonly List<string> InstalledPackages = new List<string>();
+
+		static AndroidDevice() { Reset(); }
+
+		internal static void Reset()
+		{
+			SdkLevel = CurrentSdkLevel;
+			InstalledPackages.Clear();
+			InstalledPackages.AddRange(new[] { Application.bundleIdentifier, "com.android.settings", "com.android.chrome", "com.android.vending" });
+		}
+	}
+
+	// android.os.Build.VERSION: the device's API level
+	[AndroidJavaStandIn("android.os.Build$VERSION")]
+	internal static class AndroidBuildVersion
+	{
+		public static int SDK_INT { get { return AndroidDevice.SdkLevel; } }
+	}
+
+	// Unity's Java player: the activity the game runs in
+	[AndroidJavaStandIn("com.unity3d.player.UnityPlayer")]
+	internal static class AndroidUnityPlayer
+	{
+		public static readonly AndroidJavaObject currentActivity = new AndroidJavaObject("com.unity3d.player.UnityPlayerActivity", false);
+	}
+
+	/// <summary>Raw JNI calls, on the Java bridge's stand-in classes: a class or field handle is its index in a table, plus one.</summary>
 	public static class AndroidJNI
 	{
+		static readonly List<MemberInfo> handles = new List<MemberInfo>();
+
+		static IntPtr Handle(MemberInfo m)
+		{
+			if (!handles.Contains(m)) handles.Add(m);
+			return new IntPtr(handles.IndexOf(m) + 1);
+		}
+		static MemberInfo Member(IntPtr handle)
+		{
+			int i = handle.ToInt32() - 1;
+			return i >= 0 && i < handles.Count ? handles[i] : null;
+		}
+
 		public static IntPtr FindClass(string name)
 		{
-			Debug.Log("[AndroidJNI] FindClass(" + name + ") - no Java VM here");
+			Type standIn = AndroidJavaStandIns.Find(name.Replace('/', '.'));
+			if (standIn != null) return Handle(standIn);
+			Debug.Log("[AndroidJNI] FindClass(" + name + ") - no such class here");
 			return IntPtr.Zero;
 		}
 		public static IntPtr GetStaticFieldID(IntPtr clazz, string name, string sig)
 		{
-			Debug.Log("[AndroidJNI] GetStaticFieldID(" + name + ", " + sig + ") - no Java VM here");
+			Type standIn = Member(clazz) as Type;
+			MemberInfo field = standIn == null ? null : (MemberInfo)standIn.GetField(name, BindingFlags.Public | BindingFlags.Static) ?? standIn.GetProperty(name, BindingFlags.Public | BindingFlags.Static);
+			if (field != null) return Handle(field);
+			Debug.Log("[AndroidJNI] GetStaticFieldID(" + name + ", " + sig + ") - no such field here");
 			return IntPtr.Zero;
 		}
 		public static int GetStaticIntField(IntPtr clazz, IntPtr fieldID)
 		{
-			Debug.Log("[AndroidJNI] GetStaticIntField - no Java VM here, 0");
-			return 0;
+			MemberInfo field = Member(fieldID);
+			object value = field is FieldInfo ? ((FieldInfo)field).GetValue(null) : field is PropertyInfo ? ((PropertyInfo)field).GetValue(null) : null;
+			return value is int ? (int)value : 0;
 		}
 	}
 

@@ -44,6 +44,7 @@ namespace UnityEngine
 			Object.ResetAssets();
 			Time.Reset();
 			Application.Reset();
+			AndroidDevice.Reset();
 			Resources.Reset();
 			ResetInput();
 			ResetRender();

@@ -13,6 +13,8 @@ namespace UnityPlayer
 
 		public static int Main(string[] args)
 		{
+			// the player is the Android device the game is built for
+			Application.platform = RuntimePlatform.Android;
 			string script = null;
 			for (int i = 0; i < args.Length; i++)
 			{

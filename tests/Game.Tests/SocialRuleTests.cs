@@ -50,7 +50,8 @@ namespace Game.Tests
 		[Fact]
 		public void ASpoofedLocationIsRefused()
 		{
-			Application.platform = RuntimePlatform.Android; // a phone, with a fake-GPS app installed (PhoneWithFakeGps)
+			Application.platform = RuntimePlatform.Android; // a phone, with a fake-GPS app installed
+			AndroidDevice.InstalledPackages.Add("com.lexa.fakegps");
 			UnityHost.Location(48.8584f, 2.2945f);
 			TapOn("My checkins button");
 			UnityHost.Seconds(2);

@@ -44,17 +44,4 @@ namespace Game.Tests
 			UnityHost.Seconds(10);
 		}
 	}
-
-	// an Android phone's side of UnityUrlPlugin (the installed apps): a fake-GPS app is installed
-	[AndroidJavaStandIn("com.unity3d.player.UnityPlayer")]
-	[AndroidJavaStandIn("com.you.UnityUrlPlugin")]
-	public static class PhoneWithFakeGps
-	{
-		public static readonly AndroidJavaObject currentActivity = new AndroidJavaObject("android.app.Activity");
-
-		public static string getActivities(AndroidJavaObject activity)
-		{
-			return "com.android.chrome\ncom.lexa.fakegps";
-		}
-	}
 }

@@ -91,6 +91,7 @@ namespace Game.Tests
 			StartNewGame();
 			AMCore.Instance.inventoryData.AddAirplane("DC2");
 			SaveAndExit();
+			TapOn("RankingWindow_closeWindow"); // the menu's ad, shown on the first visit with a saved game
 			TapOn("My airplanes button");
 			UnityHost.Seconds(2);
 			Assert.True(Shows("Douglas DC-2"));
@@ -132,6 +133,22 @@ namespace Game.Tests
 			StartNewGame();
 			Assert.Equal(1, EtceteraAndroid.ReviewRequestCount);
 			Assert.Null(Object.FindObjectOfType<RateThisApp>());
+		}
+
+		[Fact]
+		public void MoreGamesOpensTheAdWhoseLinkOpensTheStoreAndTheMenuCountsItsVisits()
+		{
+			TapOn("Jet ad link text");
+			TapOn("Ad_AEP");
+			Assert.Contains("https://play.google.com/store/apps/details?id=com.example.aep", Application.openedUrls);
+			Assert.False(Shows("Ad_AEP"));
+
+			StartNewGame();
+			SaveAndExit();
+			Assert.True(Shows("Ad_AEP")); // by itself on the first visit with a saved game, then on every fourth
+			Relaunch();
+			Assert.False(Shows("Ad_AEP"));
+			Assert.Equal(1, PlayerPrefs.GetInt("numberOfVisitsSinceAEP"));
 		}
 
 		[Fact]

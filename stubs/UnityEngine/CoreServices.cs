@@ -60,10 +60,12 @@ namespace UnityEngine
 		public static RuntimePlatform platform { get; set; } = RuntimePlatform.LinuxPlayer;
 		public static bool isEditor { get { return platform == RuntimePlatform.WindowsEditor || platform == RuntimePlatform.OSXEditor || platform == RuntimePlatform.LinuxEditor; } }
 		public static bool isPlaying { get { return true; } }
+		public static bool isMobilePlatform { get { return platform == RuntimePlatform.Android || platform == RuntimePlatform.IPhonePlayer; } }
 		public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
 		public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
 		public static string unityVersion { get { return "4.6.9f1 (headless stand-in)"; } }
 		public static int targetFrameRate { get; set; } = -1;
+		public static string bundleIdentifier { get { return "com.airportmanager.headless"; } }
 		public static string loadedLevelName { get; private set; } = "";
 		public static readonly List<string> openedUrls = new List<string>();
 

@@ -246,15 +246,13 @@ namespace UnityEngine
 	/// </summary>
 	public static class AndroidDevice
 	{
-		public const int CurrentSdkLevel = 34; // Android 14
-		public static int SdkLevel;
+		public const int SdkLevel = 34; // Android 14
 		public static readonly List<string> InstalledPackages = new List<string>();
 
 		static AndroidDevice() { Reset(); }
 
 		internal static void Reset()
 		{
-			SdkLevel = CurrentSdkLevel;
 			InstalledPackages.Clear();
 			InstalledPackages.AddRange(new[] { Application.bundleIdentifier, "com.android.settings", "com.android.chrome", "com.android.vending" });
 		}

@@ -141,6 +141,7 @@ namespace Game.Tests
 		[Fact]
 		public void PeopleWalkFromTheTerminalsDoorsAndCarsDriveTheRoadUntilTheTerminalIsRemoved()
 		{
+			Random.seed = 1; // people walk random paths: the same for each run
 			StartNewGame(false);
 			EnterAmsterdam();
 			ParticleSystem people = Object.FindObjectOfType<L2DroneManager>().GetComponent<ParticleSystem>();
@@ -149,6 +150,12 @@ namespace Game.Tests
 			UnityHost.Seconds(1);
 			Assert.True(people.particleCount > 0);
 			Assert.True(car.transform.position.x > carAt.x); // along the road to its exit
+
+			Tap(38, 646); // back to the world: the airport's ground life ends
+			UnityHost.Seconds(6);
+			Assert.Equal(0, people.particleCount);
+			Assert.DoesNotContain(UnityHost.AllObjects(), o => o.name.StartsWith("l2_Car"));
+			EnterAmsterdam();
 
 			RemoveBuildingAt(640, 486); // the terminal with its gates: no one comes out of their doors any more, those walking go in
 			UnityHost.Seconds(90);

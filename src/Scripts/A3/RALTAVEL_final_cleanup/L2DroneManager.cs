@@ -135,7 +135,7 @@ public class L2DroneManager : MonoBehaviour {
         AMCore.Instance.controllers.airportEntities.OnAirportEntityCreated += HandleBuildingSpawn;
         AMCore.Instance.controllers.airportEntities.BeforeAirportEntityRemoved += HandleBuildingDestroy;
         AMCore.Instance.gameLayerManager.OnChangeLayerComplete += HandleLayerChangeComplete;
-        AMCore.Instance.gameLayerManager.OnChangeLayerStart += HandleLayerChangeStart;
+        AMCore.Instance.gameLayerManager.OnExitGameLayer += HandleLayerChangeStart;
     }
 
     void OnDestroy () {
@@ -145,7 +145,7 @@ public class L2DroneManager : MonoBehaviour {
         }
         if (AMCore.Instance.gameLayerManager != null) {
             AMCore.Instance.gameLayerManager.OnChangeLayerComplete -= HandleLayerChangeComplete;
-            AMCore.Instance.gameLayerManager.OnChangeLayerStart -= HandleLayerChangeStart;
+            AMCore.Instance.gameLayerManager.OnExitGameLayer -= HandleLayerChangeStart;
         }
 
     }

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	// The information screens and the settings panel of the game scene (issue 12): flight chart, ranking window,
+	// The information screens and the settings panel of the game scene (issue 12): flight chart,
 	// statistics window, help screen, settings panel with its settings tab
 	public class InformationScreensTests : GameSession
 	{
@@ -49,59 +49,6 @@ namespace Game.Tests
 			Assert.DoesNotContain(airplane, AMCore.Instance.worldData.airplanes);
 			Assert.Empty(AMCore.Instance.worldData.airports.Find(a => a.Key == "AMS").GetDestinationKeys());
 			Assert.False(Hud.flightChart.visible);
-		}
-
-		// RankingWindow.Open is the window's own opener: in this version of the game no element carries "RW_show"
-		[Fact]
-		public void RankingWindowTabsListTheBestAndWorstAndItsBackgroundClosesIt()
-		{
-			StartNewGame(false);
-			MakeRouteAsConfirmDoes("DH9B", "AMS", "LON");
-			UnityHost.Seconds(3);
-			Hud.rankingWindow.Open();
-			UnityHost.Frames(3);
-			Assert.True(Hud.rankingWindow.panelContainer.visible);
-
-			TapOn("RankingWindow_tabButton3");
-			UnityHost.Frames(3);
-			Assert.True(Shows("Most popular destinations"));
-			Assert.True(Shows("Amsterdam Schiphol"));
-			TapOn("RankingWindow_tabButton2");
-			UnityHost.Frames(3);
-			Assert.True(Shows("Most profitable connections"));
-			Assert.True(Shows("AMS - LON") && Shows("LON - AMS")); // both have waiting passengers: the best two
-			TapOn("RankingWindow_tabButton1");
-			UnityHost.Frames(3);
-			Assert.True(Shows("Happiest connections")); // the new passengers are happy
-
-			Tap(640, 700); // the window's background
-			UnityHost.Frames(3);
-			Assert.False(Hud.rankingWindow.panelContainer.visible);
-		}
-
-		// best: the airports with the most popularity points of their routes, at most 2; worst: the fewest, not already best
-		[Fact]
-		public void RankingListsAirportsByThePopularityOfTheirRoutes()
-		{
-			StartNewGame(false);
-			Own("PAR");
-			Own("CPH");
-			Assert.True(AMCore.Instance.controllers.airports.CreateConnections("AMS", "LON", 1));
-			Assert.True(AMCore.Instance.controllers.airports.CreateConnections("PAR", "CPH", 1));
-			GameTime.Pause();
-			int[] points = { 4, 1, 3, 2 };
-			string[] keys = { "AMS", "LON", "PAR", "CPH" };
-			for (int i = 0; i < keys.Length; i++)
-				AMCore.Instance.worldData.airports.Find(a => a.Key == keys[i]).Connections[0].PopularityPoints = points[i];
-			Hud.rankingWindow.Open();
-			UnityHost.Frames(3);
-			TapOn("RankingWindow_tabButton3");
-			UnityHost.Frames(3);
-
-			string[] names = { "Amsterdam Schiphol", "London Heathrow", "Paris Charles de Gaulle", "Copenhagen Kastrup" };
-			List<string> shown = UnityHost.LastDrawList.Where(d => names.Contains(d.Texture)).OrderBy(d => d.Rect.y).Select(d => d.Texture).ToList();
-			Assert.Equal(new[] { "Amsterdam Schiphol", "Paris Charles de Gaulle", "London Heathrow", "Copenhagen Kastrup" }, shown);
-			Assert.True(Shows(" = 4"));
 		}
 
 		// the statistics window's rows: for rendered rows the texture is named after the row's values

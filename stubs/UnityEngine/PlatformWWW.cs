@@ -22,6 +22,7 @@ namespace UnityEngine
 		static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
 
 		readonly string m_url;
+		readonly int m_frame = Time.frameCount; // as in Unity, done no earlier than the next frame
 		volatile bool m_done;
 		byte[] m_bytes = new byte[0];
 		string m_error;
@@ -37,10 +38,10 @@ namespace UnityEngine
 			Task.Run(() => Fetch(body, contentType));
 		}
 
-		public bool isDone { get { return m_done; } }
+		public bool isDone { get { return m_done && Time.frameCount > m_frame; } }
 		/// <summary>Null while loading and after success; the failure otherwise.</summary>
-		public string error { get { return m_done ? m_error : null; } }
-		public byte[] bytes { get { return m_done ? m_bytes : new byte[0]; } }
+		public string error { get { return isDone ? m_error : null; } }
+		public byte[] bytes { get { return isDone ? m_bytes : new byte[0]; } }
 
 		/// <summary>The downloaded bytes as UTF-8 text (without a byte order mark); empty until done.</summary>
 		public string text
@@ -118,7 +119,7 @@ namespace UnityEngine
 		}
 
 		// IEnumerator: a coroutine that yields this WWW waits until the download is done
-		bool IEnumerator.MoveNext() { return !m_done; }
+		bool IEnumerator.MoveNext() { return !isDone; }
 		object IEnumerator.Current { get { return null; } }
 		void IEnumerator.Reset() { }
 

@@ -26,9 +26,10 @@ namespace UnityPlayer
 			}
 			// the native plug-ins' stand-ins (Gigya, analytics, QR download): loaded, so the engine's Java bridge finds them
 			System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(GigyaStandIn.GigyaNative).TypeHandle);
-			// the game's gifting server, on a free port of this machine; DebugMaster's gifting host is mapped to it for this run
+			// the game's gifting server, on a free port of this machine; DebugMaster's gifting host is mapped to it for this run,
+			// unless UNITY_WWW_HOST_MAP already maps it (a second player joins the first one's)
 			GiftingStandIn.GiftingServer.Echo = true;
-			GiftingStandIn.GiftingServer.Start();
+			if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("UNITY_WWW_HOST_MAP"))) GiftingStandIn.GiftingServer.Start();
 			// the game's start: builds the objects of the scene the engine loads
 			UnityHost.SceneHook = GameStart.BuildScene;
 			UnityHost.LoadScene(UnityHost.SceneNames[0]);

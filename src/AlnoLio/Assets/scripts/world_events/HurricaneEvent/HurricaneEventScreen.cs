@@ -723,6 +723,7 @@ public class HurricaneEventScreen : BaseWorldEventScreen
 			return;
 		}
 
+		label.visible = worldEvent.state == WorldEventState.turn_result;
 		Vector2 labelPos = (Vector2) cam.WorldToScreenPoint(worldPos);
 		label.x = labelPos.x - label.labelOffset.x;
 		label.y = Screen.height - labelPos.y - label.labelOffset.y;

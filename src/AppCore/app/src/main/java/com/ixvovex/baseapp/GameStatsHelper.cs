@@ -90,7 +90,7 @@
             {
                 var data = flightHistory[0];
 
-                var expense = data.penaltyCost - data.maintenanceCost - data.fuelCost;
+                var expense = data.penaltyCost + data.maintenanceCost + data.fuelCost;
                 var income = data.income;
 
                 if (income - expense == 0)

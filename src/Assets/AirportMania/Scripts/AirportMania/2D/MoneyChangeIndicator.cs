@@ -109,6 +109,7 @@ public class MoneyChangeIndicator : Element2D
 			ft[2].x = 18;
 			ft[2].y = 1;
 		}
+		myWidth = 256;
 		InitElement2D(Vector2.zero, GRPCore.Instance.textureUtility.FlattenTexture(256, 64, ft, true, true, true));
 	}
 

@@ -279,7 +279,7 @@ public class AStarManager : MonoBehaviour
 						airplaneToChange.SetVisible(true);
 					}
 					
-					if (targetState == AirplaneState.taxiToDropOff)
+					else if (targetState == AirplaneState.taxiToDropOff)
 					{
 						assignDestinationEntityToPlane(airplaneToChange, AirportEntityFunction.gate, false);
 						airplaneToChange.SetVisible(true);

@@ -79,6 +79,7 @@ public class ThumbnailElement : Element2D
 		{
 			isCreating = false;
 			removeAllChildren(false);
+			GRPCore.Instance.socialNetworkingManager.pictureLoader.onPictureLoaded -= new PictureLoadedHandler(onPictureLoaded);
 		}
 	}
 }

@@ -222,7 +222,10 @@ public class PassengersController : BaseController, IGameTimeListener
             PassengersQueue passengersQueue = (passenger.Parent as IPassengersQueueWO).GetPassengersQueue();
             if (passengersQueue != null)
             {
-                passengersQueue.Add(clone);
+                lock (passengersQueue)
+                {
+                    passengersQueue.Add(clone);
+                }
             }
             else
             {
@@ -236,7 +239,10 @@ public class PassengersController : BaseController, IGameTimeListener
                 Debug.Log("CLONE - Passenger Orphaned! Parent NULL!");
         }
 
-        AMCore.Instance.worldData.passengers.Add(clone);
+        lock (AMCore.Instance.worldData.passengers)
+        {
+            AMCore.Instance.worldData.passengers.Add(clone);
+        }
 
         return clone;
     }
@@ -629,7 +635,7 @@ public class PassengersController : BaseController, IGameTimeListener
                         UnityEngine.Profiling.Profiler.EndSample();
 
                         UnityEngine.Profiling.Profiler.BeginSample("[PassengersControllerD ST] WaitUntil");
-                        while (t1.ThreadState == ThreadState.Running)
+                        while (t1.IsAlive)
                         {
                             yield return new WaitForSeconds(0.1f);
                         }
@@ -908,9 +914,10 @@ public class PassengersController : BaseController, IGameTimeListener
     {
         if (OnPassengerStateDone != null)
         {
+            PassengerState oldState = passenger.State;
             Loom.DispatchToMainThread(() =>
             {
-                OnPassengerStateDone(passenger, passenger.State, targetState);
+                OnPassengerStateDone(passenger, oldState, targetState);
             }, false);
         }
 

@@ -86,10 +86,11 @@ public class PictureShower : Element2D
 
             int currentOffsetPos = additionalOffset;
             int tmpCurrentOffsetPos = 0;
+            List<Element2D> entries = showAblePictures.ConvertAll<Element2D>(p => p);
 
             if (entrysOnARow != 1)
             {
-                List<T> newRows = new List<T>();
+                List<Element2D> newRows = new List<Element2D>();
                 int arrayPos = 0;
                 for (int i = 0; i < Mathf.CeilToInt((float)showAblePictures.Count / entrysOnARow); i++)
                 {
@@ -131,16 +132,16 @@ public class PictureShower : Element2D
                     arrayPos += entrysOnARow;
 
 
-                    newRows.Add(rowEntry as T);
+                    newRows.Add(rowEntry);
                 }
 
 
-                showAblePictures = newRows;
+                entries = newRows;
             }
 
-            for (int i = 0; i < showAblePictures.Count; i++)
+            for (int i = 0; i < entries.Count; i++)
             {
-                showAblePictures[i].updateMaxSizes();
+                entries[i].updateMaxSizes();
                 Vector2 newPos;
                 if (vertical)
                 {
@@ -150,7 +151,7 @@ public class PictureShower : Element2D
                 {
                     newPos = new Vector2(currentOffsetPos, 0);
                 }
-                Element2D picTmp = (Element2D)showAblePictures[i];
+                Element2D picTmp = entries[i];
                 picTmp.x = newPos.x;
                 picTmp.y = newPos.y;
                 slider.addChild(picTmp);
@@ -168,19 +169,19 @@ public class PictureShower : Element2D
                 drawnElements[i] = picTmp;
                 if (vertical)
                 {
-                    if (showAblePictures[i].maxWidth > maxContainerHeight)
+                    if (entries[i].maxWidth > maxContainerHeight)
                     {
-                        maxContainerHeight = Mathf.CeilToInt(showAblePictures[i].maxWidth);
+                        maxContainerHeight = Mathf.CeilToInt(entries[i].maxWidth);
                     }
-                    currentOffsetPos += Mathf.CeilToInt(showAblePictures[i].maxHeight) + spacing;
+                    currentOffsetPos += Mathf.CeilToInt(entries[i].maxHeight) + spacing;
                 }
                 else
                 {
-                    if (showAblePictures[i].maxHeight > maxContainerHeight)
+                    if (entries[i].maxHeight > maxContainerHeight)
                     {
-                        maxContainerHeight = Mathf.CeilToInt(showAblePictures[i].maxHeight);
+                        maxContainerHeight = Mathf.CeilToInt(entries[i].maxHeight);
                     }
-                    currentOffsetPos += Mathf.CeilToInt(showAblePictures[i].maxWidth) + spacing;
+                    currentOffsetPos += Mathf.CeilToInt(entries[i].maxWidth) + spacing;
                 }
             }
 
@@ -462,11 +463,12 @@ public class PictureShower : Element2D
                 if (vertical)
                 {
                     oldDeltaX = delta.y;
-                    if ((slider.y < 0 - picturesWidth + drawnElements[0].maxHeight))
+                    float firstHeight = drawnElements[0] != null ? drawnElements[0].maxHeight : drawAbleTextures[0].height;
+                    if ((slider.y < 0 - picturesWidth + firstHeight))
                     {
                         delta.y *= 0.15f;
                     } 
-                    else if ((slider.y > containerWidth - drawnElements[0].maxHeight)  )
+                    else if ((slider.y > containerWidth - firstHeight)  )
                     {
                         delta.y *= 0.15f;
                     }

@@ -60,12 +60,13 @@ public class SuckAirplaneVisualizer : MonoBehaviour
 					airplane.myComponent.alterPositionsDelegate		= null;
 				}
 
-				// dispose
-				visualizedAirplanes[i].Dispose();
+				// dispose and remove matching entry
+				if(airplane.isDisposed || airplane.ID == woID)
+				{
+					visualizedAirplanes[i].Dispose();
+					visualizedAirplanes.RemoveAt(i);
+				}
 			}
-
-			// reset list
-			visualizedAirplanes.Clear();
 		}
 	}
 

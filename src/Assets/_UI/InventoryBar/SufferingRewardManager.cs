@@ -188,7 +188,6 @@ public class SufferingRewardManager : MonoBehaviour {
     }
     private void ShowWindow()
     {
-        GameTime.Pause();
         touchEnabled = false;
         popupContainer = new Element2D();
 
@@ -200,6 +199,7 @@ public class SufferingRewardManager : MonoBehaviour {
                 Debug.LogWarning("Why are you trying to instance hudmanager? Maybe you are not in the game view?");
             return;
         }
+        GameTime.Pause();
 
         ColoredElement2D shadow = new ColoredElement2D();
         shadow.InitElement2D(Vector2.zero, GRPCore.Instance.textureLoader["White_2X2"]);

@@ -178,6 +178,7 @@ public class WorldCameraController : MonoBehaviour {
         camState = targetState;
         transitionStartPos = targetPoint = mainCam.transform.position;
         transitionStartRot = mainCam.transform.rotation;
+        transitionZoomDistanceCurrent = zoomDistance;
         transitionBusy = true;
     }
 

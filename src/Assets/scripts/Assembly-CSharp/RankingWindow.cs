@@ -493,7 +493,7 @@ public class RankingWindow : Element2D
 
 	private int ConnectionCompaireHappiness(ConnectionData a, ConnectionData b)
 	{
-		int num = (int)a.Gate.gatePassengers.GetAverageHappiness();
+		float num = a.Gate.gatePassengers.GetAverageHappiness();
 		return b.Gate.gatePassengers.GetAverageHappiness().CompareTo(num);
 	}
 

@@ -484,7 +484,7 @@ public class WorldInputManager : MonoBehaviour {
 			}
 
 			isWaitingForCameraController = true;
-			bool usePlaneTransform = airplane.State == AirplaneState.isFlying || airplane.State == AirplaneState.inAirQueue || airplane.State == AirplaneState.gotoDiversionAirport;
+			bool usePlaneTransform = airplane.myComponent != null && (airplane.State == AirplaneState.isFlying || airplane.State == AirplaneState.inAirQueue || airplane.State == AirplaneState.gotoDiversionAirport);
 
 			if(usePlaneTransform) {
 				if(DebugMaster.LOGS_LEVEL >= 3) Debug.Log("NavigateToAirplane - use transform");

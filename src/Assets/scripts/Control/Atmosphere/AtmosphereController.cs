@@ -96,7 +96,7 @@ public class AtmosphereController : MonoBehaviour {
 
             hoverPlaneTransform.position = camPos + camFwd * distToHover;
 
-            float fovScaled = Mathf.Atan(camFOV / 2 * Mathf.Rad2Deg) * distToHover;
+            float fovScaled = Mathf.Tan(camFOV / 2 * Mathf.Deg2Rad) * distToHover;
             hoverPlaneTransform.localScale = new Vector3(fovScaled, fovScaled, fovScaled);
             hoverPlaneTransform.rotation = Quaternion.LookRotation(camFwd, camUp);
 

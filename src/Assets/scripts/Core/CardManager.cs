@@ -115,6 +115,10 @@ public class CardManager : MonoBehaviour
 			if (addedSliderToCard != null && addedSliderToCard[1] != null)
 			{
 				GateWO gate = (GateWO) addedSliderToCard[1].sourceDataObject;
+				if (gate == null || gate.Connection == null)
+				{
+					return;
+				}
 				ConnectionData connection = gate.Connection;
 
 				short oldValue = Convert.ToInt16(connection.priceIndicator);

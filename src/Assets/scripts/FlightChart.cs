@@ -611,7 +611,10 @@ public class FlightChart : Element2D
 		{
 			for(int i=0; i<=cityItems.Count-1-currentItem; i++)
 			{
-				currentIncome=selectedAirplane.incomeHistory[selectedAirplane.incomeHistory.Count-1-i].value;
+				if(i<selectedAirplane.incomeHistory.Count && selectedAirplane.incomeHistory.Count!=0)
+				{
+					currentIncome=selectedAirplane.incomeHistory[selectedAirplane.incomeHistory.Count-1-i].value;
+				}
 				
 				if(i<selectedAirplane.expenseMaintenanceHistory.Count && selectedAirplane.expenseMaintenanceHistory.Count!=0)
 				{

@@ -100,7 +100,7 @@ public class FlightChartItem : Element2D
 	{
 	
 		
-		if(newNumber>0)
+		if(newNumber>0 || profitCalc==true)
 		{
 			
 			string numberLabel=string.Empty;
@@ -240,7 +240,7 @@ public class FlightChartItem : Element2D
 		}		
 		else
 		{		
-			return "- "+number;
+			return "- "+(-number);
 		}
 		
 	}

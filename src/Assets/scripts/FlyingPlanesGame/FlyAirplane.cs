@@ -600,7 +600,7 @@ public class FlyAirplane : MonoBehaviour
 	    {
 			if(aircraft.myComponent != null)
 			{
-	       		aircraft.myComponent.Visualize = false;
+	       		aircraft.myComponent.Visualize = true;
 			}
 	    }
 	}

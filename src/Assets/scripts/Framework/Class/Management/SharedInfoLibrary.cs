@@ -73,8 +73,8 @@ public class SharedInfoLibrary : MonoBehaviour
             }
 
             // Add happyness and maintenance
-            newprice += maintenanceClassValues[(int)GameStatsHelper.GetBuff_HappinessIncrement(entity)];
-            newprice += happynessClassValues[(int)GameStatsHelper.GetBuff_MaintenanceIncrement(entity)];
+            newprice += maintenanceClassValues[(int)GameStatsHelper.GetBuff_MaintenanceIncrement(entity)];
+            newprice += happynessClassValues[(int)GameStatsHelper.GetBuff_HappinessIncrement(entity)];
 
             // Add slots
             newprice += arrivalSlotsValues[(int)GameStatsHelper.GetBuff_LandingSlots(entity)];

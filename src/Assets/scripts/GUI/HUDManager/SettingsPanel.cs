@@ -224,6 +224,7 @@ public class SettingsPanel : Element2D
 		{
 			return;
 		}
+		bool wasExpanded = this.isExpanded;
 		this.isExpanded = val;
 		this.Refresh();
 		AMCore.Instance.hudManager.showArrow(!val);
@@ -244,7 +245,7 @@ public class SettingsPanel : Element2D
 		{
 			this.DeletePanel();
 			GRPCore.Instance.simpleAudioManager.Play(4, "PauzeButton", 0.3f, false, 0f, 1f, false);
-			if (this.isExpanded)
+			if (wasExpanded)
 			{
 				AMCore.Instance.gameLayerManager.ReturnedToGame();
 			}

@@ -898,7 +898,7 @@ public class HudManager : MonoBehaviour
         if(warningPopup != null)
         {
             AMCore.Instance.hudManager.StopCoroutine("PopupAnimation");
-            AMCore.Instance.hudManager.stage.removeChild(warningPopup);
+            AMCore.Instance.hudManager.popupsLayer.removeChild(warningPopup);
             warningPopup.Dispose();
         }
 

@@ -203,7 +203,7 @@ public class HistoryManager : MonoBehaviour {
                 }
             }
         }
-        i = historyData.historyFlights.Count;
+        i = planeList.Count < numberOfEntries ? historyData.historyFlights.Count : 0;
         while (--i > -1) {
             if (historyData.historyFlights[i].airplaneKey == key) {
                 planeList.Add(historyData.historyFlights[i]);
@@ -260,7 +260,7 @@ public class HistoryManager : MonoBehaviour {
                 }
             }
         }
-        i = historyData.historyFlights.Count;
+        i = planeList.Count < numberOfEntries ? historyData.historyFlights.Count : 0;
         while (--i > -1)
         {
             if (historyData.historyFlights[i].startAirport == key)
@@ -290,7 +290,7 @@ public class HistoryManager : MonoBehaviour {
                 }
             }
         }
-        i = historyData.historyFlights.Count;
+        i = planeList.Count < numberOfEntries ? historyData.historyFlights.Count : 0;
         while (--i > -1)
         {
             if (historyData.historyFlights[i].destinationAirport == key)
@@ -321,7 +321,7 @@ public class HistoryManager : MonoBehaviour {
                 }
             }
         }
-        i = historyData.historyFlights.Count;
+        i = planeList.Count < numberOfEntries ? historyData.historyFlights.Count : 0;
         while (--i > -1)
         {
             if (historyData.historyFlights[i].startAirport == startKey

@@ -351,9 +351,9 @@ public static class ObjectiveHelper
 
     public static int TotalAirplanes(string airplaneKey = "all")
 	{
-        int firstAirplanes = AMCore.Instance.inventoryData.GetAmountForKey(airplaneKey, AEStoreItemType.Airplanes);
+        int firstAirplanes = (airplaneKey == "all") ? AMCore.Instance.inventoryData.Airplanes.Count : AMCore.Instance.inventoryData.GetAmountForKey(airplaneKey, AEStoreItemType.Airplanes);
 
-        int newAirplanes = AMCore.Instance.worldData.airplanes.FindAll(item => item.Key == airplaneKey).Count;
+        int newAirplanes = (airplaneKey == "all") ? AMCore.Instance.worldData.airplanes.Count : AMCore.Instance.worldData.airplanes.FindAll(item => item.Key == airplaneKey).Count;
 
         return firstAirplanes + newAirplanes;
 	}

@@ -165,16 +165,17 @@ public static class ObjectiveInterpreter
                 break;
 
             case PlayerObjectiveType.hasPlaneByMoneyMaking:
+                MoneyMakingClassification classification2 = MoneyMakingClassification.profitable;
                 if (objParams.Length > 0)
                 {
-                    MoneyMakingClassification classification2 = (MoneyMakingClassification)(int)objParams[0];
+                    classification2 = (MoneyMakingClassification)(int)objParams[0];
                 }
 
                 if (objParams.Length > 1)
                 {
                     requiredCount = (int)objParams[1];
                 }
-                tmpCount = ObjectiveHelper.GetAirplanesByStateAndMoneyMaking(MoneyMakingClassification.profitable).Length;
+                tmpCount = ObjectiveHelper.GetAirplanesByStateAndMoneyMaking(classification2).Length;
                 achievedInPercentage = (float)tmpCount / (float)requiredCount;
                 break;
 
@@ -251,7 +252,7 @@ public static class ObjectiveInterpreter
                 }
 
             case PlayerObjectiveType.hasZoomedIn:
-                if (objParams == null || objParams[0] == null)
+                if (objParams == null || objParams.Length == 0 || objParams[0] == null)
                 {
                     if (AMCore.Instance.gameLayerManager.currentGameLayer == GameLayerType.airport)
                     {

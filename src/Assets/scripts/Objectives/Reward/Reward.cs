@@ -104,10 +104,13 @@ public class Reward
 			{
 				List<AirportWO> freeAirports = AMCore.Instance.worldData.airports.FindAll(delegate(AirportWO item) {return !item.Owned;});
 				// only search non-owned airports
-				int rnd = UnityEngine.Random.Range(0, freeAirports.Count);
-				airport = freeAirports[rnd];
-				// change the identifier from "rnd" to the new key, so that the highlighting works
-				_identifier = airport.Key;
+				if (freeAirports.Count > 0)
+				{
+					int rnd = UnityEngine.Random.Range(0, freeAirports.Count);
+					airport = freeAirports[rnd];
+					// change the identifier from "rnd" to the new key, so that the highlighting works
+					_identifier = airport.Key;
+				}
 			}
 			else
 			{

@@ -79,6 +79,12 @@ public class RewardManager
             
             int reward2 = attachedObjectiveQueue[0];
 
+            // finish the objective of the closed reward before the next one replaces it
+            if (attachedObjective > -1)
+            {
+                AMCore.Instance.objectiveManager.getObjectiveByID (attachedObjective).setObjectiveDone ();
+            }
+
             // it is used, so remove it.
             rewardQueue.RemoveAt (0);
             attachedObjectiveQueue.RemoveAt(0);

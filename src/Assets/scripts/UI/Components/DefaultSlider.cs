@@ -228,7 +228,7 @@ public class DefaultSlider : Element2D
 			findNearestToggle();
         }
 
-        for (int i = 0; i < buttons.Length; i++)
+        for (int i = 0; buttons != null && i < buttons.Length; i++)
         {
             if (elementName == buttons[i].nameID)
             {
@@ -393,6 +393,7 @@ public class DefaultSlider : Element2D
             xLoc = (lineElement.width - sliderElement.width) / (toggles - 1) * nearestToggle;
 
             currentSnapValue = nearestToggle;
+            currentToggleIdx = nearestToggle;
             if (states != null && (states.Length > 1) && !_onlyPlusAndMinus)
             {
                 buttons[nearestToggle].texture = states[1];

@@ -260,6 +260,8 @@ public class ChoiceWindow : Element2D
 		removeAllChildren(false);
 		OnChoiceMade = null;
 		numOfChoices = 0;
+		btnLeft = null;
+		btnRight = null;
 	}
     public void open()
     {

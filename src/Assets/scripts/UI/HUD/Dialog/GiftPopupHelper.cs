@@ -86,6 +86,7 @@ public class GiftPopupHelper
 
     private void CreatePopup(string buttonName, int YPosition, string pictureName, int number)
     {
+        RemovePopup(buttonName);
         Texture2D texture = GRPCore.Instance.textureLoader[pictureName];
         Element2D popup = new Element2D();
         popup.InitElement2D(new Vector2((float) (Screen.width - texture.width - 10), (float) YPosition), texture);
@@ -229,8 +230,8 @@ public class GiftPopupHelper
     {
         if(choice == 1)
         {
-            AddOrRemoveGiftFromInventory(false, lastGift);
             AMCore.Instance.inventoryData.changeCredits(-CalculateMoneyToBePaid(lastGift.itemKey, lastGift.amount), true, ChangeCreditsType.generic, 2014);
+            AddOrRemoveGiftFromInventory(false, lastGift);
             AMCore.Instance.hudManager.choiceWindow.close();
             ChoiceWindow.OnChoiceMade -= OnAcceptingRequestChoice;
             CreateWaitingPopup(DictionaryDeserializer.GetText("RequestIsSend"));
@@ -351,6 +352,7 @@ public class GiftPopupHelper
         {
             return;
         }
+        ChoiceWindow.OnChoiceMade -= onGiftSendedChoice;
 
         AMCore.Instance.hudManager.choiceWindow.close();
 
@@ -429,6 +431,7 @@ public class GiftPopupHelper
         {
             return;
         }
+        ChoiceWindow.OnChoiceMade -= onRequestSendedChoice;
 
         AMCore.Instance.hudManager.choiceWindow.close();
 

@@ -587,6 +587,9 @@ public class HurricaneCountermeasureController : BaseCounterMeasureController
     {
         if (apply)
         {
+            if (diversionAirportMarkers.ContainsKey(airport))
+                return;
+
             WorldEventMarker marker = WorldEventMarker.FromObject(AMCore.Instance.libraries.worldEvents.DiversionZoneMarker);
             marker.transform.position = airport.WorldPosition;
             marker.transform.rotation = Quaternion.LookRotation(Vector3.Cross(airport.WorldPosition, Vector3.up).normalized, airport.WorldPosition.normalized);

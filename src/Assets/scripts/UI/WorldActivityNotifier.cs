@@ -978,7 +978,9 @@ public class WorldActivityNotifier : MonoBehaviour {
 			int index = activeMoodBalloons.Count;
 			while(--index > -1) {
 				var balloon = activeMoodBalloons[index];
-				balloon.state += Time.deltaTime / BaloonApearDuration;
+				if(Event.current.type == EventType.Repaint) {
+					balloon.state += Time.deltaTime / BaloonApearDuration;
+				}
 
 				if(balloon.state >= 1) {
 					if(balloon.texture != null) {
@@ -993,7 +995,7 @@ public class WorldActivityNotifier : MonoBehaviour {
 
 		}
 
-		if(CheckExclamtionDependencies() && enableExclamations) {
+		if(CheckExclamtionDependencies() && enableExclamations && Event.current.type == EventType.Repaint) {
 			DrawLineRenderers();
 		}
     }

@@ -213,15 +213,15 @@ public class TextToTexture2D : MonoBehaviour
 		// Only make textures of what we need!
 		foreach(char c in text)
 		{
-			int i = c.GetHashCode();
+			int i = (int)c;
 			
 			// Simple word wrap, check the next char x, and see if it goes too far
 			if (wordWrapWidth != -1)
 			{
 				int curWidth = currentPixel;
-				for(int j = (totalPixels + 1); j < text.Length; j++)
+				for(int j = (totalPixels + 1); j <= text.Length; j++)
 				{
-					char cJ = text[j];
+					char cJ = j < text.Length ? text[j] : ' ';
 					
 					// End of work wrap
 					if(cJ == ' ' || cJ == '\n' || cJ == '\r')
@@ -261,7 +261,7 @@ public class TextToTexture2D : MonoBehaviour
 			}
 			
 			// Avoid unly needed spaces
-			if(currentPixel == 0 && i == ' ') { skippedSpace = false; continue; }
+			if(currentPixel == 0 && i == ' ') { skippedSpace = false; totalPixels++; continue; }
 			skippedSpace = false;
 			
 			if(mapData.charInfo.ContainsKey(i))
@@ -300,6 +300,7 @@ public class TextToTexture2D : MonoBehaviour
 		}
 		
 		// Return an array of character pixel buffers
+		System.Array.Resize(ref pbs, pb);
 		return pbs;
 	} // TextToPixelBuffers
     

@@ -172,7 +172,8 @@ public class TickerManager
 				{
 					var timecomp = a.creationTime - b.creationTime; // Earliest tick first by default
 						
-						if( 0 >= timecomp ) return 1;
+						if( timecomp == 0 ) return b.id.CompareTo( a.id );
+						else if( 0 > timecomp ) return 1;
 						else return -1;
 				}
 				else return -1;

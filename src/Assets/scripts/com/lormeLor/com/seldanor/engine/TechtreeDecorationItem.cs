@@ -161,7 +161,7 @@ public class TechtreeDecorationItem: Element2D {
 
 
 		//Add history text if available
-		if (obj.tip_description != null && loadHistoric) {
+		if (obj != null && obj.tip_description != null && loadHistoric) {
 			makeHistoricText();
 		}
 	}
@@ -293,7 +293,7 @@ public class TechtreeDecorationItem: Element2D {
                 elem.y += yDif;
             }
 
-            if (data != null && data.stickerKeys != null)
+            if (data != null && data.stickerKeys != null && data.stickerpositions != null)
             {
                 for (int i = 0; i < stickers.Count; i++)
                 {
@@ -378,7 +378,7 @@ public class TechtreeDecorationItem: Element2D {
                 }
                 setScale(1 + extraScale, true, false);
             }
-            else if(animStep == 2) {
+            else if(animStep == 2 && stickers != null) {
                 //Make stickers appear
                 foreach (Element2D stickerElem in stickers)
                 {
@@ -619,7 +619,7 @@ public class TechtreeDecorationItem: Element2D {
 
     public override void Dispose(bool unloadAllResources = false)
     {
-        if (poster != null && !poster.isDisposed)
+        if (poster != null && !poster.isDisposed && poster.texture != null)
             GRPCore.Instance.textureLoader.DisposeAsset(poster.texture.name);
         if (stickers != null && stickers.Count > 0)
         {

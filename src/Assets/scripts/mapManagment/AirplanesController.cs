@@ -707,7 +707,7 @@ public class AirplanesController : BaseController, IGameTimeListener
     {
         if (IncrementState(airplane))
         {
-            if (OnAirplaneEnterMaintenance != null) OnAirplaneEnterMaintenance(airplane);
+            if (OnAirplaneEnterDeicing != null) OnAirplaneEnterDeicing(airplane);
             ChangeState(airplane, AirplaneState.atDeicing);
         }
     }

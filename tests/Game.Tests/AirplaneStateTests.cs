@@ -76,9 +76,10 @@ namespace Game.Tests
 
 			to.ActivityLocked = true;
 			Assert.False(AirplanesStateHelper.CheckTakeoffClearance(airplane));
-			to.isDiversionAirport = true; // a diversion airport lets its airplanes go
-			Assert.True(AirplanesStateHelper.CheckTakeoffClearance(airplane));
+			to.isDiversionAirport = true; // a diversion airport takes in none but the airplanes diverted to it
+			Assert.False(AirplanesStateHelper.CheckTakeoffClearance(airplane));
 
+			to.ActivityLocked = false;
 			route.activityLocked = true;
 			Assert.False(AirplanesStateHelper.CheckTakeoffClearance(airplane));
 		}

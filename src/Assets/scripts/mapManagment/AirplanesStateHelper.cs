@@ -633,7 +633,7 @@ public static class AirplanesStateHelper
         if (airport == null || destination == null) return false;
 
         if (airport.ActivityLocked && !airport.isDiversionAirport) return false;
-        if (destination.ActivityLocked && !destination.isDiversionAirport) return false;
+        if (destination.ActivityLocked) return false;
 
         ConnectionData connection = airplane.CurrentConnection;
         if (connection != null && connection.activityLocked) return false;

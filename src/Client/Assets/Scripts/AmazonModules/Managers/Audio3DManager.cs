@@ -551,7 +551,7 @@ public class Audio3DManager : JITResourceLoader
             }
             if (!exceptions.Contains(source.clip.name))
             {
-                Fade(source.clip.name, 1.0f, target);
+                Fade(source.transform.parent, 1.0f, target);
             }
         }
     }
@@ -655,8 +655,8 @@ public class Audio3DManager : JITResourceLoader
                 pitchBends.Remove(sources3d[source]);
             }
             settings.Remove(sources3d[source]);
+            Destroy(sources3d[source].gameObject);
             sources3d.Remove(source);
-            Destroy(source.gameObject);
         }
     }
     public void RemoveSource(String clip)
@@ -718,7 +718,7 @@ public class Audio3DManager : JITResourceLoader
     /// <returns></returns>
     private AudioSource SourceExcists(String clip, Transform target)
     {
-        if (sources3d.ContainsKey(target))
+        if (target != null && sources3d.ContainsKey(target))
         {
             return sources3d[target];
         }
@@ -779,9 +779,25 @@ public class Audio3DManager : JITResourceLoader
 
     public void Fade(Transform emitter, float speed, float toVolume = 0)
     {
-        if (SourceExcists(emitter) != null)
+        AudioSource source = SourceExcists(emitter);
+        Mute(emitter, true);
+        if (source != null)
         {
-            Fade(emitter.name, speed, toVolume);
+            if (toVolume < source.volume)
+            {
+                speed = -speed;
+            }
+
+            settings[source].toVolume = toVolume;
+            settings[source].volume = source.volume;
+            if (faders.ContainsKey(source))
+            {
+                faders[source] = speed;
+            }
+            else
+            {
+                faders.Add(source, speed);
+            }
         }
     }
 
@@ -884,7 +900,7 @@ public class Audio3DManager : JITResourceLoader
         {
             PlayVoiceOverIfNonePlaying(sender.State.ToString() + GetVoice(sender.ID));
         }
-        if (targetState == AirplaneState.isFlying)
+        if (targetState == AirplaneState.isFlying && sender.myComponent != null)
         {
             Mute(sender.myComponent.transform, true);
             Fade(sender.myComponent.transform, 0.03f, planeVolumeL1 * L1Volume);
@@ -957,7 +973,7 @@ public class Audio3DManager : JITResourceLoader
             sources3d[l2Plane.transform].pitch = 2;
             Mute(l2Plane.transform, true);
         }
-        else if (targetState == AirplaneState.isFlying)
+        else if (targetState == AirplaneState.isFlying && sender.myComponent != null)
         {
             Mute(sender.myComponent.transform, false);
         }
@@ -1038,7 +1054,7 @@ public class Audio3DManager : JITResourceLoader
     /// </summary>
     public void UpdateL2AirportSound()
     {
-        if (currentPlaneSound == "goodAmbience" && (int)AMCore.Instance.gameLayerManager.currentEra > 1)
+        if (currentPlaneSound == "oldAirplanes" && (int)AMCore.Instance.gameLayerManager.currentEra > 1)
         {
             currentPlaneSound = "modernAirplanes";
             RemoveSource("oldAirplanes");

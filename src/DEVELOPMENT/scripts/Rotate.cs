@@ -9,7 +9,7 @@ public class Rotate : MonoBehaviour {
 
 	void Update(){
 		if (enabled){
-			transform.Rotate(0,Time.time*speed,0);
+			transform.Rotate(0,Time.deltaTime*speed,0);
 		}
 	}
 }

@@ -313,14 +313,17 @@ public class Card : Element2D
 							this.flavorText = DictionaryDeserializer.GetText("BuildingDescr_" + airportEntityWO.ID, true);
 						}
 						this.specialIcon.texture = null;
-						UpgradeClassification buff_PopularitySlots = GameStatsHelper.GetBuff_PopularitySlots(airportEntityWO.myData.airportEntityType);
-						this.icon1.texture = ((buff_PopularitySlots == UpgradeClassification.none) ? null : AMCore.Instance.libraries.airportGUI.popularityIcons_buff[buff_PopularitySlots]);
-						UpgradeClassification buff_MaintenanceIncrement = GameStatsHelper.GetBuff_MaintenanceIncrement(airportEntityWO.myData.airportEntityType);
-						this.icon2.texture = ((buff_MaintenanceIncrement == UpgradeClassification.none) ? null : AMCore.Instance.libraries.airportGUI.repairIcons_buff[buff_MaintenanceIncrement]);
-						UpgradeClassification buff_LandingSlots = GameStatsHelper.GetBuff_LandingSlots(airportEntityWO.myData.airportEntityType);
-						this.icon3.texture = ((buff_LandingSlots == UpgradeClassification.none) ? null : AMCore.Instance.libraries.airportGUI.landingIcons_buff[buff_LandingSlots]);
-						UpgradeClassification buff_HappinessIncrement = GameStatsHelper.GetBuff_HappinessIncrement(airportEntityWO.myData.airportEntityType);
-						this.icon4.texture = ((buff_HappinessIncrement == UpgradeClassification.none) ? null : AMCore.Instance.libraries.airportGUI.luxuryIcons_buff[buff_HappinessIncrement]);
+						if (airportEntityWO.myData != null)
+						{
+							UpgradeClassification buff_PopularitySlots = GameStatsHelper.GetBuff_PopularitySlots(airportEntityWO.myData.airportEntityType);
+							this.icon1.texture = ((buff_PopularitySlots == UpgradeClassification.none) ? null : AMCore.Instance.libraries.airportGUI.popularityIcons_buff[buff_PopularitySlots]);
+							UpgradeClassification buff_MaintenanceIncrement = GameStatsHelper.GetBuff_MaintenanceIncrement(airportEntityWO.myData.airportEntityType);
+							this.icon2.texture = ((buff_MaintenanceIncrement == UpgradeClassification.none) ? null : AMCore.Instance.libraries.airportGUI.repairIcons_buff[buff_MaintenanceIncrement]);
+							UpgradeClassification buff_LandingSlots = GameStatsHelper.GetBuff_LandingSlots(airportEntityWO.myData.airportEntityType);
+							this.icon3.texture = ((buff_LandingSlots == UpgradeClassification.none) ? null : AMCore.Instance.libraries.airportGUI.landingIcons_buff[buff_LandingSlots]);
+							UpgradeClassification buff_HappinessIncrement = GameStatsHelper.GetBuff_HappinessIncrement(airportEntityWO.myData.airportEntityType);
+							this.icon4.texture = ((buff_HappinessIncrement == UpgradeClassification.none) ? null : AMCore.Instance.libraries.airportGUI.luxuryIcons_buff[buff_HappinessIncrement]);
+						}
 					}
 				}
 			}

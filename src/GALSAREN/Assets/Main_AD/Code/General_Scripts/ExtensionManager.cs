@@ -21,6 +21,8 @@ public static class ITypeExtension
                 FieldInfo[] foundFields = type.GetFields(flags);
                 for (int i = 0; i < foundFields.Length; i++)
 				{
+                    if (foundFields[i].DeclaringType != type)
+                        continue;
                     if (!fields.Contains(foundFields[i]))
 					{
                         fields.Add(foundFields[i]);
@@ -71,6 +73,8 @@ public static class ITypeExtension
                 PropertyInfo[] foundProps = type.GetProperties(flags);
                 for (int i = 0; i < foundProps.Length; i++)
                 {
+                    if (foundProps[i].DeclaringType != type)
+                        continue;
                     if (!properties.Contains(foundProps[i]))
                     {
                         properties.Add(foundProps[i]);

@@ -291,6 +291,7 @@ public static class PersistenceHelper
             Array fromArray = (Array)from;
             Array toArray = (Array)to;
             MigrateArrayValues(ref fromArray, ref toArray, preserveNonSavables, ref succes, ref errorString);
+            to = toArray;
         }
         // continue Recursiveness with the containing values/fields
         else if (fromType.IsGenericType && fromType.GetGenericTypeDefinition() == PersistEnvironment.genericListType)
@@ -413,6 +414,13 @@ public static class PersistenceHelper
                 return fromArray;
 
             int length = Mathf.Min(toArray.Length, fromArray.Length);
+            if (toArray.Length < fromArray.Length)
+            {
+                Array resizedArray = Array.CreateInstance(toArray.GetType().GetElementType(), fromArray.Length);
+                Array.Copy(toArray, resizedArray, toArray.Length);
+                Array.Copy(fromArray, toArray.Length, resizedArray, toArray.Length, fromArray.Length - toArray.Length);
+                toArray = resizedArray;
+            }
             for (int i = 0; i < length; i++)
             {
                 object fromArrayValue = fromArray.GetValue(i);

@@ -143,9 +143,10 @@ public class GLTextureUtility : MonoBehaviour {
     }
     
     void OnPostRender() {
-        if (Event.current.type != EventType.Repaint) return;
+        if (Event.current != null && Event.current.type != EventType.Repaint) return;
         
         if (isEnabled && drawSessionsCount > 0) {
+            DrawQuad();
             int i = drawSessionsCount;
             while( --i > -1 ) {
                 drawSessions[i].Dispose();

@@ -406,6 +406,7 @@ public class AdvisorInterface : Element2D
 		public void addWarning(AdvisorData advisorData)
 		{
 				showsWarning = true;
+				_currentAdvise = advisorData;
 				addTextToAdvisorBubble(advisorData);
 		}
 
@@ -943,24 +944,19 @@ class AdvisorManager
 		{
 				if (_advisorAdvises.Count != 0)
 				{
-						List<AdvisorData> advises = _advisorAdvises;
+						List<AdvisorData> advises = new List<AdvisorData>(_advisorAdvises);
 						// eerst uitzoeken welke belangrijk zijn
 						advises.Sort(delegate (AdvisorData a, AdvisorData b)
 						{
-								if (a.isObjectiveSucces)
+								if (a.isObjectiveSucces != b.isObjectiveSucces)
 								{
-										return 1;
+										return a.isObjectiveSucces ? 1 : -1;
 								}
-								if (b.isObjectiveSucces)
+								if (a.importance != b.importance)
 								{
-										return -1;
+										return a.importance ? 1 : -1;
 								}
-								if (a.importance)
-								{
-										return 1;
-								}
-								else
-										return -1;
+								return 0;
 						});
 						advises.Reverse();
 						return advises;

@@ -47,6 +47,7 @@ public class AirportFXBeam : MonoBehaviour
             startColor = value;
             targetColor = value;
             colorLerp = 1;
+            SetTintColor(currentColor);
         }
 	}
 
@@ -63,6 +64,7 @@ public class AirportFXBeam : MonoBehaviour
             startScale = value;
             targetScale = value;
             scaleLerp = 1;
+            transform.localScale = new Vector3(currentScale, currentScale, currentScale);
         }
     }
 

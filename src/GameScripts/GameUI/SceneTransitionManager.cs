@@ -122,7 +122,7 @@ public class SceneTransitionManager : UniqueMonoBehaviour
 				flattenData.Add(DYKFTD);
 			}
 	
-			Texture2D textOverLoadingImage = GRPCore.Instance.textureUtility.FlattenTexture(loadingBG.width, loadingBG.width, flattenData.ToArray(), true, false, false);
+			Texture2D textOverLoadingImage = GRPCore.Instance.textureUtility.FlattenTexture(loadingBG.width, loadingBG.height, flattenData.ToArray(), true, false, false);
 			Texture2D instTextOverLoadingImage = (Texture2D)Instantiate(textOverLoadingImage);
 
 			Element2D textOverLoadingBGObject = new Element2D();

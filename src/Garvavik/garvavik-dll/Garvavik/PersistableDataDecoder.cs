@@ -397,7 +397,10 @@ namespace JalteVex.Garvavik
             }
 
             if (result != null)
+            {
                 PersistEnvironment.RevertFromTable(ref result);
+                packageInfo.decodedCollections[collectionID] = result;
+            }
 
             return result;
         }

@@ -176,6 +176,7 @@ public static class GameTime {
 	public static float deltaTime { get { return _deltaTime; } }
 	
 	static void onTimerUpdate () {
+		Init();
 		_deltaTime = Mathf.Min(Time.smoothDeltaTime, MaxDeltaGameTime);
 		
 		if (!isStarted || isPaused || applicationPauzed || !applicationFocused) return;
@@ -251,14 +252,17 @@ public static class GameTime {
 	}
 	
 	public static void PauseByPrio (GameTimePriority prio) {
+		Init();
 		listenersEnabled[(int) prio] = false;
 	}
 	
 	public static void ResumeByPrio (GameTimePriority prio) {
+		Init();
 		listenersEnabled[(int) prio] = true;
 	}
 	
 	public static void ResumeAllPrios () {
+		Init();
 		int enumCount = System.Enum.GetNames(typeof(GameTimePriority)).Length;
 		
 		while (--enumCount > -1) {

@@ -34,7 +34,7 @@ public class GameTimer : MonoBehaviour {
 		if (onFixedUpdate != null) onFixedUpdate();
 	}
 	
-	void RenderObject () {
+	void OnRenderObject () {
 		if (onRenderObject != null) onRenderObject();
 	}
 	

@@ -21,6 +21,10 @@ public class ColoredElement2D : Element2D
 				{
 					material.SetFloat("_Alpha", alpha);
 				}
+				else
+				{
+					material.SetFloat("_Alpha", 1f);
+				}
 				Graphics.DrawTexture(rect, texture, material);
 			}
 			else

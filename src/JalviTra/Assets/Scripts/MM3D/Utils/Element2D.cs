@@ -530,10 +530,7 @@ public class Element2D
 			Rect rect = new Rect(posX, posY, width, height);
 			if (material != null)
 			{
-				if (alpha < 1f)
-				{
-					material.SetFloat("_Alpha", alpha);
-				}
+				material.SetFloat("_Alpha", alpha);
 				Graphics.DrawTexture(rect, texture, material);
 			}
 			else

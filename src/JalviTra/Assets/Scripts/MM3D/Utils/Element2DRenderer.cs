@@ -147,6 +147,7 @@ public class Element2DRenderer
         }
 
         bool useMatrix = false;
+        Matrix4x4 backupMatrix = Matrix4x4.identity;
         float currentAlpha = e.alpha*e.recursiveParentAlpha;
 		
         if (currentAlpha > 0)

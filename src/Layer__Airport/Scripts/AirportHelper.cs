@@ -162,7 +162,7 @@ public static class AirportHelper
             Debug.LogError("GetBuildingRemovePrice: parent airport null");
 
         AMCore.Instance.inventoryData.AddBuilding(entity.myData.airportEntityType);
-        if (entity.mySharedInfo.isMainBuilding) {
+        if (entity.mySharedInfo.isMainBuilding && parentAirport != null) {
             List<AirportEntityWO> entities = parentAirport.GetAllAirportEntities(false);
             List<AirportEntityWO> upgradeList = entities.FindAll(item => !item.mySharedInfo.isMainBuilding && item.myData.areaName == entity.myData.areaName);
             foreach (AirportEntityWO eItem in upgradeList) {
@@ -388,7 +388,8 @@ public static class AirportHelper
         RemovePlacementObject();
         
         GameObject ao = AMCore.Instance.libraries.prefabs.airportEntitiePool.Fetch("l2_building_" + entityType.ToString());
-        ao.transform.parent = airport.buildingsParent;
+        if (ao != null)
+            ao.transform.parent = airport.buildingsParent;
         placementObject = ao;
         fingerPositionOnWorld = Vector3.zero;
         if (placementObject != null) {

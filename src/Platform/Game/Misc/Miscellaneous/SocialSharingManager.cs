@@ -233,6 +233,11 @@ public class SocialSharingManager: UniqueMonoBehaviour
 
                 GRPCore.Instance.socialNetworkingManager.gigya.sendGigyaEvent(GigyaEventTypes.Logout, false, 60f);
             }
+            else
+            {
+                resumeGameState();
+                resetEveryThing();
+            }
         }
         else
         {
@@ -577,7 +582,7 @@ public class SocialSharingManager: UniqueMonoBehaviour
             texture = MainMenuGigyaHelper.Instance.defaultFacebook;
         }
 
-        if (texture != null)
+        if (texture != null && window != null)
         {
             Element2D fbProfPic = new Element2D();
             fbProfPic.InitElement2D(new Vector2(innerBorder, innerBorder * 1.5f + iconHeight), texture);
@@ -850,6 +855,12 @@ public class SocialSharingManager: UniqueMonoBehaviour
                     Debug.Log("Logout success");
                 }
                     loginWithFbOrTw();
+                }
+                else
+                {
+                    isActive = false;
+                    resumeGameState();
+                    resetEveryThing();
                 }
             }
 

@@ -375,11 +375,13 @@ public class CheckinScreen : BaseScreen
 
 	void showPopup(bool show)
 	{
-		if (popupWindow != null) {
-			popupWindow.Dispose();
-			this.removeChild (popupWindow);
+		if (show) {
+			if (popupWindow != null) {
+				popupWindow.Dispose();
+				this.removeChild (popupWindow);
+			}
+			showCheckingAtLocation (currentClosestLandmark);
 		}
-		showCheckingAtLocation (currentClosestLandmark);
 
 		// show / hide
 		if (popupWindow != null) {
@@ -397,11 +399,15 @@ public class CheckinScreen : BaseScreen
 				yield return new WaitForEndOfFrame();
 			}
 		} else {
-			popupWindow.alpha = 1f;
-			while (popupWindow.alpha > 0f) {
-				popupWindow.alpha = Mathf.Max(0f, popupWindow.alpha - Time.deltaTime*3f);
+			Element2D hidingWindow = popupWindow;
+			popupWindow = null;
+			hidingWindow.alpha = 1f;
+			while (hidingWindow.alpha > 0f) {
+				hidingWindow.alpha = Mathf.Max(0f, hidingWindow.alpha - Time.deltaTime*3f);
 				yield return new WaitForEndOfFrame();
 			}
+			this.removeChild (hidingWindow);
+			hidingWindow.Dispose();
 		}
 	}
 

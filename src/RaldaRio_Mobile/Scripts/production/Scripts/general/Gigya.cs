@@ -217,6 +217,7 @@ public class Gigya : MonoBehaviour {
 				if(DebugMaster.LOGS_LEVEL >= 3) Debug.Log("TIMEOUT GIGYA EVENT: " + GetInstanceID() + ",removed: " + pE.type + " took to long");
 				handleFailedEvent(pE);
 				this.pendingEvents.RemoveAt(i);
+				checkLockInput();
 			}
 		}
 
@@ -465,11 +466,11 @@ public class Gigya : MonoBehaviour {
 	}
 	
     private void onFriendsLoaded(object friend) {
+		this.friends = (List<Hashtable>)friend;
+		
 		loadingStatus |= frieMask;
 		if(DebugMaster.LOGS_LEVEL >= 3) Debug.Log("On friends loaded. Status is " + loadingStatus);
 		if(loadingStatus == completedMask) finishLoadingData(true);
-		
-		this.friends = (List<Hashtable>)friend;
 		
         handleSuccesfullEvent(GigyaEventTypes.GetFriends, friend);
 	}

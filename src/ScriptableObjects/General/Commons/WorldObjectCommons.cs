@@ -43,7 +43,8 @@ public class WorldObject
     public void SetID(int value)
     {
         // clear id if possible
-        if (_ID != -1) IDRecycle.Enqueue(_ID);
+        if (_ID != -1 && _ID != value) IDRecycle.Enqueue(_ID);
+        if (IDRecycle.Contains(value)) IDRecycle = new Queue<int>(IDRecycle.Where(id => id != value));
 
         _ID = value;
         IDincIntegrity();

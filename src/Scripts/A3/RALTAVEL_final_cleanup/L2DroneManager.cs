@@ -176,6 +176,7 @@ public class L2DroneManager : MonoBehaviour {
                 if(entryNodes.Count > 0 && ps.particleCount < maxDrones){
                     L2DroneNodeData randomNode = entryNodes[Random.Range(0, entryNodes.Count)];
                    SpawnDrone(randomNode);
+                    spawnTimer = 0;
                 }
             }
             if(carSpawnTimer >= 1/GameTime.TimeScale){
@@ -194,6 +195,8 @@ public class L2DroneManager : MonoBehaviour {
                 L2DroneData currentData = droneData[i];
                 if(currentData.lastNode == null || currentData.targetNode == null){
                     currentData.killMe = true;
+                    particles[i].lifetime = 0;
+                    destroyList.Add(currentData);
                     continue;
                 }
                 particles[i].position = Vector3.Lerp(currentData.lastPos, currentData.tarPos, currentData.lerpAmount);

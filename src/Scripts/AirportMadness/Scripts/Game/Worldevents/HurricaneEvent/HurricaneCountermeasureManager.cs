@@ -255,6 +255,7 @@ public class HurricaneCountermeasureManager : BaseCountermeasureManager<Hurrican
             activeSelectors[i].Dispose();
         }
         activeSelectors.Clear();
+        currentSelector = null;
     }
 
     #endregion

@@ -143,7 +143,7 @@ public class SimpleAudioManager : JITResourceLoader {
 				
 				this.destroyClipData(clipData);
 				
-			}else if(!clipData.loop && clipData.source.clip.length < (realtimeSinceStartup - clipData.birthTimeStamp)) {
+			}else if(!clipData.loop && clipData.source.clip.length / Mathf.Abs(clipData.pitch) < (realtimeSinceStartup - clipData.birthTimeStamp)) {
 				
 				this.destroyClipData(clipData);
 
@@ -180,7 +180,7 @@ public class SimpleAudioManager : JITResourceLoader {
 
 					clipData.source.volume = (clipData.currentVolume) * this.GetAudioChannelVolume(clipData.audioChannelIdx) * (masterVol);
 
-					if(clipData.pitch != 1f) {
+					if(clipData.source.pitch != clipData.pitch) {
 
 						clipData.source.pitch = clipData.pitch;
 					}

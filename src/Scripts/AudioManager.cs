@@ -166,8 +166,9 @@ public class AudioManager : JITResourceLoader
 	/// <param name="clip">name of the clip</param>
 	public void Pause(string clip)
 	{
-		if (SourceExcists(clip) != null)
-			Pause(clip, null);
+		AudioSource source = SourceExcists(clip);
+		if (source != null)
+			source.Pause();
 	}
 	/// <summary>
 	/// Pauses a clip
@@ -226,11 +227,12 @@ public class AudioManager : JITResourceLoader
 	/// <param name="exceptions">List of source names</param>
 	public void FadeAllBut(List<string> exceptions, float target = 0)
 	{
-		foreach (var source in sources2d.Values)
+		foreach (var key in new List<string>(sources2d.Keys))
 		{
+			AudioSource source = sources2d[key];
 			if (source == null)
 			{
-				sources2d.Remove(source.clip.name);
+				sources2d.Remove(key);
 				continue;
 			}
 			if (!exceptions.Contains(source.clip.name))
@@ -247,7 +249,7 @@ public class AudioManager : JITResourceLoader
 			}
 			if (!exceptions.Contains(source.clip.name))
 			{
-				Fade(source.clip.name, 1, target);
+				Fade(source.transform.parent, 1, target);
 			}
 		}
 	}
@@ -366,8 +368,8 @@ public class AudioManager : JITResourceLoader
 		}
 		else
 		{
-			AddSource(clip, volume, null, looping);
-			sources2d[clip].pan = pan;
+			if (AddSource(clip, volume, null, looping))
+				sources2d[clip].pan = pan;
 		}
 	}
 	#endregion
@@ -389,8 +391,8 @@ public class AudioManager : JITResourceLoader
 				pitchBends.Remove(sources3d[source]);
 
 			settings.Remove(sources3d[source]);
+			Destroy(sources3d[source].gameObject);
 			sources3d.Remove(source);
-			Destroy(source.gameObject);
 		}
 	}
 	/// <summary>
@@ -498,9 +500,21 @@ public class AudioManager : JITResourceLoader
 	/// <param name="toVolume">target volume</param>
 	public void Fade(Transform emitter, float speed, float toVolume = 0)
 	{
-		if (SourceExcists(emitter) != null)
+		AudioSource source = SourceExcists(emitter);
+		Mute(emitter, true);
+		if (source != null)
 		{
-			Fade(emitter.name, speed, toVolume);
+			if (toVolume < source.volume)
+			{
+				speed = -speed;
+			}
+
+			settings[source].toVolume = toVolume;
+			settings[source].volume = source.volume;
+			if (faders.ContainsKey(source))
+				faders[source] = speed;
+			else
+				faders.Add(source, speed);
 		}
 	}
 	/// <summary>
@@ -805,7 +819,7 @@ public class AudioManager : JITResourceLoader
 	{
 		if (source == null)
 		{
-			sources3d.Remove(source.transform.parent);
+			return;
 		}
 		else
 		{

@@ -137,6 +137,8 @@ public class AirportHighlighter : MonoBehaviour {
                 colors[i] : defaultColor;
 
             AirportFXBeam beam = beams[i];
+            if (beam == null)
+                continue;
             beam.SetTargetScale(defaultScale);
             beam.SetTargetColor(c);
             beam.Enable();

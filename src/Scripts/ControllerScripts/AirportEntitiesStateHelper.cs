@@ -58,14 +58,18 @@ public static class AirportEntitiesStateHelper
         int fixes = 0;
         foreach (AirportWO airport in worldData.airports)
         {
+            if (airport.Entities == null || airport.Terminals == null) continue;
+
             foreach (AirportEntityWO entity in airport.Entities)
             {
-                if (entity.ParentAirportKey != airport.Key) { entity.ParentAirportKey = airport.Key; fixes++; }
+                if (entity != null && entity.ParentAirportKey != airport.Key) { entity.ParentAirportKey = airport.Key; fixes++; }
             }
 
             foreach (TerminalWO terminal in airport.Terminals)
             {
                 if (terminal.ParentAirportKey != airport.Key) { terminal.ParentAirportKey = airport.Key; fixes++; }
+
+                if (terminal.Gates == null) continue;
 
                 foreach (GateWO gate in terminal.Gates)
                 {
@@ -88,8 +92,12 @@ public static class AirportEntitiesStateHelper
         int fixes = 0;
         foreach (AirportWO airport in worldData.airports)
         {
+            if (airport.Terminals == null) continue;
+
             foreach (TerminalWO terminal in airport.Terminals)
             {
+                if (terminal.Gates == null) continue;
+
                 foreach (GateWO gate in terminal.Gates)
                 {
                     if (gate.ParentTerminalID != terminal.ID) { gate.ParentTerminalID = terminal.ID; fixes++; }

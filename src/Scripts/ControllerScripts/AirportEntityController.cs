@@ -422,6 +422,9 @@ public class AirportEntityController : BaseController {
         }
 
 
+        if (entityWO == null)
+            return null;
+
         entityWO.myData = data;
 
         if (OnAirportEntityCreatedFromData != null)

@@ -341,6 +341,7 @@ public class InventoryFilterHelper
         }
         else // sort by name a-z
         {
+            sortedList = new List<InventoryBaseCard>(cards);
             sortedList.Sort(SortByTitle);
         }
     }

@@ -319,7 +319,9 @@ public class LeaderboardScreen : BaseScreen
 			}
 			else if (type == GigyaEventTypes.GetHighscores) {
 				
-				if(incommingEventIsGlobal)
+				bool replyIsGlobal = pendingHighscoreRequests.Count > 0 ? pendingHighscoreRequests.Dequeue() : incommingEventIsGlobal;
+				
+				if(replyIsGlobal)
 				{
 					if (DebugMaster.LOGS_LEVEL >= 3)
 						Debug.Log("onGigyaResponse: incommingEventIsGlobal");
@@ -335,7 +337,17 @@ public class LeaderboardScreen : BaseScreen
 				}
 				
 				
-				fillLeaderboard((List<Hashtable>)result);
+				if (replyIsGlobal == incommingEventIsGlobal)
+				{
+					clearLeaderBoardContainer();
+					fillLeaderboard((List<Hashtable>)result);
+				}
+				else if (pendingHighscoreRequests.Count == 0)
+				{
+					string openedTab = OPEN_TAB;
+					OPEN_TAB = null;
+					openTab(openedTab);
+				}
 				
 			} else if (type == GigyaEventTypes.GetFriends ) {
 				this.numFriends = countFriends (result);
@@ -355,6 +367,7 @@ public class LeaderboardScreen : BaseScreen
 
 		} else {
 			if (type == GigyaEventTypes.GetHighscores) {
+				if (pendingHighscoreRequests.Count > 0) pendingHighscoreRequests.Dequeue();
 				if (DebugMaster.LOGS_LEVEL >= 1)
 					Debug.LogError("Highscores GET no succes. Result is " + result);
 				
@@ -413,6 +426,7 @@ public class LeaderboardScreen : BaseScreen
 		}
 		SavedFriendList = null;
 		SavedGlobalList = null;
+		pendingHighscoreRequests.Clear();
 
 		base.disposeScreen ();
 
@@ -504,7 +518,7 @@ public class LeaderboardScreen : BaseScreen
 
 			incommingEventIsGlobal = true;
 			
-			if(sendEvent) GRPCore.Instance.socialNetworkingManager.gigya.sendGigyaEvent (GigyaEventTypes.GetHighscores, new string[] { "world", totalSize + "", "0" ,includeSelf + ""});
+			if(sendEvent && GRPCore.Instance.socialNetworkingManager.gigya.sendGigyaEvent (GigyaEventTypes.GetHighscores, new string[] { "world", totalSize + "", "0" ,includeSelf + ""})) pendingHighscoreRequests.Enqueue(true);
 			
 
 		} else if (tab == TAB_FRIENDS) {
@@ -525,9 +539,9 @@ public class LeaderboardScreen : BaseScreen
 
 			incommingEventIsGlobal = false;
 
-			if(sendEvent)
+			if(sendEvent && GRPCore.Instance.socialNetworkingManager.gigya.sendGigyaEvent(GigyaEventTypes.GetHighscores, new string[]{"friends",totalSize+"",numFriends+"",includeSelf+""}))
 			{
-				GRPCore.Instance.socialNetworkingManager.gigya.sendGigyaEvent(GigyaEventTypes.GetHighscores, new string[]{"friends",totalSize+"",numFriends+"",includeSelf+""});
+				pendingHighscoreRequests.Enqueue(false);
 			}
 		}
 	}
@@ -679,6 +693,8 @@ public class LeaderboardScreen : BaseScreen
 	}
 	
 	bool incommingEventIsGlobal;
+	
+	Queue<bool> pendingHighscoreRequests = new Queue<bool>();
 	
 	List<Hashtable> SavedGlobalList;
 	List<Hashtable> SavedFriendList;

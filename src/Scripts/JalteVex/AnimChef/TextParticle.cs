@@ -25,6 +25,9 @@ public class TextParticle : MonoBehaviour
 	
 	private void Start() {	
 		particleTexture = GRPCore.Instance.textureUtility.TextToTexture2D(labelText, new Color(0.9f, 0.9f, 1f, 1f), LCFontSize._32, LCFont.Noa, -1, true, true, false);
+		if(this.particleTexture != null) {
+			this.labelSize = new Vector2(this.particleTexture.width, this.particleTexture.height);
+		}
 		
 		// Do we have to delay ?
 		if(this.delay == 0f) {

@@ -109,11 +109,13 @@ public class SplineRenderer : MonoBehaviour
             points.Add(item.position);
         }
         corners = points.ToArray();
+        isInited = false;
         Init();
     }
     [ContextMenu("Update Line-renderer from Corners")]
     public void UpdateFromCorners()
     {
+        isInited = false;
         Init();
     }
     [ContextMenu("Draw Corners")]

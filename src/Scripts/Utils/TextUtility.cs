@@ -18,8 +18,8 @@ public class TextUtility : UniqueMonoBehaviour {
 	
 	protected override void Awake(){
 		base.Awake();
-		DontDestroyOnLoad(myRenderCam);
 		myRenderCam = GetComponent<Camera>();
+		DontDestroyOnLoad(myRenderCam);
 		myRenderCam.enabled = false;
 		
 		// needs to be inside the "interior" of the platform running this script!
@@ -386,6 +386,7 @@ public class TextUtility : UniqueMonoBehaviour {
 							localWidth = textMesh.renderer.bounds.size.x;
 							charWidthDict.Add(prevKey, localWidth);
 						}
+						prevCharWidth = localWidth;
 					}
 
 					textMesh.text = string.Empty + previousChar + currentChar + previousChar;

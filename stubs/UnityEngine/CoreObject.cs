@@ -150,6 +150,7 @@ namespace UnityEngine
 			}
 		}
 		public bool active { get { return activeInHierarchy; } set { SetActive(value); } }
+		public SceneManagement.Scene scene { get { return new SceneManagement.Scene(!transform.root.gameObject.isAsset); } }
 		public void SetActive(bool value)
 		{
 			if (activeSelfValue == value) return;
@@ -328,5 +329,15 @@ namespace UnityEngine
 		public void InvokeRepeating(string methodName, float time, float repeatRate) { invokes.Add(new Lifecycle.PendingInvoke(methodName, Time.time + time, repeatRate)); }
 		public void CancelInvoke() { invokes.Clear(); }
 		public void CancelInvoke(string methodName) { invokes.RemoveAll(i => i.method == methodName); }
+	}
+}
+
+namespace UnityEngine.SceneManagement
+{
+	public struct Scene
+	{
+		readonly bool valid;
+		internal Scene(bool valid) { this.valid = valid; }
+		public bool IsValid() { return valid; }
 	}
 }

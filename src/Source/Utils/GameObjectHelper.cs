@@ -51,7 +51,7 @@ public static class GameObjectHelper
 
 	/// <summary>
 	/// A GameObject of the scene is either active in the hierarchy, or made inactive by itself or a parent;
-	/// an asset (prefab) is never active in the hierarchy although it and its parents are.
+	/// an asset (prefab) is never active in the hierarchy and belongs to no valid scene.
 	/// </summary>
 	private static bool IsSceneObject(GameObject go)
 	{
@@ -59,6 +59,8 @@ public static class GameObjectHelper
 			return false;
 		if (go.activeInHierarchy)
 			return true;
+		if (!go.scene.IsValid())
+			return false;
 
 		for (Transform t = go.transform; t != null; t = t.parent)
 		{

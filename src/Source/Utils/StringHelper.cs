@@ -19,7 +19,7 @@ public static class StringHelper  {
         const string chars = "ABCDEFGHIJKLMNOPQRSTUVWXYZ0123456789";
         var random = new System.Random();
         var result = new string(
-            Enumerable.Repeat(chars, 8)
+            Enumerable.Repeat(chars, length)
                 .Select(s => s[random.Next(s.Length)])
                 .ToArray());
         return result;

@@ -41,7 +41,7 @@ public class SuckAirplaneVisualizerOld : MonoBehaviour, IGameTimeListener
 			if(go != null) data.transform = go.transform;
 
 			// add to visualized planes list
-			visualizedAirplanes.Add(data);
+			if(data.transform != null) visualizedAirplanes.Add(data);
 		}
 		// visualization in low detail mode - just remove the airplanes
 		else

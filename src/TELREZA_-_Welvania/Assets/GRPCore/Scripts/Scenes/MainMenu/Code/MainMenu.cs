@@ -400,9 +400,11 @@ public class MainMenu : MonoBehaviour {
 		if(!screenBuild) { return; }
 		
 		#region Simulate Login
+#if UNITY_EDITOR
 		if(UnityEngine.Input.GetKeyUp(".")) {
 			simulateLogin();
 		}
+#endif
 		#endregion
 		
 		

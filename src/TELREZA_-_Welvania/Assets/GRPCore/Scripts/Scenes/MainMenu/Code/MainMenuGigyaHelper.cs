@@ -135,9 +135,14 @@ public class MainMenuGigyaHelper
 				break;
 
 			case GigyaEventTypes.LoadMetaData:
-				if (isSyncing)
+				if (isSyncing && (succes || (result != null && result.ToString().StartsWith("404000|"))))
 				{
 					OnMetaDataLoaded(succes ? result : null);
+				}
+				else if (isSyncing)
+				{
+					isSyncing = false;
+					mainMenu.choiceWindow.close();
 				}
 				break;
 
@@ -146,6 +151,10 @@ public class MainMenuGigyaHelper
 				{
 					GRPCore.Instance.saveGameManager.SaveGigyaBase64String(result.ToString(), metaDataServerString, SaveGameManager.SavePackageKey_Resume);
 					mainMenu.startResumeGame(true);
+				}
+				else if (isSyncing)
+				{
+					mainMenu.choiceWindow.close();
 				}
 				isSyncing = false;
 				break;

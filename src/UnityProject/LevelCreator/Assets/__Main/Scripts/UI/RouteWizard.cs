@@ -62,6 +62,10 @@ public class RouteWizard : MonoBehaviour {
     
     private float guiLastTime;
     private float guiDeltaTime = 0.1f;
+
+    private Texture2D newConnectionTex;
+    private int newConnectionTexWidth;
+    private int newConnectionTexHeight;
     
   
 	WorldData worldData;
@@ -74,7 +78,7 @@ public class RouteWizard : MonoBehaviour {
 	List<LegitAirport> filteredAirports;
 
     void Start () {
-        if (!AMCore.Instance.worldPopulator.IsComplete)
+        if (AMCore.Instance.worldPopulator.IsComplete)
         {
             Init();
         }
@@ -417,7 +421,7 @@ public class RouteWizard : MonoBehaviour {
 			};
 		}
 
-		return new List<LegitAirport>(filter);
+		return new List<LegitAirport>(filter).FindAll(item => item.airport != null);
 	}
 
 	private void HighlightFilteredAirports(List<LegitAirport> filteredAirports) {
@@ -573,8 +577,10 @@ public class RouteWizard : MonoBehaviour {
             AnalyticsBinding.doEvent(AnalyticsEventTypes.PlayerAction, "Routewizard - Removed airport", routeAirports[routeAirports.Count - 1].Key);
             string airportA = routeAirports[routeAirports.Count - 2].Key;
             string airportB = routeAirports[routeAirports.Count - 1].Key;
-            availableGates[airportA]++;
-            availableGates[airportB]++;        
+            if (routeAirports[routeAirports.Count - 2].Connections.Find(item => item.DestinationKey == airportB) == null) {
+                availableGates[airportA]++;
+                availableGates[airportB]++;
+            }
 			bool isNewConnection = CheckIfNewConnection(airportA, airportB);			
 			var bridge = AMCore.Instance.visualizers.passengerConnections.GetBridge(airportA, airportB, !isNewConnection, true);
             if (!isNewConnection)
@@ -696,7 +702,12 @@ public class RouteWizard : MonoBehaviour {
                         if( routeAirports[i].Connections.Find(item=>item.DestinationKey == routeAirports[i + 1].Key) == null) { 
 		                    int width;
 		                    int height;
-		                    Texture2D newText = GRPCore.Instance.textureUtility.TextToTexture2D(DictionaryDeserializer.GetText("New"), out width, out height, ColorHelper.HexToColor("#ffffff"), LCFontSize._16,  LCFont.Noa);
+		                    if (newConnectionTex == null) {
+		                        newConnectionTex = GRPCore.Instance.textureUtility.TextToTexture2D(DictionaryDeserializer.GetText("New"), out newConnectionTexWidth, out newConnectionTexHeight, ColorHelper.HexToColor("#ffffff"), LCFontSize._16,  LCFont.Noa);
+		                    }
+		                    width = newConnectionTexWidth;
+		                    height = newConnectionTexHeight;
+		                    Texture2D newText = newConnectionTex;
                             Rect newBalloonRect = new Rect(ballonRect.x + 10,
 						        ballonRect.y + 14,
 						        StackBalloonNewConnection.width + 10,

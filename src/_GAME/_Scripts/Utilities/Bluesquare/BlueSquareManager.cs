@@ -542,11 +542,15 @@ public class BlueSquareManager : UniqueMonoBehaviour
 
 		if(callback != null)
         {
-            personalCheckinData.lastKnownTimeStamp = BlueSquareHelper.GetUnixTimeStamp();
-            personalCheckinData.lastKnownLocation = new GpsLocation(currentLocation.x, currentLocation.y);
-            BlueSquareHelper.SaveCheckins(personalCheckinData);
+            GpsLocation foundLocation = new GpsLocation(currentLocation.x, currentLocation.y);
+            if(status == BlueSquareLocationStatus.complete)
+            {
+                personalCheckinData.lastKnownTimeStamp = BlueSquareHelper.GetUnixTimeStamp();
+                personalCheckinData.lastKnownLocation = foundLocation;
+                BlueSquareHelper.SaveCheckins(personalCheckinData);
+            }
 
-            callback(status, personalCheckinData.lastKnownLocation, errorMessage);
+            callback(status, foundLocation, errorMessage);
         }
 	}
 

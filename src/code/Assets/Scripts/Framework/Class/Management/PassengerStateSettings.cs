@@ -56,7 +56,7 @@ public class PassengerStateSettings : MonoBehaviour
 
 
     #region 
-    public PassengerStateSettings()
+    private void Awake()
     {
         stateProgressions.Add(PassengerState.enteringAirport, enteringAirport);
         stateProgressions.Add(PassengerState.atTerminal, atTerminal);

@@ -362,7 +362,7 @@ public class TextureUtility : UniqueMonoBehaviour
 
 		foreach ( char c in filteredText )
 		{
-			int c_f = c.GetHashCode();
+			int c_f = (int)c;
 
 			if ( wordWrapWidth != -1 )
 			{
@@ -413,6 +413,7 @@ public class TextureUtility : UniqueMonoBehaviour
 				{
 					needsBlockCenter = true;
 					hadLinebreak = false; // Skip further entrys, to avoid second linebreak
+					i++;
 					continue;
 				}
 				hadLinebreak = false;

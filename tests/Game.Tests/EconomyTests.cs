@@ -133,6 +133,23 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void TheMoneyIndicatorOfABuySlidesOffTheScreenBeforeItGoes()
+		{
+			StartNewGame(true);
+			OpenStoreOfFirstAirplane();
+			TapOn("Buy for credits");
+			TapOn("Button_Sluiten");
+			Rect last = new Rect();
+			for (int i = 0; i < 300; i++)
+			{
+				UnityHost.Frame();
+				foreach (UnityHost.DrawItem item in Drawn("MoneyIndicatorIcon_Red_Single_-1000"))
+					last = item.Rect;
+			}
+			Assert.True(last.width > 0 && last.xMax < last.width / 2, "last drawn at x " + last.x); // most of it past the left edge when it goes
+		}
+
+		[Fact]
 		public void TheStoreSellsNothingForMoreCreditsThanThePlayerHas()
 		{
 			StartNewGame(false);

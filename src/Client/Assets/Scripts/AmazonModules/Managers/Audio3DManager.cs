@@ -1432,7 +1432,6 @@ public class Audio3DManager : JITResourceLoader
     {
         if (source == null)
         {
-            sources3d.Remove(source.transform.parent);
             return;
         }
         if (source.transform.parent.gameObject.active && !source.enabled)

@@ -243,6 +243,30 @@ namespace Game.Tests
 			Assert.Contains(lon.ID, hurricane.damagedAirportIDs);
 		}
 
+		// a countermeasure card chosen but not placed before its turn ends can be used again in the next turn
+		[Fact]
+		public void ACardNotPlacedInItsTurnCanBeUsedInTheNext()
+		{
+			StartNewGame(true);
+			WorldEventManager manager = AMCore.Instance.worldEvents.manager;
+			HurricaneWorldEvent hurricane = (HurricaneWorldEvent)manager.SpawnNewEvent(true);
+			hurricane.eventChance = 101; // no false alarm
+			hurricane.pathPoints = PathTo(Airport("LON").WorldPosition, 6);
+			AvailableHurricaneCM lockdowns = hurricane.availableCountermeasures.Find(c => c.type == CounterMeasureType.AirportLockdown);
+			lockdowns.amount = 2;
+			manager.MoveToNextState(hurricane); // to the preparation
+			manager.MoveToNextState(hurricane); // to the first turn's countermeasures
+			UnityHost.Seconds(1);
+			TapOn("Use cm");
+			Assert.Equal(1, lockdowns.amount);
+			manager.MoveToNextState(hurricane); // the turn ends, the card not placed
+			for (int i = 0; i < 100 && hurricane.state == WorldEventState.turn_result; i++)
+				UnityHost.Seconds(1);
+			UnityHost.Seconds(1);
+			TapOn("Use cm");
+			Assert.Equal(0, lockdowns.amount);
+		}
+
 		// the fly button of a flying airplane's card starts the minigame; the airplane, steered by the accelerometer, flies through
 		// stunt rings for credits until the time is up, and the game goes on. A ring flown through is counted once, however many
 		// frames the airplane is inside it

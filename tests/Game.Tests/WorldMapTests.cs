@@ -353,6 +353,26 @@ namespace Game.Tests
 			Assert.False(wizard.TryAddAirport(Airport("AMS")));
 			wizard.CancelWizard();
 		}
+
+		// taking the last stop off a route in the wizard frees gates only for a new link: one on an existing connection took none
+		[Fact]
+		public void TakingOffAStopOnAnExistingConnectionFreesNoGates()
+		{
+			StartNewGame(true);
+			AMCore.Instance.inventoryData.AddAirport(Airport("CPH"));
+			AMCore.Instance.inventoryData.AddAirport(Airport("PAR"));
+			MakeRouteAsConfirmDoes("DH9B", "AMS", "LON");
+			MakeRouteAsConfirmDoes("DH9B", "AMS", "CPH"); // Amsterdam's two gates are taken
+			RouteWizard wizard = AMCore.Instance.routeWizard;
+			wizard.StartWizard(AMCore.Instance.libraries.sharedInfo.AirplanesSharedInfo.Find(a => a.Key == "DH9B"));
+			UnityHost.Seconds(2);
+			Assert.True(wizard.TryAddAirport(Airport("AMS")));
+			Assert.True(wizard.TryAddAirport(Airport("LON")));
+			UnityHost.Seconds(1);
+			TapOn("StackBalloonRemove");
+			UnityHost.Seconds(2);
+			Assert.False(wizard.TryAddAirport(Airport("PAR"))); // a new connection from Amsterdam needs a free gate there
+		}
 	}
 
 	// The ticket income of a flight: each passenger pays the base price plus a price per km, times the ticket price class

@@ -256,6 +256,32 @@ namespace Game.Tests
 			}
 		}
 
+		// a friend asks for two airplanes, the player owns one: helping out gives that one and pays for the other only
+		[Fact]
+		public void HelpingOutWithAMissingItemPaysForWhatIsMissing()
+		{
+			using (GiftingServer server = GiftingServer.Start())
+			{
+				server.Post("requestItem('" + Avery + "','" + Player + "','DH9B','2')");
+				StartNewGame(true);
+				Inventory.AddAirplane("DH9B");
+				int credits = Inventory.Credits;
+				LogIn();
+				TapOn("request_hud_plane");
+				UnityHost.Seconds(2);
+				TapOn("Open button");
+				UnityHost.Seconds(1);
+				TapOn("Help out");
+				UnityHost.Seconds(1);
+				Assert.True(Shows("Gift missing items 1 1000 De Havilland DH.9B"));
+				TapOn("Yes");
+				UnityHost.Seconds(3);
+				Assert.Equal(credits - 1000, Inventory.Credits);
+				Assert.Empty(Inventory.Airplanes);
+				Assert.Contains("\"outgoing_amount\":\"2\"", server.Post("checkGifts('" + Avery + "')"));
+			}
+		}
+
 		[Fact]
 		public void TheCompensationGiftComesOnceToAGameSavedBeforeIt()
 		{

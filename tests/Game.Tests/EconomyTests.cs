@@ -282,6 +282,26 @@ namespace Game.Tests
 			}
 		}
 
+		// the server is asked again every two minutes: the gift alert stays one, and goes with the gift
+		[Fact]
+		public void TheGiftAlertStaysOneThroughThePollsAndGoesWithTheGift()
+		{
+			using (GiftingServer server = GiftingServer.Start())
+			{
+				server.Post("giftItem('" + Avery + "','" + Player + "','DC2','0','1')");
+				StartNewGame(true);
+				LogIn();
+				UnityHost.Seconds(125);
+				Assert.Single(Drawn("present_hud_plane"));
+				TapOn("present_hud_plane");
+				UnityHost.Seconds(2);
+				Tap(206, 692); // Open
+				UnityHost.Seconds(2);
+				Assert.Equal(new[] { "DC2" }, Inventory.Airplanes);
+				Assert.False(Shows("present_hud_plane"));
+			}
+		}
+
 		[Fact]
 		public void TheCompensationGiftComesOnceToAGameSavedBeforeIt()
 		{

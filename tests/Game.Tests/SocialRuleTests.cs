@@ -62,6 +62,27 @@ namespace Game.Tests
 			Assert.Empty(GRPCore.Instance.blueSquareManager.GetCheckins());
 		}
 
+		// a refused scan leaves the check-in map's marker where the last scan put it
+		[Fact]
+		public void ASpoofedScanKeepsTheLastKnownLocation()
+		{
+			UnityHost.Location(40f, -30f); // the Atlantic: no landmark
+			TapOn("My checkins button");
+			UnityHost.Seconds(2);
+			TapOn("Scan location button");
+			UnityHost.Seconds(2);
+			Rect atlantic = Drawn("checkin_locationpoint").Single().Rect;
+			Application.platform = RuntimePlatform.Android;
+			AndroidDevice.InstalledPackages.Add("com.lexa.fakegps");
+			TapOn("Scan location button");
+			UnityHost.Seconds(2);
+			TapOn("Home");
+			UnityHost.Seconds(2);
+			TapOn("My checkins button");
+			UnityHost.Seconds(2);
+			Assert.Equal(atlantic, Drawn("checkin_locationpoint").Single().Rect);
+		}
+
 		[Fact]
 		public void ACheckinAndItsRewardCountOnce()
 		{

@@ -230,7 +230,7 @@ public class HistoryManager : MonoBehaviour {
                 }
             }
         }
-        i = historyData.historyFlights.Count;
+        i = planeIndexList.Count < numberOfEntries ? historyData.historyFlights.Count : 0;
         while (--i > -1)
         {
             if (historyData.historyFlights[i].airplaneId == key)
@@ -352,7 +352,7 @@ public class HistoryManager : MonoBehaviour {
                 }
             }
         }
-        i = historyData.historyFlights.Count;
+        i = planeList.Count < numberOfEntries ? historyData.historyFlights.Count : 0;
         while (--i > -1)
         {
             if (historyData.historyFlights[i].airplaneId == id)

@@ -38,6 +38,7 @@ namespace Game.Tests
 				SetStatic(typeof(HudManager).Assembly.GetType(type), "_instance", null);
 			SetStatic(typeof(UnityUrlPlugin), "_instane", null);
 			SetStatic(typeof(MainMenu), "isFirstLoad", true);
+			CardManager.currentCardType = CurrentCardType.none;
 			ChoiceWindow.OnChoiceMade = null;
 			FlyAirplane.minigameEnabled = false;
 			GigyaBinding.GameificationEnabled = true;

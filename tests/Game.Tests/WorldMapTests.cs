@@ -164,6 +164,19 @@ namespace Game.Tests
 			Assert.False(CardManager.selectedPassengerVisualiser);
 		}
 
+		// the airplane card rates the last flight on its income against its costs together (fuel, maintenance, penalties)
+		[Fact]
+		public void TheAirplaneCardRatesAFlightWhoseCostsEatItsIncomeAsCostly()
+		{
+			StartNewGame(true);
+			AirplaneWO airplane = MakeRouteAsConfirmDoes("DH9B", "AMS", "LON");
+			AMCore.Instance.historyManager.historyData.currentFlights.Add(new FlightData {
+				airplaneId = airplane.ID, income = 500, fuelCost = 400, maintenanceCost = 300, penaltyCost = 100 });
+			Tap(38, 646); // Airplanes
+			UnityHost.Frames(20);
+			Assert.True(Shows("moneyMakerIcons_costly"));
+		}
+
 		[Fact]
 		public void TheRouteWizardRefusesAnUnownedAirportCancelsWithoutChangeAndConfirmsTheRouteWithThePlane()
 		{

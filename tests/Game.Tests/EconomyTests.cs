@@ -133,6 +133,23 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void TheMoneyIndicatorOfABuySlidesOffTheScreenBeforeItGoes()
+		{
+			StartNewGame(true);
+			OpenStoreOfFirstAirplane();
+			TapOn("Buy for credits");
+			TapOn("Button_Sluiten");
+			Rect last = new Rect();
+			for (int i = 0; i < 300; i++)
+			{
+				UnityHost.Frame();
+				foreach (UnityHost.DrawItem item in Drawn("MoneyIndicatorIcon_Red_Single_-1000"))
+					last = item.Rect;
+			}
+			Assert.True(last.width > 0 && last.xMax < last.width / 2, "last drawn at x " + last.x); // most of it past the left edge when it goes
+		}
+
+		[Fact]
 		public void TheStoreSellsNothingForMoreCreditsThanThePlayerHas()
 		{
 			StartNewGame(false);
@@ -236,6 +253,52 @@ namespace Game.Tests
 				Assert.Equal(new[] { "DC2" }, Inventory.Airplanes);
 				Assert.True(Shows("Received gift text Avery Airfield 1 Douglas DC-2"));
 				Assert.Empty(UnityHost.Exceptions);
+			}
+		}
+
+		// a friend asks for two airplanes, the player owns one: helping out gives that one and pays for the other only
+		[Fact]
+		public void HelpingOutWithAMissingItemPaysForWhatIsMissing()
+		{
+			using (GiftingServer server = GiftingServer.Start())
+			{
+				server.Post("requestItem('" + Avery + "','" + Player + "','DH9B','2')");
+				StartNewGame(true);
+				Inventory.AddAirplane("DH9B");
+				int credits = Inventory.Credits;
+				LogIn();
+				TapOn("request_hud_plane");
+				UnityHost.Seconds(2);
+				TapOn("Open button");
+				UnityHost.Seconds(1);
+				TapOn("Help out");
+				UnityHost.Seconds(1);
+				Assert.True(Shows("Gift missing items 1 1000 De Havilland DH.9B"));
+				TapOn("Yes");
+				UnityHost.Seconds(3);
+				Assert.Equal(credits - 1000, Inventory.Credits);
+				Assert.Empty(Inventory.Airplanes);
+				Assert.Contains("\"outgoing_amount\":\"2\"", server.Post("checkGifts('" + Avery + "')"));
+			}
+		}
+
+		// the server is asked again every two minutes: the gift alert stays one, and goes with the gift
+		[Fact]
+		public void TheGiftAlertStaysOneThroughThePollsAndGoesWithTheGift()
+		{
+			using (GiftingServer server = GiftingServer.Start())
+			{
+				server.Post("giftItem('" + Avery + "','" + Player + "','DC2','0','1')");
+				StartNewGame(true);
+				LogIn();
+				UnityHost.Seconds(125);
+				Assert.Single(Drawn("present_hud_plane"));
+				TapOn("present_hud_plane");
+				UnityHost.Seconds(2);
+				Tap(206, 692); // Open
+				UnityHost.Seconds(2);
+				Assert.Equal(new[] { "DC2" }, Inventory.Airplanes);
+				Assert.False(Shows("present_hud_plane"));
 			}
 		}
 

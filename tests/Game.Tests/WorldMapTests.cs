@@ -164,6 +164,19 @@ namespace Game.Tests
 			Assert.False(CardManager.selectedPassengerVisualiser);
 		}
 
+		// the airplane card rates the last flight on its income against its costs together (fuel, maintenance, penalties)
+		[Fact]
+		public void TheAirplaneCardRatesAFlightWhoseCostsEatItsIncomeAsCostly()
+		{
+			StartNewGame(true);
+			AirplaneWO airplane = MakeRouteAsConfirmDoes("DH9B", "AMS", "LON");
+			AMCore.Instance.historyManager.historyData.currentFlights.Add(new FlightData {
+				airplaneId = airplane.ID, income = 500, fuelCost = 400, maintenanceCost = 300, penaltyCost = 100 });
+			Tap(38, 646); // Airplanes
+			UnityHost.Frames(20);
+			Assert.True(Shows("moneyMakerIcons_costly"));
+		}
+
 		[Fact]
 		public void TheRouteWizardRefusesAnUnownedAirportCancelsWithoutChangeAndConfirmsTheRouteWithThePlane()
 		{
@@ -352,6 +365,26 @@ namespace Game.Tests
 			Assert.Contains(RouteWizard.ErrorType.needsEntity, wizard.GetLegitAirports().Find(l => l.airport.Key == "AMS").negativeFeedback);
 			Assert.False(wizard.TryAddAirport(Airport("AMS")));
 			wizard.CancelWizard();
+		}
+
+		// taking the last stop off a route in the wizard frees gates only for a new link: one on an existing connection took none
+		[Fact]
+		public void TakingOffAStopOnAnExistingConnectionFreesNoGates()
+		{
+			StartNewGame(true);
+			AMCore.Instance.inventoryData.AddAirport(Airport("CPH"));
+			AMCore.Instance.inventoryData.AddAirport(Airport("PAR"));
+			MakeRouteAsConfirmDoes("DH9B", "AMS", "LON");
+			MakeRouteAsConfirmDoes("DH9B", "AMS", "CPH"); // Amsterdam's two gates are taken
+			RouteWizard wizard = AMCore.Instance.routeWizard;
+			wizard.StartWizard(AMCore.Instance.libraries.sharedInfo.AirplanesSharedInfo.Find(a => a.Key == "DH9B"));
+			UnityHost.Seconds(2);
+			Assert.True(wizard.TryAddAirport(Airport("AMS")));
+			Assert.True(wizard.TryAddAirport(Airport("LON")));
+			UnityHost.Seconds(1);
+			TapOn("StackBalloonRemove");
+			UnityHost.Seconds(2);
+			Assert.False(wizard.TryAddAirport(Airport("PAR"))); // a new connection from Amsterdam needs a free gate there
 		}
 	}
 

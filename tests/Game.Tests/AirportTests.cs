@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	// The airport layer (issue 9): entering an airport from the world, its buildings, its ground traffic
+	// The airport layer: entering an airport from the world, its buildings, its ground traffic
 	public class AirportTests : GameSession
 	{
 		// the HUD's Airports button, then Amsterdam's card zoom-in button, played until the airport is up

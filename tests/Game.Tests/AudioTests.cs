@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	// Audio (issue 15): SimpleAudioManager's clips on their channels, muted by the Sound setting
+	// Audio: SimpleAudioManager's clips on their channels, muted by the Sound setting
 	public class AudioTests : GameSession
 	{
 		static void TapAmsterdam()

@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	// the runtime debug panels and cheat keys, and the editor data tools ([ContextMenu] commands) (issue 15)
+	// the runtime debug panels and cheat keys, and the editor data tools ([ContextMenu] commands)
 	public class DebugToolsTests : GameSession
 	{
 		// the game's speed is static: the panel's fast forward is undone for the tests that follow

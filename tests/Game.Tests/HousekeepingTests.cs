@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	// Memory and performance housekeeping (issue 15): MemoryManager's cleanups, the prefab pools
+	// Memory and performance housekeeping: MemoryManager's cleanups, the prefab pools
 	public class HousekeepingTests : GameSession
 	{
 		[Fact]

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	// The information screens and the settings panel of the game scene (issue 12): flight chart,
+	// The information screens and the settings panel of the game scene: flight chart,
 	// statistics window, help screen, settings panel with its settings tab
 	public class InformationScreensTests : GameSession
 	{

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	// Weather, the hurricane world event and the fly-airplane minigame (issue 13)
+	// Weather, the hurricane world event and the fly-airplane minigame
 	public class WorldEventTests : GameSession
 	{
 		static AirportWO Airport(string key)

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	// The world map (issue 8): navigate and select on the globe, cards, route wizard, inspect and delete a route,
+	// The world map: navigate and select on the globe, cards, route wizard, inspect and delete a route,
 	// passenger booster, the simulation over game time, game speed; and the route legality the wizard rests on
 	public class WorldMapTests : GameSession
 	{

@@ -248,17 +248,17 @@ public class TimelineItem : Element2D
 
 		int textWidth, textHeight;
 
-		Texture2D bla = GRPCore.Instance.textureUtility.TextToTexture2D(newTitle, out textHeight, out textWidth, ColorHelper.HexToColor("17a0db"), LCFontSize._40, LCFont.Noa, maxTextWidth - textOffset, true, true, false);
-		titleHolder.InitElement2D(new Vector2(textOffset, 30), bla);
+		Texture2D labelTexture = GRPCore.Instance.textureUtility.TextToTexture2D(newTitle, out textWidth, out textHeight, ColorHelper.HexToColor("17a0db"), LCFontSize._40, LCFont.Noa, maxTextWidth - textOffset, true, true, false);
+		titleHolder.InitElement2D(new Vector2(textOffset, 30), labelTexture);
 
         if (Screen.height < 700) titleHolder.y = 10;
 
-		bla = GRPCore.Instance.textureUtility.TextToTexture2D(newText, ColorHelper.HexToColor("17a0db"), LCFontSize._16, LCFont.Verdana, maxTextWidth - textOffset, true, true, false);
-		textHolder.InitElement2D(new Vector2(textOffset, titleHolder.y + textWidth + 10), bla);
+		labelTexture = GRPCore.Instance.textureUtility.TextToTexture2D(newText, ColorHelper.HexToColor("17a0db"), LCFontSize._16, LCFont.Verdana, maxTextWidth - textOffset, true, true, false);
+		textHolder.InitElement2D(new Vector2(textOffset, titleHolder.y + textHeight + 10), labelTexture);
 
-		int a, b;
-		bla = GRPCore.Instance.textureUtility.TextToTexture2D(originalObjective.percentageDone + " %", out a, out b, ColorHelper.HexToColor("17a0db"), LCFontSize._48, LCFont.Verdana);
-		percentageHolder.InitElement2D(new Vector2(totalWidth - a - backgroundRight.width, backgroundRight.height - b - 20), bla);
+		int percentWidth, percentHeight;
+		labelTexture = GRPCore.Instance.textureUtility.TextToTexture2D(originalObjective.percentageDone + " %", out percentWidth, out percentHeight, ColorHelper.HexToColor("17a0db"), LCFontSize._48, LCFont.Verdana);
+		percentageHolder.InitElement2D(new Vector2(totalWidth - percentWidth - backgroundRight.width, backgroundRight.height - percentHeight - 20), labelTexture);
 
 		rewardHolder.removeAllChildren(false);
 		//als er een afbeelding is, update hem
@@ -580,7 +580,7 @@ public class TimelineItem : Element2D
 		if (originalObjective.rewardData != null && originalObjective.rewardData.rewards != null && originalObjective.rewardData.rewards.Length > 0)
         {
             yHolder -= temp.height + extra;
-			DictionaryTextVariable[] bla = new DictionaryTextVariable[] { new DictionaryTextVariable("amount", originalObjective.rewardData.rewards[0].identifier)};
+			DictionaryTextVariable[] rewardVariables = new DictionaryTextVariable[] { new DictionaryTextVariable("amount", originalObjective.rewardData.rewards[0].identifier)};
 			switch (originalObjective.rewardData.rewards[0].type)
 			{
 				case RewardType.airplane:
@@ -612,7 +612,7 @@ public class TimelineItem : Element2D
 					break;
 					
 				case RewardType.credits:
-					rewardTextContent = DictionaryDeserializer.GetDynamicText("RewardTextContent3", bla);
+					rewardTextContent = DictionaryDeserializer.GetDynamicText("RewardTextContent3", rewardVariables);
 					if (originalObjective.done)
 					{
 						temp = AMCore.Instance.libraries.airportGUI.timelineIconMoneyOrange;

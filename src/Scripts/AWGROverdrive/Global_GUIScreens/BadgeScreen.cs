@@ -474,18 +474,18 @@ public class BadgeScreen : BaseScreen
 
         container.addChild(badgeIcon);
 
-        int testh;
-        int texth;
+        int textWidth;
+        int textHeight;
 
-        Texture2D titleTexture = GRPCore.Instance.textureUtility.TextToTexture2D(title, out testh, out texth, ColorHelper.HexToColor("#003145"), LCFontSize._40, LCFont.Noa, Screen.width - mainMenu.borderSpacingSide * 2 - (int)badgeIcon.width - 100 - (int)badgeIcon.x, false, true);
+        Texture2D titleTexture = GRPCore.Instance.textureUtility.TextToTexture2D(title, out textWidth, out textHeight, ColorHelper.HexToColor("#003145"), LCFontSize._40, LCFont.Noa, Screen.width - mainMenu.borderSpacingSide * 2 - (int)badgeIcon.width - 100 - (int)badgeIcon.x, false, true);
         Element2D tTitle = new Element2D();
         tTitle.InitElement2D(new Vector2(badgeIcon.x + badgeIcon.maxWidth + badgeIcon.x, 20), titleTexture);
         tTitle.nameID = BADGEPOPUP;
         container.addChild(tTitle);
 
-        int descriptionY = (int)tTitle.y + texth + texth / 2;
+        int descriptionY = (int)tTitle.y + textHeight + textHeight / 2;
 
-        Texture2D descriptionTexture = GRPCore.Instance.textureUtility.TextToTexture2D(description, out testh, out texth, ColorHelper.HexToColor("#003145"), LCFontSize._24, LCFont.Noa, Screen.width - mainMenu.borderSpacingSide * 2 - (int)badgeIcon.width - 100 - (int)badgeIcon.x, false, true);
+        Texture2D descriptionTexture = GRPCore.Instance.textureUtility.TextToTexture2D(description, out textWidth, out textHeight, ColorHelper.HexToColor("#003145"), LCFontSize._24, LCFont.Noa, Screen.width - mainMenu.borderSpacingSide * 2 - (int)badgeIcon.width - 100 - (int)badgeIcon.x, false, true);
         Element2D tDescription = new Element2D();
         tDescription.InitElement2D(new Vector2(tTitle.x, descriptionY), descriptionTexture);
         tDescription.nameID = BADGEPOPUP;

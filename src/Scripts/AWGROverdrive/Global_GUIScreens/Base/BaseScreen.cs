@@ -64,9 +64,9 @@ public class BaseScreen : Element2D, IGameScreen
         }
         navigationButton = new Element2D();
         Id = Id.ToLower();
-        int iys;
-        int ays;
-        Texture2D navBitmap = GRPCore.Instance.textureUtility.TextToTexture2D(" > " + Id, out iys, out ays, ColorHelper.HexToColor("#ffffff"), LCFontSize._40, LCFont.Noa, -1, true, true);
+        int navWidth;
+        int navHeight;
+        Texture2D navBitmap = GRPCore.Instance.textureUtility.TextToTexture2D(" > " + Id, out navWidth, out navHeight, ColorHelper.HexToColor("#ffffff"), LCFontSize._40, LCFont.Noa, -1, true, true);
         navigationButton.InitElement2D(new Vector2(mainMenu.mainMenu.x + mainMenu.mainMenu.width + 10, mainMenu.mainMenu.y), navBitmap);
         //name ID to prevent it from being deleted!
         navigationButton.nameID = "thisNameWillPreventItFromGoingHome";

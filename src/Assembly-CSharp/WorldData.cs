@@ -81,7 +81,7 @@ public class WorldData : MonoBehaviour
         }
         catch (System.Exception error)
         {
-            if(DebugMaster.LOGS_LEVEL >= (int)DebugMaster.LogsLevel.Errors)
+            if(DebugMaster.LOGS_LEVEL >= DebugMaster.LogsLevel.Errors)
                 Debug.LogError(error.Message + error.StackTrace);
         }
     }
@@ -359,7 +359,7 @@ public class WorldData : MonoBehaviour
 
                     integrityIsOk = false;
 
-                    if (printLogs && DebugMaster.LOGS_LEVEL >= (int)DebugMaster.LogsLevel.Warnings)
+                    if (printLogs && DebugMaster.LOGS_LEVEL >= DebugMaster.LogsLevel.Warnings)
                             Debug.LogWarning("Error " + checkAgainst + " : " + woList[i].GetType().Name + " - " + woList[j].GetType().Name);
                 }
             }
@@ -414,14 +414,14 @@ public class WorldData : MonoBehaviour
         {
             if (integrityIsOk)
             {
-                if(DebugMaster.LOGS_LEVEL >= (int)DebugMaster.LogsLevel.Warnings)
+                if(DebugMaster.LOGS_LEVEL >= DebugMaster.LogsLevel.Warnings)
                     Debug.LogWarning("Check WorldObject Integrity SUCCES!" +
                         " ID's scheduled for recycling: " + recycleQueue.Count +
                         " ( checked:" + woList.Count + " items in  " + timeIs + " ms!)");
             }
             else
             {
-                if(DebugMaster.LOGS_LEVEL >= (int)DebugMaster.LogsLevel.Errors)
+                if(DebugMaster.LOGS_LEVEL >= DebugMaster.LogsLevel.Errors)
                     Debug.LogError("Check WorldObject Integrity FAILED!" +
                         " Errors: " + errorsFound +
                         ", fixed: " + errorsFixed + 
@@ -471,7 +471,7 @@ public class WorldData : MonoBehaviour
 
     [ContextMenu("Show Current WorldObject Index-Incrementor")]
     void ShowWOIdInc() {
-        if(DebugMaster.LOGS_LEVEL >= (int)DebugMaster.LogsLevel.Warnings)
+        if(DebugMaster.LOGS_LEVEL >= DebugMaster.LogsLevel.Warnings)
             Debug.LogWarning("WorldObject.IDinc: " + WorldObject.IDinc);
     }
 
@@ -494,7 +494,7 @@ public class WorldData : MonoBehaviour
             airport.Connections.Clear();
         }
 
-        if(DebugMaster.LOGS_LEVEL >= (int)DebugMaster.LogsLevel.Warnings)
+        if(DebugMaster.LOGS_LEVEL >= DebugMaster.LogsLevel.Warnings)
             Debug.LogWarning("Cleared " + removedConnections + " connections and " + removedDestinations + " gate-destination keys...");
     }
     
@@ -514,7 +514,7 @@ public class WorldData : MonoBehaviour
             airport.ScenePrefabRotation = new Vector2(Random.Range(-minPitch, minPitch), Random.Range(-maxYaw, maxYaw));
         }
         
-        if(DebugMaster.LOGS_LEVEL >= (int)DebugMaster.LogsLevel.Warnings)
+        if(DebugMaster.LOGS_LEVEL >= DebugMaster.LogsLevel.Warnings)
             Debug.LogWarning("Randomize airport rotations done!");
     }
 
@@ -530,7 +530,7 @@ public class WorldData : MonoBehaviour
 
         ClearAllDestinations();
         
-        if(DebugMaster.LOGS_LEVEL >= (int)DebugMaster.LogsLevel.Warnings)
+        if(DebugMaster.LOGS_LEVEL >= DebugMaster.LogsLevel.Warnings)
             Debug.LogWarning("All Buildings/Terminals/Connections cleared!");
     }
 
@@ -543,7 +543,7 @@ public class WorldData : MonoBehaviour
             if (airplane.myComponent.isSelected) selectionCount++;
         }
 
-        if(DebugMaster.LOGS_LEVEL >= (int)DebugMaster.LogsLevel.DebugInfos)
+        if(DebugMaster.LOGS_LEVEL >= DebugMaster.LogsLevel.DebugInfos)
             Debug.Log("Selected planes: " + selectionCount);
     }
 
@@ -556,7 +556,7 @@ public class WorldData : MonoBehaviour
             if (airport.myComponent.isSelected) selectionCount++;
         }
 
-        if(DebugMaster.LOGS_LEVEL >= (int)DebugMaster.LogsLevel.DebugInfos)
+        if(DebugMaster.LOGS_LEVEL >= DebugMaster.LogsLevel.DebugInfos)
             Debug.Log("Selected airports: " + selectionCount);
     }
 
@@ -568,7 +568,7 @@ public class WorldData : MonoBehaviour
             airport.Owned = true;
         }
 
-        if(DebugMaster.LOGS_LEVEL >= (int)DebugMaster.LogsLevel.Warnings)
+        if(DebugMaster.LOGS_LEVEL >= DebugMaster.LogsLevel.Warnings)
             Debug.LogWarning("Done: you now own all airports");
     }
 
@@ -600,7 +600,7 @@ public class WorldData : MonoBehaviour
         AMCore.SetDirty();
         if (AMCore.Instance.libraries.sharedInfo == null)
         {
-            if(DebugMaster.LOGS_LEVEL >= (int)DebugMaster.LogsLevel.Warnings)
+            if(DebugMaster.LOGS_LEVEL >= DebugMaster.LogsLevel.Warnings)
                 Debug.LogWarning("No shared info found!");
             return;
         }
@@ -647,7 +647,7 @@ public class WorldData : MonoBehaviour
             }
         }
 
-        if(DebugMaster.LOGS_LEVEL >= (int)DebugMaster.LogsLevel.Warnings)
+        if(DebugMaster.LOGS_LEVEL >= DebugMaster.LogsLevel.Warnings)
             Debug.LogWarning("Done: removed " + removeCount + " buildings, runways reset: " + resetCount);
 
         FixOrphanedUpgrades();
@@ -668,7 +668,7 @@ public class WorldData : MonoBehaviour
 
             airport.BasePopularitySlots = Mathf.Clamp((int)(pExpo * maxPopularity), basePP, maxPopularity);
 
-            if(DebugMaster.LOGS_LEVEL >= (int)DebugMaster.LogsLevel.DebugInfos)
+            if(DebugMaster.LOGS_LEVEL >= DebugMaster.LogsLevel.DebugInfos)
                 Debug.Log(airport.Key + ": " + airport.BasePopularitySlots + "  [ price: " + airport.Price + ", scalar: " + p + ", invExpoScalar: " + pExpo + "]");
         }
     }
@@ -683,7 +683,7 @@ public class WorldData : MonoBehaviour
 
         foreach (AirportWO airport in airports)
         {
-            if(DebugMaster.LOGS_LEVEL >= (int)DebugMaster.LogsLevel.DebugInfos)
+            if(DebugMaster.LOGS_LEVEL >= DebugMaster.LogsLevel.DebugInfos)
                 Debug.Log(airport.Key + ": " + airport.Price);
 
             if (airport.Price < min)
@@ -698,7 +698,7 @@ public class WorldData : MonoBehaviour
             }
         }
 
-        if(DebugMaster.LOGS_LEVEL >= (int)DebugMaster.LogsLevel.DebugInfos)
+        if(DebugMaster.LOGS_LEVEL >= DebugMaster.LogsLevel.DebugInfos)
             Debug.Log("Min: " + minAirport + "-> " + min + ", Max: " + maxAirport + "-> " + max);
     }
 
@@ -713,7 +713,7 @@ public class WorldData : MonoBehaviour
                 incPPs += entity.mySharedInfo.PopularitySlotsInc;
             }
 
-            if(DebugMaster.LOGS_LEVEL >= (int)DebugMaster.LogsLevel.DebugInfos)
+            if(DebugMaster.LOGS_LEVEL >= DebugMaster.LogsLevel.DebugInfos)
                 Debug.Log(airport.Key + " base: " + airport.BasePopularitySlots + ", extra: " + incPPs + ", total: " + airport.GetPopularitySlots());
         }
     }
@@ -723,7 +723,7 @@ public class WorldData : MonoBehaviour
     {
         foreach (AirportWO airport in airports)
         {
-            if(DebugMaster.LOGS_LEVEL >= (int)DebugMaster.LogsLevel.DebugInfos)
+            if(DebugMaster.LOGS_LEVEL >= DebugMaster.LogsLevel.DebugInfos)
                 Debug.Log(airport.Key + " happyness buff: " + airport.GetHappinessPercentageInc());
         }
     }
@@ -731,7 +731,7 @@ public class WorldData : MonoBehaviour
     [ContextMenu("Print Gate PassengerQueue")]
     void CheckGatePassengerQueue()
     {
-        if(DebugMaster.LOGS_LEVEL >= (int)DebugMaster.LogsLevel.DebugInfos)
+        if(DebugMaster.LOGS_LEVEL >= DebugMaster.LogsLevel.DebugInfos)
             Debug.Log("Start CheckGatePassengerQueue");
 
         foreach (AirportWO airport in airports)
@@ -740,7 +740,7 @@ public class WorldData : MonoBehaviour
             {
                 foreach (var gate in terminal.Gates)
                 {
-                    if (gate.gatePassengers == null && DebugMaster.LOGS_LEVEL >= (int)DebugMaster.LogsLevel.DebugInfos)
+                    if (gate.gatePassengers == null && DebugMaster.LOGS_LEVEL >= DebugMaster.LogsLevel.DebugInfos)
                         Debug.Log(gate.ID + " has no gatePassengers! parentAirport: " + gate.ParentAirportKey + ", parentTerminal: " + gate.ParentTerminalID);
                 }
             }
@@ -789,7 +789,7 @@ public class WorldData : MonoBehaviour
 
         sb.Append("\nEnd Debugging Passengers!");
 
-        if(DebugMaster.LOGS_LEVEL >= (int)DebugMaster.LogsLevel.DebugInfos)
+        if(DebugMaster.LOGS_LEVEL >= DebugMaster.LogsLevel.DebugInfos)
             Debug.Log(sb.ToString());
     }
 
@@ -803,7 +803,7 @@ public class WorldData : MonoBehaviour
             output += "AirportCityName_" + wo.Key + ";" + wo.CityName + "\n";
         }
 
-        if(DebugMaster.LOGS_LEVEL >= (int)DebugMaster.LogsLevel.DebugInfos)
+        if(DebugMaster.LOGS_LEVEL >= DebugMaster.LogsLevel.DebugInfos)
             Debug.Log(output);
     }
     #endregion

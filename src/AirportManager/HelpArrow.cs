@@ -53,8 +53,8 @@ public class HelpArrow : Element2D
 	{
 		if (this.target != null)
 		{
-			this.x = this.target.screenCoordinates.x - Mathf.Sin(0.017453292f * this._rotation) * distance - (float)(AMCore.Instance.libraries.interfaceGUI.help_arrow.width / 2) + this.target.width / 2f;
-			this.y = this.target.screenCoordinates.y + Mathf.Cos(0.017453292f * this._rotation) * distance + this.target.height / 2f;
+			this.x = this.target.screenCoordinates.x - Mathf.Sin(Mathf.Deg2Rad * this._rotation) * distance - (float)(AMCore.Instance.libraries.interfaceGUI.help_arrow.width / 2) + this.target.width / 2f;
+			this.y = this.target.screenCoordinates.y + Mathf.Cos(Mathf.Deg2Rad * this._rotation) * distance + this.target.height / 2f;
 		}
 	}
 

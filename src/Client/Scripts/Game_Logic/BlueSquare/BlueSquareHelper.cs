@@ -122,11 +122,11 @@ namespace RALTAVEL.BlueSquare
         private static float CalculateDistance(GpsLocation d1, GpsLocation d2)
         {
             float R = 6371f; // Radius of the earth in km
-            float dLat = (d2.latitude - d1.latitude) * 0.017453292f;
-            float dLon = (d2.longitude - d1.longitude) * 0.017453292f;
+            float dLat = (d2.latitude - d1.latitude) * Mathf.Deg2Rad;
+            float dLon = (d2.longitude - d1.longitude) * Mathf.Deg2Rad;
             float sinLat = Mathf.Sin(dLat / 2);
             float sinLon = Mathf.Sin(dLon / 2);
-            float a = sinLat * sinLat + sinLon * sinLon * Mathf.Cos(d1.latitude * 0.017453292f) * Mathf.Cos(d2.latitude * 0.017453292f);
+            float a = sinLat * sinLat + sinLon * sinLon * Mathf.Cos(d1.latitude * Mathf.Deg2Rad) * Mathf.Cos(d2.latitude * Mathf.Deg2Rad);
             float c = 2 * Mathf.Atan2(Mathf.Sqrt(a), Mathf.Sqrt(1 - a));
             float d = R * c; // Distance in km
             return d;

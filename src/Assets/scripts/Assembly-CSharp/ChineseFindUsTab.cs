@@ -25,16 +25,16 @@ public class ChineseFindUsTab : SettingsPanelTab
 		base.CreateTab(parent);
 		if (DictionaryDeserializer.dictionary.Language == "Chinese")
 		{
-			Texture2D texture2D = GRPCore.Instance.textureLoader["weibo_logo"];
-			Element2D element2D = new Element2D();
-			element2D.InitElement2D(new Vector2(50f, 50f), texture2D);
-			element2D.nameID = "weibo_logo_settings";
-			background.addChild(element2D);
-			Texture2D texture2D2 = GRPCore.Instance.textureLoader["wechat_qr"];
-			Element2D element2D2 = new Element2D();
-			element2D2.InitElement2D(new Vector2(50f, 50 + texture2D.height + 10), texture2D2);
-			element2D2.nameID = "wechat_logo_settings";
-			background.addChild(element2D2);
+			Texture2D weiboLogo = GRPCore.Instance.textureLoader["weibo_logo"];
+			Element2D weiboLogoElement = new Element2D();
+			weiboLogoElement.InitElement2D(new Vector2(50f, 50f), weiboLogo);
+			weiboLogoElement.nameID = "weibo_logo_settings";
+			background.addChild(weiboLogoElement);
+			Texture2D wechatQr = GRPCore.Instance.textureLoader["wechat_qr"];
+			Element2D wechatQrElement = new Element2D();
+			wechatQrElement.InitElement2D(new Vector2(50f, 50 + weiboLogo.height + 10), wechatQr);
+			wechatQrElement.nameID = "wechat_logo_settings";
+			background.addChild(wechatQrElement);
 		}
 		else if (DebugMaster.LOGS_LEVEL >= 2)
 		{

@@ -34,11 +34,11 @@ public class StoreWorldMap : Element2D
 
 	public void ShowAirportLocation(AirportWO airport)
 	{
-		float num = 240f;
-		float num2 = 133f;
-		float num3 = airport.RealLongitude * 1.36388886f + num;
-		float num4 = airport.RealLatitude * 1.32777772f * -1f + num2;
-		this.dot.x = this.worldMap.x + num3 - (float)(this.dot.texture.width / 2);
-		this.dot.y = this.worldMap.y + num4 - (float)(this.dot.texture.height / 2);
+		float mapOriginX = 240f;
+		float mapOriginY = 133f;
+		float dotX = airport.RealLongitude * 1.36388886f + mapOriginX;
+		float dotY = airport.RealLatitude * 1.32777772f * -1f + mapOriginY;
+		this.dot.x = this.worldMap.x + dotX - (float)(this.dot.texture.width / 2);
+		this.dot.y = this.worldMap.y + dotY - (float)(this.dot.texture.height / 2);
 	}
 }

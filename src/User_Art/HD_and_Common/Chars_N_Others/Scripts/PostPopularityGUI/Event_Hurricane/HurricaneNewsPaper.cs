@@ -51,56 +51,56 @@ public class HurricaneNewsPaper : Element2D
 			UnityEngine.Object.Destroy(this.paperTexture);
 		}
 		UnityEngine.Color color = ColorHelper.HexToColor("16263d");
-		string text = DictionaryDeserializer.GetText("HurrNewsReport", true);
-		text = text.Replace("[AIRPORTS_HIT]", string.Empty + worldEvent.damagedAirportIDs.Count);
-		text = text.Replace("[AIRPLANES_HIT]", string.Empty + worldEvent.damagedAirplaneIDs.Count);
-		text = text.Replace("[AIRPLANES_DIVERTED]", string.Empty + worldEvent.touchedAirplaneIDs.Count);
-		string text2 = DictionaryDeserializer.GetText("HurrNewsHeadlineDefault", true);
-		string text3 = DictionaryDeserializer.GetText("HurrNewsMainDefault", true);
+		string reportText = DictionaryDeserializer.GetText("HurrNewsReport", true);
+		reportText = reportText.Replace("[AIRPORTS_HIT]", string.Empty + worldEvent.damagedAirportIDs.Count);
+		reportText = reportText.Replace("[AIRPLANES_HIT]", string.Empty + worldEvent.damagedAirplaneIDs.Count);
+		reportText = reportText.Replace("[AIRPLANES_DIVERTED]", string.Empty + worldEvent.touchedAirplaneIDs.Count);
+		string headline = DictionaryDeserializer.GetText("HurrNewsHeadlineDefault", true);
+		string mainText = DictionaryDeserializer.GetText("HurrNewsMainDefault", true);
 		if (worldEvent.isFalseAlarm)
 		{
-			text2 = DictionaryDeserializer.GetText("HurrNewsHeadlineFalseAlarm", true);
-			text3 = DictionaryDeserializer.GetText("HurrNewsMainFalseAlarm", true);
+			headline = DictionaryDeserializer.GetText("HurrNewsHeadlineFalseAlarm", true);
+			mainText = DictionaryDeserializer.GetText("HurrNewsMainFalseAlarm", true);
 		}
 		else if (worldEvent.damagedAirportIDs.Count > 0 && worldEvent.damagedAirplaneIDs.Count > 0)
 		{
-			text2 = DictionaryDeserializer.GetText("HurrNewsHeadlineBoth", true);
-			text3 = DictionaryDeserializer.GetText("HurrNewsMainBoth", true);
+			headline = DictionaryDeserializer.GetText("HurrNewsHeadlineBoth", true);
+			mainText = DictionaryDeserializer.GetText("HurrNewsMainBoth", true);
 		}
 		else if (worldEvent.damagedAirportIDs.Count > 0)
 		{
-			text2 = DictionaryDeserializer.GetText("HurrNewsHeadlineAirports", true);
-			text3 = DictionaryDeserializer.GetText("HurrNewsMainAirports", true);
+			headline = DictionaryDeserializer.GetText("HurrNewsHeadlineAirports", true);
+			mainText = DictionaryDeserializer.GetText("HurrNewsMainAirports", true);
 		}
 		else if (worldEvent.damagedAirplaneIDs.Count > 0)
 		{
-			text2 = DictionaryDeserializer.GetText("HurrNewsHeadlineAirplanes", true);
-			text3 = DictionaryDeserializer.GetText("HurrNewsMainAirplanes", true);
+			headline = DictionaryDeserializer.GetText("HurrNewsHeadlineAirplanes", true);
+			mainText = DictionaryDeserializer.GetText("HurrNewsMainAirplanes", true);
 		}
 		else
 		{
 			GRPCore.Instance.simpleAudioManager.Play(AEAudioChannel.worldLayer, "TornadoCelebration", 1f, false, 0f, 1f, false);
 		}
-		FlattenTextureData[] array = new FlattenTextureData[]
+		FlattenTextureData[] paperTexts = new FlattenTextureData[]
 		{
 			new FlattenTextureData(0, 0, GRPCore.Instance.textureLoader["Event_Hurricane_Newspaper" + DictionaryDeserializer.GetImageSuffix()], 1f),
-			new FlattenTextureData(250, 140, text2, color, LCFont.Verdana, LCFontSize._24, UnityEngine.TextAnchor.UpperLeft, 360, false),
-			new FlattenTextureData(250, 180, text3, color, LCFont.Noa, LCFontSize._20, UnityEngine.TextAnchor.UpperLeft, 330, false),
-			new FlattenTextureData(65, 280, text, color, LCFont.Noa, LCFontSize._20, UnityEngine.TextAnchor.UpperLeft, 340, false)
+			new FlattenTextureData(250, 140, headline, color, LCFont.Verdana, LCFontSize._24, UnityEngine.TextAnchor.UpperLeft, 360, false),
+			new FlattenTextureData(250, 180, mainText, color, LCFont.Noa, LCFontSize._20, UnityEngine.TextAnchor.UpperLeft, 330, false),
+			new FlattenTextureData(65, 280, reportText, color, LCFont.Noa, LCFontSize._20, UnityEngine.TextAnchor.UpperLeft, 340, false)
 		};
-		this.paperTexture = GRPCore.Instance.textureUtility.FlattenTexture(this.targetWidth, this.targetHeight, array, false, false, true);
-		UnityEngine.Vector2 vector = new UnityEngine.Vector2((float)(UnityEngine.Screen.width / 2), (float)(UnityEngine.Screen.height / 2));
+		this.paperTexture = GRPCore.Instance.textureUtility.FlattenTexture(this.targetWidth, this.targetHeight, paperTexts, false, false, true);
+		UnityEngine.Vector2 screenCenter = new UnityEngine.Vector2((float)(UnityEngine.Screen.width / 2), (float)(UnityEngine.Screen.height / 2));
 		this.container = new Element2D();
 		this.container.InitElement2D();
-		Element2D element2D = new Element2D();
-		this.cornerPos = new UnityEngine.Vector2(vector.x - (float)(this.targetWidth / 2), vector.y - (float)(this.targetHeight / 2));
-		element2D.InitElement2D(this.cornerPos, this.paperTexture);
-		element2D.nameID = "Newspaper_Background";
-		this.container.addChild(element2D);
+		Element2D paperBackground = new Element2D();
+		this.cornerPos = new UnityEngine.Vector2(screenCenter.x - (float)(this.targetWidth / 2), screenCenter.y - (float)(this.targetHeight / 2));
+		paperBackground.InitElement2D(this.cornerPos, this.paperTexture);
+		paperBackground.nameID = "Newspaper_Background";
+		this.container.addChild(paperBackground);
 		this.addChild(this.container);
 		if (!worldEvent.isFalseAlarm)
 		{
-			Button button = new Button(DictionaryDeserializer.GetText("ShareHurricaneButton", true), false, new UnityEngine.Vector2(element2D.x + element2D.maxWidth, element2D.y + element2D.maxHeight), "Newspaper_Share", -1, 0, false);
+			Button button = new Button(DictionaryDeserializer.GetText("ShareHurricaneButton", true), false, new UnityEngine.Vector2(paperBackground.x + paperBackground.maxWidth, paperBackground.y + paperBackground.maxHeight), "Newspaper_Share", -1, 0, false);
 			button.y -= button.maxHeight / 2f;
 			button.x -= button.maxWidth + 25f;
 			this.container.addChild(button);

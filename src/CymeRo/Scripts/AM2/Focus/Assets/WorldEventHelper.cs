@@ -148,50 +148,50 @@ public static class WorldEventHelper
 	{
 		Vector3 result = Vector3.zero;
 		WorldEventHelper.hotSpotLatitudes.Shuffle<Vector2>();
-		int num = WorldEventHelper.hotSpotLatitudes.Length;
-		int num2 = -1;
-		while (--num > -1)
+		int hotSpotIndex = WorldEventHelper.hotSpotLatitudes.Length;
+		int mostConnections = -1;
+		while (--hotSpotIndex > -1)
 		{
-			Vector2 vector = WorldEventHelper.hotSpotLatitudes[num];
-			Vector3 longLatPosition = GlobeHelper.GetLongLatPosition(vector.x, vector.y);
+			Vector2 hotSpot = WorldEventHelper.hotSpotLatitudes[hotSpotIndex];
+			Vector3 longLatPosition = GlobeHelper.GetLongLatPosition(hotSpot.x, hotSpot.y);
 			if ((longLatPosition - lastKnownEventOrigin).sqrMagnitude > lastKnownExcludeRadius * lastKnownExcludeRadius)
 			{
 				int count = WorldEventHelper.GetConnectionsInZone(longLatPosition, filterByConnectionsRadius).Count;
-				if (count > num2)
+				if (count > mostConnections)
 				{
-					num2 = count;
+					mostConnections = count;
 					result = longLatPosition;
 				}
 			}
 		}
 		if (result == Vector3.zero)
 		{
-			Vector2 vector2 = WorldEventHelper.hotSpotLatitudes[UnityEngine.Random.Range(0, WorldEventHelper.hotSpotLatitudes.Length)];
-			return GlobeHelper.GetLongLatPosition(vector2.x, vector2.y);
+			Vector2 randomHotSpot = WorldEventHelper.hotSpotLatitudes[UnityEngine.Random.Range(0, WorldEventHelper.hotSpotLatitudes.Length)];
+			return GlobeHelper.GetLongLatPosition(randomHotSpot.x, randomHotSpot.y);
 		}
 		return result;
 	}
 
 	public static List<PassengerBridge> GetConnectionsInZone(Vector3 zoneOrigin, float zoneRadius)
 	{
-		float num = zoneRadius * zoneRadius;
+		float zoneRadiusSqr = zoneRadius * zoneRadius;
 		List<PassengerBridge> visibleBridges = AMCore.Instance.visualizers.passengerConnections.GetVisibleBridges();
-		List<PassengerBridge> list = new List<PassengerBridge>();
-		for (int num2 = visibleBridges.Count; --num2 > -1; )
+		List<PassengerBridge> bridgesInZone = new List<PassengerBridge>();
+		for (int bridgeIndex = visibleBridges.Count; --bridgeIndex > -1; )
 		{
-			PassengerBridge passengerBridge = visibleBridges[num2];
+			PassengerBridge passengerBridge = visibleBridges[bridgeIndex];
 			if (Vector3.Dot(zoneOrigin, passengerBridge.airportPosA) >= 0f || Vector3.Dot(zoneOrigin, passengerBridge.airportPosB) >= 0f)
 			{
-				for (int num3 = passengerBridge.linePoints.Length; --num3 > -1; )
+				for (int pointIndex = passengerBridge.linePoints.Length; --pointIndex > -1; )
 				{
-					if ((passengerBridge.linePoints[num3] - zoneOrigin).sqrMagnitude < num)
+					if ((passengerBridge.linePoints[pointIndex] - zoneOrigin).sqrMagnitude < zoneRadiusSqr)
 					{
-						list.Add(passengerBridge);
+						bridgesInZone.Add(passengerBridge);
 						break;
 					}
 				}
 			}
 		}
-		return list;
+		return bridgesInZone;
 	}
 }

@@ -181,7 +181,7 @@ public class HurricaneEventScreen : BaseWorldEventScreen
 		notificationContainer.addChild(notificationTV);
 		
 		//stop all possible input
-		DisableOtherInteractions(false);
+		SetOtherInteractionsEnabled(false);
 		
 		//set this last because that will start the timer and want everything else to there
 		base.StartFase_Notification();
@@ -228,7 +228,7 @@ public class HurricaneEventScreen : BaseWorldEventScreen
 
 
 		//stop all possible input
-		DisableOtherInteractions(false);
+		SetOtherInteractionsEnabled(false);
 
 		//set this last because that will start the timer and want everything else to there
 		base.StartFase_PrepareCountermeasures();
@@ -265,7 +265,7 @@ public class HurricaneEventScreen : BaseWorldEventScreen
 		AMCore.Instance.worldEvents.hurricaneCountermeasures.ActivateApplyMode(OnCountermeasureSelect);
 		
 		//stop all possible input
-		DisableOtherInteractions(false);
+		SetOtherInteractionsEnabled(false);
 
 		//set this last because that will start the timer and want everything else to there
 		base.StartTurn_ApplyCountermeasures();
@@ -291,7 +291,7 @@ public class HurricaneEventScreen : BaseWorldEventScreen
 		AMCore.Instance.worldEvents.hurricaneCountermeasures.DeactivateApplyMode();
 		
 		//stop all possible input
-		DisableOtherInteractions(false);
+		SetOtherInteractionsEnabled(false);
 
 		//set this last because that will start the timer and want everything else to there
 		base.StartTurn_Result();
@@ -330,7 +330,7 @@ public class HurricaneEventScreen : BaseWorldEventScreen
 	
 	public override void StopCompleteFase()
 	{
-		DisableOtherInteractions(true);
+		SetOtherInteractionsEnabled(true);
 		base.StopCompleteFase();
 		
 		//analytics
@@ -560,7 +560,7 @@ public class HurricaneEventScreen : BaseWorldEventScreen
 	}
 	
 	/** Explicitly disable input from globals. Only usefull when some are not visible, but should be blocked */ 
-	private void DisableOtherInteractions(bool enable)
+	private void SetOtherInteractionsEnabled(bool enable)
 	{
 		if(AMCore.Instance.hudManager != null && AMCore.Instance.hudManager.inventoryBar != null)
 		{

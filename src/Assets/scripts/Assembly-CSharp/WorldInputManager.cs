@@ -639,7 +639,7 @@ public class WorldInputManager : MonoBehaviour {
 	}
 	#endregion
 
-	public void LockInput(bool state) {
+	public void SetInputEnabled(bool state) {
 		if(state) {
 			AMCore.Instance.hudManager.EnableInput();
 		} else {

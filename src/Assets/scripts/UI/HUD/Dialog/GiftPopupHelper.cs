@@ -295,7 +295,7 @@ public class GiftPopupHelper
         loadingIndicator.width = loadingIndicator.height = 40;
         loadingIndicator.rotationPivot = new Vector2(loadingIndicator.width / 2, loadingIndicator.height / 2);
         choiceWindow.addChild(loadingIndicator);
-        AMCore.Instance.worldInputManager.LockInput(true);
+        AMCore.Instance.worldInputManager.SetInputEnabled(true);
     }
     
     public void update()
@@ -309,7 +309,7 @@ public class GiftPopupHelper
     public void OnGiftSended(bool succesfull, string data)
     {
         tradingMananager.OnGiftSended -= new GiftUserHandler(OnGiftSended);
-        AMCore.Instance.worldInputManager.LockInput(true);
+        AMCore.Instance.worldInputManager.SetInputEnabled(true);
 
         string text = DictionaryDeserializer.GetText("SomethingWentWrongGiftNotSend");
 
@@ -393,7 +393,7 @@ public class GiftPopupHelper
         tradingMananager.OnRequestSended -= new GiftUserHandler(OnRequestSend);
 
         AMCore.Instance.hudManager.storePopup.Close();
-        AMCore.Instance.worldInputManager.LockInput(true);
+        AMCore.Instance.worldInputManager.SetInputEnabled(true);
 
         string text = DictionaryDeserializer.GetText("OopsSomethingWentWrong");
 
@@ -472,13 +472,13 @@ public class GiftPopupHelper
         if (succesfull == true)
         {
             AMCore.Instance.hudManager.choiceWindow.close();
-            AMCore.Instance.worldInputManager.LockInput(true);
+            AMCore.Instance.worldInputManager.SetInputEnabled(true);
             AMCore.Instance.hudManager.storePopup.OpenWithGift(transaction);
             AddTransactionToInventory(transaction);
         }
         else
         {
-            AMCore.Instance.worldInputManager.LockInput(true);
+            AMCore.Instance.worldInputManager.SetInputEnabled(true);
             AMCore.Instance.hudManager.choiceWindow.createChoice(DictionaryDeserializer.GetText("UnableRetrieveRequests"), DictionaryDeserializer.GetText("Ok"));
         }
         if (tradingMananager.receivedGifts.Count > 0)
@@ -502,7 +502,7 @@ public class GiftPopupHelper
     {
         tradingMananager.OnGiftAccepted -= OnGiftAcknowledDeclined;
         AMCore.Instance.hudManager.choiceWindow.close();
-        AMCore.Instance.worldInputManager.LockInput(true);
+        AMCore.Instance.worldInputManager.SetInputEnabled(true);
         if (GRPCore.Instance.socialNetworkingManager.socialTradingManager.receivedGifts.Count > 0)
         {
             if (DebugMaster.LOGS_LEVEL >= DebugMaster.LogsLevel.DebugInfos)
@@ -602,7 +602,7 @@ public class GiftPopupHelper
     {
         tradingMananager.OnRequestAccepted -= OnRequestDeclined;
         AMCore.Instance.hudManager.choiceWindow.close();
-        AMCore.Instance.worldInputManager.LockInput(true);
+        AMCore.Instance.worldInputManager.SetInputEnabled(true);
         RefreshInventory();
     }
     
@@ -610,7 +610,7 @@ public class GiftPopupHelper
     {
         tradingMananager.OnRequestAccepted -= OnRequestAccepted;
         AMCore.Instance.hudManager.choiceWindow.close();
-        AMCore.Instance.worldInputManager.LockInput(true);
+        AMCore.Instance.worldInputManager.SetInputEnabled(true);
         OnGiftSended(succesfull,data);
         RefreshInventory();
     }

@@ -159,17 +159,17 @@ public class FlightChartItem : Element2D
 				
 			
 			FlattenTextureData profitNumber=new FlattenTextureData(0,0, addSign(profit), ColorHelper.HexToColor("105C83"), LCFont.Noa, LCFontSize._24, TextAnchor.UpperLeft, -1);
-			int labelWidthX=(int)GRPCore.Instance.textureUtility.CalcLabelRect(profitNumber).width;
-			int labelWidthY=(int)GRPCore.Instance.textureUtility.CalcLabelRect(profitNumber).height;
-			profitNumber.x=(int)chartHolder.width-10-labelWidthX;
+			int labelWidth=(int)GRPCore.Instance.textureUtility.CalcLabelRect(profitNumber).width;
+			int labelHeight=(int)GRPCore.Instance.textureUtility.CalcLabelRect(profitNumber).height;
+			profitNumber.x=(int)chartHolder.width-10-labelWidth;
 			
 	
 			
 			FlattenTextureData expanseNumber=new FlattenTextureData(30,0, addSign(expanse, true), ColorHelper.HexToColor("105C83"), LCFont.Noa, LCFontSize._24, TextAnchor.UpperLeft, -1);
 			
-			labelWidthX=(int)GRPCore.Instance.textureUtility.CalcLabelRect(expanseNumber).width;
-			expanseNumber.x=(int)chartHolder.width-10-labelWidthX;
-			expanseNumber.y=profitNumber.y+labelWidthY;
+			labelWidth=(int)GRPCore.Instance.textureUtility.CalcLabelRect(expanseNumber).width;
+			expanseNumber.x=(int)chartHolder.width-10-labelWidth;
+			expanseNumber.y=profitNumber.y+labelHeight;
 				
 			
 			

@@ -477,20 +477,7 @@ public class AudioManager : JITResourceLoader
 	{
 		AudioSource source = SourceExcists(name);
 		Mute(name, true);
-		if (source != null)
-		{
-			if (toVolume < source.volume)
-			{
-				speed = -speed;
-			}
-
-			settings[source].toVolume = toVolume;
-			settings[source].volume = source.volume;
-			if (faders.ContainsKey(source))
-				faders[source] = speed;
-			else
-				faders.Add(source, speed);
-		}
+		FadeSource(source, speed, toVolume);
 	}
 	/// <summary>
 	/// Fades specific source to target volume at speed with volume times mastervolume until it reaches the target.
@@ -502,6 +489,10 @@ public class AudioManager : JITResourceLoader
 	{
 		AudioSource source = SourceExcists(emitter);
 		Mute(emitter, true);
+		FadeSource(source, speed, toVolume);
+	}
+	private void FadeSource(AudioSource source, float speed, float toVolume)
+	{
 		if (source != null)
 		{
 			if (toVolume < source.volume)

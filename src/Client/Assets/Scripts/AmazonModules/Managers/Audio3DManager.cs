@@ -757,30 +757,18 @@ public class Audio3DManager : JITResourceLoader
     {
         AudioSource source = SourceExcists(name);
         Mute(name, true);
-        if (source != null)
-        {
-            if (toVolume < source.volume)
-            {
-                speed = -speed;
-            }
-
-            settings[source].toVolume = toVolume;
-            settings[source].volume = source.volume;
-            if (faders.ContainsKey(source))
-            {
-                faders[source] = speed;
-            }
-            else
-            {
-                faders.Add(source, speed);
-            }
-        }
+        FadeSource(source, speed, toVolume);
     }
 
     public void Fade(Transform emitter, float speed, float toVolume = 0)
     {
         AudioSource source = SourceExcists(emitter);
         Mute(emitter, true);
+        FadeSource(source, speed, toVolume);
+    }
+
+    private void FadeSource(AudioSource source, float speed, float toVolume)
+    {
         if (source != null)
         {
             if (toVolume < source.volume)

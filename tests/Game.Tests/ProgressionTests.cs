@@ -194,6 +194,25 @@ namespace Game.Tests
 			Assert.Empty(UnityHost.Exceptions);
 		}
 
+		// a building objective counts the buildings it names: a service centre in Amsterdam, flight simulators anywhere
+		[Fact]
+		public void ABuildingObjectiveCountsTheBuildingsItNames()
+		{
+			StartNewGame(false);
+			AirportWO amsterdam = ObjectiveHelper.GetAirport("AMS", true);
+			SubObjective serviceCentre = Objectives.getObjectiveByID(19530).subobjectives[0];
+			SubObjective simulators = Objectives.getObjectiveByID(19910).subobjectives[0];
+			AMCore.Instance.controllers.airportEntities.CreateNewAirportEntityWO(amsterdam).myData.airportEntityType = AirportEntityType.serviceCenter;
+			for (int i = 0; i < 5; i++)
+				AMCore.Instance.controllers.airportEntities.CreateNewAirportEntityWO(amsterdam).myData.airportEntityType = AirportEntityType.securityCenterMedicalStation;
+			Assert.Equal(1f, ObjectiveInterpreter.objectiveAchieved(serviceCentre.objective, serviceCentre.objectiveParams));
+			Assert.Equal(0f, ObjectiveInterpreter.objectiveAchieved(simulators.objective, simulators.objectiveParams));
+
+			for (int i = 0; i < 5; i++)
+				AMCore.Instance.controllers.airportEntities.CreateNewAirportEntityWO(amsterdam).myData.airportEntityType = AirportEntityType.crewCenterFlightSim;
+			Assert.Equal(1f, ObjectiveInterpreter.objectiveAchieved(simulators.objective, simulators.objectiveParams));
+		}
+
 		[Fact]
 		public void ARewardIsGrantedOnce()
 		{

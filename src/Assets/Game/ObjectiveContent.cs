@@ -1222,7 +1222,7 @@ public class ObjectiveContent
         rewardCredits = 10000;
 
         sub = new List<SubObjective>();
-        sub.Add(new SubObjective(false, "Add a service centre to Amsterdam", PlayerObjectiveType.hasBuilding, new object[] { new AirportEntityType[] { }, 1, "AMS" }, 0));
+        sub.Add(new SubObjective(false, "Add a service centre to Amsterdam", PlayerObjectiveType.hasBuilding, new object[] { new AirportEntityType[] { AirportEntityType.serviceCenter }, 1, "AMS" }, 0));
 
 
         era1Objectives.Add(new Objective(objID, //ID
@@ -2746,7 +2746,7 @@ public class ObjectiveContent
         rewardCredits = 30000;
 
         sub = new List<SubObjective>();
-        sub.Add(new SubObjective(false, "Own 5 flight simulators around the world", PlayerObjectiveType.hasBuilding, new object[] { new AirportEntityType[] { AirportEntityType.securityCenterMedicalStation }, 5 }));
+        sub.Add(new SubObjective(false, "Own 5 flight simulators around the world", PlayerObjectiveType.hasBuilding, new object[] { new AirportEntityType[] { AirportEntityType.crewCenterFlightSim }, 5 }));
 
 
         era1Objectives.Add(new Objective(objID, //ID

@@ -205,6 +205,17 @@ namespace Game.Tests
 			Assert.Empty(UnityHost.Exceptions);
 		}
 
+		// a manager that starts in a world already populated resumes its (no) events at once, and then spawns one
+		[Fact]
+		public void AManagerStartedInAPopulatedWorldResumesAndSpawns()
+		{
+			StartNewGame(true);
+			WorldEventManager late = new GameObject("WorldEventManager").AddComponent<WorldEventManager>();
+			UnityHost.Frame();
+			Assert.NotNull(late.SpawnNewEvent(false));
+			Assert.Empty(UnityHost.Exceptions);
+		}
+
 		// a zone hits the airports within its radius
 		[Fact]
 		public void ZoneHitsTheAirportsWithinItsRadius()

@@ -39,8 +39,8 @@ public class WorldEventManager : MonoBehaviour, IGameTimeListener
 
 	private void Start()
 	{
-		AddListeners();
 		saveData = new WorldEventSaveData();
+		AddListeners();
 	}
 
 	private void OnDestroy()

@@ -302,8 +302,6 @@ public class NumberScroller : Element2D
             }
         }
 
-        tweenLerp = 0;
-
         if(number != -1 && number != LastSelectedNumber)
         {
             StartTween(ypos);
@@ -327,6 +325,7 @@ public class NumberScroller : Element2D
             isTweening = true;
             tweenDist = pos;
             currentTweenPos = 0;
+            tweenLerp = 0;
         }
     }
 

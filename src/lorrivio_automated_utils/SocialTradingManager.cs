@@ -607,11 +607,11 @@ public class SocialTradingManager
 						receivedRequests.Add(transaction);
 					}
 				}
-
-				if (OnRequestReceived != null)
-					OnRequestReceived(isResponseOk(json), receivedRequests);
 			}
 		}
+
+		if (OnRequestReceived != null)
+			OnRequestReceived(isResponseOk(json), receivedRequests);
 	}
 
 	void OnBlacklistremoved(Boolean succesfull, string data)

@@ -23,7 +23,7 @@ public class GLTextureUtility : MonoBehaviour {
 
                         // create origional material once.
                         if (origionalMaterial == null) {
-                            string mShader = "Shader \"Unlit/Transparent\" { Properties { _MainTex (\"Base (RGB) Trans (A)\", 2D) = \"white\" {} } SubShader { Tags {\"Queue\"=\"Transparent\" \"IgnoreProjector\"=\"True\" \"RenderType\"=\"Transparent\"} LOD 100 ZWrite Off Blend SrcAlpha OneMinusSrcAlpha  Pass { Lighting Off SetTexture [_MainTex] { combine texture }  } } }";
+                            string mShader = "Shader \"Unlit/Transparent\" { Properties { _MainTex (\"Base (RGB) Trans (A)\", 2D) = \"white\" {} } SubShader { Tags {\"Queue\"=\"Transparent\" \"IgnoreProjector\"=\"True\" \"RenderType\"=\"Transparent\"} LOD 100 ZWrite Off Blend SrcAlpha OneMinusSrcAlpha  Pass { Lighting Off BindChannels { Bind \"Vertex\", vertex Bind \"Color\", color Bind \"TexCoord\", texcoord } SetTexture [_MainTex] { combine texture * primary }  } } }";
                             origionalMaterial = new Material( mShader );
                         }
 
@@ -54,7 +54,7 @@ public class GLTextureUtility : MonoBehaviour {
         public Color color;
     }
     
-    public static Color color;
+    public static Color color = Color.white;
     public static float depth;
 
     public int dataSessionStartSize = 100;
@@ -171,6 +171,7 @@ public class GLTextureUtility : MonoBehaviour {
             
             while( --len > -1 ) {
                 GLTextureDrawElement element = session.elements[ len ];
+                GL.Color( element.color );
 
                 // vert corner 1
                 float x = element.rect.x / Screen.width;

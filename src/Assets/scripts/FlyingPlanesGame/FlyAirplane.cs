@@ -1306,7 +1306,6 @@ public class FlyAirplane : MonoBehaviour
 			{
 				if(Screen.orientation == ScreenOrientation.LandscapeRight)
 				{
-					ay = -ay;	
 					ax = -ax;	
 				}
 

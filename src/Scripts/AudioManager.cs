@@ -187,7 +187,7 @@ public class AudioManager : JITResourceLoader
 	/// <param name="sourceKey">emitter of the source</param>
 	public void Pause(Transform sourceKey)
 	{
-		AudioSource source = sources3d[sourceKey];
+		AudioSource source = SourceExcists(sourceKey);
 		if (source != null)
 			source.Pause();
 	}

@@ -24,7 +24,6 @@ namespace UnityEngine
 		readonly string m_url;
 		readonly int m_frame = Time.frameCount; // as in Unity, done no earlier than the next frame
 		readonly Task m_fetch;
-		volatile bool m_done;
 		byte[] m_bytes = new byte[0];
 		string m_error;
 
@@ -41,7 +40,7 @@ namespace UnityEngine
 
 		// from the next frame on, a download of this machine is waited for: the headless frames run far faster than real time,
 		// and game time must not run out before this machine's server has answered
-		public bool isDone { get { if (Time.frameCount > m_frame) m_fetch.Wait(); return m_done && Time.frameCount > m_frame; } }
+		public bool isDone { get { if (Time.frameCount <= m_frame) return false; m_fetch.Wait(); return true; } }
 		/// <summary>Null while loading and after success; the failure otherwise.</summary>
 		public string error { get { return isDone ? m_error : null; } }
 		public byte[] bytes { get { return isDone ? m_bytes : new byte[0]; } }
@@ -95,10 +94,6 @@ namespace UnityEngine
 			catch (Exception e)
 			{
 				m_error = e.GetBaseException().Message;
-			}
-			finally
-			{
-				m_done = true;
 			}
 		}
 

@@ -200,17 +200,24 @@ namespace Game.Tests
 		{
 			StartNewGame(false);
 			AirportWO amsterdam = ObjectiveHelper.GetAirport("AMS", true);
-			SubObjective serviceCentre = Objectives.getObjectiveByID(19530).subobjectives[0];
-			SubObjective simulators = Objectives.getObjectiveByID(19910).subobjectives[0];
-			AMCore.Instance.controllers.airportEntities.CreateNewAirportEntityWO(amsterdam).myData.airportEntityType = AirportEntityType.serviceCenter;
-			for (int i = 0; i < 5; i++)
-				AMCore.Instance.controllers.airportEntities.CreateNewAirportEntityWO(amsterdam).myData.airportEntityType = AirportEntityType.securityCenterMedicalStation;
-			Assert.Equal(1f, ObjectiveInterpreter.objectiveAchieved(serviceCentre.objective, serviceCentre.objectiveParams));
-			Assert.Equal(0f, ObjectiveInterpreter.objectiveAchieved(simulators.objective, simulators.objectiveParams));
+			void Build(AirportEntityType type, int count)
+			{
+				for (int i = 0; i < count; i++)
+					AMCore.Instance.controllers.airportEntities.CreateNewAirportEntityWO(amsterdam).myData.airportEntityType = type;
+			}
+			float Achieved(int objectiveID)
+			{
+				SubObjective sub = Objectives.getObjectiveByID(objectiveID).subobjectives[0];
+				return ObjectiveInterpreter.objectiveAchieved(sub.objective, sub.objectiveParams);
+			}
 
-			for (int i = 0; i < 5; i++)
-				AMCore.Instance.controllers.airportEntities.CreateNewAirportEntityWO(amsterdam).myData.airportEntityType = AirportEntityType.crewCenterFlightSim;
-			Assert.Equal(1f, ObjectiveInterpreter.objectiveAchieved(simulators.objective, simulators.objectiveParams));
+			Build(AirportEntityType.serviceCenter, 1);
+			Build(AirportEntityType.securityCenterMedicalStation, 5);
+			Assert.Equal(1f, Achieved(19530)); // the service centre
+			Assert.Equal(0f, Achieved(19910)); // the flight simulators
+
+			Build(AirportEntityType.crewCenterFlightSim, 5);
+			Assert.Equal(1f, Achieved(19910));
 		}
 
 		[Fact]
